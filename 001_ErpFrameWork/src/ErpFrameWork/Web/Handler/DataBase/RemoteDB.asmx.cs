@@ -1,0 +1,108 @@
+using System.Web;
+using System.Data;
+using System.Web.Services;
+using QUALARA.Components.Database;
+using System.Data.SqlClient;
+using DorraTor.FrameWork.Utility;
+
+[WebService(Namespace = "http://tempuri.org/")]
+[WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+public class RemoteDB : System.Web.Services.WebService {
+
+    public RemoteDB () {
+    }
+    [WebMethod]
+    public bool ExecSql(string sql, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return false;
+        }
+
+        return StaticSqlDbOperator.ExecSqlCommand(Common.DataSqlConnStr, sql);
+    }
+
+    [WebMethod]
+    public bool ExecSqlCommand(string sql, SqlParameter[] parameters, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return false;
+        }
+
+        return StaticSqlDbOperator.ExecSqlCommand(Common.DataSqlConnStr, sql, parameters);
+    }
+
+    [WebMethod]
+    public int ExecSqlCommandForAffectRow(string sql, SqlParameter[] parameters, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return -1;
+        }
+
+        return StaticSqlDbOperator.ExecSqlCommandForAffectRow(Common.DataSqlConnStr, sql, parameters);
+    }
+
+    [WebMethod]
+    public int ExecSqlCommandForAffectRow2(string sql, string[] keys, string[] values, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return -1;
+        }
+
+        int length = keys.Length;
+        SqlParameter[] parameters = new SqlParameter[length];
+        for (int i = 0; i < length; i++)
+        {
+            parameters[i] = new SqlParameter("@" + keys[i], values[i]);
+        }
+
+        return StaticSqlDbOperator.ExecSqlCommandForAffectRow(Common.DataSqlConnStr, sql, parameters);
+    }
+
+    [WebMethod]
+    public object ExecuteScalar(string sql, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return null;
+        }
+
+        return StaticSqlDbOperator.ExecuteScalar(Common.DataSqlConnStr, sql);
+    }
+
+    [WebMethod]
+    public string ExecuteScalarForNotNull(string sql, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return null;
+        }
+
+        return StaticSqlDbOperator.ExecuteScalarForNotNull(Common.DataSqlConnStr, sql);
+    }
+
+    [WebMethod]
+    public DataTable ExecSqlForTable(string sql, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return null;
+        }
+
+        return StaticSqlDbOperator.ExecSqlForTable(Common.DataSqlConnStr, sql);
+    }
+
+    [WebMethod]
+    public DataSet ExecSqlForDataSet(string sql, string flag)
+    {
+        if (flag != "YOUR_ACCESS_FLAG")
+        {
+            return null;
+        }
+
+        return StaticSqlDbOperator.ExecSqlForDataSet(Common.DataSqlConnStr, sql);
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace InformTool.Enum
+{
+    public enum SMS_Type
+    { 
+        Nexmo,
+        ChnCat
+    }
+}

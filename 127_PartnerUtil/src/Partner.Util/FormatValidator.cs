@@ -1,0 +1,9 @@
+namespace Partner.Util
+{
+    public class FormatValidator
+    {
+        public FormatValidator()
+        { }
+   
+    }
+}

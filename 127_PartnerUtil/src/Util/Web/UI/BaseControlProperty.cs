@@ -1,0 +1,10 @@
+namespace Partner.Util.Web.UI
+{
+	public enum ViewControlType
+	{
+		TextBox = 1,
+		Hidden,
+		Radio,
+		
+	}
+}

@@ -1,0 +1,20 @@
+using System.Data.SqlClient;
+using DorraTor.FrameWork.QUALARA.MUtil;
+using DorraTor.FrameWork.Utility.MUtil;
+using DorraTor.EaLogin;
+
+namespace CALDATO.BIZ.Lib
+{
+    public class Util
+    {
+        public static string GetVoucherSuf(EaUser u)
+        {
+            return u.CorpID.ToString() + u.UserID.ToString().Substring(u.UserID.ToString().Length - 3);
+        }
+
+        public static string GetVoucherSuf2(EaUser u)
+        {
+            return u.CorpID.ToString() + u.UserID.ToString().Substring(u.UserID.ToString().Length - 2);
+        }
+    }
+}
