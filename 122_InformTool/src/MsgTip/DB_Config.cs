@@ -7,6 +7,7 @@ using System.Web;
 using QUALARA.Components.ClassLib;
 using QUALARA.Components.Database;
 using InformTool.Entity;
+using DorraTor.WebAdmin.Entity;
 
 namespace InformTool.Cache
 {
@@ -71,12 +72,12 @@ namespace InformTool.Cache
             {
                  new SqlParameter("@ip",ip),              
                  new SqlParameter("@key",key),
-                 new SqlParameter("@dn",WebConfig.DN)
+                 new SqlParameter("@dn",DorraTor.FrameWork.Utility.Common.DN)
              };
             SqlDataReader reader;
             try
             {
-                reader = SqlHelper.ExecuteReader(WebConfig.FrameWorkSqlConnStr, System.Data.CommandType.StoredProcedure, cmdText, paras);
+                reader = DorraTor.ClassLib.SqlHelper.ExecuteReader(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, System.Data.CommandType.StoredProcedure, cmdText, paras);
                 using (reader)
                 {
                     if (reader.Read())

@@ -61,7 +61,7 @@ namespace InformTool
                         new SqlParameter("@IKeyValue",iKeyValue),
                         new SqlParameter("@IFunc",Convert.ToInt32(tipFunc))
                     };
-              object oRes = StaticSqlDbOperator.ExecuteScalar(Cache.WebConfig.DataSqlConnStr, sqlCmd, parmList);
+              object oRes = StaticSqlDbOperator.ExecuteScalar(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, sqlCmd, parmList);
               return oRes == null ? 0 : Convert.ToInt32(oRes);
         }
 
@@ -84,7 +84,7 @@ namespace InformTool
                         new SqlParameter("@SKeyValue",sKeyValue),
                         new SqlParameter("@IFunc",Convert.ToInt32(tipFunc))
                     };
-            object oRes = StaticSqlDbOperator.ExecuteScalar(Cache.WebConfig.DataSqlConnStr, sqlCmd, parmList);
+            object oRes = StaticSqlDbOperator.ExecuteScalar(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, sqlCmd, parmList);
             return oRes == null ? 0 : Convert.ToInt32(oRes);
         }
         #endregion
@@ -128,7 +128,7 @@ namespace InformTool
                         new SqlParameter("@IKeyValue",iKeyValue),
                         new SqlParameter("@IFunc",Convert.ToInt32(tipFunc))
                     };
-            object oRes = StaticSqlDbOperator.ExecuteScalar(Cache.WebConfig.DataSqlConnStr, sqlCmd, parmList);
+            object oRes = StaticSqlDbOperator.ExecuteScalar(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, sqlCmd, parmList);
             return oRes == null ? 0 : Convert.ToInt32(oRes);
         }
         public static int InsertTip_Some2(TipType tipType, Int32 corpID, string persons, string title, string content, string url,string sKeyValue)
@@ -160,7 +160,7 @@ namespace InformTool
                         new SqlParameter("@SKeyValue",sKeyValue),
                         new SqlParameter("@IFunc",Convert.ToInt32(tipFunc))
                     };
-            object oRes = StaticSqlDbOperator.ExecuteScalar(Cache.WebConfig.DataSqlConnStr, sqlCmd, parmList);
+            object oRes = StaticSqlDbOperator.ExecuteScalar(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, sqlCmd, parmList);
             return oRes == null ? 0 : Convert.ToInt32(oRes);
         }
         #endregion

@@ -53,8 +53,8 @@ namespace QUALARA.Components.Database{
                 return new OleDbOperator(connectionString);//Access数据库
 			}else if (DbType.ToUpper() == "ORACLE")
                 return new OracleDbOperator(connectionString); //Oracle数据库
-            else if (DbType.ToUpper() == "XML")
-                return new XmlDbOperator(); //Xml数据库
+            //else if (DbType.ToUpper() == "XML")
+            //    return new XmlDbOperator(); //Xml数据库
             else
                 return new OleDbOperator(connectionString);
 		}

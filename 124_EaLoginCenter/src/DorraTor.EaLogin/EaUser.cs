@@ -245,6 +245,8 @@ namespace DorraTor.EaLogin
         /// <summary> 企业CorpID </summary>
         public int CorpID { get { return _CorpID; } set { _CorpID = value; } }
         private int _CorpID = 0;
+        /// <summary> 单位编号（即 CorpID） </summary>
+        public int UnitID { get { return _CorpID; } }
 
         /// <summary>企业CorpRoleGroup </summary>
         public string CorpRoleGroup { get { return _CorpRoleGroup; } set { _CorpRoleGroup = value; } }

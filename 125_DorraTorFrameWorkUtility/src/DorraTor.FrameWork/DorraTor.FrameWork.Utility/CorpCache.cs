@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using DorraTor.ClassLib;
+using InformTool.Utility;
 
 namespace DorraTor.FrameWork.Utility
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using DorraTor.WebAdmin.Entity;
+using DorraTor.FrameWork.Entity;
 using DorraTor.ClassLib;
 using DorraTor.EaLogin;
 using DorraTor.FrameWork.Utility;

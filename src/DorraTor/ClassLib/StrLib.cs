@@ -1,0 +1,26 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace DorraTor.ClassLib
+{
+    /// <summary>
+    /// 字符串工具
+    /// </summary>
+    public static class StrLib
+    {
+        /// <summary>
+        /// MD5 加密，返回 32 位大写十六进制串
+        /// </summary>
+        public static string Encrypt_MD5(string str)
+        {
+            using (MD5 md5 = MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(str ?? ""));
+                StringBuilder sb = new StringBuilder(32);
+                foreach (byte b in hash) sb.Append(b.ToString("X2"));
+                return sb.ToString();
+            }
+        }
+    }
+}
