@@ -63,7 +63,7 @@ http {
     server {
         listen 127.0.0.1:$WEB_PORT;
         root $ROOT/web;
-        location = / { return 302 /Login/login.aspx; }
+        location = / { return 302 /Login.aspx; }
         location / {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";

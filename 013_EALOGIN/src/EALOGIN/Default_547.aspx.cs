@@ -4,7 +4,6 @@ using DorraTor.FrameWork.Utility;
 using DorraTor.WebAdmin;
 using DorraTor.FrameWork.Business;
 using QUALARA;
-using QUALARA.Components.StaticFacade;
 using DorraTor.ClassLib;
 using DorraTor.EaLogin;
 using System.Collections.Generic;
@@ -82,7 +81,7 @@ namespace DorraTor.FrameWork.Web
                         urlbak = initUrl.Substring(0, initUrl.IndexOf("?"));
                     }
 
-                    string lastmenu = Tools.MatchLastMenu(urlbak.TrimEnd(new char[] { '/' }), ref menuNameFromInitUrl);
+                    string lastmenu = Tools.MatchLastMenu(urlbak.TrimEnd(new char[] { '/' }), out menuNameFromInitUrl);
                     if (lastmenu.Length > 3)
                     {
                         NowSystemID = lastmenu.Substring(0, 3);

@@ -1380,7 +1380,11 @@ namespace DorraTor.EaLogin
         /// <summary> 请勿打扰(不再工作，等待下班) </summary>
         请勿打扰 = 4,
         /// <summary> 隐身 </summary>
-        隐身 = 5
+        隐身 = 5,
+        /// <summary> 在线（英文名） </summary>
+        Online = 在线,
+        /// <summary> 活动中（在线） </summary>
+        Active = 在线
     }
 
     #endregion

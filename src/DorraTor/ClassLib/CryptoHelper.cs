@@ -31,5 +31,18 @@ namespace DorraTor.ClassLib
                 return Encoding.UTF8.GetString(transform.TransformFinalBlock(data, 0, data.Length));
             }
         }
+
+        /// <summary>
+        /// DES 加密
+        /// </summary>
+        public static string DES_Encrypt(string text, string key)
+        {
+            using (DESCryptoServiceProvider des = CreateDes(key))
+            using (ICryptoTransform transform = des.CreateEncryptor())
+            {
+                byte[] data = Encoding.UTF8.GetBytes(text ?? "");
+                return Convert.ToBase64String(transform.TransformFinalBlock(data, 0, data.Length));
+            }
+        }
     }
 }

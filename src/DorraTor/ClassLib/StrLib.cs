@@ -22,5 +22,21 @@ namespace DorraTor.ClassLib
                 return sb.ToString();
             }
         }
+
+        /// <summary>
+        /// HTML 编码
+        /// </summary>
+        public static string HtmlEncode(string str)
+        {
+            return System.Web.HttpUtility.HtmlEncode(str);
+        }
+
+        /// <summary>
+        /// HTML 解码
+        /// </summary>
+        public static string HtmlDecode(string str)
+        {
+            return System.Web.HttpUtility.HtmlDecode(str);
+        }
     }
 }

@@ -5,6 +5,14 @@ namespace DorraTor.FrameWork.Entity
     /// </summary>
     public class EnSystemMenu
     {
+        /// <summary>
+        /// 菜单的链接类型（Type）
+        /// </summary>
+        public enum EnumLinkType { 普通菜单 = 0, 单位菜单 = 1, 系统管理菜单 = 2 }
+        /// <summary> 是否直接链接到页面（有链接地址为 1） </summary>
+        public string IsLinkFinalMenu { get { return string.IsNullOrEmpty(LinkUrl) ? "0" : "1"; } }
+        /// <summary> 用户在该系统最后点击的菜单（常用菜单/管理菜单） </summary>
+        public string LastMenuCode { get; set; }
         /// <summary> 菜单编码 </summary>
         public string MenuCode { get; set; }
         /// <summary> 上级菜单编码 </summary>

@@ -64,8 +64,8 @@ namespace DorraTor.FrameWork.Utility
         public static string SystemName { get { return Setting("SystemName", "企业应用平台"); } }
         public static string SiteName { get { return Setting("SiteName", SystemName); } }
         public static string FrameWorkRoot { get { return Setting("FrameWorkRoot", "/"); } }
-        public static string FrameWorkUrl { get { return Setting("FrameWorkUrl", "/Default_547.aspx"); } }
-        public static string LoginUrl { get { return Setting("LoginUrl", "/login.aspx"); } }
+        public static string FrameWorkUrl { get { return Setting("FrameWorkUrl", "/Default.aspx"); } }
+        public static string LoginUrl { get { return Setting("LoginUrl", "/Login.aspx"); } }
         public static string LibUrl { get { return Setting("LibUrl", "/Lib/"); } }
         public static string HttpModuleXmlPath { get { return Setting("HttpModuleXmlPath", ""); } }
         public static string LoginDirectPath { get { return Setting("LoginDirectPath", ""); } }

@@ -7,10 +7,8 @@ using System.Collections.Generic;
 using DorraTor.ClassLib;
 using System.Data;
 using DorraTor.WebAdmin;
-using QUALARA.Components.Common;
 using DorraTor.FrameWork.Business;
 using QUALARA.Components.Database;
-using QUALARA.Components.Serialization;
 
 namespace DorraTor.FrameWork.Web.Handler
 {

@@ -3,9 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Specialized;
-using DataAccessLibrary.UserDal;
-using DorraTor.Util;
-using DorraTor.Config;
 using Partner.Util;
 using DorraTor.EaLogin;
 

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web;
+using DorraTor.EaLogin;
+using DorraTor.FrameWork.Entity;
+using DorraTor.FrameWork.Utility;
+using Partner.Util.Generic;
+using QUALARA.Components.Database;
+
+namespace DorraTor.FrameWork.Business
+{
+    /// <summary>
+    /// 系统菜单（EA_SystemMenu 中的系统与各级菜单，不含末级菜单）及个人的系统设置
+    /// </summary>
+    public static class BizSystemMenu
+    {
+        /// <summary>
+        /// 所有非末级菜单（缓存；同一编码总是同一个实体）
+        /// </summary>
+        private static List<EnSystemMenu> AllMenus
+        {
+            get
+            {
+                List<EnSystemMenu> list = HttpRuntime.Cache[Const.CACHE_SYSTEM_MENU] as List<EnSystemMenu>;
+                if (list == null)
+                {
+                    list = new List<EnSystemMenu>();
+                    DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                        "SELECT * FROM EA_SystemMenu WHERE ISNULL(IsLastMenu,0)=0 ORDER BY OrderNum,MenuCode");
+                    foreach (DataRow dr in dt.Rows) list.Add(Fill(dr));
+                    HttpRuntime.Cache.Insert(Const.CACHE_SYSTEM_MENU, list, null, DateTime.Now.AddMinutes(30), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+                return list;
+            }
+        }
+
+        private static EnSystemMenu Fill(DataRow dr)
+        {
+            EnSystemMenu en = new EnSystemMenu();
+            en.AutoCode = Convert.ToInt32(dr["AutoCode"]);
+            en.MenuCode = dr["MenuCode"].ToString();
+            en.ParentCode = dr["ParentCode"].ToString();
+            en.MenuName = dr["MenuName"].ToString();
+            en.MenuTip = dr["MenuTip"].ToString();
+            en.LinkUrl = dr["LinkUrl"].ToString();
+            en.OrderNum = dr["OrderNum"] == DBNull.Value ? 0 : Convert.ToInt32(dr["OrderNum"]);
+            en.Type = dr["Type"] == DBNull.Value ? 0 : Convert.ToInt32(dr["Type"]);
+            en.CanDel = dr["CanDel"] == DBNull.Value ? 1 : Convert.ToInt32(dr["CanDel"]);
+            en.Deving = dr["Deving"] == DBNull.Value ? 0 : Convert.ToInt32(dr["Deving"]);
+            return en;
+        }
+
+        /// <summary>
+        /// 按编码取菜单
+        /// </summary>
+        public static EnSystemMenu GetEntryByMenuCode(string menuCode)
+        {
+            return AllMenus.Find(delegate(EnSystemMenu m) { return m.MenuCode == menuCode; });
+        }
+
+        /// <summary>
+        /// 取菜单列表：onlySystem 时只取系统（3 位编码），否则取 menuCode 下的全部非末级菜单
+        /// </summary>
+        public static EntityList<EnSystemMenu> GetList(string menuCode, bool onlySystem)
+        {
+            EntityList<EnSystemMenu> list = new EntityList<EnSystemMenu>();
+            foreach (EnSystemMenu m in AllMenus)
+            {
+                if (onlySystem ? m.MenuCode.Length == 3 : m.MenuCode.StartsWith(menuCode ?? ""))
+                    list.Add(m);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 当前登录用户有权限的系统
+        /// </summary>
+        public static EntityList<EnSystemMenu> GetFirstMenuList()
+        {
+            EaUser ea = EaUser.Instance;
+            EntityList<EnSystemMenu> list = new EntityList<EnSystemMenu>();
+            foreach (EnSystemMenu m in GetList("", true))
+            {
+                if (DorraTor.WebAdmin.Purview.Instance.IsHadSubMenu(ea.UserID, ea.AgentUserID, m.MenuCode))
+                    list.Add(m);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 用户的系统及其最后点击的菜单（LastMenuCode = 常用菜单/管理菜单）
+        /// </summary>
+        public static List<EnSystemMenu> GetUserList(long userID)
+        {
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                string.Format("SELECT SystemCode,MenuCode FROM EA_UserLastMenu WHERE UserID={0}", userID));
+            List<EnSystemMenu> list = new List<EnSystemMenu>();
+            foreach (EnSystemMenu m in GetFirstMenuList())
+            {
+                DataRow[] rows = dt.Select(string.Format("SystemCode='{0}'", m.MenuCode));
+                EnSystemMenu en = new EnSystemMenu();
+                en.MenuCode = m.MenuCode;
+                en.MenuName = m.MenuName;
+                en.LastMenuCode = rows.Length > 0 ? rows[0]["MenuCode"].ToString() : "";
+                list.Add(en);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 单位可用的系统（开放的系统）
+        /// </summary>
+        public static List<string> GetUserPurviewSystemList(int corpID)
+        {
+            List<string> list = new List<string>();
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                "SELECT MenuCode FROM EA_SystemMenu WHERE LEN(MenuCode)=3 AND ISNULL(IsOpen,1)=1");
+            foreach (DataRow dr in dt.Rows) list.Add(dr["MenuCode"].ToString());
+            return list;
+        }
+
+        /// <summary>
+        /// 用户的系统排序（逗号分隔的系统编码）
+        /// </summary>
+        public static string GetUserOrderedSystemList(long userID)
+        {
+            return StaticSqlDbOperator.GetDataList(Common.FrameWorkSqlConnStr,
+                string.Format("SELECT SystemCode FROM EA_UserSystemOrder WHERE UserID={0} ORDER BY OrderNum", userID));
+        }
+
+        /// <summary>
+        /// 保存用户的系统排序
+        /// </summary>
+        public static void SaveUserOrderedSystemList(long userID, string orderedList)
+        {
+            List<string> sql = new List<string>();
+            sql.Add(string.Format("DELETE FROM EA_UserSystemOrder WHERE UserID={0}", userID));
+            int i = 0;
+            foreach (string code in orderedList.Split(','))
+            {
+                if (code.Length == 3)
+                    sql.Add(string.Format("INSERT INTO EA_UserSystemOrder(UserID,SystemCode,OrderNum) VALUES({0},'{1}',{2})", userID, code.Replace("'", "''"), i++));
+            }
+            StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, string.Join(";", sql.ToArray()));
+        }
+
+        /// <summary>
+        /// 工作台首页显示的系统数（默认 8）
+        /// </summary>
+        public static int GetUserDefaultShowSystemNum(long userID)
+        {
+            string num = StaticSqlDbOperator.ExecuteScalarForNotNull(Common.FrameWorkSqlConnStr,
+                string.Format("SELECT ShowSystemNum FROM EA_UserSystemConfig WHERE UserID={0}", userID));
+            return num == "" ? 8 : Convert.ToInt32(num);
+        }
+
+        /// <summary>
+        /// 保存工作台首页显示的系统数
+        /// </summary>
+        public static void SaveShowSystemNum(long userID, int num)
+        {
+            StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, string.Format(
+                "IF EXISTS(SELECT 1 FROM EA_UserSystemConfig WHERE UserID={0}) UPDATE EA_UserSystemConfig SET ShowSystemNum={1} WHERE UserID={0} ELSE INSERT INTO EA_UserSystemConfig(UserID,ShowSystemNum) VALUES({0},{1})",
+                userID, num));
+        }
+
+        /// <summary>
+        /// 保存用户在某系统最后点击的菜单
+        /// </summary>
+        public static void SaveUserSystemLastMenus(long userID, string systemCode, string menuCode)
+        {
+            StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, string.Format(
+                "IF EXISTS(SELECT 1 FROM EA_UserLastMenu WHERE UserID={0} AND SystemCode='{1}') UPDATE EA_UserLastMenu SET MenuCode='{2}' WHERE UserID={0} AND SystemCode='{1}' ELSE INSERT INTO EA_UserLastMenu(UserID,SystemCode,MenuCode) VALUES({0},'{1}','{2}')",
+                userID, systemCode.Replace("'", "''"), menuCode.Replace("'", "''")));
+        }
+    }
+}
