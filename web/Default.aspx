@@ -17,7 +17,7 @@
     <input type="hidden" id="menuname" runat="server" />
     <input type="hidden" id="iNowSysCode" runat="server" />
     <input type="hidden" id="LastClickMenu" runat="server" />
-    <iframe id="mf0" name="mf0" runat="server" src="/FrameWork/mydesk.aspx" style="width:100%;height:600px;border:0"></iframe>
+    <iframe id="mf0" name="mf0" runat="server" src="/mydesk.aspx" style="width:100%;height:600px;border:0"></iframe>
     <script type="text/javascript">
         var quickStartMenu = { <%= UserQuickStartMenu.ToString() %> _: {} };
         function post(action, body, done) {
@@ -47,7 +47,7 @@
         function showHiddenSys(el, n) { document.getElementById('hiddenSys').style.display = n == 1 ? 'block' : 'none'; }
         function showHiddenExit(el, n) { document.getElementById('hiddenExit').style.display = n == 1 ? 'block' : 'none'; }
         function OverExitItem(el, s) { }
-        function SetMenu() { document.getElementById('<%= mf0.ClientID %>').src = '/FrameWork/SystemOrder.aspx'; }
+        function SetMenu() { document.getElementById('<%= mf0.ClientID %>').src = '/SystemOrder.aspx'; }
         function SetSystemRootConfig() { document.getElementById('<%= mf0.ClientID %>').src = '/SystemRootConfig.aspx'; }
         function OpenLogoutWin(name) {
             if (!confirm(name + '，确定退出登录吗？')) return;
