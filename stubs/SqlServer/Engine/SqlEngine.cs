@@ -1,6 +1,6 @@
-// Part of the SQL Server stand-in (for this project's tests and runs): the T-SQL engine behind Contract.cs.
-// Batches and procedures are interpreted here (IF, BEGIN/END, DECLARE/SET, EXEC, RETURN, transactions); each
-// query or change becomes one SQLite statement (Translator.cs). Written from the callers and public documentation.
+// Part of the SQL Server stand-in (for this project's tests and runs), written from the callers and public documentation.
+// The T-SQL engine behind Contract.cs: batches and procedures are interpreted here (IF, BEGIN/END, DECLARE/SET, EXEC,
+// RETURN, transactions); each query or change becomes one SQLite statement (Translator.cs).
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -445,8 +445,9 @@ internal sealed class EngineSession : ISqlSession
         // Another session's open transaction holds SQLite's only write lock. On SQL Server this change (of other rows)
         // would not wait for it, and the client often waits for this change before it commits that transaction
         // (a second connection of the same request): when that session is idle, the change joins its transaction.
+        // (Temporary #tables live on this session's own connection.)
         var holder = engine.Writer;
-        if (TranCount == 0 && holder != null && holder != this && Monitor.TryEnter(holder.Gate))
+        if (TranCount == 0 && holder != null && holder != this && !sql.Contains("\"#") && Monitor.TryEnter(holder.Gate))
         {
             try { if (holder.TranCount > 0) { Apply(holder); return; } }
             finally { Monitor.Exit(holder.Gate); }

@@ -1,5 +1,5 @@
-// Part of the SQL Server stand-in (for this project's tests and runs): turns one T-SQL statement (ScriptDom AST)
-// into one SQLite statement and infers the T-SQL types of what it returns. Written from the callers and public documentation.
+// Part of the SQL Server stand-in (for this project's tests and runs), written from the callers and public documentation.
+// Turns one T-SQL statement (ScriptDom AST) into one SQLite statement and infers the T-SQL types of what it returns.
 using System.Globalization;
 using System.Text;
 using Microsoft.SqlServer.TransactSql.ScriptDom;

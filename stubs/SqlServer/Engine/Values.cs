@@ -1,5 +1,5 @@
-// Part of the SQL Server stand-in (for this project's tests and runs): T-SQL types, value conversions and the
-// SQLite functions that give SQLite SQL Server's behaviour. Written from the callers and public documentation.
+// Part of the SQL Server stand-in (for this project's tests and runs), written from the callers and public documentation.
+// T-SQL types, value conversions and the SQLite functions that give SQLite SQL Server's behaviour.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Text;
