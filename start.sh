@@ -36,7 +36,7 @@ trap stop INT TERM EXIT
 
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll" --port "$SQL_PORT" --db "$DB_FILE" --scripts "$ROOT/db" > "$RUN_DIR/sqlserver.log" 2>&1 &
 PIDS="$PIDS $!"
-python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "$RUN_DIR/smtp.log" 2>&1 &
+/usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "$RUN_DIR/smtp.log" 2>&1 &
 PIDS="$PIDS $!"
 for i in $(seq 1 100); do
     grep -q "listening" "$RUN_DIR/sqlserver.log" 2>/dev/null && break
