@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using Xunit;
 
@@ -35,6 +36,59 @@ namespace Enterprise.Tests
                 Reply workbench = browser.Get("/Default.aspx");
                 Assert.Equal(HttpStatusCode.OK, workbench.Status);
                 Assert.Contains("系统管理", workbench.Body);
+                Assert.Contains("公告管理", workbench.Body);
+            }
+        }
+
+        [Fact]
+        public void UserNameInSeveralUnitsChoosesTheUnit()
+        {
+            using (var browser = site.NewBrowser())
+            {
+                string answer = browser.Login("admin", "123456");
+                Assert.StartsWith("3$", answer);
+                Assert.Contains("2,", answer);
+                Assert.Contains("3,", answer);
+
+                Assert.StartsWith("1$", browser.Login("admin", "123456", "3"));
+                Assert.Equal(HttpStatusCode.OK, browser.Get("/Default.aspx").Status);
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordOrEmptyFieldIsRefused()
+        {
+            using (var browser = site.NewBrowser())
+            {
+                Assert.Equal("0$您的账号或密码输入有误，请重新输入！", browser.Login("100001", "654321"));
+                Assert.Equal("0$您的账号或密码输入有误，请重新输入！", browser.Login("user1", "654321"));
+                Assert.Equal("0$您的账号或密码输入有误，请重新输入！", browser.Login("100001", ""));
+                Assert.Equal("0$您的账号或密码输入有误，请重新输入！", browser.Login("999998", "123456"));
+            }
+        }
+
+        [Fact]
+        public void DisabledUserAndUnpurchasedUnitAreRefused()
+        {
+            const string md5 = "E10ADC3949BA59ABBE56E057F20F883E";
+            site.Execute("INSERT INTO ZZ_Unit(ID,PID,Name,IsOA,CorpType) VALUES(20,0,'未购买单位',0,1)");
+            site.Execute($"INSERT INTO EA_User(UserID,Password,CorpID,JobState,IsOpen) VALUES(200001,'{md5}',20,2,1)");
+            site.Execute($"INSERT INTO EA_User(UserID,Password,CorpID,JobState,IsOpen) VALUES(200002,'{md5}',2,1,1)");
+            using (var browser = site.NewBrowser())
+            {
+                Assert.Equal("0$您的单位购买使用已到期不允许登录！", browser.Login("200001", "123456"));
+                Assert.Equal("0$您的账号受限制（离职）不允许登录！", browser.Login("200002", "123456"));
+            }
+        }
+
+        [Fact]
+        public void PagesNeedALogin()
+        {
+            using (var browser = site.NewBrowser())
+            {
+                Reply page = browser.Get("/Default.aspx");
+                Assert.Contains("/Login.aspx?frameUrl=", page.Body);
+                Assert.DoesNotContain("系统管理", page.Body);
             }
         }
     }
