@@ -39,7 +39,7 @@ namespace DorraTor.FrameWork.Web
             }
             if (sb.Length > 1)
             {
-                sb.Remove(sb.Length - 3, 1);//去掉最后一个,
+                sb.Remove(sb.Length - 1 - Environment.NewLine.Length, 1);//去掉最后一个,
             }
             sb.Append("]");
 
