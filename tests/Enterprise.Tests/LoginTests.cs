@@ -91,5 +91,18 @@ namespace Enterprise.Tests
                 Assert.DoesNotContain("系统管理", page.Body);
             }
         }
+
+        [Fact]
+        public void SecondLoginEntryLogsIn()
+        {
+            using (var browser = site.NewBrowser())
+            {
+                var form = new Dictionary<string, string> { { "userName", "" }, { "pwd", "123456" }, { "NowTime", "" } };
+                Assert.Equal("1$请输入用户名！", browser.PostForm("/ealogin/slogin.aspx?act=login", form).Body.Trim());
+                form["userName"] = "user1";
+                Assert.Equal("0", browser.PostForm("/ealogin/slogin.aspx?act=login", form).Body.Trim());
+                Assert.Contains("个人办公", browser.Get("/Default.aspx").Body);
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using Xunit;
 
@@ -43,6 +44,19 @@ namespace Enterprise.Tests
                 Assert.Matches(@"\[\{ code:'EAF',menu:'[^']+'\}\s*\]", order.Body);
                 Assert.Contains("个人办公", browser.Get("/SystemMenu/LoadSystem.aspx?SystemCode=EAF").Body);
                 Assert.Equal(HttpStatusCode.OK, browser.Get("/SettingsGuide.aspx").Status);
+            }
+        }
+
+        [Fact]
+        public void PersonalInformationIsSaved()
+        {
+            using (var browser = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", browser.Login("100002", "123456"));
+                var fields = new Dictionary<string, string> { { "NickName", "小张" }, { "Avatar", "/a.png" }, { "Sign", "你好" }, { "btnSave", "保存" } };
+                Assert.Contains("保存成功", browser.PostBack("/abc/perinfo.aspx", fields).Body);
+                Assert.Equal("小张", site.Scalar("SELECT 昵称 FROM ZZ_Person WHERE UserID=100002"));
+                Assert.Contains("小张", browser.Get("/abc/perinfo.aspx").Body);
             }
         }
     }
