@@ -104,5 +104,34 @@ namespace Enterprise.Tests
                 Assert.Contains("个人办公", browser.Get("/Default.aspx").Body);
             }
         }
+
+        [Fact]
+        public void AgentSessionHoldsOnlyInsideItsPeriod()
+        {
+            site.Execute("INSERT INTO EA_UserGroupAgentUser(UserID,AgentUserID,BeginTime,EndTime,IsInherit) VALUES(100003,100001,'2020-01-01','2020-02-01',1)");
+            site.Execute("INSERT INTO EA_UserGroupAgentUser(UserID,AgentUserID,BeginTime,EndTime,IsInherit) VALUES(100002,100001,'2020-01-01','2099-01-01',1)");
+            foreach (var (principal, inPeriod) in new[] { ("100002", true), ("100003", false) })
+            {
+                using (var browser = site.NewBrowser())
+                {
+                    Assert.StartsWith("1$", browser.Login("100001", "123456"));
+                    var uri = new System.Uri(site.BaseUrl);
+                    Cookie cookie = browser.Cookies.GetCookies(uri)["EAWebAdmin"];
+                    // 代理人以委托人的身份登录：UserID=委托人，AgentUserID=登录的代理人（ChangeAgent 处理程序这样写 cookie）
+                    string value = System.Text.RegularExpressions.Regex.Replace(cookie.Value, "(^|&)UserID=\\d+", "$1UserID=" + principal);
+                    browser.Cookies.Add(uri, new Cookie("EAWebAdmin", value.Replace("AgentUserID=0", "AgentUserID=100001")));
+                    string page = browser.Get("/Default.aspx").Body;
+                    if (inPeriod)
+                    {
+                        Assert.Contains("个人办公", page);
+                        Assert.DoesNotContain("menu1EAFSYS", page);
+                    }
+                    else
+                    {
+                        Assert.Contains("/Login.aspx?frameUrl=", page);
+                    }
+                }
+            }
+        }
     }
 }
