@@ -1,6 +1,6 @@
 #!/bin/bash
-# 启动程序：SQL Server 替身、SMTP 主机、fastcgi-mono-server4 与 nginx。Ctrl-C 停止。
-# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）
+# 启动程序：SQL Server 替身、SMTP 主机、数据服务宿主、fastcgi-mono-server4 与 nginx。Ctrl-C 停止。
+# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）、DATASERVICE_PORT（6002）
 # 数据库文件：DB_FILE（默认 run/enterprise.db；不存在时用 db/ 的脚本新建）
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
@@ -37,6 +37,9 @@ trap stop INT TERM EXIT
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll" --port "$SQL_PORT" --db "$DB_FILE" --scripts "$ROOT/db" > "$RUN_DIR/sqlserver.log" 2>&1 &
 PIDS="$PIDS $!"
 /usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "$RUN_DIR/smtp.log" 2>&1 &
+PIDS="$PIDS $!"
+# 数据服务宿主（DRASANEX.DataService：tcp://localhost:$DATASERVICE_PORT/DataCheck）
+DATASERVICE_PORT=${DATASERVICE_PORT:-6002} mono "$ROOT/DataServiceHost/bin/Debug/net48/DataServiceHost.exe" > "$RUN_DIR/dataservice.log" 2>&1 &
 PIDS="$PIDS $!"
 for i in $(seq 1 100); do
     grep -q "listening" "$RUN_DIR/sqlserver.log" 2>/dev/null && break
