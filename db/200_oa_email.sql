@@ -1,6 +1,6 @@
 /*
   OA 邮件（我的桌面的邮件模块读 V_OA_Email；写信页 104 写 OA_Email / OA_EmailRead）
-  OA_Email      邮件：内部收件人账号为逗号分隔的用户号；邮件状态 2 = 已发送；isdel 1 = 已删除
+  OA_Email      邮件：内部收件人账号为逗号分隔的用户号；邮件状态 0 = 草稿，1 = 定时，2 = 已发送；isdel 1 = 已删除
   OA_EmailRead  已读记录（ID = OA_Email.编号）
   V_OA_Email    邮件及其是否已读（BRead）
 */
@@ -20,7 +20,8 @@ CREATE TABLE OA_Email (
     邮件状态          int            NULL DEFAULT 0,
     CorpID            int            NULL,
     UserID            bigint         NULL,
-    OutSendState      int            NULL DEFAULT 0,
+    OutSendState      int            NULL DEFAULT 0,       -- 外部收件人是否发送成功
+    修改时间          datetime       NULL,                 -- 草稿的保存时间
     isdel             int            NULL DEFAULT 0
 )
 GO

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using DorraTor.WebAdmin;
-public class oa_sms_sendsms : BasePage, System.Web.SessionState.IRequiresSessionState
+public class oa_sms_sendinnersms : BasePage, System.Web.SessionState.IRequiresSessionState
 {
     protected System.Web.UI.HtmlControls.HtmlInputHidden ReceiverID;
     protected System.Web.UI.HtmlControls.HtmlTextArea ReceiverName;

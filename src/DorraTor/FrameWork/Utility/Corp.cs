@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using QUALARA.Components.Database;
 
 namespace DorraTor.FrameWork.Utility
 {
@@ -27,6 +30,67 @@ namespace DorraTor.FrameWork.Utility
         public static string GetCorpName(string corpID)
         {
             return GetCorpName(Convert.ToInt32(corpID));
+        }
+            private readonly Dictionary<string, string> _configs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private int? _smsRemain;
+
+        /// <summary>
+        /// 取单位的业务设置（CO_Config Type=2），没有时为空串；读过的值缓存在本对象中
+        /// </summary>
+        public string GetConfig(string name)
+        {
+            lock (_configs)
+            {
+                string value;
+                if (_configs.TryGetValue(name, out value)) return value;
+                value = StaticSqlDbOperator.ExecuteScalarForNotNull("SELECT Value FROM CO_Config WHERE Type=2 AND CorpID=@CorpID AND Name=@Name",
+                    new SqlParameter[] { new SqlParameter("@CorpID", ID), new SqlParameter("@Name", name) });
+                _configs[name] = value;
+                return value;
+            }
+        }
+
+        /// <summary>
+        /// 设置改动后清除缓存的值
+        /// </summary>
+        public void RemoveConfig(string name)
+        {
+            lock (_configs) _configs.Remove(name);
+        }
+
+        /// <summary>
+        /// 剩余可发短信数（系统短信猫），首次读取时取自 SMS_短信余额
+        /// </summary>
+        public int SMSRemain
+        {
+            get
+            {
+                if (!_smsRemain.HasValue)
+                {
+                    string remain = StaticSqlDbOperator.ExecuteScalarForNotNull("SELECT 剩余条数 FROM SMS_短信余额 WHERE CorpID=@CorpID",
+                        new SqlParameter[] { new SqlParameter("@CorpID", ID) });
+                    _smsRemain = string.IsNullOrEmpty(remain) ? 0 : Convert.ToInt32(remain);
+                }
+                return _smsRemain.Value;
+            }
+            set { _smsRemain = value; }
+        }
+
+        /// <summary>
+        /// 取剩余可发短信数
+        /// </summary>
+        public int GetSMSRemain()
+        {
+            return SMSRemain;
+        }
+
+        /// <summary>
+        /// 把剩余可发短信数写入 SMS_短信余额
+        /// </summary>
+        public void SaveSMSRemain()
+        {
+            StaticSqlDbOperator.ExecSqlCommandForAffectRow("IF EXISTS(SELECT 1 FROM SMS_短信余额 WHERE CorpID=@CorpID) UPDATE SMS_短信余额 SET 剩余条数=@剩余条数 WHERE CorpID=@CorpID ELSE INSERT INTO SMS_短信余额(CorpID,剩余条数)VALUES(@CorpID,@剩余条数)",
+                new SqlParameter[] { new SqlParameter("@CorpID", ID), new SqlParameter("@剩余条数", SMSRemain) });
         }
     }
 }

@@ -27,5 +27,49 @@ namespace QUALARA.Components.Utility
             }
             return new string(name);
         }
+            /// <summary>
+        /// 检查字符串是否为指定类型的值：'T' 日期时间，'I' 整数，'N' 数值
+        /// </summary>
+        public static bool CheckValueType(string value, char type)
+        {
+            if (string.IsNullOrEmpty(value)) return false;
+            switch (char.ToUpperInvariant(type))
+            {
+                case 'T':
+                    DateTime t;
+                    return DateTime.TryParse(value, out t);
+                case 'I':
+                    long i;
+                    return long.TryParse(value, out i);
+                case 'N':
+                    decimal n;
+                    return decimal.TryParse(value, out n);
+                default:
+                    throw new ArgumentException("未知的值类型：" + type, "type");
+            }
+        }
+
+        /// <summary>
+        /// 通过给定的 SMTP 帐户发送一封 HTML 邮件，发送失败（含连接失败）时返回 false
+        /// </summary>
+        public static bool SendEmail(string toAddr, string showName, string title, string body, string fromAddr, string user, string pwd, string server, int port)
+        {
+            try
+            {
+                return InformTool.Common._SendEmail(toAddr, title, body, fromAddr, showName, user, pwd, server, port);
+            }
+            catch (System.Net.Mail.SmtpException)
+            {
+                return false;
+            }
+            catch (FormatException)
+            {
+                return false;    // 收件人或发件人地址不合格式
+            }
+            catch (ArgumentException)
+            {
+                return false;    // 收件人为空
+            }
+        }
     }
 }

@@ -8,7 +8,6 @@ using System.Xml.Xsl;
 using System.Web.SessionState;
 using QUALARA.Components.Database;
 using QUALARA.Components.Utility;
-using QUALARA.Components.Public;
 using HDGrid;
 using DorraTor.FrameWork.Utility;
 using System.Collections.Generic;
@@ -62,7 +61,7 @@ public class oa_sms_sendsms : HDGrid.BasePage, IRequiresSessionState
             Content.Value = row["短信内容"].ToString();
             SenderName.Value = row["发送者名称"].ToString();//发送者名称
         }
-        DataTable dt = StaticSqlDbOperator.ExecSqlForTable(string.Format("SELECT Name,Value FROM CO_Config WHERE Type=2 AND CorpID={0} AND subs='COM'", CorpID));
+        DataTable dt = StaticSqlDbOperator.ExecSqlForTable(string.Format("SELECT Name,Value FROM CO_Config WHERE Type=2 AND CorpID={0} AND subs='OA'", CorpID));
         dt.PrimaryKey = new DataColumn[] { dt.Columns[0] };
         DataRow r = null;
         r = dt.Rows.Find("SMS_Enabled");

@@ -29,7 +29,16 @@ namespace DorraTor.WebAdmin
         {
             系统提示 = 0,
             待办工作 = 1,
-            事件提醒 = 2
+            事件提醒 = 2,
+            消息 = 3,
+            待办事项 = 4,
+            系统内部短信 = 5,
+            OANewEmail = 6,
+            TodoTip = 7,
+            Audit = 8,
+            PersonalOA = 9,
+            Message = 10,
+            List = 11
 
         }
 

@@ -4,6 +4,7 @@ using System.Web.Services;
 using System.Data;
 using System.Data.SqlClient;
 using QUALARA.Components.Database;
+using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Text;
@@ -92,7 +93,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
         {
             DbOperator dbo = DbBridge.GetDbOperator();
 
-            DataTable dt= dbo.ExecSqlForTable(string.Format("select 编号,邮件地址 from OA_EmailSMTPSet WHERE (类型=0 AND UserID={0}) OR 类型=1 order by 类型,排序号", UserID));
+            DataTable dt= dbo.ExecSqlForTable(string.Format("select 编号,邮件地址 from OA_EmailSMTPSet WHERE (类型=0 AND UserID={0}) OR (类型=1 AND CorpID={1}) order by 类型,排序号", UserID, CorpID));
             发送邮箱.DataSource = dt;
             发送邮箱.DataTextField = "邮件地址";
             发送邮箱.DataValueField = "编号";
