@@ -1,6 +1,6 @@
 #!/bin/bash
-# 启动程序：SQL Server 替身、SMTP 主机、fastcgi-mono-server4 与 nginx。Ctrl-C 停止。
-# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）
+# 启动程序：SQL Server 替身、SMTP 主机、短信网关替身、fastcgi-mono-server4 与 nginx。Ctrl-C 停止。
+# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）、SMS_PORT（2580）
 # 数据库文件：DB_FILE（默认 run/enterprise.db；不存在时用 db/ 的脚本新建）
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
@@ -8,6 +8,7 @@ WEB_PORT=${WEB_PORT:-8080}
 SQL_PORT=${SQL_PORT:-14330}
 FASTCGI_PORT=${FASTCGI_PORT:-9000}
 SMTP_PORT=${SMTP_PORT:-2525}
+SMS_PORT=${SMS_PORT:-2580}
 RUN_DIR=${RUN_DIR:-$ROOT/run}
 DB_FILE=${DB_FILE:-$RUN_DIR/enterprise.db}
 mkdir -p "$RUN_DIR"
@@ -26,6 +27,7 @@ cat > "$ROOT/web/local.config" <<CFG
   <add key="HDSSqlConnStr" value="$CONN" />
   <add key="LogSqlConnStr" value="$CONN" />
   <add key="SmtpPort" value="$SMTP_PORT" />
+  <add key="NexmoSmsUrl" value="http://127.0.0.1:$SMS_PORT/sms/json" />
   <add key="WebPort" value="$WEB_PORT" />
 </appSettings>
 CFG
@@ -37,6 +39,8 @@ trap stop INT TERM EXIT
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll" --port "$SQL_PORT" --db "$DB_FILE" --scripts "$ROOT/db" > "$RUN_DIR/sqlserver.log" 2>&1 &
 PIDS="$PIDS $!"
 /usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$SMTP_PORT" > "$RUN_DIR/smtp.log" 2>&1 &
+PIDS="$PIDS $!"
+/usr/bin/python3 "$ROOT/stubs/SmsGateway/sms_gateway.py" --port "$SMS_PORT" --log "$RUN_DIR/sms.log" > "$RUN_DIR/smsgateway.log" 2>&1 &
 PIDS="$PIDS $!"
 for i in $(seq 1 100); do
     grep -q "listening" "$RUN_DIR/sqlserver.log" 2>/dev/null && break

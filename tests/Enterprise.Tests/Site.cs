@@ -37,9 +37,12 @@ namespace Enterprise.Tests
         public int SqlPort { get; }
         public int FastCgiPort { get; }
         public int SmtpPort { get; }
+        public int SmsPort { get; }
         public string BaseUrl { get; }
         /// <summary>aiosmtpd 打印收到的邮件的文件</summary>
         public string SmtpLog { get; }
+        /// <summary>短信网关替身记下收到的每条短信的文件（每行一个 JSON）</summary>
+        public string SmsLog { get; }
         public string ConnectionString { get; }
 
         public Site()
@@ -51,8 +54,10 @@ namespace Enterprise.Tests
             SqlPort = FreePort();
             FastCgiPort = FreePort();
             SmtpPort = FreePort();
+            SmsPort = FreePort();
             BaseUrl = "http://127.0.0.1:" + WebPort;
             SmtpLog = Path.Combine(RunDir, "smtp.log");
+            SmsLog = Path.Combine(RunDir, "sms.log");
             ConnectionString = "Data Source=127.0.0.1," + SqlPort + ";Initial Catalog=EAF;User ID=sa;Password=sa;Encrypt=false;TrustServerCertificate=true";
 
             // setsid：start.sh 自成一个进程组（组号即其 pid），Dispose 时整组停止
@@ -66,6 +71,7 @@ namespace Enterprise.Tests
             psi.Environment["SQL_PORT"] = SqlPort.ToString();
             psi.Environment["FASTCGI_PORT"] = FastCgiPort.ToString();
             psi.Environment["SMTP_PORT"] = SmtpPort.ToString();
+            psi.Environment["SMS_PORT"] = SmsPort.ToString();
             psi.Environment["RUN_DIR"] = RunDir;
             psi.Environment["DB_FILE"] = Path.Combine(RunDir, "enterprise.db");
             process = Process.Start(psi);
@@ -147,6 +153,14 @@ namespace Enterprise.Tests
         public string SmtpText()
         {
             return File.Exists(SmtpLog) ? File.ReadAllText(SmtpLog) : "";
+        }
+
+        /// <summary>
+        /// 短信网关替身至今记下的全部短信
+        /// </summary>
+        public string SmsText()
+        {
+            return File.Exists(SmsLog) ? File.ReadAllText(SmsLog) : "";
         }
 
         public Browser NewBrowser(bool followRedirects = false)
