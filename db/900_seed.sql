@@ -11,11 +11,11 @@ INSERT INTO ZZ_Unit (ID, PID, Name, AdminID, Addr, Tel, IsOA, CorpType)
 VALUES (3, 0, N'示例科技第二分公司', 100003, N'示例市示例路 2 号', '0000-00000002', 1, 1)
 GO
 
--- 部门
+-- 部门（树根 1 是单位本身，部门编号从 2 起，一级部门的上级为 1）
 INSERT INTO ZZ_Dept (id, pid, name, FullName, sort, layer, islast, enabled, IsAlone, CorpID)
-VALUES (1, 0, N'综合部', N'综合部', 1, 1, 1, 1, 0, 2)
+VALUES (2, 1, N'综合部', N'综合部', 2, 1, 1, 1, 0, 2)
 INSERT INTO ZZ_Dept (id, pid, name, FullName, sort, layer, islast, enabled, IsAlone, CorpID)
-VALUES (2, 0, N'综合部', N'综合部', 2, 1, 1, 1, 0, 3)
+VALUES (3, 1, N'综合部', N'综合部', 3, 1, 1, 1, 0, 3)
 GO
 
 -- 登录用户：100001 超级管理员（单位 2，ADM 组）；100002 普通用户（单位 2）；100003 单位 3 的用户（与 100001 同用户名 admin，用于多单位选择）
@@ -34,11 +34,11 @@ GO
 
 -- 人员（JobState 1 = 在职）
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, PersonCode, DeptID, Email, Mobile, JobState, IsAdmin)
-VALUES (100001, 2, N'系统管理员', N'admin', '1', 'admin@example.com', '13800000001', 1, 1)
+VALUES (100001, 2, N'系统管理员', N'admin', '2', 'admin@example.com', '13800000001', 1, 1)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, PersonCode, DeptID, Email, Mobile, JobState, IsAdmin)
-VALUES (100002, 2, N'张三', N'user1', '1', 'user1@example.com', '13800000002', 1, 0)
+VALUES (100002, 2, N'张三', N'user1', '2', 'user1@example.com', '13800000002', 1, 0)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, PersonCode, DeptID, Email, Mobile, JobState, IsAdmin)
-VALUES (100003, 3, N'李四', N'admin', '2', 'admin3@example.com', '13800000003', 1, 1)
+VALUES (100003, 3, N'李四', N'admin', '3', 'admin3@example.com', '13800000003', 1, 1)
 GO
 
 -- 用户组：ADM 超级管理员组（根）；ADMWDA 普通员工（角色）

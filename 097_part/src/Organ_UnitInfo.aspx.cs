@@ -11,7 +11,6 @@ namespace DorraTor.FrameWork.Web
     using System.Web.UI.WebControls.WebParts;
     using System.Web.UI.HtmlControls;
     using QUALARA.Components.Database;
-    using DorraTor.FrameWork.UI;
     using DorraTor.FrameWork.Utility;
     using QUALARA;
 

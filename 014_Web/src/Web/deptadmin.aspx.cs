@@ -1,10 +1,6 @@
 using System;
 using System.Web;
 using DorraTor.WebAdmin;
-using DorraTor.Web.ClassMy;
-using DorraTor.Web;
-using DorraTor.FrameWork.BaseClass;
-using DorraTor.Web.ClassSys;
 
 namespace DorraTor.FrameWork.Web
 {

@@ -226,8 +226,8 @@ public partial class admin_registeruser : DorraTor.WebAdmin.PageBase, System.Web
                 dbo.ExecSqlCommand(string.Format("UPDATE ZZ_Unit SET {0}"
                     , string.Format("Province={0},City={1},County={2} WHERE ID={3}"
                         , ToSqlIntOrNull(this.Province.Value)
-                        , ToSqlIntOrNull(this.City.Value)
-                        , ToSqlIntOrNull(this.County.Value), strUnitID)));
+                        , ToSqlIntOrNull(Request.Form[this.City.UniqueID])
+                        , ToSqlIntOrNull(Request.Form[this.County.UniqueID]), strUnitID)));
 
                 this.Page.ClientScript.RegisterStartupScript(typeof(Page), "ksjsdfs", "alert('注册成功！');location.href=location.href;", true);
             }

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 
-using QUALARA.Data;
 using QUALARA.Components;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Utility;

@@ -769,6 +769,7 @@ namespace DorraTor.WebAdmin
         {
             string url = string.Format("{0}/handler/cacheclear.ashx?act={1}&cid={2}", Const.FrameWorkUrl.ToLower().Replace("/default.aspx", ""), type, corpID);
             if (!HttpContext.Current.Request.Url.ToString().StartsWith(Const.FrameWorkRoot)) url += "&from=biz";
+            url = new Uri(HttpContext.Current.Request.Url, url).ToString(); // FrameWorkUrl 为站内地址时按当前请求补全
             try
             {
                 WebClient client = new WebClient();
