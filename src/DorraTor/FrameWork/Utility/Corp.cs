@@ -31,7 +31,8 @@ namespace DorraTor.FrameWork.Utility
         {
             return GetCorpName(Convert.ToInt32(corpID));
         }
-            private readonly Dictionary<string, string> _configs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary> 单位配置（CO_Config）的缓存值 </summary>
+        private readonly Dictionary<string, string> _configs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private int? _smsRemain;
 
         /// <summary>
@@ -51,7 +52,15 @@ namespace DorraTor.FrameWork.Utility
         }
 
         /// <summary>
-        /// 设置改动后清除缓存的值
+        /// 设置单位配置的缓存值（数据库由调用方保存）
+        /// </summary>
+        public void SetConfig(string name, int value)
+        {
+            lock (_configs) _configs[name] = value.ToString();
+        }
+
+        /// <summary>
+        /// 清除单位配置的缓存值（配置在数据库中改过）
         /// </summary>
         public void RemoveConfig(string name)
         {
