@@ -38,5 +38,21 @@ namespace DorraTor.ClassLib
         {
             return System.Web.HttpUtility.HtmlDecode(str);
         }
+
+        /// <summary>
+        /// 取左边 length 个字符宽度的部分（汉字等非 ASCII 字符算 2 个宽度）；截断且 addDots 时后接 "..."
+        /// </summary>
+        public static string LeftStr(string str, int length, bool addDots)
+        {
+            if (string.IsNullOrEmpty(str)) return string.Empty;
+            int width = 0;
+            for (int i = 0; i < str.Length; i++)
+            {
+                width += str[i] > 255 ? 2 : 1;
+                if (width > length)
+                    return str.Substring(0, i) + (addDots ? "..." : "");
+            }
+            return str;
+        }
     }
 }

@@ -8,9 +8,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using DorraTor.FrameWork.Collect;
-using DorraTor.FrameWork.Make;
-using DorraTor.FrameWork.Modle;
 using DorraTor.FrameWork.Utility;
 using DorraTor.FrameWork.Business;
 using System.Data.OleDb;
@@ -41,7 +38,7 @@ namespace DorraTor.FrameWork.Web
             {
                 return;
             }
-            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(Common.FrameWorkSqlConnStr, string.Format("SELECT * FROM EA_SystemNews WHERE AutoCode={0}", id));
+            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, string.Format("SELECT * FROM EA_SystemNews WHERE AutoCode={0}", id));
             this.NoticeTitle = dr["Title"].ToString() + " - " + Const.SystemName;
 
             ltTitle.Text = dr["Title"].ToString();

@@ -175,5 +175,20 @@ namespace DorraTor.FrameWork.Business
                 "IF EXISTS(SELECT 1 FROM EA_UserLastMenu WHERE UserID={0} AND SystemCode='{1}') UPDATE EA_UserLastMenu SET MenuCode='{2}' WHERE UserID={0} AND SystemCode='{1}' ELSE INSERT INTO EA_UserLastMenu(UserID,SystemCode,MenuCode) VALUES({0},'{1}','{2}')",
                 userID, systemCode.Replace("'", "''"), menuCode.Replace("'", "''")));
         }
+
+        /// <summary>
+        /// 权限分类中的系统（"*" 为全部系统；codeList 为空时没有系统）
+        /// </summary>
+        public static EntityList<EnSystemMenu> GetSystemList(IList<string> codeList)
+        {
+            EntityList<EnSystemMenu> list = new EntityList<EnSystemMenu>();
+            if (codeList == null) return list;
+            foreach (EnSystemMenu m in GetList("", true))
+            {
+                if (codeList.Contains("*") || codeList.Contains(m.MenuCode))
+                    list.Add(m);
+            }
+            return list;
+        }
     }
 }

@@ -92,7 +92,9 @@ public class RemoteDB : System.Web.Services.WebService {
             return null;
         }
 
-        return StaticSqlDbOperator.ExecSqlForTable(Common.DataSqlConnStr, sql);
+        DataTable table = StaticSqlDbOperator.ExecSqlForTable(Common.DataSqlConnStr, sql);
+        if (table != null) table.TableName = "Table"; // 返回的 DataTable 须有表名才能序列化
+        return table;
     }
 
     [WebMethod]

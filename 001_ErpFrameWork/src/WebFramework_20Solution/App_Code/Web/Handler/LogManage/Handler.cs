@@ -3,14 +3,10 @@ using System.Web;
 using Partner.Util;
 
 using DorraTor.ClassLib;
-using DorraTor.ClassLib.Const;
 using DorraTor.WebAdmin;
-using DorraTor.WebAdmin.Purview;
 using DorraTor.EaLogin;
-using DorraTor.UserMessage;
 
 using System.Text;
-using DorraTor.WebAdmin.Log;
 
 using Partner.Util.Web.UI.Controls ;
 using Partner.Util.Generic;
@@ -30,6 +26,7 @@ namespace DorraTor.FrameWork.Web.Handler.LogManage
 		public void ProcessRequest (HttpContext context) 
 		{
             context.Response.ContentType = "text/plain";
+            if (!CheckPurview(PurviewConst.LOG)) SetErrorMsg("没有日志查询的权限");
 
             switch (Action)
             {

@@ -1,0 +1,213 @@
+using System.Collections.Generic;
+using System.Net;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// 公告、日志、人事查询、缓存服务与维护页面
+    /// </summary>
+    [Collection("site")]
+    public class NoticeLogMaintenanceTests
+    {
+        readonly Site site;
+
+        public NoticeLogMaintenanceTests(Site site)
+        {
+            this.site = site;
+        }
+
+        static Dictionary<string, string> Form(params string[] pairs)
+        {
+            var form = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) form[pairs[i]] = pairs[i + 1];
+            return form;
+        }
+
+        const string NoticeHandler = "/Handler/NoticeManage/Handler.ashx?action=";
+        const string LogHandler = "/Handler/LogManage/Handler.ashx?action=GetLogList";
+
+        Browser Admin()
+        {
+            var browser = site.NewBrowser();
+            Assert.StartsWith("1$", browser.Login("100001", "123456"));
+            return browser;
+        }
+
+        [Fact]
+        public void NoticeIsAddedEditedListedReadAndDeleted()
+        {
+            using (var admin = Admin())
+            {
+                Assert.Contains("value=\"EAF\"", admin.Get("/NoticeManage/NoticeList.aspx").Body);
+                string added = admin.PostForm(NoticeHandler + "add", Form("SystemCode", "EAF", "Title", "停电通知", "Content", "<p>周六停电</p>", "NoticeCode", "")).Body;
+                Assert.Matches(@"^1\$\d+\$操作成功$", added);
+                string id = added.Split('$')[1];
+                Assert.Equal("停电通知", site.Scalar("SELECT Title FROM EA_SystemNews WHERE CorpID=2 AND AutoCode=" + id));
+
+                Assert.Contains("value=\"停电通知\"", admin.Get("/NoticeManage/edit.aspx?action=edit&noticeCode=" + id).Body);
+                Assert.Equal("1$0$操作成功", admin.PostForm(NoticeHandler + "edit", Form("SystemCode", "EAF", "Title", "停电通知（改）", "Content", "<p>周日停电</p>", "NoticeCode", id)).Body);
+                Assert.Equal("<p>周日停电</p>", site.Scalar("SELECT Content FROM EA_SystemNews WHERE AutoCode=" + id));
+
+                Assert.Contains("edit_window('edit'," + id + ")\" >停电通知（改）</a>", admin.PostForm(NoticeHandler + "GetNoticeList", Form("CurPageIndex", "1", "SystemCode", "EAF")).Body);
+                Reply view = admin.Get("/NoticeManage/NoticeView.aspx?id=" + id);
+                Assert.Contains("<h2>停电通知（改）</h2>", view.Body);
+                Assert.Contains("<p>周日停电</p>", view.Body);
+
+                Assert.Equal("1$操作成功", admin.PostForm(NoticeHandler + "Del", Form("NoticeCode", id)).Body);
+                Assert.Equal(0L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_SystemNews WHERE AutoCode=" + id)));
+                Assert.Equal("0$操作失败", admin.PostForm(NoticeHandler + "Del", Form("NoticeCode", id)).Body);
+            }
+        }
+
+        [Fact]
+        public void LogWrittenByAJobIsListedWithinItsDateSpan()
+        {
+            using (var admin = Admin())
+            {
+                Assert.StartsWith("1$", admin.PostForm(NoticeHandler + "add", Form("SystemCode", "EAF", "Title", "日志测试公告", "Content", "x")).Body);
+                Assert.Equal(1L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_Log WHERE UserID=100001 AND LogDetail LIKE '添加公告《日志测试公告》%'")));
+                Assert.Contains("value=\"EAF\"", admin.Get("/LogManage/LogList.aspx").Body);
+
+                string today = System.DateTime.Now.ToString("yyyy-MM-dd");
+                string list = admin.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF", "BeginDate", today, "EndDate", today, "LogType", "-1", "UserID", "100001")).Body;
+                Assert.Contains("添加公告《日志测试公告》", list);
+                Assert.Contains("系统管理员(100001)", list);
+
+                string tomorrow = System.DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
+                Assert.DoesNotContain("日志测试公告", admin.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF", "BeginDate", tomorrow, "EndDate", tomorrow, "LogType", "-1")).Body);
+                Assert.DoesNotContain("日志测试公告", admin.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF", "BeginDate", today, "EndDate", today, "LogType", "2")).Body);
+                Assert.Equal("请选择完整的日志时间段", admin.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF", "BeginDate", today)).Body);
+            }
+        }
+
+        [Fact]
+        public void HRLookUpsAnswerForTheUsersUnit()
+        {
+            using (var admin = Admin())
+            {
+                Assert.Equal("综合部,1", admin.Get("/Handler/HRDataLib.ashx?action=GetDepartmentsList&deptName=ZH").Body);
+                Assert.Equal("张三,100002", admin.Get("/Handler/HRDataLib.ashx?action=SearchUser&userName=zs").Body);
+                Assert.Equal("cb('张三,100002')", admin.Get("/Handler/HRDataLib.ashx?action=SearchUser&userName=user1&callback=cb").Body);
+                Assert.Equal("张三,100002|系统管理员,100001", admin.Get("/Handler/HRDataLib.ashx?action=GetUserListByUserIdList&userID=100001,100002,100003").Body);
+                Assert.Equal("张三,100002|系统管理员,100001", admin.Get("/Handler/HRDataLib.ashx?action=GetUserListByDeptCode&DeptCode=1").Body);
+                Assert.Equal("", admin.Get("/Handler/HRDataLib.ashx?action=SearchUser&userName=ls").Body);
+            }
+        }
+
+        [Fact]
+        public void CacheServicesDropWhatTheyName()
+        {
+            const string search = "/Handler/HRDataLib.ashx?action=SearchUser&userName=ww", depts = "/Handler/HRDataLib.ashx?action=GetDepartmentsList&deptName=WX";
+            using (var user = site.NewBrowser())
+            using (var service = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", user.Login("100003", "123456"));
+                Assert.Equal("", user.Get(search).Body);
+                Assert.Equal("", user.Get(depts).Body);
+                site.Execute("INSERT INTO ZZ_Person(UserID,CorpID,PersonName,DeptID,JobState) VALUES(300901,3,'王五','2',1)");
+                site.Execute("INSERT INTO ZZ_Dept(id,pid,name,CorpID,enabled) VALUES(3901,0,'维修部',3,1)");
+                Assert.Equal("", user.Get(search).Body);
+
+                Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/ClearUser", Form()).Status);
+                Assert.Equal("王五,300901", user.Get(search).Body);
+                Assert.Equal("", user.Get(depts).Body);
+                Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/ClearDeparments", Form()).Status);
+                Assert.Equal("维修部,3901", user.Get(depts).Body);
+
+                // 用户句柄缓存着权限：授予后要移除该用户的缓存才生效，收回也一样
+                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                site.Execute("INSERT INTO EA_UserPurview(UserID,AgentID,Code,Type) VALUES(100003,0,'EAFSYSLOG',1)");
+                try
+                {
+                    Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                    Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/RemoveUser", Form("userID", "100003")).Status);
+                    Assert.Equal("请选择完整的日志时间段", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                }
+                finally
+                {
+                    site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100003 AND Code='EAFSYSLOG'");
+                }
+                Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/RemoveAgent", Form("userID", "100003", "agentUserID", "0")).Status);
+                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+            }
+        }
+
+        [Fact]
+        public void CachePageListsAndClearsTheCache()
+        {
+            using (var admin = Admin())
+            {
+                admin.Get("/Handler/HRDataLib.ashx?action=SearchUser&userName=zs");
+                Assert.Contains(">EAF_CACHE_ALL_HR_USER_2<", admin.Get("/cache.aspx").Body);
+                string cleared = admin.PostBack("/cache.aspx", Form("__EVENTTARGET", "btnDeleteAll")).Body;
+                Assert.Contains("没有缓存项", cleared);
+            }
+        }
+
+        [Fact]
+        public void RemoteDBRunsSqlOnlyWithItsFlag()
+        {
+            using (var service = site.NewBrowser())
+            {
+                string sql = "UPDATE ZZ_Unit SET Fax='remote' WHERE ID=3";
+                Assert.Contains(">false<", service.PostForm("/Handler/DataBase/RemoteDB.asmx/ExecSql", Form("sql", sql, "flag", "")).Body);
+                Assert.Null(site.Scalar("SELECT Fax FROM ZZ_Unit WHERE ID=3 AND Fax='remote'"));
+                Assert.Contains(">true<", service.PostForm("/Handler/DataBase/RemoteDB.asmx/ExecSql", Form("sql", sql, "flag", "YOUR_ACCESS_FLAG")).Body);
+                Assert.Equal("remote", site.Scalar("SELECT Fax FROM ZZ_Unit WHERE ID=3"));
+                Assert.Contains("<Name>示例科技有限公司</Name>", service.PostForm("/Handler/DataBase/RemoteDB.asmx/ExecSqlForTable", Form("sql", "SELECT Name FROM ZZ_Unit WHERE ID=2", "flag", "YOUR_ACCESS_FLAG")).Body);
+            }
+        }
+
+        [Fact]
+        public void ClearDataRunsOnlyForTheMaintenanceAccount()
+        {
+            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=999999) INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen,DefaultSystemCode) VALUES(999999,'E10ADC3949BA59ABBE56E057F20F883E',2,'03',2,1,'EAF')");
+            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_UserPurview WHERE UserID=999999) INSERT INTO EA_UserPurview(UserID,AgentID,Code,Type) VALUES(999999,0,'EAFSYSCLR',1)");
+            site.Execute("INSERT INTO CO_MsgTip(CorpID,UserID,Title) VALUES(2,100001,'清除测试'),(3,100003,'清除测试')");
+            using (var admin = Admin())
+            using (var keeper = site.NewBrowser())
+            using (var user = site.NewBrowser())
+            {
+                Assert.Contains("disabled=\"disabled\"", admin.Get("/admin/cleardata.aspx").Body);
+                Assert.DoesNotContain("alert(", admin.PostBack("/admin/cleardata.aspx", Form("Button1", "清除")).Body);
+                Assert.Equal(2L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM CO_MsgTip WHERE Title='清除测试'")));
+
+                Assert.StartsWith("1$", keeper.Login("999999", "123456"));
+                Assert.DoesNotContain("disabled=\"disabled\"", keeper.Get("/admin/cleardata.aspx").Body);
+                Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("Button1", "清除")).Body);
+                Assert.Equal(0L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM CO_MsgTip")));
+                Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("btnExecSql", "执行", "txtSql", "UPDATE ZZ_Unit SET PostCode='999999' WHERE ID=3")).Body);
+                Assert.Equal("999999", site.Scalar("SELECT PostCode FROM ZZ_Unit WHERE ID=3"));
+
+                Assert.StartsWith("1$", user.Login("100002", "123456"));
+                Assert.Contains("您没有访问该页面的权限", user.Get("/admin/cleardata.aspx").Body);
+            }
+        }
+
+        [Fact]
+        public void EmptyNoticeTitleIsRefused()
+        {
+            using (var admin = Admin())
+            {
+                Assert.Equal("0$公告标题不能为空", admin.PostForm(NoticeHandler + "add", Form("SystemCode", "EAF", "Title", "  ", "Content", "x")).Body);
+                Assert.Equal(0L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_SystemNews WHERE Content='x' AND ISNULL(Title,'')=''")));
+            }
+        }
+
+        [Fact]
+        public void UserWithoutNoticeOrLogPurviewIsRefused()
+        {
+            using (var user = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", user.Login("100002", "123456"));
+                Assert.Equal("您没有访问该页面的权限", user.Get("/NoticeManage/NoticeList.aspx").Body);
+                Assert.Equal("您没有访问该页面的权限", user.Get("/NoticeManage/edit.aspx?action=add").Body);
+                Assert.Equal("0$没有公告管理的权限", user.PostForm(NoticeHandler + "Del", Form("NoticeCode", "1")).Body);
+                Assert.Equal(1L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_SystemNews WHERE AutoCode=1")));
+                Assert.Equal("您没有访问该页面的权限", user.Get("/LogManage/LogList.aspx").Body);
+                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF")).Body);
+            }
+        }
+    }
+}
