@@ -47,26 +47,6 @@
         }
 
         getLogList(1);
-            });
-        }
-
-        function rowOf(e) {
-            var t = e.target || e.srcElement;
-            while (t && t.tagName != "TR") t = t.parentNode;
-            return t;
-        }
-        function MouseOver(e) { var r = rowOf(e); if (r) r.style.backgroundColor = "#eef3ff"; }
-        function MouseOut(e) { var r = rowOf(e); if (r && !r.selected) r.style.backgroundColor = ""; }
-        function MouseClick(e) {
-            var r = rowOf(e);
-            if (!r) return;
-            var rows = r.parentNode.rows;
-            for (var i = 0; i < rows.length; i++) { rows[i].selected = false; rows[i].style.backgroundColor = ""; }
-            r.selected = true;
-            r.style.backgroundColor = "#dde7ff";
-        }
-
-        getLogList(1);
     </script>
 </body>
 </html>
