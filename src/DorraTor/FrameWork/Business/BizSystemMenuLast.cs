@@ -40,5 +40,16 @@ namespace DorraTor.FrameWork.Business
             }
             return list;
         }
+    
+        /// <summary>
+        /// 打开表格 fc 的末级菜单所属的子系统代码（菜单代码的前 6 位），没有这样的菜单时为 null
+        /// </summary>
+        public static string GetSubSystemCode(string fc)
+        {
+            if (string.IsNullOrEmpty(fc)) return null;
+            string menuCode = StaticSqlDbOperator.ExecuteScalarForNotNull(Common.FrameWorkSqlConnStr, string.Format(
+                "SELECT TOP 1 MenuCode FROM EA_SystemMenu WHERE IsLastMenu=1 AND LinkUrl LIKE '%fc={0}%' ORDER BY MenuCode", fc.Replace("'", "''")));
+            return menuCode.Length >= 6 ? menuCode.Substring(0, 6) : null;
+        }
     }
 }

@@ -28,5 +28,14 @@ namespace DorraTor.FrameWork.Utility
         {
             return GetCorpName(Convert.ToInt32(corpID));
         }
+    
+        /// <summary>
+        /// 取本单位的业务设置（CO_Config），没有时为空串
+        /// </summary>
+        public string GetConfig(string name)
+        {
+            return QUALARA.Components.Database.StaticSqlDbOperator.ExecuteScalarForNotNull(Common.HDSSqlConnStr, string.Format(
+                "SELECT [Value] FROM CO_Config WHERE Name='{0}' AND CorpID={1}", (name ?? "").Replace("'", "''"), ID));
+        }
     }
 }

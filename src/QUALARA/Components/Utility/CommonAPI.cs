@@ -27,5 +27,14 @@ namespace QUALARA.Components.Utility
             }
             return new string(name);
         }
+    
+        /// <summary>
+        /// 应用根路径，以“/”结尾
+        /// </summary>
+        public static string GetAppPath()
+        {
+            string path = System.Web.HttpContext.Current.Request.ApplicationPath;
+            return path.EndsWith("/") ? path : path + "/";
+        }
     }
 }

@@ -991,7 +991,7 @@ namespace QUALARA.AjaxInvoke
 			        new System.Data.SqlClient.SqlParameter("@PageIndex", pageIndex)
                     };
 
-            DataSet ds = SqlHelper.ExecuteDataset(connStr, procName, parameterArray);
+            DataSet ds = DorraTor.ClassLib.SqlHelper.ExecuteDataset(connStr, procName, parameterArray);
 
             if (ds != null)
                 return ds.Tables[0];
