@@ -12,7 +12,7 @@ VALUES ('EAFXTPTYP', 'EAFXTP', N'下拉选项', N'单位的下拉选项', '/hdgr
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFXTPTPT', 'EAFXTP', N'下拉类型', N'下拉选项的类型', '/hdgrid/jqqrid.aspx?fc=CO_TypeName2_Type', 3, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFXTPCLS', 'EAFXTP', N'分类', N'单位的分类树', '/hdgrid/hdgrid.aspx?fc=CO_分类', 4, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFXTPCLS', 'EAFXTP', N'分类', N'单位的分类树', '/hdgrid/hdgrid.aspx?fc=CO_Class', 4, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFXTPNDK', 'EAFXTP', N'网络硬盘', N'网络硬盘', '/hdgrid/netdisk.aspx?fc=NetDisk', 5, 0, 1, 0, 0, 0, 0, 1)
 GO

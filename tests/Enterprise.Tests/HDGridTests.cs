@@ -149,11 +149,27 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void FailingInsertHookRollsTheRowBack()
+        {
+            using (Browser browser = LoggedIn("100001"))
+            {
+                // InsertMethod 名为“方法,类型”：插入后经 InvokeMethod2(method, objDB, nv) 调用，不返回 true 时整笔回滚
+                string answer = Value(Ajax(browser, HDGrid, "InsertRecord2", new
+                {
+                    connStr = "HDSSqlConnStr", tableName = "CO_TypeName2", nv = new { t = "T_钩子", f = "F", v = "x", d = "2" },
+                    method = "NoSuchHook,HDGrid_dll.AjaxInvoke_EA, Enterprise.Web"
+                })).GetString();
+                Assert.Equal("", answer);
+                Assert.Null(site.Scalar("SELECT i FROM CO_TypeName2 WHERE t='T_钩子'"));
+            }
+        }
+
+        [Fact]
         public void TreeNodesAreListedAddedRenamedAndDeleted()
         {
             using (Browser browser = LoggedIn("100001"))
             {
-                string tree = "/hdgrid/handler/tree.ashx?fc=" + Uri.EscapeDataString("CO_分类");
+                string tree = "/hdgrid/handler/tree.ashx?fc=" + "CO_Class";
                 string nodes = browser.Get(tree + "&action=nodes").Body;
                 Assert.Contains("this.nodes['0_1'] = 'text:全部分类';", nodes);
                 Assert.Contains("this.nodes['2_3']='text:纸张;nt:0;showno:3;';", nodes);
@@ -273,7 +289,7 @@ namespace Enterprise.Tests
             {
                 Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/hdgrid.aspx?fc=CO_TypeName2").Body);
                 Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/griddesign.aspx?fc=CO_TypeName2").Body);
-                Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/handler/tree.ashx?fc=" + Uri.EscapeDataString("CO_分类") + "&action=nodes").Body);
+                Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/handler/tree.ashx?fc=" + "CO_Class" + "&action=nodes").Body);
                 Assert.False(Value(Ajax(user, HDGrid, "CheckPurview", new { purviewCode = "EAFXTPHDG" })).GetBoolean());
             }
             using (Browser admin = LoggedIn("100001"))
@@ -295,7 +311,7 @@ namespace Enterprise.Tests
             using (Browser admin = LoggedIn("100001"))
             {
                 Assert.Contains("您没有访问该页面的权限", admin.Get("/hdgrid/hdgrid.aspx").Body);
-                string change = JsonSerializer.Serialize(new { PageSet = new { FC = "CO_分类" } });
+                string change = JsonSerializer.Serialize(new { PageSet = new { FC = "CO_Class" } });
                 Assert.Equal("1$功能代码已存在！", Value(Ajax(admin, GridDesign, "SaveConfigToDataSet", new { fc = "CO_TypeName2_Type", config = change })).GetString());
             }
         }

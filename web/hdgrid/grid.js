@@ -33,7 +33,7 @@ function sqlWhere() {
         if (v === "") return;
         parts.push(c.Operator == "like" ? c.FieldName + " LIKE " + quote("%" + v + "%") : c.FieldName + "=" + quote(v));
     });
-    if (treeNode && cfg.TreeTable == cfg.TableName) parts.push("pid=" + parseInt(treeNode, 10));
+    if (treeNode && cfg.TreeTable == cfg.ViewTableName) parts.push("pid=" + parseInt(treeNode, 10));
     return parts.join(" AND ");
 }
 
