@@ -27,7 +27,7 @@ namespace QUALARA.Components.Utility
             }
             return new string(name);
         }
-            /// <summary>
+        /// <summary>
         /// 检查字符串是否为指定类型的值：'T' 日期时间，'I' 整数，'N' 数值
         /// </summary>
         public static bool CheckValueType(string value, char type)
@@ -70,6 +70,15 @@ namespace QUALARA.Components.Utility
             {
                 return false;    // 收件人为空
             }
+        }
+
+        /// <summary>
+        /// 应用根路径，以“/”结尾
+        /// </summary>
+        public static string GetAppPath()
+        {
+            string path = System.Web.HttpContext.Current.Request.ApplicationPath;
+            return path.EndsWith("/") ? path : path + "/";
         }
     }
 }
