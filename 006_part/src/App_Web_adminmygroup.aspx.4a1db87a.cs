@@ -43,7 +43,7 @@ namespace DorraTor.FrameWork.Web.UserGroup
         protected void Page_Load(object sender, EventArgs e)
         {
             this.Code = base.PTNRequest.GetQueryString("Code");
-            if (!DorraTor.FrameWork.Web.UserGroup.Tools.IsCanCreateModiDelGroup(this.Code))
+            if (!DorraTor.FrameWork.Web.Tools.IsCanCreateModiDelGroup(this.Code))
             {
                 base.SetErrorMsg("您没有设置可管理组的权限，请联系管理人员开通 *^_^*");
             }
@@ -54,13 +54,13 @@ namespace DorraTor.FrameWork.Web.UserGroup
                 base.SetErrorMsg();
             }
             this.name = useGroup.GroupName;
-            if (!DorraTor.FrameWork.Web.UserGroup.Tools.CheckGroupType(useGroup.GroupType, DorraTor.FrameWork.Entity.EnumGroupType.Department))
+            if (!DorraTor.FrameWork.Web.Tools.CheckGroupType(useGroup.GroupType, DorraTor.FrameWork.Entity.EnumGroupType.Department))
             {
                 base.SetErrorMsg("组的设置不允许在此设置组可管理的组");
             }
             string sAdminType = base.Request.QueryString["adminType"];
             DorraTor.FrameWork.Entity.EnGroupGroupAdmin.EnumAdminType adminType = (sAdminType == "member") ? DorraTor.FrameWork.Entity.EnGroupGroupAdmin.EnumAdminType.AdminUser : DorraTor.FrameWork.Entity.EnGroupGroupAdmin.EnumAdminType.BrowseGroup;
-            this.sAdminType = DorraTor.FrameWork.Web.UserGroup.Tools.Encode(((int) adminType).ToString(), "admintp");
+            this.sAdminType = DorraTor.FrameWork.Web.Tools.Encode(((int) adminType).ToString(), "admintp");
             StringBuilder sbTree = new StringBuilder();
             DorraTor.EaLogin.EaUser curUser = DorraTor.EaLogin.EaUser.Instance;
             string roleGCode = curUser.CorpRoleGroup;
@@ -80,7 +80,7 @@ namespace DorraTor.FrameWork.Web.UserGroup
                 {
                     continue;
                 }
-                string enCode = DorraTor.FrameWork.Web.UserGroup.Tools.Encode(entry.GroupEntry.GroupCode, "+ga");
+                string enCode = DorraTor.FrameWork.Web.Tools.Encode(entry.GroupEntry.GroupCode, "+ga");
                 if (entry.IsInBranchList)
                 {
                     this.json.AppendFormat("p._{0}={{ f:{2},t:{3} }};{1}", new object[] { enCode, Environment.NewLine, 1, entry.AdminType });
@@ -115,10 +115,10 @@ namespace DorraTor.FrameWork.Web.UserGroup
             List<DorraTor.FrameWork.Entity.EnGroupGroupAdmin> list = DorraTor.FrameWork.Business.BizGroupGroupAdmin.GetBeAdminGroups(this.Code, adminType);
             foreach (DorraTor.FrameWork.Entity.EnGroupGroupAdmin entry in list)
             {
-                sbTree.Append(string.Concat(new object[] { ",", DorraTor.FrameWork.Web.UserGroup.Tools.Encode(entry.BeAdminGroupCode, "+ga"), (entry.IsContainsBranch == 1) ? "|1" : "" }));
+                sbTree.Append(string.Concat(new object[] { ",", DorraTor.FrameWork.Web.Tools.Encode(entry.BeAdminGroupCode, "+ga"), (entry.IsContainsBranch == 1) ? "|1" : "" }));
             }
             this.adminCodes = sbTree.ToString();
-            DorraTor.FrameWork.Web.UserGroup.Tools.EncodeOrDecode(true, "+ga", ref this.Code);
+            DorraTor.FrameWork.Web.Tools.EncodeOrDecode(true, "+ga", ref this.Code);
         }
 
         protected StringBuilder json = new StringBuilder();

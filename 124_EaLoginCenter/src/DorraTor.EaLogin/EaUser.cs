@@ -1384,7 +1384,9 @@ namespace DorraTor.EaLogin
         /// <summary> 在线（英文名） </summary>
         Online = 在线,
         /// <summary> 活动中（在线） </summary>
-        Active = 在线
+        Active = 在线,
+        /// <summary> 空闲（不在线） </summary>
+        Free = 离线
     }
 
     #endregion

@@ -164,7 +164,7 @@ namespace DorraTor.FrameWork.Web.Handler
             {
                 if (!GetSysIsLoadingById(sysid))
                 {
-                    DataTable dtPurview = Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                    DataTable dtPurview = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                     if (dtPurview != null && dtPurview.Rows.Count > 0)
                     {
                         DataRow[] dr = dtPurview.Select("len(MenuCode)=6", "OrderNum");
@@ -183,7 +183,7 @@ namespace DorraTor.FrameWork.Web.Handler
                 }
                 else
                 {
-                    DataTable dt = Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                    DataTable dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         foreach (DataRow dr in dt.Rows)

@@ -568,7 +568,7 @@ namespace DorraTor.FrameWork.Web.Handler.UserGroup
             HttpResponse response = context.Response;
             string groupCode = PTNRequest.GetQueryString("GroupCode");
             if (string.IsNullOrEmpty(groupCode)
-                && groupCode.Length != 3)
+                || groupCode.Length != 3)
             {
                 response.Write("菜单编号必须是3位");
                 return;

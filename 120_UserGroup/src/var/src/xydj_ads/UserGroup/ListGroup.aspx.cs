@@ -1,11 +1,9 @@
 using System;
 using DorraTor.FrameWork;
 using DorraTor.FrameWork.Business;
-using DorraTor.FrameWork.Exception;
 using DorraTor.FrameWork.Entity;
 using System.Web.Security;
 using DorraTor.EaLogin;
-using Partner.Web;
 using Partner.Util;
 using System.Web;
 using System.Collections.Generic;
