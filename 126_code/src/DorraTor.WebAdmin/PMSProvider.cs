@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.Caching;
 using System.Xml;
 using DorraTor.EaLogin;
+using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Utility;
 using DorraTor.WebAdmin.Entity;
 
