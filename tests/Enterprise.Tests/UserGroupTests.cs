@@ -203,5 +203,20 @@ namespace Enterprise.Tests
                 Assert.Equal("9$记录不存在或已经删除", admin.PostForm(Handler + "?action=del", new Dictionary<string, string> { ["GroupCode"] = "ADMA5Z" }).Body);
             }
         }
+
+        [Fact]
+        public void CacheServiceDropsAUserFromTheLoginCache()
+        {
+            using (var user = LoggedIn("100003"))
+            {
+                Assert.Contains("李四", user.Get("/Default.aspx").Body);
+                site.Execute("UPDATE ZZ_Person SET PersonName=N'李四光' WHERE UserID=100003");
+                Assert.DoesNotContain("李四光", user.Get("/Default.aspx").Body);
+                Assert.Equal(HttpStatusCode.OK, user.PostForm("/Ws/CacheApi.asmx/RemoveUser", new Dictionary<string, string> { ["userID"] = "100003" }).Status);
+                Assert.Contains("李四光", user.Get("/Default.aspx").Body);
+                site.Execute("UPDATE ZZ_Person SET PersonName=N'李四' WHERE UserID=100003");
+                user.PostForm("/Ws/CacheApi.asmx/RemoveUser", new Dictionary<string, string> { ["userID"] = "100003" });
+            }
+        }
     }
 }
