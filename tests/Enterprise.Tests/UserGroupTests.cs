@@ -218,5 +218,47 @@ namespace Enterprise.Tests
                 user.PostForm("/Ws/CacheApi.asmx/RemoveUser", new Dictionary<string, string> { ["userID"] = "100003" });
             }
         }
+
+        /// <summary> 页面对编码的加密（Tools.Encode：DES，密钥为前缀 + 用户号的前 8 位，密文为十六进制），如组权限页面给出的那样 </summary>
+        static string Encode(string text, string prefix, string userID)
+        {
+            byte[] key = System.Text.Encoding.UTF8.GetBytes((prefix + userID + "00000000").Substring(0, 8));
+            using (var des = System.Security.Cryptography.DES.Create())
+            {
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(text);
+                return Convert.ToHexString(des.CreateEncryptor(key, key).TransformFinalBlock(data, 0, data.Length));
+            }
+        }
+
+        [Fact]
+        public void GroupPurviewIsSavedAndItsClassXmlUpdated()
+        {
+            AddGroupRow("ADMA5A", "ADM", "权限测试组");
+            using (var admin = LoggedIn("100001"))
+            {
+                var save = new Dictionary<string, string>
+                {
+                    ["groupCode"] = Encode("ADMA5A", "gum", "100001"),
+                    ["newMenuList"] = Encode("EAFSYSNTC", "gume", "100001"),
+                    ["newFuncList"] = Encode("EAFSYSNTCADM", "gume", "100001"),
+                };
+                Assert.StartsWith("设置已成功保存于", admin.PostForm(Handler + "?action=saveGroupPurview", save).Body);
+                Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_GroupMenuPurview WHERE GroupCode='ADMA5A' AND MenuCode='EAFSYSNTC'")));
+
+                var xml = new Dictionary<string, string>
+                {
+                    ["groupCode"] = save["groupCode"],
+                    ["functionCode"] = save["newFuncList"],
+                    ["classXml"] = "<Classes><Class Type=\"SubSystems\"><Item>EAF</Item></Class></Classes>",
+                };
+                Assert.StartsWith("设置已成功保存于", admin.PostForm(Handler + "?action=UpdateFunctionClassXml", xml).Body);
+                Assert.Equal(xml["classXml"], site.Scalar("SELECT ClassXml FROM EA_GroupFunctionPurview WHERE GroupCode='ADMA5A' AND FunctionCode='EAFSYSNTCADM'"));
+
+                save = new Dictionary<string, string> { ["groupCode"] = save["groupCode"], ["delMenuList"] = save["newMenuList"], ["delFuncList"] = save["newFuncList"] };
+                Assert.StartsWith("设置已成功保存于", admin.PostForm(Handler + "?action=saveGroupPurview", save).Body);
+                Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_GroupMenuPurview WHERE GroupCode='ADMA5A'")
+                    ) + Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_GroupFunctionPurview WHERE GroupCode='ADMA5A'")));
+            }
+        }
     }
 }
