@@ -61,6 +61,15 @@ namespace DorraTor.WebAdmin
         }
 
         /// <summary>
+        /// 用户的姓名（没有人员记录时为空）
+        /// </summary>
+        public static string GetUserName(long userID)
+        {
+            return StaticSqlDbOperator.ExecuteScalarForNotNull(Common.EACommonConnStr,
+                string.Format("SELECT PersonName FROM ZZ_Person WHERE UserID={0}", userID));
+        }
+
+        /// <summary>
         /// 人员类型的名称（EA_User.ClassCode：NULL 视为 03 内部人员，05 不能登录）
         /// </summary>
         public static string GetPersonType(string classCode)
