@@ -565,14 +565,16 @@ BEGIN
 END
 GO
 
--- 给个人授予菜单(@type=1)或功能(@type=2)权限
--- @result：0 成功，1 参数错误，2 受派者未开通，3 不可以给上级（超级管理员组成员）授权，4 菜单或功能不存在
+-- 给个人授予菜单(@type=1)或功能(@type=2)权限；@grantorID 为授权人（0 不检查授权人）
+-- @result：0 成功，1 参数错误，2 受派者未开通（或不是授权人单位的人员），3 不可以给上级（超级管理员组成员）授权，
+--          4 功能菜单都未授权（菜单或功能不存在，或授权人自己没有这个权限）
 CREATE PROCEDURE EA_spMenuOrFunctionPurviewGrant
     @userID bigint,
     @agentID bigint = 0,
     @purviewCode varchar(60),
     @classXml nvarchar(4000) = '',
     @type int,
+    @grantorID bigint = 0,
     @result int OUTPUT
 AS
 BEGIN
@@ -583,7 +585,10 @@ BEGIN
     IF ISNULL(@userID, 0) = 0 OR @purviewCode = '' OR (ISNULL(@type, 0) <> 1 AND ISNULL(@type, 0) <> 2)
         RETURN
 
+    SET @grantorID = ISNULL(@grantorID, 0)
     IF NOT EXISTS (SELECT 1 FROM EA_User WHERE UserID = @userID AND ISNULL(IsOpen, 1) = 1)
+       OR (@grantorID <> 0 AND NOT EXISTS (SELECT 1 FROM EA_User U INNER JOIN EA_User G ON G.CorpID = U.CorpID
+                                            WHERE U.UserID = @userID AND G.UserID = @grantorID))
     BEGIN
         SET @result = 2
         RETURN
@@ -597,6 +602,20 @@ BEGIN
 
     IF (@type = 1 AND NOT EXISTS (SELECT 1 FROM EA_SystemMenu WHERE MenuCode = @purviewCode AND IsLastMenu = 1))
        OR (@type = 2 AND NOT EXISTS (SELECT 1 FROM EA_SystemFunction WHERE FunctionCode = @purviewCode))
+    BEGIN
+        SET @result = 4
+        RETURN
+    END
+
+    IF @grantorID <> 0
+       AND NOT EXISTS (SELECT 1 FROM EA_UserGroupUser WHERE UserID = @grantorID AND GroupCode = 'ADM')
+       AND (EXISTS (SELECT 1 FROM EA_UserPurview WHERE UserID = @grantorID AND ISNULL(AgentID, 0) = 0 AND Code = @purviewCode AND Type = 0)
+            OR NOT (EXISTS (SELECT 1 FROM EA_GroupMenuPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
+                             WHERE G.UserID = @grantorID AND P.MenuCode = @purviewCode)
+                    OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
+                                WHERE G.UserID = @grantorID AND P.FunctionCode = @purviewCode)
+                    OR EXISTS (SELECT 1 FROM EA_UserPurview WHERE UserID = @grantorID AND ISNULL(AgentID, 0) = 0
+                                                             AND Code = @purviewCode AND ISNULL(Type, 1) = 1)))
     BEGIN
         SET @result = 4
         RETURN

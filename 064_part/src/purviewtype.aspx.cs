@@ -12,8 +12,6 @@ using System.Xml.Linq;
 using DorraTor.EaLogin;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;
-using DorraTor.FrameWork.Entity.Atts;
-using DorraTor.FrameWork.CommonMsg;
 
 namespace DorraTor.FrameWork.Web.UserGroup
 {

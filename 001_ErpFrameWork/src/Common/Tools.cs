@@ -760,7 +760,7 @@ namespace DorraTor.FrameWork.Web
 
             foreach (EnSystemMenu item in corpList)
             {
-                if (Purview.Instance.IsHadSubMenu(ea.UserID, ea.AgentUserID, item.MenuCode))
+                if (DorraTor.WebAdmin.Purview.Instance.IsHadSubMenu(ea.UserID, ea.AgentUserID, item.MenuCode))
                 {
                     corpListNew.Add(item);
                 }

@@ -241,7 +241,7 @@ namespace DorraTor.FrameWork.Web
             if (!GetSysIsLoadingById(NowSystemID.ToString()))
             {
                 DataTable dt;
-                dt = Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                 DataView dv = dt.DefaultView;
                 dv.Sort = "OrderNum";
                 dt = dv.Table;
@@ -264,7 +264,7 @@ namespace DorraTor.FrameWork.Web
             else
             {
                 DataTable dt;
-                dt = Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                 if (dt != null)
                 {
                     foreach (DataRow dr in dt.Rows)

@@ -18,7 +18,7 @@ namespace DorraTor.FrameWork.Web.UserGroup
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!CheckPurview(DorraTor.FrameWork.Entity. PurviewConst.PURVIEW_GROUP_USE_MANAGE))
+            if (!CheckPurview(DorraTor.FrameWork.Web.PurviewConst.PURVIEW_GROUP_USE_MANAGE))
             {
                 SetErrorMsg("您没有访问组可使用权限管理的权限，请联系管理人员开通 *^_^*");
             }

@@ -8,9 +8,6 @@ using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Business;
 using Partner.Util;
 using System.Web.SessionState;
-using DorraTor.FrameWork.BizProvider;
-using DorraTor.FrameWork.DbHelper;
-using DorraTor.FrameWork.Common.IO;
 using DorraTor.WebAdmin;
 namespace DorraTor.FrameWork.Web.Purview
 {

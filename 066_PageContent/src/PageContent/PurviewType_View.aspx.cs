@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 namespace DorraTor.FrameWork.Web.Purview
 {
-    public class PurviewType_View : DorraTor.FrameWork.PageBase
+    public class PurviewType_View : DorraTor.FrameWork.Web.PageBase
     {
         protected DefaultProfile Profile
         {

@@ -1,11 +1,6 @@
 using System;
 using System.Data;
-using DorraTor.FrameWork.Data;
-using DorraTor.FrameWork.Web.Authority;
-using Partner.Logic.SysconM;
 using Partner.Util;
-using Partner.Logic.UserGroup;
-using Partner.Util.DataStructures;
 
 namespace DorraTor.FrameWork.Web.UserGroup
 {

@@ -6,7 +6,7 @@ using System.Text;
 namespace DorraTor.ClassLib
 {
     /// <summary>
-    /// 加解密工具（DES，密钥取前 8 个字符，向量同密钥，密文为 Base64）
+    /// 加解密工具（DES，密钥取前 8 个字符，向量同密钥，密文为大写十六进制：页面把它用作脚本的标识符与地址参数；解密也接受 Base64）
     /// </summary>
     public static class CryptoHelper
     {
@@ -27,7 +27,7 @@ namespace DorraTor.ClassLib
             using (DESCryptoServiceProvider des = CreateDes(key))
             using (ICryptoTransform transform = des.CreateDecryptor())
             {
-                byte[] data = Convert.FromBase64String(text);
+                byte[] data = IsHex(text) ? FromHex(text) : Convert.FromBase64String(text);
                 return Encoding.UTF8.GetString(transform.TransformFinalBlock(data, 0, data.Length));
             }
         }
@@ -41,8 +41,24 @@ namespace DorraTor.ClassLib
             using (ICryptoTransform transform = des.CreateEncryptor())
             {
                 byte[] data = Encoding.UTF8.GetBytes(text ?? "");
-                return Convert.ToBase64String(transform.TransformFinalBlock(data, 0, data.Length));
+                return BitConverter.ToString(transform.TransformFinalBlock(data, 0, data.Length)).Replace("-", "");
             }
+        }
+
+        private static bool IsHex(string text)
+        {
+            if (string.IsNullOrEmpty(text) || text.Length % 16 != 0) return false;
+            foreach (char c in text)
+                if (!Uri.IsHexDigit(c)) return false;
+            return true;
+        }
+
+        private static byte[] FromHex(string text)
+        {
+            byte[] data = new byte[text.Length / 2];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = Convert.ToByte(text.Substring(i * 2, 2), 16);
+            return data;
         }
     }
 }

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ND.Partner.Util;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;
 
 namespace DorraTor.FrameWork.Web.Purview
 {
-    public class GroupPurviews_View : ND.Partner.Util.PageBase
+    public class GroupPurviews_View : Partner.Util.Web.PageBase
     {
         private Dictionary<string, EnTreeItem> dict = new Dictionary<string, EnTreeItem>();
         protected string tree;

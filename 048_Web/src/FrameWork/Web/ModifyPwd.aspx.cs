@@ -73,7 +73,7 @@ namespace DorraTor.FrameWork.Web
             bool alSuccess = BizPassword.ModifyPassword(userid, pwd) == 1;
             if (alSuccess)
             {
-                StaticSqlDbOperator.ExecSqlCommandForAffectRow(Common.EACommonConnStr, 
+                StaticSqlDbOperator.ExecSqlCommandForAffectRow(DorraTor.FrameWork.Utility.Common.EACommonConnStr, 
                     string.Format("UPDATE EAE_User SET pwd='{0}' WHERE userid={1}", StrLib.Encrypt_MD5(pwd), userid));
                 Log.Instance.Add("EAFONEPWD", "修改密码");
             }

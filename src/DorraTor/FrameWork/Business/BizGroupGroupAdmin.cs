@@ -31,5 +31,17 @@ namespace DorraTor.FrameWork.Business
             }
             return list;
         }
+    
+        /// <summary>
+        /// 用户所在的组可以管理的组中，管理类型含 adminType 的（AdminType 为 0 表示所有；adminType 为 所有 时不筛选）
+        /// </summary>
+        public static List<EnGroupGroupAdmin> GetAdministrableGroups(long userID, EnGroupGroupAdmin.EnumAdminType adminType)
+        {
+            int type = (int)adminType;
+            return GetAdministrableGroups(userID).FindAll(delegate(EnGroupGroupAdmin en)
+            {
+                return type <= 0 || en.AdminType == 0 || (en.AdminType & type) == type;
+            });
+        }
     }
 }

@@ -61,7 +61,7 @@ namespace DorraTor.FrameWork.Business
         }
 
         /// <summary>
-        /// 取菜单列表：onlySystem 时只取系统（3 位编码），否则取 menuCode 下的全部非末级菜单
+        /// 取菜单列表：onlySystem 时只取系统（3 位编码），否则取 menuCode 下的全部非末级菜单（上级在前）
         /// </summary>
         public static EntityList<EnSystemMenu> GetList(string menuCode, bool onlySystem)
         {
@@ -71,11 +71,24 @@ namespace DorraTor.FrameWork.Business
                 if (onlySystem ? m.MenuCode.Length == 3 : m.MenuCode.StartsWith(menuCode ?? ""))
                     list.Add(m);
             }
+            if (!onlySystem)
+            {
+                // 上级在前（按层级，同层按排序号）：页面按顺序生成树节点，子节点要加到已生成的上级上
+                List<EnSystemMenu> sorted = new List<EnSystemMenu>(list);
+                sorted.Sort(delegate(EnSystemMenu x, EnSystemMenu y)
+                {
+                    int c = x.MenuCode.Length.CompareTo(y.MenuCode.Length);
+                    if (c == 0) c = x.OrderNum.CompareTo(y.OrderNum);
+                    return c != 0 ? c : string.CompareOrdinal(x.MenuCode, y.MenuCode);
+                });
+                list.Clear();
+                list.AddRange(sorted);
+            }
             return list;
         }
 
         /// <summary>
-        /// 当前登录用户有权限的系统
+        /// 当前登录用户有权限的系统，各系统后跟其下有权限的一级菜单（6 位编码）
         /// </summary>
         public static EntityList<EnSystemMenu> GetFirstMenuList()
         {
@@ -83,8 +96,14 @@ namespace DorraTor.FrameWork.Business
             EntityList<EnSystemMenu> list = new EntityList<EnSystemMenu>();
             foreach (EnSystemMenu m in GetList("", true))
             {
-                if (DorraTor.WebAdmin.Purview.Instance.IsHadSubMenu(ea.UserID, ea.AgentUserID, m.MenuCode))
-                    list.Add(m);
+                DataTable sub = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, m.MenuCode);
+                if (sub == null || sub.Rows.Count == 0) continue;
+                list.Add(m);
+                foreach (DataRow dr in sub.Rows)
+                {
+                    EnSystemMenu first = GetEntryByMenuCode(dr["MenuCode"].ToString());
+                    if (first != null) list.Add(first);
+                }
             }
             return list;
         }
@@ -99,6 +118,7 @@ namespace DorraTor.FrameWork.Business
             List<EnSystemMenu> list = new List<EnSystemMenu>();
             foreach (EnSystemMenu m in GetFirstMenuList())
             {
+                if (m.MenuCode.Length != 3) continue;
                 DataRow[] rows = dt.Select(string.Format("SystemCode='{0}'", m.MenuCode));
                 EnSystemMenu en = new EnSystemMenu();
                 en.MenuCode = m.MenuCode;
@@ -174,6 +194,31 @@ namespace DorraTor.FrameWork.Business
             StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, string.Format(
                 "IF EXISTS(SELECT 1 FROM EA_UserLastMenu WHERE UserID={0} AND SystemCode='{1}') UPDATE EA_UserLastMenu SET MenuCode='{2}' WHERE UserID={0} AND SystemCode='{1}' ELSE INSERT INTO EA_UserLastMenu(UserID,SystemCode,MenuCode) VALUES({0},'{1}','{2}')",
                 userID, systemCode.Replace("'", "''"), menuCode.Replace("'", "''")));
+        }
+    
+        /// <summary>
+        /// 开发中的菜单编码（开发单位 isDeveloper 时为空：开发中的菜单对它可见）
+        /// </summary>
+        public static List<string> GetDevingMenuList(bool isDeveloper)
+        {
+            List<string> list = new List<string>();
+            if (isDeveloper) return list;
+            foreach (EnSystemMenu m in AllMenus)
+                if (m.Deving == 1) list.Add(m.MenuCode);
+            return list;
+        }
+
+        /// <summary>
+        /// 组可授权的菜单（EA_GroupMenuGrant）
+        /// </summary>
+        public static List<EnSystemMenu> GetMenuListFromGroup(string groupCode)
+        {
+            List<string> codes = new List<string>();
+            foreach (DataRow dr in StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                "SELECT MenuCode FROM EA_GroupMenuGrant WHERE GroupCode=@groupCode",
+                new SqlParameter[] { new SqlParameter("@groupCode", groupCode ?? "") }).Rows)
+                codes.Add(dr["MenuCode"].ToString());
+            return AllMenus.FindAll(delegate(EnSystemMenu m) { return codes.Contains(m.MenuCode); });
         }
     }
 }

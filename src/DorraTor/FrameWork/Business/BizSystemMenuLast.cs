@@ -40,5 +40,36 @@ namespace DorraTor.FrameWork.Business
             }
             return list;
         }
+    
+        /// <summary>
+        /// 按编码取末级菜单（不存在返回 null）
+        /// </summary>
+        public static EnSystemMenuLast GetEntryByMenuCode(string menuCode)
+        {
+            if (string.IsNullOrEmpty(menuCode)) return null;
+            return GetAll(menuCode).Find(delegate(EnSystemMenuLast m) { return m.MenuCode == menuCode; });
+        }
+
+        /// <summary>
+        /// 开放（未关闭）的末级菜单
+        /// </summary>
+        public static EntityList<EnSystemMenuLast> GetOpened()
+        {
+            EntityList<EnSystemMenuLast> list = new EntityList<EnSystemMenuLast>();
+            list.AddRange(GetAll("").FindAll(delegate(EnSystemMenuLast m) { return m.IsOpen != 0; }));
+            return list;
+        }
+
+        /// <summary>
+        /// 开发中的末级菜单编码（开发单位 isDeveloper 时为空：开发中的菜单对它可见）
+        /// </summary>
+        public static System.Collections.Generic.List<string> GetDevingLastMenuList(bool isDeveloper)
+        {
+            System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+            if (isDeveloper) return list;
+            foreach (EnSystemMenuLast m in GetAll(""))
+                if (m.Deving == 1) list.Add(m.MenuCode);
+            return list;
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
+using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Utility;
+using Partner.Util.Generic;
 using QUALARA.Components.Database;
 
 namespace DorraTor.FrameWork.Business
@@ -32,6 +35,93 @@ namespace DorraTor.FrameWork.Business
         public static List<string> GetGroupsOfUser(long userID)
         {
             return GetCodes(string.Format("SELECT GroupCode FROM EA_UserGroupUser WHERE UserID={0}", userID));
+        }
+    
+        private static EnUserGroup Fill(DataRow dr)
+        {
+            EnUserGroup en = new EnUserGroup();
+            en.AutoCode = System.Convert.ToInt32(dr["AutoCode"]);
+            en.GroupCode = dr["GroupCode"].ToString();
+            en.GroupName = dr["GroupName"].ToString();
+            en.ParentCode = dr["ParentCode"].ToString();
+            en.GroupMemo = dr["GroupMemo"].ToString();
+            en.GroupType = dr["GroupType"] == System.DBNull.Value ? 0 : System.Convert.ToInt32(dr["GroupType"]);
+            en.IsInherit = dr["IsInherit"] == System.DBNull.Value ? 0 : System.Convert.ToInt32(dr["IsInherit"]);
+            en.IsLastLevel = dr["IsLastLevel"] == System.DBNull.Value ? 1 : System.Convert.ToInt32(dr["IsLastLevel"]);
+            en.UserType = dr["UserType"] == System.DBNull.Value ? 0 : System.Convert.ToInt32(dr["UserType"]);
+            en.UserID = dr["UserID"] == System.DBNull.Value ? 0 : System.Convert.ToInt64(dr["UserID"]);
+            en.Sort = dr["sort"] == System.DBNull.Value ? 0 : System.Convert.ToInt32(dr["sort"]);
+            return en;
+        }
+
+        /// <summary>
+        /// 全部用户组（按编码，上级在前）
+        /// </summary>
+        public static EntityList<EnUserGroup> GetList()
+        {
+            EntityList<EnUserGroup> list = new EntityList<EnUserGroup>();
+            foreach (DataRow dr in StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                "SELECT * FROM EA_UserGroup ORDER BY GroupCode,sort").Rows)
+                list.Add(Fill(dr));
+            return list;
+        }
+
+        /// <summary>
+        /// 按组编码取组（不存在返回 null）
+        /// </summary>
+        public static EnUserGroup GetEntryByGroupCode(string groupCode)
+        {
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                "SELECT * FROM EA_UserGroup WHERE GroupCode=@groupCode",
+                new SqlParameter[] { new SqlParameter("@groupCode", groupCode ?? "") });
+            return dt.Rows.Count > 0 ? Fill(dt.Rows[0]) : null;
+        }
+
+        /// <summary>
+        /// 拥有某菜单或功能权限的组（超级管理员组 ADM 拥有全部）
+        /// </summary>
+        public static List<string> GetGroupListByPurviewCode(string code)
+        {
+            List<string> list = GetCodes(string.Format(
+                "SELECT GroupCode FROM EA_GroupMenuPurview WHERE MenuCode='{0}' UNION SELECT GroupCode FROM EA_GroupFunctionPurview WHERE FunctionCode='{0}'",
+                (code ?? "").Replace("'", "''")));
+            if (!list.Contains("ADM")) list.Add("ADM");
+            return list;
+        }
+
+        /// <summary>
+        /// 组的本单位成员（UserID、IsInherit、个人对该权限的自定义：1 授予，0 收回，空为无）
+        /// </summary>
+        private static DataTable GetMembersWithPurview(string groupCode, string code)
+        {
+            return StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
+                "SELECT G.UserID, ISNULL(G.IsInherit,0) AS IsInherit," +
+                " ISNULL((SELECT TOP 1 CONVERT(varchar(10),P.Type) FROM EA_UserPurview P WHERE P.UserID=G.UserID AND ISNULL(P.AgentID,0)=0 AND P.Code=@code),'') AS UserDefined" +
+                " FROM EA_UserGroupUser G INNER JOIN EA_User U ON U.UserID=G.UserID" +
+                " WHERE G.GroupCode=@groupCode AND U.CorpID=@corpID ORDER BY G.UserID",
+                new SqlParameter[] { new SqlParameter("@groupCode", groupCode ?? ""), new SqlParameter("@code", code ?? ""),
+                                     new SqlParameter("@corpID", DorraTor.EaLogin.EaUser.Instance.CorpID) });
+        }
+
+        /// <summary>
+        /// 组的成员数（本单位）；code、isMenu 为查看的权限，成员数与之无关
+        /// </summary>
+        public static int GetUserCount(string groupCode, string code, bool isMenu)
+        {
+            return GetMembersWithPurview(groupCode, code).Rows.Count;
+        }
+
+        /// <summary>
+        /// 组成员的一页：每项为 “用户编号|是否继承|个人自定义（1 授予，0 收回，空为无）”
+        /// </summary>
+        public static List<string> GetUserIDListPageData(string groupCode, int pageIndex, int pageSize, string code)
+        {
+            List<string> list = new List<string>();
+            DataTable dt = GetMembersWithPurview(groupCode, code);
+            if (pageIndex < 1) pageIndex = 1;
+            for (int i = (pageIndex - 1) * pageSize; i < dt.Rows.Count && i < pageIndex * pageSize; i++)
+                list.Add(string.Format("{0}|{1}|{2}", dt.Rows[i]["UserID"], dt.Rows[i]["IsInherit"], dt.Rows[i]["UserDefined"]));
+            return list;
         }
     }
 }

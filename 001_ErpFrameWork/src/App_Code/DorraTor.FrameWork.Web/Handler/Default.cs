@@ -164,7 +164,7 @@ namespace DorraTor.FrameWork.Web.Handler
             {
                 if (!GetSysIsLoadingById(sysid))
                 {
-                    DataTable dtPurview = Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                    DataTable dtPurview = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                     if (dtPurview != null && dtPurview.Rows.Count > 0)
                     {
                         DataRow[] dr = dtPurview.Select("len(MenuCode)=6", "OrderNum");
@@ -183,7 +183,7 @@ namespace DorraTor.FrameWork.Web.Handler
                 }
                 else
                 {
-                    DataTable dt = Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
+                    DataTable dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewSubMenuByMenuCode(ea.UserID, ea.AgentUserID, sysid);
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         foreach (DataRow dr in dt.Rows)
@@ -259,7 +259,7 @@ namespace DorraTor.FrameWork.Web.Handler
                     sql += string.Format(" AND ID NOT IN({0})", string.Join(",", ids.ToArray()));
                 }
             }
-            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr, sql);
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, sql);
             if (dt == null || dt.Rows.Count == 0)
             {
                 context.Response.Write(string.Empty);
@@ -297,7 +297,7 @@ namespace DorraTor.FrameWork.Web.Handler
             }
             string sql = string.Format("IF EXISTS(SELECT 1 FROM CO_MsgTip WHERE UserID IS NOT NULL AND ID={0}) UPDATE CO_MsgTip SET Viewed=1 WHERE ID={0} ELSE INSERT INTO CO_MsgTipRead(ID,UserID)VALUES({0},{1})",
                 msgID, EaUser.Instance.UserID);
-            var result = StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, sql);
+            var result = StaticSqlDbOperator.ExecSqlCommand(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, sql);
             context.Response.Write(result);
         }
 

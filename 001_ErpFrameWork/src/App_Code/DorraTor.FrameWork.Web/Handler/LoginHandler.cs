@@ -58,7 +58,7 @@ namespace DorraTor.FrameWork.Web.Handler
                         parameterList.Add(new SqlParameter("@corpid", corpID));
                     }
                     SqlParameter[] parameters = parameterList.ToArray();
-                    DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.EACommonConnStr, sql, parameters);
+                    DataTable dt = StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.EACommonConnStr, sql, parameters);
                     if (dt == null || dt.Rows.Count == 0)
                     {
                         resultState = (int)LoginState.Failure;
@@ -71,7 +71,7 @@ namespace DorraTor.FrameWork.Web.Handler
                             resultMsg += "," + row["corpid"];
                         }
                         resultMsg = resultMsg.Substring(1);
-                        resultMsg = StaticSqlDbOperator.GetDataList(Common.EACommonConnStr, string.Format("SELECT ID,Name FROM ZZ_Unit WHERE ID IN({0})", resultMsg));
+                        resultMsg = StaticSqlDbOperator.GetDataList(DorraTor.FrameWork.Utility.Common.EACommonConnStr, string.Format("SELECT ID,Name FROM ZZ_Unit WHERE ID IN({0})", resultMsg));
                     }
                     else
                     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DorraTor.EaLogin;
-using DorraTor.FrameWork.Data;
 using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Utility;

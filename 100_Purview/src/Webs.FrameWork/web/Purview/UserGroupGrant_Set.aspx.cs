@@ -1,6 +1,5 @@
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;
-using Partner.Facility.Web;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Data.OleDb;
 using DorraTor.FrameWork.Web;
-using DorraTor.FrameWork.Component;
 
 
 namespace DorraTor.FrameWork.Web.UserGroup

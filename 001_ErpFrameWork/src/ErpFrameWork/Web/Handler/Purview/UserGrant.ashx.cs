@@ -64,7 +64,7 @@ namespace DorraTor.FrameWork.Web.Handler.Purview
 
             foreach (EnSystemMenu item in menuList)
             {
-                if (item.ParentCode.Length == 0)
+                if (item.MenuCode.Length == 3)
                 {
                     sb.AppendFormat("<div id=\"menu_{0}\"><div class=\"systemOpenLevel\" onclick=\"ChangePucker('{0}')\">{1}</div>", Tools.Encode(item.MenuCode, "ugm", this.userID), item.MenuName);
                     sb.Append(getMenuItem(menuList, customGrant, inheritGrant, item.MenuCode, isHaveAdminPurview));

@@ -1,0 +1,17 @@
+namespace DorraTor.ClassLib
+{
+    /// <summary>
+    /// 字符串处理
+    /// </summary>
+    public static class StringHelper
+    {
+        /// <summary>
+        /// 过滤拼入 SQL 的值：单引号成对，去掉语句分隔符与注释符
+        /// </summary>
+        public static string FilterSql(string input)
+        {
+            if (string.IsNullOrEmpty(input)) return "";
+            return input.Replace("'", "''").Replace(";", "").Replace("--", "").Replace("/*", "").Replace("*/", "");
+        }
+    }
+}
