@@ -150,23 +150,28 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void AUserGrantedAMenuGainsItAndLosesItWhenCancelled()
+        public void AUserGrantedMenusGainsThemAndLosesThemWhenCancelled()
         {
             site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100062");
+            using (var user = LoginAs(100062))
             using (var admin = LoginAs(100001))
             {
+                const string refusal = "您没有查看拥有某权限的组/人员的权限";
+                Assert.Contains(refusal, user.Get("/Purview/PurviewToGroupOrPerson.aspx").Body);
+
                 string page = admin.Get("/Purview/UserPurview_Set.aspx?SystemCode=&userid=100062").Body;
                 string userEnc = Regex.Match(page, "var userID = '([0-9A-F]+)'").Groups[1].Value;
-                string code = Meta(page, "tEAFSYSNTC").Split('-')[0];
-                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, code, true, true, 0).Body);
-                Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100062 AND Code='EAFSYSNTC'")));
-                using (var user = LoginAs(100062))
-                    Assert.Contains("menuEAFSYSNTC", Createmenu(user));
+                string toGroup = Meta(page, "tEAFSYSPURGTPTGP").Split('-')[0], toPerson = Meta(page, "tEAFSYSPURGTPTSP").Split('-')[0];
+                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, toGroup, true, true, 0).Body);
+                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, toPerson, true, true, 0).Body);
+                Assert.Equal(2L, Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_UserPurview WHERE UserID=100062 AND Type=1 AND IsMenu=1")));
+                // 同一次登录中 EaUser.CheckPurview 的回答随授权改变
+                Assert.Contains("var tEAFSYSPURGTPTGP", user.Get("/Purview/PurviewToGroupOrPerson.aspx").Body);
+                Assert.Contains("menuEAFSYSPURGTPTSP", Createmenu(user));
 
-                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, code, true, false, 4).Body);
-                Assert.Null(site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100062 AND Code='EAFSYSNTC'"));
-                using (var user = LoginAs(100062))
-                    Assert.DoesNotContain("menuEAFSYSNTC", Createmenu(user));
+                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, toPerson, true, false, 4).Body);
+                Assert.Null(site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100062 AND Code='EAFSYSPURGTPTSP'"));
+                Assert.Contains(refusal, user.Get("/Purview/PurviewToGroupOrPerson.aspx").Body);
             }
         }
 
@@ -247,6 +252,10 @@ namespace Enterprise.Tests
 
                 Assert.Equal("操作成功", UpdateUserDefined(grantor, userEnc, Meta(page, "tEAFSYSPURUSGUUM").Split('-')[0], true, true, 0).Body);
                 Assert.NotNull(site.Scalar("SELECT Code FROM EA_UserPurview WHERE UserID=100065 AND Code='EAFSYSPURUSGUUM' AND Type=1"));
+
+                string self = Regex.Match(grantor.Get("/Purview/UserPurview_Set.aspx?SystemCode=&userid=100064").Body, "var userID = '([0-9A-F]+)'").Groups[1].Value;
+                Assert.Equal("您不能对自己进行此操作", UpdateUserDefined(grantor, self, Encode("EAFSYSPURUSGUUMADM", "upm", 100064), false, false, 0).Body);
+                Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100064 AND Code='EAFSYSPURUSGUUMADM'")));
             }
             Assert.Equal(4, GrantProc("@userID=100065, @purviewCode='EAFSYSSMM', @type=1, @grantorID=100064"));
         }

@@ -34,7 +34,7 @@
             postForm('/Handler/Purview/UserDefinedPurview.ashx?action=UpdateUserDefinedPurview',
                 { UserID: '<%= UserID_encoded %>', Code: '<%= Code %>', IsMenu: '<%= HttpUtility.JavaScriptStringEncode(IsMenu) %>', type: '<%= type %>',
                   classXml: xml, IsXmlChanged: 'true', option: 0 },
-                function (text, status) { document.getElementById('msg').innerHTML = status == 200 ? text : '操作失败'; });
+                function (text, status) { document.getElementById('msg').textContent = replyText(text, status); });
         }
     </script>
 </body>

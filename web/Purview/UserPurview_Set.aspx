@@ -26,7 +26,8 @@
         for (var i = 0; i < nodes.length; i++) {
             var n = nodes[i], cb = n.checkbox;
             if (!cb) continue;
-            if (n.parts[1] == '1' || n.parts.length < 2 || !canEdit || n.parts[3] == '0') cb.disabled = n.parts[1] == '1' || !canEdit || n.parts[3] == '0';
+            // 只有末级菜单（2）与功能（3）可授予；不可对自己操作的项（第 4 段为 0）与无修改权限时不可点
+            cb.disabled = (n.parts[1] != '2' && n.parts[1] != '3') || !canEdit || n.parts[3] == '0';
             var s = source(cb.value);
             cb.checked = (s & (1 | 2 | 8 | 16)) != 0 && (s & (4 | 32)) == 0;
             (function (n) {
@@ -37,7 +38,7 @@
                     if ((type && (s & (4 | 32)) != 0 && inherit) || (!type && custom && !inherit)) option = 4;
                     postForm('/Handler/Purview/UserDefinedPurview.ashx?action=UpdateUserDefinedPurview',
                         { UserID: userID, Code: n.parts[0], IsMenu: isMenu ? 'true' : 'false', type: type ? 'true' : 'false', option: option, IsXmlChanged: 'false' },
-                        function (text, status) { document.getElementById('msg').innerHTML = status == 200 ? text : '操作失败'; if (status == 200) location.reload(); });
+                        function (text, status) { document.getElementById('msg').textContent = replyText(text, status); if (status == 200) location.reload(); });
                 };
             })(n);
         }

@@ -56,3 +56,9 @@ function postForm(url, fields, done) {
     x.send(body.join('&'));
 }
 function inList(list, value) { return (',' + (list || '') + ',').indexOf(',' + value + ',') >= 0; }
+// 处理程序的回答：出错时取出异常的说明
+function replyText(text, status) {
+    if (status == 200) return text;
+    var m = /Exception\]: ([^<\r\n]*)/.exec(text);
+    return '操作失败' + (m ? '：' + m[1] : '');
+}
