@@ -10,7 +10,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// 权限：组的可使用权限、个人自定义权限与其周边分类、组与个人的可授权菜单、各查看页，及授权的规则
-    /// 本文件自己的数据：单位 2 的用户 100061–100065，组 ADMP06（普通员工下）
+    /// 本文件自己的数据：单位 2 的用户 100061–100066，组 ADMP06（普通员工下）
     /// </summary>
     [Collection("site")]
     public class PurviewTests
@@ -22,7 +22,7 @@ namespace Enterprise.Tests
             this.site = site;
             site.Execute(@"IF NOT EXISTS(SELECT 1 FROM EA_UserGroup WHERE GroupCode='ADMP06')
                 INSERT INTO EA_UserGroup(GroupCode,GroupName,ParentCode,GroupMemo,GroupType,IsInherit,IsLastLevel,UserID,sort) VALUES('ADMP06',N'权限测试组','ADM','',0,0,1,0,9)");
-            for (int id = 100061; id <= 100065; id++)
+            for (int id = 100061; id <= 100066; id++)
                 site.Execute(string.Format(@"IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID={0})
                 BEGIN
                   INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen,DefaultSystemCode) VALUES({0},'E10ADC3949BA59ABBE56E057F20F883E',2,'03',2,1,'EAF')
@@ -176,6 +176,31 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AMenuInheritedFromAGroupCanBeWithdrawnFromOneMember()
+        {
+            site.Execute(@"DELETE FROM EA_UserPurview WHERE UserID=100066
+                DELETE FROM EA_UserGroupUser WHERE UserID=100066 INSERT INTO EA_UserGroupUser(GroupCode,UserID) VALUES('ADMP06',100066)
+                IF NOT EXISTS(SELECT 1 FROM EA_GroupMenuPurview WHERE GroupCode='ADMP06' AND MenuCode='EAFSYSPURGTPTSP') INSERT INTO EA_GroupMenuPurview(GroupCode,MenuCode) VALUES('ADMP06','EAFSYSPURGTPTSP')");
+            using (var admin = LoginAs(100001))
+            {
+                string page = admin.Get("/Purview/UserPurview_Set.aspx?SystemCode=&userid=100066").Body;
+                string userEnc = Regex.Match(page, "var userID = '([0-9A-F]+)'").Groups[1].Value;
+                string code = Meta(page, "tEAFSYSPURGTPTSP").Split('-')[0];
+                Assert.Contains("D[\"" + code + "\"].G= ( D[\"" + code + "\"].G || '0' ) + ','+ 'ADMP06'", page);
+
+                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, code, true, false, 0).Body);
+                Assert.Equal(0L, Convert.ToInt64(site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100066 AND Code='EAFSYSPURGTPTSP'")));
+                using (var member = LoginAs(100066))
+                    Assert.DoesNotContain("menuEAFSYSPURGTPTSP", Createmenu(member));
+                Assert.Contains("userid:'100066',isForbid:'1'", admin.Get("/Purview/MembersOfPurview.aspx?code=EAFSYSPURGTPTSP").Body);
+
+                Assert.Equal("操作成功", UpdateUserDefined(admin, userEnc, code, true, true, 4).Body);
+                using (var member = LoginAs(100066))
+                    Assert.Contains("menuEAFSYSPURGTPTSP", Createmenu(member));
+            }
+        }
+
+        [Fact]
         public void ScopeXmlOfAUserDefinedFunctionIsSavedAndReadBack()
         {
             site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100063");
@@ -194,6 +219,8 @@ namespace Enterprise.Tests
                 Assert.Contains("typeData[\"_SubSystems\"]=\"EAF,OAS\";", edit);
                 Assert.Contains("typeData[\"_SubSystems\"]=\"EAF,OAS\";",
                     admin.Get("/Purview/PurviewType_View.aspx?UserID=100063&Code=EAFSYSLOGSEL&zone=SubSystems").Body);
+                // 登录后的权限检查带回这份范围
+                Assert.Equal(xml, site.Query("EXEC EA_spCheckPurview @userID=100063, @agentUserID=0, @purviewCode='EAFSYSLOGSEL'").Rows[0]["ClassXml"]);
             }
         }
 
