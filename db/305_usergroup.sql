@@ -7,7 +7,9 @@
 CREATE TABLE EA_ClassConfig (
     AutoCode          int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
     Type              varchar(60)   NOT NULL,
-    Name              nvarchar(100) NOT NULL
+    Name              nvarchar(100) NULL,
+    SelectUrl         varchar(500)  NULL,                 -- 选择分类项的页面
+    Memo              nvarchar(500) NULL
 )
 GO
 

@@ -50,7 +50,7 @@ namespace DorraTor.FrameWork.Web
         {
             if (!Page.IsPostBack)
             {
-                DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(Common.FrameWorkSqlConnStr,
+                DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr,
                            string.Format("SELECT * FROM ZZ_Unit WHERE ID={0}", CorpID));
 
                 Name.Text = dr["Name"].ToString();

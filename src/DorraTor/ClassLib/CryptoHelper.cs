@@ -21,7 +21,7 @@ namespace DorraTor.ClassLib
 
         private static bool IsHex(string text)
         {
-            if (string.IsNullOrEmpty(text) || text.Length % 2 != 0) return false;
+            if (string.IsNullOrEmpty(text) || text.Length % 16 != 0) return false;
             foreach (char c in text)
                 if (!Uri.IsHexDigit(c)) return false;
             return true;
@@ -60,5 +60,6 @@ namespace DorraTor.ClassLib
                 return BitConverter.ToString(transform.TransformFinalBlock(data, 0, data.Length)).Replace("-", "");
             }
         }
+
     }
 }

@@ -6,12 +6,12 @@ namespace DorraTor.ClassLib
     public static class StringHelper
     {
         /// <summary>
-        /// 去掉拼进 SQL 会改变语句的字符：单引号、分号与注释符（-- 、/* */）
+        /// 过滤拼入 SQL 的值：单引号成对，去掉语句分隔符与注释符
         /// </summary>
         public static string FilterSql(string input)
         {
-            if (string.IsNullOrEmpty(input)) return input;
-            return input.Replace("'", "").Replace(";", "").Replace("--", "").Replace("/*", "").Replace("*/", "");
+            if (string.IsNullOrEmpty(input)) return "";
+            return input.Replace("'", "''").Replace(";", "").Replace("--", "").Replace("/*", "").Replace("*/", "");
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace DorraTor.FrameWork.Web
             if (Page.IsCallback == false)
             {
                 //初始化时加载此区域
-                DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(Common.DataSqlConnStr, string.Format(@"SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID={0}",CorpID));
+                DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, string.Format(@"SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID={0}",CorpID));
                 if (dr == null)
                     return;
                 this.smtp_server.Value = dr["发送服务器"].ToString();
@@ -74,7 +74,7 @@ namespace DorraTor.FrameWork.Web
         /// <returns></returns>
         private string Save()
         {
-             DbOperator op = DbBridge.GetDbOperator(Common.DataSqlConnStr);
+             DbOperator op = DbBridge.GetDbOperator(DorraTor.FrameWork.Utility.Common.DataSqlConnStr);
             string sql = "";
             bool result = true;
             if (op.CheckExistRecord("OA_EmailSMTPSet", string.Format("类型=1 AND CorpID={0}", CorpID)) == false)
@@ -118,7 +118,7 @@ VALUES(@发送服务器,@发送端口,@显示名,@邮件地址,@帐户,@密码,@
         /// <returns></returns>
         private string Send()
         {
-            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(Common.DataSqlConnStr, string.Format(@"SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID={0}", CorpID));
+            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, string.Format(@"SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID={0}", CorpID));
             if (dr == null)
                 return "error";
             string sname = dr["显示名"].ToString();

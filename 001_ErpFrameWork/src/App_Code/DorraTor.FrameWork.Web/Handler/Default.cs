@@ -259,7 +259,7 @@ namespace DorraTor.FrameWork.Web.Handler
                     sql += string.Format(" AND ID NOT IN({0})", string.Join(",", ids.ToArray()));
                 }
             }
-            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr, sql);
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, sql);
             if (dt == null || dt.Rows.Count == 0)
             {
                 context.Response.Write(string.Empty);
@@ -297,7 +297,7 @@ namespace DorraTor.FrameWork.Web.Handler
             }
             string sql = string.Format("IF EXISTS(SELECT 1 FROM CO_MsgTip WHERE UserID IS NOT NULL AND ID={0}) UPDATE CO_MsgTip SET Viewed=1 WHERE ID={0} ELSE INSERT INTO CO_MsgTipRead(ID,UserID)VALUES({0},{1})",
                 msgID, EaUser.Instance.UserID);
-            var result = StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, sql);
+            var result = StaticSqlDbOperator.ExecSqlCommand(DorraTor.FrameWork.Utility.Common.FrameWorkSqlConnStr, sql);
             context.Response.Write(result);
         }
 
