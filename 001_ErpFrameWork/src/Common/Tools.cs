@@ -931,7 +931,7 @@ namespace DorraTor.FrameWork.Web
             string tempLinkUrl = "";
             foreach (EnSystemMenuLast item in list)
             {
-                tempLinkUrl = SystemRootConfig.UrlTrans(item.LinkUrl);
+                tempLinkUrl = DorraTor.WebAdmin.SystemRootConfig.UrlTrans(item.LinkUrl);
                 tempLinkUrl = tempLinkUrl.TrimEnd('/');
                 if (tempLinkUrl.Equals(url, StringComparison.CurrentCultureIgnoreCase))
                 {

@@ -191,7 +191,7 @@ namespace DorraTor.FrameWork.Web
                     else
                         myclass = "sysbg1";
                     string menuCode = item.MenuCode;
-                    string LinkUrl = SystemRootConfig.UrlTrans(item.LinkUrl);
+                    string LinkUrl = DorraTor.WebAdmin.SystemRootConfig.UrlTrans(item.LinkUrl);
                     if (otherCount + showCount < showNum)
                     {
                         sbAll.Append("<div onmouseover=\"Mov(1,'system" + menuCode + "')\" onmouseout=\"Mot('system" + menuCode + "')\" class='" + myclass + "' dir='" + StrLib.HtmlDecode(LinkUrl) + "' title='" + item.MenuTip + "' onclick=\"Createmenu('" + menuCode + "')\" id='system" + menuCode + "' bOther=\"0\">" + getSubSystemNameShow(StrLib.HtmlDecode(item.MenuName)) + "</div>");

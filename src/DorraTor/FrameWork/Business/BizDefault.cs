@@ -22,7 +22,7 @@ namespace DorraTor.FrameWork.Business
         }
 
         /// <summary>
-        /// 一级菜单及其下的末级菜单（dt 为用户在该系统下可访问的菜单与末级菜单）
+        /// 一级菜单及其下类型为 menuType 的末级菜单（dt 为用户在该系统下可访问的菜单与末级菜单；隐藏菜单 type 9 不显示）
         /// </summary>
         public static string CreateItem(DataRow dr, DataTable dt, string lastClickMenu1, string menuType)
         {
@@ -32,7 +32,7 @@ namespace DorraTor.FrameWork.Business
                 menuCode == lastClickMenu1 ? "menu1 menu1on" : "menu1", menuCode, dr["MenuTip"], dr["MenuName"]);
             foreach (DataRow leaf in dt.Select(string.Format("MenuCode LIKE '{0}%' AND IsLastMenu=1", menuCode), "OrderNum"))
             {
-                sb.Append(CreateLink(leaf));
+                if (leaf["type"].ToString() == menuType) sb.Append(CreateLink(leaf));
             }
             sb.Append("</ul></div>");
             return sb.ToString();
@@ -48,7 +48,7 @@ namespace DorraTor.FrameWork.Business
         }
 
         /// <summary>
-        /// 子菜单下用户可访问的末级菜单
+        /// 子菜单下用户可访问的、类型为 menuType 的末级菜单
         /// </summary>
         public static string CreateSubMenuSubItem(long userID, long agentUserID, string menuCode, string menuType)
         {
@@ -56,7 +56,7 @@ namespace DorraTor.FrameWork.Business
             DataTable dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(userID, agentUserID, menuCode.Substring(0, Math.Min(3, menuCode.Length)));
             foreach (DataRow leaf in dt.Select(string.Format("MenuCode LIKE '{0}%' AND IsLastMenu=1", menuCode.Replace("'", "''")), "OrderNum"))
             {
-                sb.Append(CreateLink(leaf));
+                if (leaf["type"].ToString() == menuType) sb.Append(CreateLink(leaf));
             }
             return sb.ToString();
         }

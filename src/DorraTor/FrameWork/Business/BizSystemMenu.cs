@@ -17,7 +17,7 @@ namespace DorraTor.FrameWork.Business
     public static class BizSystemMenu
     {
         /// <summary>
-        /// 所有非末级菜单（缓存；同一编码总是同一个实体）
+        /// 所有非末级菜单（缓存；同一编码总是同一个实体；上级在下级之前）
         /// </summary>
         private static List<EnSystemMenu> AllMenus
         {
@@ -28,7 +28,7 @@ namespace DorraTor.FrameWork.Business
                 {
                     list = new List<EnSystemMenu>();
                     DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr,
-                        "SELECT * FROM EA_SystemMenu WHERE ISNULL(IsLastMenu,0)=0 ORDER BY OrderNum,MenuCode");
+                        "SELECT * FROM EA_SystemMenu WHERE ISNULL(IsLastMenu,0)=0 ORDER BY LEN(MenuCode),OrderNum,MenuCode");
                     foreach (DataRow dr in dt.Rows) list.Add(Fill(dr));
                     HttpRuntime.Cache.Insert(Const.CACHE_SYSTEM_MENU, list, null, DateTime.Now.AddMinutes(30), System.Web.Caching.Cache.NoSlidingExpiration);
                 }
@@ -49,6 +49,7 @@ namespace DorraTor.FrameWork.Business
             en.Type = dr["Type"] == DBNull.Value ? 0 : Convert.ToInt32(dr["Type"]);
             en.CanDel = dr["CanDel"] == DBNull.Value ? 1 : Convert.ToInt32(dr["CanDel"]);
             en.Deving = dr["Deving"] == DBNull.Value ? 0 : Convert.ToInt32(dr["Deving"]);
+            en.IsLoading = dr["IsLoading"] == DBNull.Value ? 0 : Convert.ToInt32(dr["IsLoading"]);
             return en;
         }
 
@@ -174,6 +175,83 @@ namespace DorraTor.FrameWork.Business
             StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr, string.Format(
                 "IF EXISTS(SELECT 1 FROM EA_UserLastMenu WHERE UserID={0} AND SystemCode='{1}') UPDATE EA_UserLastMenu SET MenuCode='{2}' WHERE UserID={0} AND SystemCode='{1}' ELSE INSERT INTO EA_UserLastMenu(UserID,SystemCode,MenuCode) VALUES({0},'{1}','{2}')",
                 userID, systemCode.Replace("'", "''"), menuCode.Replace("'", "''")));
+        }
+
+        /// <summary>
+        /// 清除系统菜单缓存（与 ClearSystemMenu.asmx 的 ClearMenuCache 相同）
+        /// </summary>
+        internal static void ClearCache()
+        {
+            new global::ClearSystemMenu().ClearMenuCache();
+        }
+
+        /// <summary>
+        /// 编码为 menuCode 的菜单行数（lastMenu：末级菜单，否则非末级菜单）
+        /// </summary>
+        internal static int CountMenu(string menuCode, bool lastMenu)
+        {
+            return Convert.ToInt32(StaticSqlDbOperator.ExecuteScalar(Common.FrameWorkSqlConnStr,
+                "SELECT COUNT(*) FROM EA_SystemMenu WHERE MenuCode=@MenuCode AND ISNULL(IsLastMenu,0)=@IsLastMenu",
+                new SqlParameter[] { new SqlParameter("@MenuCode", menuCode), new SqlParameter("@IsLastMenu", lastMenu ? 1 : 0) }));
+        }
+
+        /// <summary>
+        /// 添加菜单（ParentCode 为空时添加系统）：1 成功，0 失败（上级菜单不存在），-1 编码已被使用，-2 与末级菜单重复
+        /// </summary>
+        public static int Add(EnSystemMenu en)
+        {
+            string parentCode = en.ParentCode ?? "";
+            string menuCode = parentCode + en.MenuCode;
+            if (CountMenu(menuCode, false) > 0) return -1;
+            if (CountMenu(menuCode, true) > 0) return -2;
+            if (parentCode != "" && GetEntryByMenuCode(parentCode) == null) return 0;
+            int rows = StaticSqlDbOperator.ExecSqlCommandForAffectRow(Common.FrameWorkSqlConnStr,
+                "INSERT INTO EA_SystemMenu(MenuCode,ParentCode,MenuName,MenuTip,LinkUrl,OrderNum,Type,IsOpen,Deving,CanAgent,CanDel,IsLoading,IsLastMenu) VALUES(@MenuCode,@ParentCode,@MenuName,@MenuTip,@LinkUrl,@OrderNum,@Type,1,@Deving,0,@CanDel,0,0)",
+                new SqlParameter[] {
+                    new SqlParameter("@MenuCode", menuCode), new SqlParameter("@ParentCode", parentCode == "" ? "0" : parentCode),
+                    new SqlParameter("@MenuName", en.MenuName), new SqlParameter("@MenuTip", en.MenuTip), new SqlParameter("@LinkUrl", en.LinkUrl),
+                    new SqlParameter("@OrderNum", en.OrderNum), new SqlParameter("@Type", en.Type), new SqlParameter("@Deving", en.Deving), new SqlParameter("@CanDel", en.CanDel) });
+            ClearCache();
+            return rows > 0 ? 1 : 0;
+        }
+
+        /// <summary>
+        /// 修改菜单（按 AutoCode；编码不变）
+        /// </summary>
+        public static void Update(EnSystemMenu en)
+        {
+            StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr,
+                "UPDATE EA_SystemMenu SET MenuName=@MenuName,MenuTip=@MenuTip,LinkUrl=@LinkUrl,OrderNum=@OrderNum,Type=@Type,CanDel=@CanDel,Deving=@Deving WHERE AutoCode=@AutoCode AND ISNULL(IsLastMenu,0)=0",
+                new SqlParameter[] {
+                    new SqlParameter("@MenuName", en.MenuName), new SqlParameter("@MenuTip", en.MenuTip), new SqlParameter("@LinkUrl", en.LinkUrl),
+                    new SqlParameter("@OrderNum", en.OrderNum), new SqlParameter("@Type", en.Type), new SqlParameter("@CanDel", en.CanDel),
+                    new SqlParameter("@Deving", en.Deving), new SqlParameter("@AutoCode", en.AutoCode) });
+            ClearCache();
+        }
+
+        /// <summary>
+        /// menuCode 下是否还有菜单或末级菜单
+        /// </summary>
+        internal static bool HasChildren(string menuCode)
+        {
+            return Convert.ToInt32(StaticSqlDbOperator.ExecuteScalar(Common.FrameWorkSqlConnStr,
+                "SELECT COUNT(*) FROM EA_SystemMenu WHERE LEFT(MenuCode,LEN(@MenuCode))=@MenuCode AND LEN(MenuCode)>LEN(@MenuCode)",
+                new SqlParameter[] { new SqlParameter("@MenuCode", menuCode) })) > 0;
+        }
+
+        /// <summary>
+        /// 删除菜单：1 成功，0 失败（不可删除或其下还有菜单），9 不存在
+        /// </summary>
+        public static int Del(string menuCode)
+        {
+            EnSystemMenu en = string.IsNullOrEmpty(menuCode) ? null : GetEntryByMenuCode(menuCode);
+            if (en == null) return 9;
+            if (en.CanDel == 0 || HasChildren(menuCode)) return 0;
+            int rows = StaticSqlDbOperator.ExecSqlCommandForAffectRow(Common.FrameWorkSqlConnStr,
+                "DELETE FROM EA_SystemMenu WHERE MenuCode=@MenuCode AND ISNULL(IsLastMenu,0)=0",
+                new SqlParameter[] { new SqlParameter("@MenuCode", menuCode) });
+            ClearCache();
+            return rows > 0 ? 1 : 9;
         }
     }
 }

@@ -33,5 +33,7 @@ namespace DorraTor.FrameWork.Entity
         public int Deving { get; set; }
         /// <summary> 自动编码 </summary>
         public int AutoCode { get; set; }
+        /// <summary> 是否按子菜单动态加载 </summary>
+        public int IsLoading { get; set; }
     }
 }

@@ -20,11 +20,11 @@ namespace DorraTor.FrameWork.Utility
         public enum RunType { NormalWeb, DebugWeb, Local, Remote, BD1, BD6, Mutil, DevelopersMode }
 
         /// <summary>
-        /// 末级菜单的打开方式：主菜单、关联菜单、隐藏菜单
+        /// 末级菜单的类型（EA_SystemMenu.Type，与页面的 type0/type1/type9 对应）：主菜单 0、关联菜单 1、隐藏菜单 9
         /// </summary>
-        public const int Mode_MasterMenu = 1;
-        public const int Mode_RelationMenu = 2;
-        public const int Mode_HideMenu = 3;
+        public const int Mode_MasterMenu = 0;
+        public const int Mode_RelationMenu = 1;
+        public const int Mode_HideMenu = 9;
 
         public const string CACHE_ALL_DEPARMENTS = "EAF_CACHE_ALL_DEPARMENTS";
         public const string CACHE_ALL_HR_USER = "EAF_CACHE_ALL_HR_USER";

@@ -277,7 +277,7 @@ namespace DorraTor.FrameWork.Web.Handler
                     row["SType"],
                     row["Title"].ToString().Replace("\"", "\\\""),
                     row["Detail"].ToString().Replace("\n", "</br>").Replace("\"", "\\\""),
-                    SystemRootConfig.UrlTrans(row["Url"].ToString()),
+                    DorraTor.WebAdmin.SystemRootConfig.UrlTrans(row["Url"].ToString()),
                     Convert.ToDateTime(row["Rectime"]).ToString("yyyy-MM-dd HH:mm:ss")));
             }
             context.Response.Write("({" + string.Join(",", list.ToArray()) + "})");

@@ -5,7 +5,7 @@ using System.Web.UI.HtmlControls;
 using Partner.Util;
 using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Business;
-using DorraTor.FrameWork.Database;
+using DorraTor.FrameWork.Utility;
 
 namespace DorraTor.FrameWork.Web.SystemMenu
 {

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;
 using Partner.Util;
-using DorraTor.FrameWork.Util;
 using System.Text;
 
 namespace DorraTor.FrameWork.Web.SystemMenu

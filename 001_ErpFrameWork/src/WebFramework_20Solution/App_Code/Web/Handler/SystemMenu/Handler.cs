@@ -4,9 +4,7 @@ using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;
 using DorraTor.ClassLib;
 using Partner.Util;
-using DorraTor.ClassLib.Const;
-using DorraTor.WebAdmin.Purview;
-using DorraTor.WebAdmin.Log;
+using DorraTor.WebAdmin;
 
 namespace DorraTor.FrameWork.Web.Handler.SystemMenu
 {

@@ -1,0 +1,48 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="DorraTor.FrameWork.Web.SystemMenu.AddLastMenu" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title>添加末级菜单</title>
+    <script type="text/javascript" src="/SystemMenu/systemmenu.js"></script>
+</head>
+<body>
+    <h3>添加末级菜单</h3>
+    <table border="1" cellspacing="0" cellpadding="3">
+        <tr><td>上级菜单</td><td><asp:Literal ID="LiParentCode" runat="server"></asp:Literal></td></tr>
+        <tr><td>菜单编号</td><td><input type="text" id="MenuCode" maxlength="3" size="4" />（3 位）</td></tr>
+        <tr><td>菜单名称</td><td><input type="text" id="MenuName" /></td></tr>
+        <tr><td>菜单提示</td><td><input type="text" id="MenuTip" /></td></tr>
+        <tr><td>连接地址</td><td><input type="text" id="LinkUrl" size="50" />
+            <input type="button" value="系统根" onclick="pickSystemRoot('LinkUrl');" /></td></tr>
+        <tr><td>排序号</td><td><input type="text" id="OrderNum" value="0" size="4" /></td></tr>
+        <tr><td>类型</td><td>
+            <input type="radio" id="type0" name="type" value="0" runat="server" /><label for="type0">主菜单</label>
+            <input type="radio" id="type1" name="type" value="1" runat="server" /><label for="type1">关联菜单</label>
+            <input type="radio" id="type9" name="type" value="9" runat="server" /><label for="type9">隐藏菜单</label></td></tr>
+        <tr><td>关联菜单编号</td><td><input type="text" id="RelateCode" /></td></tr>
+        <tr><td>开放</td><td>
+            <input type="radio" id="IsOpen1" name="IsOpen" value="1" checked="checked" /><label for="IsOpen1">是</label>
+            <input type="radio" id="IsOpen0" name="IsOpen" value="0" /><label for="IsOpen0">否</label></td></tr>
+        <tr><td>可代理</td><td>
+            <input type="radio" id="CanAgent0" name="CanAgent" value="0" checked="checked" /><label for="CanAgent0">否</label>
+            <input type="radio" id="CanAgent1" name="CanAgent" value="1" /><label for="CanAgent1">是</label></td></tr>
+        <tr><td>可删除</td><td>
+            <input type="radio" id="CanDel1" name="CanDel" value="1" checked="checked" /><label for="CanDel1">是</label>
+            <input type="radio" id="CanDel0" name="CanDel" value="0" /><label for="CanDel0">否</label></td></tr>
+        <tr><td>开发中</td><td>
+            <input type="radio" id="Deving0" name="Deving" value="0" checked="checked" /><label for="Deving0">否</label>
+            <input type="radio" id="Deving1" name="Deving" value="1" /><label for="Deving1">是</label></td></tr>
+    </table>
+    <iframe id="rootFrame" style="display:none;width:300px;height:150px"></iframe>
+    <p><input type="button" id="btnSave" value="保存" onclick="save();" /> <span id="msg"></span></p>
+    <script type="text/javascript">
+        var parentCode = '<%= HttpUtility.JavaScriptStringEncode(ParentCode ?? "") %>';
+        function save() {
+            var q = menuFields();
+            q.ParentCode = parentCode;
+            menuHandler('addLastMenu', q, {}, showResult);
+        }
+    </script>
+</body>
+</html>
