@@ -178,7 +178,7 @@ namespace DorraTor.FrameWork.Business
         }
 
         /// <summary>
-        /// 清除系统菜单缓存（与 ClearSystemMenu.asmx 的 ClearMenuCache 相同）
+        /// 清除系统菜单缓存（调用 ClearSystemMenu.asmx 服务的 ClearMenuCache）
         /// </summary>
         internal static void ClearCache()
         {
