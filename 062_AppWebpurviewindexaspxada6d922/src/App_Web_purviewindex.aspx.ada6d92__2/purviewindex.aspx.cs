@@ -56,7 +56,7 @@ namespace DorraTor.FrameWork.Web.Purview
                     cssCls = "";
                 }
                     menutext.AppendFormat("<li class=\"{4}\"><a href=\"{1}\" rel=\"alwaysRefresh=false,iframeID={5},containerID=fragment-1\" target=\"PurviewIframe\" title=\"{2}\"><span>{0}</span></a></li>{3}",
-                        entry.MenuName, SystemRootConfig.UrlTrans(entry.LinkUrl), entry.MenuTip, Environment.NewLine,cssCls, entry.MenuCode);
+                        entry.MenuName, DorraTor.WebAdmin.SystemRootConfig.UrlTrans(entry.LinkUrl), entry.MenuTip, Environment.NewLine,cssCls, entry.MenuCode);
                 count++;
             }
         }

@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.SqlClient;
+using System.Collections.Generic;
 using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Utility;
 using QUALARA.Components.Database;
@@ -26,6 +27,17 @@ namespace DorraTor.FrameWork.Business
             en.SelectUrl = dt.Rows[0]["SelectUrl"].ToString();
             en.Memo = dt.Rows[0]["Memo"].ToString();
             return en;
+        }
+
+        /// 全部分类的名称与类型
+        /// </summary>
+        public static List<EnClassConfig> GetAllNameTypeList()
+        {
+            List<EnClassConfig> list = new List<EnClassConfig>();
+            DataTable dt = StaticSqlDbOperator.ExecSqlForTable(Common.FrameWorkSqlConnStr, "SELECT Name,Type FROM EA_ClassConfig ORDER BY AutoCode");
+            foreach (DataRow dr in dt.Rows)
+                list.Add(new EnClassConfig { Name = dr["Name"].ToString(), Type = dr["Type"].ToString() });
+            return list;
         }
     }
 }
