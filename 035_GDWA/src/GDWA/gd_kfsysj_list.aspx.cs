@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using QUALARA.Web;
-using QUALARA.Components.Session;
 using QUALARA.Components.Database;
 using DorraTor.WebAdmin;
 

@@ -1,4 +1,7 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
+using DorraTor.ClassLib;
 
 namespace DorraTor.FrameWork.Utility
 {
@@ -27,6 +30,18 @@ namespace DorraTor.FrameWork.Utility
         public static string GetCorpName(string corpID)
         {
             return GetCorpName(Convert.ToInt32(corpID));
+        }
+
+        /// <summary>
+        /// 取本单位的业务配置（CO_Config，Type=2）；未配置时返回空串
+        /// </summary>
+        /// <param name="name">配置名，如 SYS_ServiceDistrictID</param>
+        public string GetConfig(string name)
+        {
+            object value = SqlHelper.ExecuteScalar(Common.DataSqlConnStr, CommandType.Text,
+                "SELECT TOP 1 Value FROM CO_Config WHERE CorpID=@CorpID AND Type=2 AND Name=@Name ORDER BY ID",
+                new SqlParameter("@CorpID", ID), new SqlParameter("@Name", name));
+            return value == null || value == DBNull.Value ? "" : value.ToString();
         }
     }
 }

@@ -212,10 +212,10 @@ public class gd_reg : BasePage, IRequiresSessionState
 
             if (!string.IsNullOrEmpty(乡镇.Value))
             {
-                DataTable dt2 = dbo.ExecSqlForTable(string.Format("SELECT VillageID AS ID,VillageName AS Name FROM COD_Village WHERE TownID={0} ORDER BY Sort", 乡镇.Value));
+                DataTable dtVillage = dbo.ExecSqlForTable(string.Format("SELECT VillageID AS ID,VillageName AS Name FROM COD_Village WHERE TownID={0} ORDER BY Sort", 乡镇.Value));
                 村.DataTextField = "Name";
                 村.DataValueField = "ID";
-                村.DataSource = dt2;
+                村.DataSource = dtVillage;
                 村.DataBind();
                 村.Items.Insert(0, new ListItem("请选择", ""));
 

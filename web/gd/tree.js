@@ -1,0 +1,43 @@
+// 树页面的公用脚本：页面给出 nodes['上级_本级']="text:名称;nt:1 有下级;showno:序号;"
+// treeShow(容器, 数据函数, 已选节点, 是否带复选框)；选择页点末级节点时回调打开者的 onTreePicked(编号, 名称)
+function treeLoad(fill) { var t = { nodes: {} }; fill.call(t); return t; }
+function treeText(attr) { var m = /text:([^;]*)/.exec(attr); return m ? m[1] : ''; }
+function treeChildren(t, pid) {
+    var list = [];
+    for (var k in t.nodes) { var i = k.indexOf('_'); if (k.substring(0, i) == pid) list.push({ id: k.substring(i + 1), attr: t.nodes[k] }); }
+    return list;
+}
+function treeHtml(t, pid, checked, withBox) {
+    var html = '', list = treeChildren(t, pid);
+    for (var i = 0; i < list.length; i++) {
+        var n = list[i], sub = treeChildren(t, n.id), name = treeText(n.attr);
+        var box = withBox ? '<input type="checkbox" name="node" value="' + n.id + '"' + (checked.indexOf(',' + n.id + ',') >= 0 ? ' checked="checked"' : '') + ' />' : '';
+        var label = withBox ? name : '<a href="javascript:void(0)" onclick="treePick(\'' + n.id + '\',\'' + name + '\')">' + name + '</a>';
+        html += '<li>' + box + label + (sub.length ? '<ul>' + treeHtml(t, n.id, checked, withBox) + '</ul>' : '') + '</li>';
+    }
+    return html;
+}
+function treeShow(el, fill, checked, withBox) {
+    var t = treeLoad(fill);
+    el.innerHTML = treeHtml(t, '0', ',' + (checked || '') + ',', withBox);
+    return t;
+}
+function treePick(id, name) {
+    var w = window.opener || window.parent;
+    if (w && w != window && w.onTreePicked) w.onTreePicked(id, name);
+}
+// 设置页：与载入时的选中节点比较，新增的作为 addids、去掉的作为 delids，逐项 act=save
+function treeSave(page, initial, prefixFilter) {
+    var boxes = document.getElementsByName('node'), was = ',' + initial + ',', add = [], del = [];
+    for (var i = 0; i < boxes.length; i++) {
+        var id = boxes[i].value;
+        if (prefixFilter && !prefixFilter(id)) continue;
+        var on = boxes[i].checked, before = was.indexOf(',' + id + ',') >= 0;
+        if (on && !before) add.push(id);
+        if (!on && before) del.push(id);
+    }
+    var r = '';
+    if (add.length) r += gdGet(page + '?act=save&addids=' + encodeURIComponent(add.join(',')));
+    if (del.length) r += gdGet(page + '?act=save&delids=' + encodeURIComponent(del.join(',')));
+    return r;
+}

@@ -1,0 +1,15 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="sys_selectcounty" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title>选择区县</title>
+    <script src="/gd/tree.js"></script>
+</head>
+<body>
+<ul id="tree"></ul>
+<script>
+    treeShow(document.getElementById('tree'), function () { eval("<%= TreeData %>"); }, '', false);
+</script>
+</body>
+</html>
