@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -49,6 +50,52 @@ namespace Enterprise.Tests
             Assert.StartsWith("WX", wo);
             Assert.Equal("", browser.PostForm(page + "?act=submit", RegForm(name, phone, wo)).Body);
             return (string)site.Scalar("SELECT 工单号 FROM SGD_工单信息 WHERE 用户=(SELECT ID FROM SBI_用户信息 WHERE 电话1='" + phone + "')");
+        }
+
+        /// <summary>
+        /// 页面上的表单字段，如同浏览器提交时：有 name 的 input（未勾选的复选框除外，禁用的除外）与 select 的选中项
+        /// </summary>
+        static Dictionary<string, string> FormOf(string html)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match input in Regex.Matches(html, @"<input\b[^>]*>"))
+            {
+                Match n = Regex.Match(input.Value, @"\bname=""([^""]*)""");
+                if (!n.Success || input.Value.Contains("disabled=") || (input.Value.Contains("type=\"checkbox\"") && !input.Value.Contains("checked"))) continue;
+                Match v = Regex.Match(input.Value, @"\bvalue=""([^""]*)""");
+                form[n.Groups[1].Value] = v.Success ? WebUtility.HtmlDecode(v.Groups[1].Value) : "";
+            }
+            foreach (Match select in Regex.Matches(html, @"<select name=""([^""]*)""([^>]*)>(.*?)</select>", RegexOptions.Singleline))
+            {
+                if (select.Groups[2].Value.Contains("disabled=")) continue;
+                Match sel = Regex.Match(select.Groups[3].Value, @"<option selected=""selected"" value=""([^""]*)""");
+                form[select.Groups[1].Value] = sel.Success ? sel.Groups[1].Value : "";
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// 打开 page（带查询串），改动 changes 中的字段后以 act 提交，返回页面的答复
+        /// </summary>
+        static string Submit(Browser browser, string page, string query, string act, Dictionary<string, string> changes)
+        {
+            var form = FormOf(browser.Get(page + "?" + query).Body);
+            foreach (var c in changes) form[c.Key] = c.Value;
+            return browser.PostForm(page + "?act=" + act + "&" + query, form).Body;
+        }
+
+        /// <summary>
+        /// 工程师 100001 名下一批新件（批次 batch，库存 stock）与工单 wo 使用其中 used 个（如同配件使用表格录入的未提交行）
+        /// </summary>
+        void PartsUsed(string wo, string batch, int stock, int used)
+        {
+            site.Execute("INSERT INTO SCK_工程师新件库存(工程师编号,工程师,备件,备件批次,进货单价,领用数量,库存数量,子公司,CorpID) VALUES(100001,'系统管理员',1,'" + batch + "',10," + stock + "," + stock + ",1,2)");
+            site.Execute("INSERT INTO SGD_工单配件使用(工单号,备件,备件批次,数量,单价,配件来源,状态,工程师编号,工程师,CorpID) VALUES('" + wo + "',1,'" + batch + "'," + used + ",15,1,0,100001,'系统管理员',2)");
+        }
+
+        object Stock(string batch)
+        {
+            return site.Scalar("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 备件批次='" + batch + "'");
         }
 
         [Fact]
@@ -140,6 +187,121 @@ namespace Enterprise.Tests
                 string area = browser.Get("/baseinfo/serviceareaselect.aspx").Body;
                 Assert.Contains("d110102_t11010201", area);
                 Assert.Contains("d110101_t11010101", area);
+            }
+        }
+        [Fact]
+        public void OrderIsViewedInDetail()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "详情测试", "13922220005");
+                string page = browser.Get("/gd/gddetail.aspx?gid=" + wo).Body;
+                Assert.Equal("详情测试", Browser.Hidden(page, "姓名"));
+                Assert.Equal(wo, Browser.Hidden(page, "工单号"));
+                Assert.Equal("0", Browser.Hidden(page, "工单状态"));
+            }
+        }
+
+        [Fact]
+        public void ResultFeedbackCompletesOrderAndTakesPartsFromEngineerStock()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "反馈测试", "13922220006");
+                PartsUsed(wo, "RF-1", 5, 2);
+                Assert.Equal("1,缺氟", browser.Get("/gd/resultfeedback.aspx?act=getmalcause&malcase=1").Body);
+                Assert.Equal("1,加氟", browser.Get("/gd/resultfeedback.aspx?act=getmeasuretype&malcause=1&brand=1").Body);
+                Assert.Equal("80.00$", browser.Get("/gd/resultfeedback.aspx?act=getSFee&maltype=1&model=1&ralvoria=100001").Body);
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string>
+                {
+                    ["故障现象"] = "1", ["故障原因"] = "1", ["措施类别"] = "1", ["SFee"] = "80", ["机器号"] = "RF-MACHINE-1",
+                }));
+                var order = site.Query("SELECT 工单状态,措施类别,劳务费,录单人编号,机器号 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(10, order["工单状态"]);
+                Assert.Equal(1, order["措施类别"]);
+                Assert.Equal(100001L, order["录单人编号"]);
+                Assert.Equal("RF-MACHINE-1", order["机器号"]);
+                Assert.Equal(3, Stock("RF-1"));
+                Assert.Equal(1, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void ResultSavedAsDraftKeepsStateAndStock()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "暂存测试", "13922220007");
+                PartsUsed(wo, "RF-2", 4, 1);
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "save", new Dictionary<string, string> { ["措施描述"] = "待换件" }));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal("待换件", site.Scalar("SELECT 措施描述 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(4, Stock("RF-2"));
+            }
+        }
+
+        [Fact]
+        public void ModificationOfAFinishedOrderIsApprovedAndBooksItsNewParts()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "修改审核测试", "13922220008");
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string> { ["措施类别"] = "1" }));
+                string ai = site.Scalar("INSERT INTO SGD_工单信息修改(工单号,修改说明,CorpID,审核状态) VALUES('" + wo + "','补录配件',2,0);SELECT SCOPE_IDENTITY()").ToString();
+                PartsUsed(wo, "MD-1", 6, 2);
+                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo + "&ai=" + ai, "submit", new Dictionary<string, string> { ["备注"] = "已补录" }));
+                Assert.Equal(3, site.Scalar("SELECT 审核状态 FROM SGD_工单信息修改 WHERE AI=" + ai));
+                Assert.Equal("已补录", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(4, Stock("MD-1"));
+            }
+        }
+
+        [Fact]
+        public void ModifyingAnUnfinishedOrderNeedsItsRequestAndBooksNoParts()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "未完工修改", "13922220009");
+                PartsUsed(wo, "MD-2", 6, 2);
+                Assert.NotEqual("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo, "save", new Dictionary<string, string> { ["备注"] = "没有修改申请" }));
+                Assert.Null(site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+
+                string ai = site.Scalar("INSERT INTO SGD_工单信息修改(工单号,修改说明,CorpID,审核状态) VALUES('" + wo + "','改备注',2,0);SELECT SCOPE_IDENTITY()").ToString();
+                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo + "&ai=" + ai, "save", new Dictionary<string, string> { ["备注"] = "只改备注" }));
+                Assert.Equal("只改备注", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(6, Stock("MD-2"));
+                Assert.Equal(0, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void OrderIsModifiedAndAFinishedCustomerStaysFixed()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "工单修改测试", "13922220010");
+                Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["反映情况"] = "改为漏水", ["住址"] = "新住址 1 号" }));
+                Assert.Equal("改为漏水", site.Scalar("SELECT 反映情况 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal("新住址 1 号", site.Scalar("SELECT 住址 FROM SBI_用户信息 WHERE 电话1='13922220010'"));
+
+                Assert.Contains("name=\"姓名\"", browser.Get("/gd/modi.aspx?id=" + wo).Body);
+                site.Execute("UPDATE SGD_工单信息 SET 工单状态=10 WHERE 工单号='" + wo + "'");
+                string page = browser.Get("/gd/modi.aspx?id=" + wo).Body;
+                Assert.Matches("<input name=\"姓名\"[^>]*disabled=\"disabled\"", page);
+            }
+        }
+
+        [Fact]
+        public void EngineerFilterFollowsTheOrdersAreaAndWarranty()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "派工筛选测试", "13922220011");
+                string page = WebUtility.HtmlDecode(browser.Get("/gd/hdgrid/selgcs.aspx?gid=" + wo).Body);
+                Assert.Contains("CHARINDEX('2',工程师类别)>0", page);
+                Assert.Contains("CHARINDEX('t11010101',服务区域)>0", page);
+                Assert.Contains("CHARINDEX('p1',保内维修权限)>0", page);
             }
         }
     }

@@ -43,5 +43,29 @@ namespace DorraTor.FrameWork.Utility
                 new SqlParameter("@CorpID", ID), new SqlParameter("@Name", name));
             return value == null || value == DBNull.Value ? "" : value.ToString();
         }
+
+        /// <summary>
+        /// 取本单位某项业务的经办人设置（CO_Config，Type=2，Name 为业务代码，如 BaoWaiSettleAudit）。
+        /// Value 形如 enabled=1;tip=1;persons=100001,100002;roles=ADM；未配置时不启用
+        /// </summary>
+        /// <param name="code">业务代码</param>
+        public BizPerson GetBizPerson(string code)
+        {
+            BizPerson person = new BizPerson();
+            foreach (string item in GetConfig(code).Split(';'))
+            {
+                int eq = item.IndexOf('=');
+                if (eq <= 0) continue;
+                string value = item.Substring(eq + 1).Trim();
+                switch (item.Substring(0, eq).Trim().ToLowerInvariant())
+                {
+                    case "enabled": person.BEnabled = value == "1"; break;
+                    case "tip": person.BTip = value == "1"; break;
+                    case "persons": person.PersonsID = value; break;
+                    case "roles": person.RolesID = value; break;
+                }
+            }
+            return person;
+        }
     }
 }

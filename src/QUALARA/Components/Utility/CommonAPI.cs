@@ -27,5 +27,14 @@ namespace QUALARA.Components.Utility
             }
             return new string(name);
         }
+
+        /// <summary>
+        /// 去掉小数末尾的 0（及随之多余的小数点）：“80.00”得“80”，“12.50”得“12.5”；不含小数点的原样返回
+        /// </summary>
+        public static string TrimEnd0(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.IndexOf('.') < 0) return value ?? "";
+            return value.TrimEnd('0').TrimEnd('.');
+        }
     }
 }

@@ -21,7 +21,8 @@ namespace DorraTor.WebAdmin
             生日提醒 = 1,
             客户活动提醒 = 2,
             待办事项提醒 = 3,
-            催款提醒 = 4
+            催款提醒 = 4,
+            Default = 系统功能
         }
 
         // 为了方便对提示功能幕后的动作，需要增加一些可识别标志
@@ -29,7 +30,8 @@ namespace DorraTor.WebAdmin
         {
             系统提示 = 0,
             待办工作 = 1,
-            事件提醒 = 2
+            事件提醒 = 2,
+            Audit = 待办工作
 
         }
 
