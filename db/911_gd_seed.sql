@@ -92,3 +92,33 @@ VALUES ('EAFGDREG', 'EAFGD', N'工单登记', N'查找用户后登记工单', '/
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFGDSRG', 'EAFGD', N'工程师自接单', N'工程师登记工单并派给自己', '/gds/regentrance.aspx', 2, 0, 1, 0, 0, 0, 0, 1)
 GO
+
+-- 代码 → 文字
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SGD_工单信息', '工单状态', 0, N'已接单', 1)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SGD_工单信息', '工单状态', 5, N'已派工', 2)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SGD_工单信息', '工单状态', 9, N'保外结算待审核', 3)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SGD_工单信息', '工单状态', 10, N'已完工', 4)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '网点措施类别', 1, N'一级', 1)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '网点措施类别', 2, N'二级', 2)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '工厂措施类别', 1, N'A类', 1)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '工厂措施类别', 2, N'B类', 2)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '适用类型', 0, N'保内', 1)
+INSERT INTO CO_TypeName (t, f, s, v, o) VALUES ('SBI_措施类别', '适用类型', 1, N'保外', 2)
+GO
+
+-- 工单基础资料菜单
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDDLB', 'EAFGD', N'电器类别设置', N'本单位使用的电器类别', '/gd/ms/dqtypeset.aspx', 11, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDDMC', 'EAFGD', N'电器名称设置', N'本单位使用的电器名称', '/gd/ms/dqnameset.aspx', 12, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDDPP', 'EAFGD', N'电器品牌设置', N'本单位使用的电器品牌', '/gd/ms/dqbrandset.aspx', 13, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDDMP', 'EAFGD', N'电器名称品牌设置', N'本单位使用的电器名称与品牌组合', '/gd/ms/dqnamebrandset.aspx', 14, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDFWL', 'EAFGD', N'服务类别设置', N'本单位使用的服务类别', '/gd/ms/servicetypeset.aspx', 15, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDXHD', 'EAFGD', N'电器型号导入', N'从 Excel 文件导入电器型号', '/baseinfo/inputmodeldata_fromexcel.aspx', 16, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDCSD', 'EAFGD', N'措施类别导入', N'从 Excel 文件导入措施类别', '/baseinfo/leadinmeasuretype_fromexcel.aspx', 17, 0, 1, 0, 0, 0, 0, 1)
+GO

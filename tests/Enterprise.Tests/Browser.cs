@@ -97,6 +97,27 @@ namespace Enterprise.Tests
             return null;
         }
 
+        /// <summary>
+        /// WebForms 回发（multipart/form-data）：先 GET 页面取出 __VIEWSTATE 等隐藏域，与给定字段及一个文件一起 POST 回同一地址
+        /// </summary>
+        public Reply PostBackFile(string path, IDictionary<string, string> fields, string fileField, string fileName, byte[] content)
+        {
+            Reply page = Get(path);
+            if (page.Status != HttpStatusCode.OK)
+                throw new Exception("GET " + path + " before the post-back answered " + page);
+            var form = new MultipartFormDataContent();
+            foreach (string name in new[] { "__VIEWSTATE", "__VIEWSTATEGENERATOR", "__EVENTVALIDATION" })
+            {
+                string value = Hidden(page.Body, name);
+                if (value != null)
+                    form.Add(new StringContent(value), name);
+            }
+            foreach (var field in fields)
+                form.Add(new StringContent(field.Value), field.Key);
+            form.Add(new ByteArrayContent(content), fileField, fileName);
+            return Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = form });
+        }
+
         Reply Send(HttpRequestMessage request)
         {
             using (request)

@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -96,6 +100,43 @@ namespace Enterprise.Tests
         object Stock(string batch)
         {
             return site.Scalar("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 备件批次='" + batch + "'");
+        }
+
+        /// <summary>
+        /// 一个 .xlsx 文件：一个名为 sheet 的工作表，rows 的每一项为一行（首行为列名），字符串放在共享字符串表中
+        /// </summary>
+        static byte[] Xlsx(string sheet, params string[][] rows)
+        {
+            var strings = rows.SelectMany(r => r).Distinct().ToList();
+            string Cell(int r, int c, string v) => "<c r=\"" + (char)('A' + c) + (r + 1) + "\" t=\"s\"><v>" + strings.IndexOf(v) + "</v></c>";
+            string ns = "http://schemas.openxmlformats.org/";
+            var parts = new Dictionary<string, string>
+            {
+                ["[Content_Types].xml"] = "<Types xmlns=\"" + ns + "package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+                    + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/sharedStrings.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml\"/>"
+                    + "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>",
+                ["_rels/.rels"] = "<Relationships xmlns=\"" + ns + "package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + ns + "officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>",
+                ["xl/workbook.xml"] = "<workbook xmlns=\"" + ns + "spreadsheetml/2006/main\" xmlns:r=\"" + ns + "officeDocument/2006/relationships\"><sheets><sheet name=\"" + sheet + "\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>",
+                ["xl/_rels/workbook.xml.rels"] = "<Relationships xmlns=\"" + ns + "package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + ns + "officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/>"
+                    + "<Relationship Id=\"rId2\" Type=\"" + ns + "officeDocument/2006/relationships/sharedStrings\" Target=\"sharedStrings.xml\"/></Relationships>",
+                ["xl/sharedStrings.xml"] = "<sst xmlns=\"" + ns + "spreadsheetml/2006/main\">" + string.Concat(strings.Select(x => "<si><t>" + SecurityElement.Escape(x) + "</t></si>")) + "</sst>",
+                ["xl/worksheets/sheet1.xml"] = "<worksheet xmlns=\"" + ns + "spreadsheetml/2006/main\"><sheetData>"
+                    + string.Concat(rows.Select((r, i) => "<row r=\"" + (i + 1) + "\">" + string.Concat(r.Select((v, c) => Cell(i, c, v))) + "</row>")) + "</sheetData></worksheet>",
+            };
+            using (var ms = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(ms, ZipArchiveMode.Create))
+                    foreach (var part in parts)
+                        using (var w = new StreamWriter(zip.CreateEntry(part.Key).Open()))
+                            w.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + part.Value);
+                return ms.ToArray();
+            }
+        }
+
+        static string Import(Browser browser, string page, byte[] file)
+        {
+            string body = browser.PostBackFile(page, new Dictionary<string, string> { ["sheetName"] = "", ["btnSubmit"] = "导入" }, "fileUpload", "import.xlsx", file).Body;
+            return Regex.Match(body, @"ReturnResult\('([^']*)'\)").Groups[1].Value;
         }
 
         [Fact]
@@ -302,6 +343,85 @@ namespace Enterprise.Tests
                 Assert.Contains("CHARINDEX('2',工程师类别)>0", page);
                 Assert.Contains("CHARINDEX('t11010101',服务区域)>0", page);
                 Assert.Contains("CHARINDEX('p1',保内维修权限)>0", page);
+            }
+        }
+        [Fact]
+        public void BaseDataPagesSaveTheUnitsChoices()
+        {
+            using (var browser = Admin())
+            {
+                Assert.Contains("var checkedNodes = \"1\"", browser.Get("/gd/ms/dqtypeset.aspx").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqtypeset.aspx?act=save&addids=2").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器类别设置 WHERE CorpID=2 AND 电器类别=2"));
+                Assert.Equal("", browser.Get("/gd/ms/dqnameset.aspx?act=save&addids=21").Body);
+                Assert.Contains("x2_xx21", browser.Get("/gd/ms/dqnameset.aspx").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqbrandset.aspx?act=save&addids=3").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqbrandset.aspx?act=save&addids=3").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器品牌设置 WHERE CorpID=2 AND 电器品牌=3"));
+                Assert.Equal("", browser.Get("/gd/ms/servicetypeset.aspx?act=save&addids=7").Body);
+                Assert.Equal("", browser.Get("/gd/ms/servicetypeset.aspx?act=save&delids=7").Body);
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SBS_服务类别设置 WHERE CorpID=2 AND 服务类别=7"));
+                Assert.Contains("var checkedNodes = \"1,2\"", browser.Get("/gd/ms/servicetypeset.aspx").Body);
+
+                Assert.Equal("", browser.Get("/gd/ms/dqnamebrandset.aspx?act=save&addids=213").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器名称品牌设置 WHERE CorpID=2 AND 电器名称品牌=213"));
+            }
+        }
+
+        [Fact(Skip = "the SQL Server stand-in takes ORDER BY 序号 after SELECT T.序号 over a join as ambiguous, where SQL Server orders by the select-list column")]
+        public void NameBrandTreesShowTheUnitsChoices()
+        {
+            using (var browser = Admin())
+            {
+                Assert.Contains("n11_p111", browser.Get("/baseinfo/dqnamebrandselect.aspx").Body);
+                Assert.Contains("xx11_xxx111", browser.Get("/gd/ms/dqnamebrandset.aspx").Body);
+            }
+        }
+
+        [Fact]
+        public void ModelsAreImportedFromExcelOnce()
+        {
+            byte[] file = Xlsx("型号",
+                new[] { "电器类别", "电器名称", "电器品牌", "电器型号", "电器尺寸" },
+                new[] { "空调", "挂机", "格力", "IMP-26GW", "1P" },
+                new[] { "空调", "柜机", "美的", "IMP-72LW", "3P" });
+            using (var browser = Admin())
+            {
+                Assert.Equal("成功导入2条记录！忽略已存在0记录！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                Assert.Equal("成功导入0条记录！忽略已存在2记录！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                var row = site.Query("SELECT 电器类别,电器名称,电器品牌,电器尺寸,状态,录入单位 FROM SBI_电器型号 WHERE 电器型号='IMP-72LW'").Rows;
+                Assert.Single(row);
+                Assert.Equal(new object[] { 1, 12, 2, "3P", 1, 2 }, row[0].ItemArray);
+            }
+        }
+
+        [Fact]
+        public void ImportWithWrongColumnsIsRefused()
+        {
+            byte[] file = Xlsx("型号", new[] { "类别", "名称", "品牌", "型号", "尺寸" }, new[] { "空调", "挂机", "格力", "BAD-1", "1P" });
+            using (var browser = Admin())
+            {
+                Assert.Equal("数据格式有误！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                Assert.Equal("数据格式有误！", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SBI_电器型号 WHERE 电器型号='BAD-1'"));
+            }
+        }
+
+        [Fact]
+        public void MeasureTypesAreImportedFromExcel()
+        {
+            byte[] file = Xlsx("措施",
+                new[] { "工单类别", "电器类别", "电器名称", "电器品牌", "服务类别", "故障现象", "故障原因", "措施类别", "网点措施类别", "工厂措施类别", "需换配件", "上传附件", "启用日期", "失效日期", "适用类型" },
+                new[] { "维修", "空调", "挂机", "格力", "故障维修", "1", "1", "换电容", "二级", "A类", "是", "", "2026-01-01", "2027-12-31", "保内" });
+            using (var browser = Admin())
+            {
+                Assert.StartsWith("成功导入1条", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                Assert.StartsWith("成功导入0条", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                var row = site.Query("SELECT ID,工单类别,电器品牌,服务类别,措施等级,工厂措施等级,需换配件,适用类型,CorpID FROM SBI_措施类别 WHERE 措施类别='换电容'").Rows;
+                Assert.Single(row);
+                Assert.StartsWith("2", row[0]["ID"].ToString());
+                Assert.Equal(new object[] { 1, 1, 2, 2, 1, 1, 0, 2 }, row[0].ItemArray.Skip(1).ToArray());
+                Assert.Equal(row[0]["ID"] + ",换电容", browser.Get("/gd/resultfeedback.aspx?act=getmeasuretype&malcause=1&brand=1").Body);
             }
         }
     }

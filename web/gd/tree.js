@@ -1,5 +1,6 @@
 // 树页面的公用脚本：页面给出 nodes['上级_本级']="text:名称;nt:1 有下级;showno:序号;"
-// treeShow(容器, 数据函数, 已选节点, 是否带复选框)；选择页点末级节点时回调打开者的 onTreePicked(编号, 名称)
+// treeShow(容器, 数据函数, 已选编号, 复选前缀)：复选前缀（如 'xx'）为设置页可勾选的节点编号前缀，复选框的值为去掉前缀的编号；
+// 不给前缀时为选择页，点节点时回调打开者的 onTreePicked(编号, 名称)
 function treeLoad(fill) { var t = { nodes: {} }; fill.call(t); return t; }
 function treeText(attr) { var m = /text:([^;]*)/.exec(attr); return m ? m[1] : ''; }
 function treeChildren(t, pid) {
@@ -11,7 +12,8 @@ function treeHtml(t, pid, checked, withBox) {
     var html = '', list = treeChildren(t, pid);
     for (var i = 0; i < list.length; i++) {
         var n = list[i], sub = treeChildren(t, n.id), name = treeText(n.attr);
-        var box = withBox ? '<input type="checkbox" name="node" value="' + n.id + '"' + (checked.indexOf(',' + n.id + ',') >= 0 ? ' checked="checked"' : '') + ' />' : '';
+        var m = withBox ? new RegExp('^' + withBox + '(\\d+)$').exec(n.id) : null;
+        var box = m ? '<input type="checkbox" name="node" value="' + m[1] + '"' + (checked.indexOf(',' + m[1] + ',') >= 0 ? ' checked="checked"' : '') + ' />' : '';
         var label = withBox ? name : '<a href="javascript:void(0)" onclick="treePick(\'' + n.id + '\',\'' + name + '\')">' + name + '</a>';
         html += '<li>' + box + label + (sub.length ? '<ul>' + treeHtml(t, n.id, checked, withBox) + '</ul>' : '') + '</li>';
     }
@@ -27,11 +29,10 @@ function treePick(id, name) {
     if (w && w != window && w.onTreePicked) w.onTreePicked(id, name);
 }
 // 设置页：与载入时的选中节点比较，新增的作为 addids、去掉的作为 delids，逐项 act=save
-function treeSave(page, initial, prefixFilter) {
+function treeSave(page, initial) {
     var boxes = document.getElementsByName('node'), was = ',' + initial + ',', add = [], del = [];
     for (var i = 0; i < boxes.length; i++) {
         var id = boxes[i].value;
-        if (prefixFilter && !prefixFilter(id)) continue;
         var on = boxes[i].checked, before = was.indexOf(',' + id + ',') >= 0;
         if (on && !before) add.push(id);
         if (!on && before) del.push(id);
