@@ -1,6 +1,6 @@
 /*
   工单（问题 11）的种子数据：单位 2 的所在地与服务区域、地区、基础资料与单位选用、购买商场、子公司、工程师、
-  工单管理菜单（EAF → EAFGD → 末级菜单）
+  工单管理菜单（EAF → EAFGDM → 末级菜单）
 */
 
 -- 地区：示例省 → 示例市 → 两个区县 → 乡镇 → 村
@@ -86,11 +86,11 @@ GO
 
 -- 工单管理菜单
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGD', 'EAF', N'工单管理', N'工单登记、处理与基础资料', NULL, 5, 0, 1, 0, 0, 0, 0, 0)
+VALUES ('EAFGDM', 'EAF', N'工单管理', N'工单登记、处理与基础资料', NULL, 5, 0, 1, 0, 0, 0, 0, 0)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDREG', 'EAFGD', N'工单登记', N'查找用户后登记工单', '/gd/regentrance.aspx', 1, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMREG', 'EAFGDM', N'工单登记', N'查找用户后登记工单', '/gd/regentrance.aspx', 1, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDSRG', 'EAFGD', N'工程师自接单', N'工程师登记工单并派给自己', '/gds/regentrance.aspx', 2, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMSRG', 'EAFGDM', N'工程师自接单', N'工程师登记工单并派给自己', '/gds/regentrance.aspx', 2, 0, 1, 0, 0, 0, 0, 1)
 GO
 
 -- 代码 → 文字
@@ -108,17 +108,17 @@ GO
 
 -- 工单基础资料菜单
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDDLB', 'EAFGD', N'电器类别设置', N'本单位使用的电器类别', '/gd/ms/dqtypeset.aspx', 11, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMDLB', 'EAFGDM', N'电器类别设置', N'本单位使用的电器类别', '/gd/ms/dqtypeset.aspx', 11, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDDMC', 'EAFGD', N'电器名称设置', N'本单位使用的电器名称', '/gd/ms/dqnameset.aspx', 12, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMDMC', 'EAFGDM', N'电器名称设置', N'本单位使用的电器名称', '/gd/ms/dqnameset.aspx', 12, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDDPP', 'EAFGD', N'电器品牌设置', N'本单位使用的电器品牌', '/gd/ms/dqbrandset.aspx', 13, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMDPP', 'EAFGDM', N'电器品牌设置', N'本单位使用的电器品牌', '/gd/ms/dqbrandset.aspx', 13, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDDMP', 'EAFGD', N'电器名称品牌设置', N'本单位使用的电器名称与品牌组合', '/gd/ms/dqnamebrandset.aspx', 14, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMDMP', 'EAFGDM', N'电器名称品牌设置', N'本单位使用的电器名称与品牌组合', '/gd/ms/dqnamebrandset.aspx', 14, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDFWL', 'EAFGD', N'服务类别设置', N'本单位使用的服务类别', '/gd/ms/servicetypeset.aspx', 15, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMFWL', 'EAFGDM', N'服务类别设置', N'本单位使用的服务类别', '/gd/ms/servicetypeset.aspx', 15, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDXHD', 'EAFGD', N'电器型号导入', N'从 Excel 文件导入电器型号', '/baseinfo/inputmodeldata_fromexcel.aspx', 16, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMXHD', 'EAFGDM', N'电器型号导入', N'从 Excel 文件导入电器型号', '/baseinfo/inputmodeldata_fromexcel.aspx', 16, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
-VALUES ('EAFGDCSD', 'EAFGD', N'措施类别导入', N'从 Excel 文件导入措施类别', '/baseinfo/leadinmeasuretype_fromexcel.aspx', 17, 0, 1, 0, 0, 0, 0, 1)
+VALUES ('EAFGDMCSD', 'EAFGDM', N'措施类别导入', N'从 Excel 文件导入措施类别', '/baseinfo/leadinmeasuretype_fromexcel.aspx', 17, 0, 1, 0, 0, 0, 0, 1)
 GO

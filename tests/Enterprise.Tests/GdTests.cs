@@ -424,5 +424,44 @@ namespace Enterprise.Tests
                 Assert.Equal(row[0]["ID"] + ",换电容", browser.Get("/gd/resultfeedback.aspx?act=getmeasuretype&malcause=1&brand=1").Body);
             }
         }
+        [Fact]
+        public void WorkOrderMenusAreOnTheAdministratorsWorkbenchOnly()
+        {
+            var menuType = new Dictionary<string, string> { ["menuType"] = "0" };
+            using (var browser = Admin())
+            {
+                string menu = browser.PostForm("/Handler/Default.ashx?action=Createmenu&Systemid=EAF", menuType).Body;
+                Assert.Contains("工单管理", menu);
+                Assert.Contains("/gd/regentrance.aspx", menu);
+                Assert.Contains("/gd/ms/dqtypeset.aspx", menu);
+                Assert.Contains("/baseinfo/inputmodeldata_fromexcel.aspx", menu);
+            }
+            using (var user = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", user.Login("100002", "123456"));
+                Assert.DoesNotContain("/gd/regentrance.aspx", user.PostForm("/Handler/Default.ashx?action=Createmenu&Systemid=EAF", menuType).Body);
+            }
+        }
+
+        [Fact]
+        public void OutOfWarrantySettlementWaitsForAuditWithATip()
+        {
+            site.Execute("INSERT INTO CO_Config(CorpID,Type,Name,Value,subs) VALUES(2,2,'BaoWaiSettleAudit','enabled=1;tip=1;persons=100001;roles=','SYS')");
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "保外结算测试", "13922220012");
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string>
+                {
+                    ["保修类型"] = "1", ["措施类别"] = "1", ["收费金额"] = "120", ["保外结算单位ID"] = "1", ["保外结算单位"] = "示例电器商场",
+                }));
+                var order = site.Query("SELECT 工单状态,TipID FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(9, order["工单状态"]);
+                var tip = site.Query("SELECT Type,Persons,Title,SKeyValue FROM CO_MsgTip WHERE ID=" + order["TipID"]).Rows[0];
+                Assert.Equal(1, tip["Type"]);
+                Assert.Equal("100001", tip["Persons"]);
+                Assert.Equal("保外单位结算工单审核", tip["Title"]);
+                Assert.Equal(wo, tip["SKeyValue"]);
+            }
+        }
     }
 }
