@@ -57,9 +57,16 @@ function gdArea(page, form) {
         if (dist && o && o.getAttribute('distance')) dist.value = o.getAttribute('distance');
     };
 }
-// 单位选用的电器类别：取电器选择页的类别节点（nodes['1_l编号']="text:名称;..."）
+// 单位选用的电器类别：取电器选择页的类别节点（nodes['1_l编号']="text:名称;..."）；
+// 选择页没有给出时，取电器类别设置页中本单位勾选的类别（nodes['1_x编号']，checkedNodes）
 function gdDqTypes(sel) {
     var html = gdGet('/baseinfo/dqnamebrandselect.aspx'), re = /nodes\['1_l(\d+)'\]=\\?"text:([^;]*);/g, m, data = [];
     while ((m = re.exec(html)) != null) data.push(m[1] + ',' + m[2]);
+    if (data.length == 0) {
+        html = gdGet('/gd/ms/dqtypeset.aspx');
+        var c = /checkedNodes = "([^"]*)"/.exec(html), checkedIds = ',' + (c ? c[1] : '') + ',';
+        re = /nodes\['1_x(\d+)'\]=\\?"text:([^;]*);/g;
+        while ((m = re.exec(html)) != null) if (checkedIds.indexOf(',' + m[1] + ',') >= 0) data.push(m[1] + ',' + m[2]);
+    }
     gdFill(sel, data.join(';'));
 }
