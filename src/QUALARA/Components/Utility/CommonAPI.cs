@@ -80,5 +80,14 @@ namespace QUALARA.Components.Utility
             string path = System.Web.HttpContext.Current.Request.ApplicationPath;
             return path.EndsWith("/") ? path : path + "/";
         }
+
+        /// <summary>
+        /// 去掉小数末尾的 0（及随之多余的小数点）：“80.00”得“80”，“12.50”得“12.5”；不含小数点的原样返回
+        /// </summary>
+        public static string TrimEnd0(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.IndexOf('.') < 0) return value ?? "";
+            return value.TrimEnd('0').TrimEnd('.');
+        }
     }
 }

@@ -21,7 +21,8 @@ namespace DorraTor.WebAdmin
             生日提醒 = 1,
             客户活动提醒 = 2,
             待办事项提醒 = 3,
-            催款提醒 = 4
+            催款提醒 = 4,
+            Default = 系统功能
         }
 
         // 为了方便对提示功能幕后的动作，需要增加一些可识别标志
@@ -35,10 +36,10 @@ namespace DorraTor.WebAdmin
             系统内部短信 = 5,
             OANewEmail = 6,
             TodoTip = 7,
-            Audit = 8,
             PersonalOA = 9,
             Message = 10,
-            List = 11
+            List = 11,
+            Audit = 待办工作
 
         }
 

@@ -1,0 +1,467 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// 工单（gd）：用户查找、登记、工程师自接单、报单、地区选择，以及其处理与基础资料
+    /// </summary>
+    [Collection("site")]
+    public class GdTests
+    {
+        readonly Site site;
+
+        public GdTests(Site site)
+        {
+            this.site = site;
+        }
+
+        Browser Admin()
+        {
+            var browser = site.NewBrowser();
+            Assert.StartsWith("1$", browser.Login("100001", "123456"));
+            return browser;
+        }
+
+        /// <summary>
+        /// 登记页的表单字段：新用户 name/phone 的一台挂机维修单（工单号由页面的 getvno 取得）
+        /// </summary>
+        static Dictionary<string, string> RegForm(string name, string phone, string wo)
+        {
+            return new Dictionary<string, string>
+            {
+                ["用户ID"] = "", ["IsOldUser"] = "", ["姓名"] = name, ["电话1"] = phone, ["省"] = "11", ["市"] = "1101",
+                ["区县"] = "110101", ["乡镇"] = "11010101", ["村"] = "", ["住址"] = "东华路 9 号", ["交通距离"] = "3",
+                ["电器ID"] = "", ["电器类别"] = "1", ["电器名称"] = "11", ["电器品牌"] = "1", ["ModelID"] = "", ["ModelName"] = "KFR-35GW",
+                ["购买日期"] = "2026-01-05", ["购买商场"] = "1", ["台数"] = "", ["工程审批号"] = "",
+                ["工单类别"] = "1", ["工单号"] = wo, ["保修类型"] = "0", ["服务类别"] = "2", ["服务方式"] = "1", ["信息来源"] = "1",
+                ["系统单号"] = "", ["商场报单号"] = "", ["要求服务时间"] = "2026-12-11 09:00", ["SubID"] = "1", ["反映情况"] = "不制冷",
+            };
+        }
+
+        /// <summary>
+        /// 在 page 上登记一张工单，返回其工单号
+        /// </summary>
+        string Register(Browser browser, string page, string name, string phone)
+        {
+            string wo = browser.Get(page + "?act=getvno&dqtypeid=1").Body;
+            Assert.StartsWith("WX", wo);
+            Assert.Equal("", browser.PostForm(page + "?act=submit", RegForm(name, phone, wo)).Body);
+            return (string)site.Scalar("SELECT 工单号 FROM SGD_工单信息 WHERE 用户=(SELECT ID FROM SBI_用户信息 WHERE 电话1='" + phone + "')");
+        }
+
+        /// <summary>
+        /// 页面上的表单字段，如同浏览器提交时：有 name 的 input（未勾选的复选框除外，禁用的除外）与 select 的选中项
+        /// </summary>
+        static Dictionary<string, string> FormOf(string html)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match input in Regex.Matches(html, @"<input\b[^>]*>"))
+            {
+                Match n = Regex.Match(input.Value, @"\bname=""([^""]*)""");
+                if (!n.Success || input.Value.Contains("disabled=") || (input.Value.Contains("type=\"checkbox\"") && !input.Value.Contains("checked"))) continue;
+                Match v = Regex.Match(input.Value, @"\bvalue=""([^""]*)""");
+                form[n.Groups[1].Value] = v.Success ? WebUtility.HtmlDecode(v.Groups[1].Value) : "";
+            }
+            foreach (Match select in Regex.Matches(html, @"<select name=""([^""]*)""([^>]*)>(.*?)</select>", RegexOptions.Singleline))
+            {
+                if (select.Groups[2].Value.Contains("disabled=")) continue;
+                Match sel = Regex.Match(select.Groups[3].Value, @"<option selected=""selected"" value=""([^""]*)""");
+                form[select.Groups[1].Value] = sel.Success ? sel.Groups[1].Value : "";
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// 打开 page（带查询串），改动 changes 中的字段后以 act 提交，返回页面的答复
+        /// </summary>
+        static string Submit(Browser browser, string page, string query, string act, Dictionary<string, string> changes)
+        {
+            var form = FormOf(browser.Get(page + "?" + query).Body);
+            foreach (var c in changes) form[c.Key] = c.Value;
+            return browser.PostForm(page + "?act=" + act + "&" + query, form).Body;
+        }
+
+        /// <summary>
+        /// 工程师 100001 名下一批新件（批次 batch，库存 stock）与工单 wo 使用其中 used 个（如同配件使用表格录入的未提交行）
+        /// </summary>
+        void PartsUsed(string wo, string batch, int stock, int used)
+        {
+            site.Execute("INSERT INTO SCK_工程师新件库存(工程师编号,工程师,备件,备件批次,进货单价,领用数量,库存数量,子公司,CorpID) VALUES(100001,'系统管理员',1,'" + batch + "',10," + stock + "," + stock + ",1,2)");
+            site.Execute("INSERT INTO SGD_工单配件使用(工单号,备件,备件批次,数量,单价,配件来源,状态,工程师编号,工程师,CorpID) VALUES('" + wo + "',1,'" + batch + "'," + used + ",15,1,0,100001,'系统管理员',2)");
+        }
+
+        object Stock(string batch)
+        {
+            return site.Scalar("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 备件批次='" + batch + "'");
+        }
+
+        /// <summary>
+        /// 一个 .xlsx 文件：一个名为 sheet 的工作表，rows 的每一项为一行（首行为列名），字符串放在共享字符串表中
+        /// </summary>
+        static byte[] Xlsx(string sheet, params string[][] rows)
+        {
+            var strings = rows.SelectMany(r => r).Distinct().ToList();
+            string Cell(int r, int c, string v) => "<c r=\"" + (char)('A' + c) + (r + 1) + "\" t=\"s\"><v>" + strings.IndexOf(v) + "</v></c>";
+            string ns = "http://schemas.openxmlformats.org/";
+            var parts = new Dictionary<string, string>
+            {
+                ["[Content_Types].xml"] = "<Types xmlns=\"" + ns + "package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+                    + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/sharedStrings.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml\"/>"
+                    + "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>",
+                ["_rels/.rels"] = "<Relationships xmlns=\"" + ns + "package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + ns + "officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>",
+                ["xl/workbook.xml"] = "<workbook xmlns=\"" + ns + "spreadsheetml/2006/main\" xmlns:r=\"" + ns + "officeDocument/2006/relationships\"><sheets><sheet name=\"" + sheet + "\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>",
+                ["xl/_rels/workbook.xml.rels"] = "<Relationships xmlns=\"" + ns + "package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + ns + "officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/>"
+                    + "<Relationship Id=\"rId2\" Type=\"" + ns + "officeDocument/2006/relationships/sharedStrings\" Target=\"sharedStrings.xml\"/></Relationships>",
+                ["xl/sharedStrings.xml"] = "<sst xmlns=\"" + ns + "spreadsheetml/2006/main\">" + string.Concat(strings.Select(x => "<si><t>" + SecurityElement.Escape(x) + "</t></si>")) + "</sst>",
+                ["xl/worksheets/sheet1.xml"] = "<worksheet xmlns=\"" + ns + "spreadsheetml/2006/main\"><sheetData>"
+                    + string.Concat(rows.Select((r, i) => "<row r=\"" + (i + 1) + "\">" + string.Concat(r.Select((v, c) => Cell(i, c, v))) + "</row>")) + "</sheetData></worksheet>",
+            };
+            using (var ms = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(ms, ZipArchiveMode.Create))
+                    foreach (var part in parts)
+                        using (var w = new StreamWriter(zip.CreateEntry(part.Key).Open()))
+                            w.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + part.Value);
+                return ms.ToArray();
+            }
+        }
+
+        static string Import(Browser browser, string page, byte[] file)
+        {
+            string body = browser.PostBackFile(page, new Dictionary<string, string> { ["sheetName"] = "", ["btnSubmit"] = "导入" }, "fileUpload", "import.xlsx", file).Body;
+            return Regex.Match(body, @"ReturnResult\('([^']*)'\)").Groups[1].Value;
+        }
+
+        [Fact]
+        public void CustomerIsLookedUpByPhoneOrName()
+        {
+            site.Execute("INSERT INTO SBI_用户信息(ID,姓名,电话1,电话2,CorpID) VALUES(209000001,'查找测试','13911110001','13911110002',2)");
+            using (var browser = Admin())
+            {
+                Assert.Equal("209000001", browser.Get("/gd/regentrance.aspx?act=getuser&phone=13911110002").Body);
+                Assert.Equal("209000001", browser.Get("/gds/regentrance.aspx?act=getuser&name=查找测试").Body);
+                Assert.Equal("", browser.Get("/gd/regentrance.aspx?act=getuser&phone=13911119999").Body);
+                Assert.Contains("13911110001", browser.Get("/gd/reg.aspx?userid=209000001&phone=13911110001").Body);
+            }
+        }
+
+        [Fact]
+        public void OrderIsRegisteredWithCustomerAndAppliance()
+        {
+            using (var browser = Admin())
+            {
+                string page = browser.Get("/gd/reg.aspx").Body;
+                Assert.Contains("东城区", page);
+                Assert.Contains("示例电器商场", page);
+                Assert.Equal("11010101,东华街道,3.00;11010102,景山街道,5.00", browser.Get("/gd/reg.aspx?act=gettown&countyid=110101").Body);
+                Assert.Equal("1,格力;2,美的", browser.Get("/gd/reg.aspx?act=getdqbrand&dqnameid=11").Body);
+                Assert.Equal("1,东城网点", browser.Get("/gd/reg.aspx?act=getSubID&brand=1").Body);
+
+                string wo = Register(browser, "/gd/reg.aspx", "登记测试", "13922220001");
+                var order = site.Query("SELECT 工单状态,SubID,接单人编号,用户机器,预约上门时间 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(0, order["工单状态"]);
+                Assert.Equal(1, order["SubID"]);
+                Assert.Equal(100001L, order["接单人编号"]);
+                Assert.Equal(1, site.Scalar("SELECT 电器型号 FROM SBI_用户电器信息 WHERE ID=" + order["用户机器"]));
+                Assert.Equal("登记测试", site.Scalar("SELECT 姓名 FROM SBI_用户信息 WHERE 电话1='13922220001'"));
+            }
+        }
+
+        [Fact]
+        public void EngineerRegistersAndIsDispatchedAtOnce()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "自接单测试", "13922220002");
+                var order = site.Query("SELECT 工单状态,工程师编号,派单人编号 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(5, order["工单状态"]);
+                Assert.Equal(100001L, order["工程师编号"]);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SGD_工单派工 WHERE 工单号='" + wo + "' AND 工程师编号=100001 AND 单号 LIKE 'PG%'"));
+            }
+        }
+
+        [Fact]
+        public void OrderIsDeclaredWithTheCustomersArea()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "报单测试", "13922220003");
+                string user = site.Scalar("SELECT 用户 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").ToString();
+                string page = browser.Get("/gd/gddeclaration.aspx?gid=" + wo).Body;
+                Assert.Equal("报单测试", Browser.Hidden(page, "用户姓名"));
+                Assert.Equal("格力挂机", Browser.Hidden(page, "电器名称"));
+                Assert.Equal("", browser.PostForm("/gd/gddeclaration.aspx?act=submit", new Dictionary<string, string>
+                {
+                    ["工单号"] = wo, ["用户"] = user, ["IsOldUser"] = "0", ["报单区县"] = "110101", ["报单乡镇"] = "11010102", ["报单村"] = "", ["报单距离"] = "5", ["SubID"] = "1",
+                }).Body);
+                Assert.Equal(1, site.Scalar("SELECT 是否报单 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(11010102, site.Scalar("SELECT 报单乡镇 FROM SBI_用户信息 WHERE ID=" + user));
+            }
+        }
+
+        [Fact]
+        public void RegistrationWithoutOrderNumberIsRefusedAndLeavesNothing()
+        {
+            using (var browser = Admin())
+            {
+                var form = RegForm("缺工单号", "13922220004", "");
+                string reply = browser.PostForm("/gd/reg.aspx?act=submit", form).Body;
+                Assert.NotEqual("", reply);
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SBI_用户信息 WHERE 电话1='13922220004'"));
+            }
+        }
+
+        [Fact]
+        public void AreaPickersShowTheUnitsDistrictsAndTowns()
+        {
+            using (var browser = Admin())
+            {
+                Assert.Contains("this.nodes['1_110102']=\\\"text:西城区", browser.Get("/sys/selectcounty.aspx").Body);
+                Assert.Contains("xx11010201']=\\\"text:西长安街道", browser.Get("/sys/selecttown.aspx?districtids=110101,110102").Body);
+                string area = browser.Get("/baseinfo/serviceareaselect.aspx").Body;
+                Assert.Contains("d110102_t11010201", area);
+                Assert.Contains("d110101_t11010101", area);
+            }
+        }
+        [Fact]
+        public void OrderIsViewedInDetail()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "详情测试", "13922220005");
+                string page = browser.Get("/gd/gddetail.aspx?gid=" + wo).Body;
+                Assert.Equal("详情测试", Browser.Hidden(page, "姓名"));
+                Assert.Equal(wo, Browser.Hidden(page, "工单号"));
+                Assert.Equal("0", Browser.Hidden(page, "工单状态"));
+            }
+        }
+
+        [Fact]
+        public void ResultFeedbackCompletesOrderAndTakesPartsFromEngineerStock()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "反馈测试", "13922220006");
+                PartsUsed(wo, "RF-1", 5, 2);
+                Assert.Equal("1,缺氟", browser.Get("/gd/resultfeedback.aspx?act=getmalcause&malcase=1").Body);
+                Assert.Equal("1,加氟", browser.Get("/gd/resultfeedback.aspx?act=getmeasuretype&malcause=1&brand=1").Body);
+                Assert.Equal("80.00$", browser.Get("/gd/resultfeedback.aspx?act=getSFee&maltype=1&model=1&ralvoria=100001").Body);
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string>
+                {
+                    ["故障现象"] = "1", ["故障原因"] = "1", ["措施类别"] = "1", ["SFee"] = "80", ["机器号"] = "RF-MACHINE-1",
+                }));
+                var order = site.Query("SELECT 工单状态,措施类别,劳务费,录单人编号,机器号 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(10, order["工单状态"]);
+                Assert.Equal(1, order["措施类别"]);
+                Assert.Equal(100001L, order["录单人编号"]);
+                Assert.Equal("RF-MACHINE-1", order["机器号"]);
+                Assert.Equal(3, Stock("RF-1"));
+                Assert.Equal(1, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void ResultSavedAsDraftKeepsStateAndStock()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "暂存测试", "13922220007");
+                PartsUsed(wo, "RF-2", 4, 1);
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "save", new Dictionary<string, string> { ["措施描述"] = "待换件" }));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal("待换件", site.Scalar("SELECT 措施描述 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(4, Stock("RF-2"));
+            }
+        }
+
+        [Fact]
+        public void ModificationOfAFinishedOrderIsApprovedAndBooksItsNewParts()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "修改审核测试", "13922220008");
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string> { ["措施类别"] = "1" }));
+                string ai = site.Scalar("INSERT INTO SGD_工单信息修改(工单号,修改说明,CorpID,审核状态) VALUES('" + wo + "','补录配件',2,0);SELECT SCOPE_IDENTITY()").ToString();
+                PartsUsed(wo, "MD-1", 6, 2);
+                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo + "&ai=" + ai, "submit", new Dictionary<string, string> { ["备注"] = "已补录" }));
+                Assert.Equal(3, site.Scalar("SELECT 审核状态 FROM SGD_工单信息修改 WHERE AI=" + ai));
+                Assert.Equal("已补录", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(4, Stock("MD-1"));
+            }
+        }
+
+        [Fact]
+        public void ModifyingAnUnfinishedOrderNeedsItsRequestAndBooksNoParts()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "未完工修改", "13922220009");
+                PartsUsed(wo, "MD-2", 6, 2);
+                Assert.NotEqual("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo, "save", new Dictionary<string, string> { ["备注"] = "没有修改申请" }));
+                Assert.Null(site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+
+                string ai = site.Scalar("INSERT INTO SGD_工单信息修改(工单号,修改说明,CorpID,审核状态) VALUES('" + wo + "','改备注',2,0);SELECT SCOPE_IDENTITY()").ToString();
+                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo + "&ai=" + ai, "save", new Dictionary<string, string> { ["备注"] = "只改备注" }));
+                Assert.Equal("只改备注", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(6, Stock("MD-2"));
+                Assert.Equal(0, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void OrderIsModifiedAndAFinishedCustomerStaysFixed()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "工单修改测试", "13922220010");
+                Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["反映情况"] = "改为漏水", ["住址"] = "新住址 1 号" }));
+                Assert.Equal("改为漏水", site.Scalar("SELECT 反映情况 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal("新住址 1 号", site.Scalar("SELECT 住址 FROM SBI_用户信息 WHERE 电话1='13922220010'"));
+
+                Assert.Contains("name=\"姓名\"", browser.Get("/gd/modi.aspx?id=" + wo).Body);
+                site.Execute("UPDATE SGD_工单信息 SET 工单状态=10 WHERE 工单号='" + wo + "'");
+                string page = browser.Get("/gd/modi.aspx?id=" + wo).Body;
+                Assert.Matches("<input name=\"姓名\"[^>]*disabled=\"disabled\"", page);
+            }
+        }
+
+        [Fact]
+        public void EngineerFilterFollowsTheOrdersAreaAndWarranty()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "派工筛选测试", "13922220011");
+                string page = WebUtility.HtmlDecode(browser.Get("/gd/hdgrid/selgcs.aspx?gid=" + wo).Body);
+                Assert.Contains("CHARINDEX('2',工程师类别)>0", page);
+                Assert.Contains("CHARINDEX('t11010101',服务区域)>0", page);
+                Assert.Contains("CHARINDEX('p1',保内维修权限)>0", page);
+            }
+        }
+        [Fact]
+        public void BaseDataPagesSaveTheUnitsChoices()
+        {
+            using (var browser = Admin())
+            {
+                Assert.Contains("var checkedNodes = \"1\"", browser.Get("/gd/ms/dqtypeset.aspx").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqtypeset.aspx?act=save&addids=2").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器类别设置 WHERE CorpID=2 AND 电器类别=2"));
+                Assert.Equal("", browser.Get("/gd/ms/dqnameset.aspx?act=save&addids=21").Body);
+                Assert.Contains("x2_xx21", browser.Get("/gd/ms/dqnameset.aspx").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqbrandset.aspx?act=save&addids=3").Body);
+                Assert.Equal("", browser.Get("/gd/ms/dqbrandset.aspx?act=save&addids=3").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器品牌设置 WHERE CorpID=2 AND 电器品牌=3"));
+                Assert.Equal("", browser.Get("/gd/ms/servicetypeset.aspx?act=save&addids=7").Body);
+                Assert.Equal("", browser.Get("/gd/ms/servicetypeset.aspx?act=save&delids=7").Body);
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SBS_服务类别设置 WHERE CorpID=2 AND 服务类别=7"));
+                Assert.Contains("var checkedNodes = \"1,2\"", browser.Get("/gd/ms/servicetypeset.aspx").Body);
+
+                Assert.Equal("", browser.Get("/gd/ms/dqnamebrandset.aspx?act=save&addids=213").Body);
+                Assert.Equal(1, site.Scalar("SELECT COUNT(*) FROM SBS_电器名称品牌设置 WHERE CorpID=2 AND 电器名称品牌=213"));
+            }
+        }
+
+        [Fact(Skip = "the SQL Server stand-in takes ORDER BY 序号 after SELECT T.序号 over a join as ambiguous, where SQL Server orders by the select-list column")]
+        public void NameBrandTreesShowTheUnitsChoices()
+        {
+            using (var browser = Admin())
+            {
+                Assert.Contains("n11_p111", browser.Get("/baseinfo/dqnamebrandselect.aspx").Body);
+                Assert.Contains("xx11_xxx111", browser.Get("/gd/ms/dqnamebrandset.aspx").Body);
+            }
+        }
+
+        [Fact]
+        public void ModelsAreImportedFromExcelOnce()
+        {
+            byte[] file = Xlsx("型号",
+                new[] { "电器类别", "电器名称", "电器品牌", "电器型号", "电器尺寸" },
+                new[] { "空调", "挂机", "格力", "IMP-26GW", "1P" },
+                new[] { "空调", "柜机", "美的", "IMP-72LW", "3P" });
+            using (var browser = Admin())
+            {
+                Assert.Equal("成功导入2条记录！忽略已存在0记录！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                Assert.Equal("成功导入0条记录！忽略已存在2记录！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                var row = site.Query("SELECT 电器类别,电器名称,电器品牌,电器尺寸,状态,录入单位 FROM SBI_电器型号 WHERE 电器型号='IMP-72LW'").Rows;
+                Assert.Single(row);
+                Assert.Equal(new object[] { 1, 12, 2, "3P", 1, 2 }, row[0].ItemArray);
+            }
+        }
+
+        [Fact]
+        public void ImportWithWrongColumnsIsRefused()
+        {
+            byte[] file = Xlsx("型号", new[] { "类别", "名称", "品牌", "型号", "尺寸" }, new[] { "空调", "挂机", "格力", "BAD-1", "1P" });
+            using (var browser = Admin())
+            {
+                Assert.Equal("数据格式有误！", Import(browser, "/baseinfo/inputmodeldata_fromexcel.aspx", file));
+                Assert.Equal("数据格式有误！", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SBI_电器型号 WHERE 电器型号='BAD-1'"));
+            }
+        }
+
+        [Fact]
+        public void MeasureTypesAreImportedFromExcel()
+        {
+            byte[] file = Xlsx("措施",
+                new[] { "工单类别", "电器类别", "电器名称", "电器品牌", "服务类别", "故障现象", "故障原因", "措施类别", "网点措施类别", "工厂措施类别", "需换配件", "上传附件", "启用日期", "失效日期", "适用类型" },
+                new[] { "维修", "空调", "挂机", "格力", "故障维修", "1", "1", "换电容", "二级", "A类", "是", "", "2026-01-01", "2027-12-31", "保内" });
+            using (var browser = Admin())
+            {
+                Assert.StartsWith("成功导入1条", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                Assert.StartsWith("成功导入0条", Import(browser, "/baseinfo/leadinmeasuretype_fromexcel.aspx", file));
+                var row = site.Query("SELECT ID,工单类别,电器品牌,服务类别,措施等级,工厂措施等级,需换配件,适用类型,CorpID FROM SBI_措施类别 WHERE 措施类别='换电容'").Rows;
+                Assert.Single(row);
+                Assert.StartsWith("2", row[0]["ID"].ToString());
+                Assert.Equal(new object[] { 1, 1, 2, 2, 1, 1, 0, 2 }, row[0].ItemArray.Skip(1).ToArray());
+                Assert.Equal(row[0]["ID"] + ",换电容", browser.Get("/gd/resultfeedback.aspx?act=getmeasuretype&malcause=1&brand=1").Body);
+            }
+        }
+        [Fact]
+        public void WorkOrderMenusAreOnTheAdministratorsWorkbenchOnly()
+        {
+            var menuType = new Dictionary<string, string> { ["menuType"] = "0" };
+            using (var browser = Admin())
+            {
+                string menu = browser.PostForm("/Handler/Default.ashx?action=Createmenu&Systemid=EAF", menuType).Body;
+                Assert.Contains("工单管理", menu);
+                Assert.Contains("/gd/regentrance.aspx", menu);
+                Assert.Contains("/gd/ms/dqtypeset.aspx", menu);
+                Assert.Contains("/baseinfo/inputmodeldata_fromexcel.aspx", menu);
+            }
+            using (var user = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", user.Login("100002", "123456"));
+                Assert.DoesNotContain("/gd/regentrance.aspx", user.PostForm("/Handler/Default.ashx?action=Createmenu&Systemid=EAF", menuType).Body);
+            }
+        }
+
+        [Fact]
+        public void OutOfWarrantySettlementWaitsForAuditWithATip()
+        {
+            site.Execute("INSERT INTO CO_Config(CorpID,Type,Name,Value,subs) VALUES(2,2,'BaoWaiSettleAudit','enabled=1;tip=1;persons=100001;roles=','SYS')");
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gds/reg.aspx", "保外结算测试", "13922220012");
+                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string>
+                {
+                    ["保修类型"] = "1", ["措施类别"] = "1", ["收费金额"] = "120", ["保外结算单位ID"] = "1", ["保外结算单位"] = "示例电器商场",
+                }));
+                var order = site.Query("SELECT 工单状态,TipID FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(9, order["工单状态"]);
+                var tip = site.Query("SELECT Type,Persons,Title,SKeyValue FROM CO_MsgTip WHERE ID=" + order["TipID"]).Rows[0];
+                Assert.Equal(1, tip["Type"]);
+                Assert.Equal("100001", tip["Persons"]);
+                Assert.Equal("保外单位结算工单审核", tip["Title"]);
+                Assert.Equal(wo, tip["SKeyValue"]);
+            }
+        }
+    }
+}
