@@ -1,11 +1,9 @@
 using System.Data.SqlClient;
-using DorraTor.FrameWork.QUALARA.MUtil;
-using DorraTor.FrameWork.Utility.MUtil;
 using DorraTor.EaLogin;
 
 namespace CALDATO.BIZ.Lib
 {
-    public class Util
+    public partial class Util
     {
         public static string GetVoucherSuf(EaUser u)
         {

@@ -2,14 +2,10 @@ using System;
 using HDGrid;
 using System.Data;
 using System.Text;
-using QUALARA.Web;
-using QUALARA.HDML;
-using QUALARA.Common;
-using QUALARA.StateManagement;
 using QUALARA.Components.Database;
 using DorraTor.WebAdmin;
 
-public partial class inv_storedistribute : BasePage
+public partial class inv_storedistribute : HDGrid.BasePage
 {
     protected string TreeData = "";
     protected void Page_Load(object sender, EventArgs e)

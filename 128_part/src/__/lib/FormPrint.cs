@@ -4,6 +4,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using QUALARA.Components;
 using QUALARA.Components.Utility;
+using InformTool.Utility;
 using System.Web;
 
 namespace CALDATO.BIZ.Lib
