@@ -45,6 +45,14 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
+        /// 像 HDGrid 页的脚本那样 POST 一个 JSON 正文（ajaxpro 处理程序）
+        /// </summary>
+        public Reply PostJson(string path, object args)
+        {
+            return Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(System.Text.Json.JsonSerializer.Serialize(args), Encoding.UTF8, "application/json") });
+        }
+
+        /// <summary>
         /// WebForms 回发：先 GET 页面，取出 __VIEWSTATE 等隐藏域，与给定字段一起 POST 回同一地址
         /// </summary>
         public Reply PostBack(string path, IDictionary<string, string> fields)

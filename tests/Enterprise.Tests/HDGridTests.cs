@@ -28,13 +28,8 @@ namespace Enterprise.Tests
         /// </summary>
         JsonElement Ajax(Browser browser, string type, string method, object args, string fc = "")
         {
-            using (var http = new HttpClient(new HttpClientHandler { CookieContainer = browser.Cookies }) { BaseAddress = new Uri(site.BaseUrl) })
-            {
-                var content = new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json");
-                string body = http.PostAsync("/hdgrid/ajaxpro/" + type + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(fc), content)
-                    .GetAwaiter().GetResult().Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                return JsonDocument.Parse(body).RootElement.Clone();
-            }
+            string body = browser.PostJson("/hdgrid/ajaxpro/" + type + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(fc), args).Body;
+            return JsonDocument.Parse(body).RootElement.Clone();
         }
 
         static JsonElement Value(JsonElement reply)

@@ -1,6 +1,8 @@
 // HDGrid 表格页（hdgrid.aspx 可增删改，jqqrid.aspx 只查询）：按 ?fc= 的表格配置列出、分页、查询、增加、修改、删除，
 // 增删改经 HDGrid 的 InsertRecord2/ModifyRecord2/DeleteRecord2 调用配置中的 InsertMethod/ModifyMethod/DeleteMethod，
 // 有 ListMethod 时经 GetPagingTable_ByMethod 取行；有 TreeTable 时显示分类树（handler/tree.ashx）。
+// InsertReturnID 为 true 时增加经 InsertRecordReturnID2（钩子多收新行的自增编号）；RowMethod 是每行一个操作（InvokeMethod1，参数为行的主键值），
+// PageMethod 是页上一个操作（InvokeMethod0），按钮文字为 RowMethodText / PageMethodText。
 var fc = HDG.qs("fc"), cfg = null, columns = [], queries = [], edits = [], page = 1, pageCount = 1, editing = null, treeNode = null;
 
 function rows(table) { return table ? table.Rows : []; }
@@ -20,8 +22,18 @@ HDG.call(HDG.HDGrid, "GetConfigDataSet", { fc: fc }, function (ds, err) {
     if (queries.length > 0) { var b = document.createElement("input"); b.type = "button"; b.value = "查询"; b.onclick = function () { load(1); }; q.appendChild(b); }
     document.getElementById("btnAdd").style.display = !HDG.readOnly && edits.length > 0 && cfg.TableName ? "" : "none";
     if (cfg.TreeTable) { document.getElementById("tree").style.display = ""; loadTree(); }
+    if (cfg.PageMethod) {
+        var pb = document.getElementById("btnPage"); pb.value = cfg.PageMethodText || cfg.PageMethod.split(",")[0]; pb.style.display = "";
+        pb.onclick = function () { HDG.call(HDG.HDGrid, "InvokeMethod0", { method: cfg.PageMethod }, acted); };
+    }
     load(1);
 });
+
+// 行或页上的操作做完：false 或非空的文字是失败
+function acted(v, err) {
+    HDG.msg(err ? err.Message : (v === false || (typeof v == "string" && v !== "") ? "操作失败：" + v : "已完成"));
+    load(page);
+}
 
 function quote(v) { return "'" + String(v).replace(/'/g, "''") + "'"; }
 
@@ -51,6 +63,11 @@ function load(p) {
             var tr = document.createElement("tr");
             columns.forEach(function (c) { if (c.Visible !== false) { var td = document.createElement("td"); HDG.text(td, r[c.FieldName]); tr.appendChild(td); } });
             var td = document.createElement("td");
+            if (cfg.RowMethod) {
+                var a = document.createElement("a"); a.href = "javascript:void(0)"; HDG.text(a, cfg.RowMethodText || cfg.RowMethod.split(",")[0]);
+                a.onclick = function () { HDG.call(HDG.HDGrid, "InvokeMethod1", { method: cfg.RowMethod, param: r[cfg.KeyField] }, acted); };
+                td.appendChild(a); td.appendChild(document.createTextNode(" "));
+            }
             if (!HDG.readOnly && cfg.TableName && edits.length > 0) {
                 var e = document.createElement("a"); e.href = "javascript:void(0)"; HDG.text(e, "修改"); e.onclick = function () { editRow(r); }; td.appendChild(e);
                 td.appendChild(document.createTextNode(" "));
@@ -94,6 +111,8 @@ function saveRow() {
     };
     if (editing)
         HDG.call(HDG.HDGrid, "ModifyRecord2", { connStr: cfg.Database, tableName: cfg.TableName, nv: nv, keyWhere: keyWhere(editing), method: cfg.ModifyMethod }, after);
+    else if (cfg.InsertReturnID)
+        HDG.call(HDG.HDGrid, "InsertRecordReturnID2", { connStr: cfg.Database, tableName: cfg.TableName, nv: nv, method: cfg.InsertMethod }, function (id, err) { after(id > 0, err); });
     else
         HDG.call(HDG.HDGrid, "InsertRecord2", { connStr: cfg.Database, tableName: cfg.TableName, nv: nv, method: cfg.InsertMethod }, after);
 }

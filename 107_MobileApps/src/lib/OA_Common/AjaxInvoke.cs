@@ -7,6 +7,7 @@ using QUALARA.Components.Database;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Utility;
 using InformTool;
+using MsgTip = DorraTor.WebAdmin.MsgTip;
 
 namespace DRASANEX.OA.Lib
 {
