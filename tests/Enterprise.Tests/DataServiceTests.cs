@@ -17,7 +17,7 @@ namespace Enterprise.Tests
         /// <summary>
         /// 在 Mono 下运行一段调用站点程序集的 C#（数据服务的客户端是 .NET Remoting，只在 Mono 的站点程序集里）
         /// </summary>
-        string RunOnMono(string code)
+        internal static string RunOnMono(Site site, string code)
         {
             var start = new ProcessStartInfo("csharp")
             {
@@ -39,9 +39,9 @@ namespace Enterprise.Tests
         {
             long second = System.Random.Shared.NextInt64(1, 100000000);
             string add = "print(DRASANEX.DataService.DataServiceHandle.AddRemindTime(\"todo\", new DateTime(2031,1,1).AddSeconds(" + second + ")));";
-            Assert.Equal("True", RunOnMono(add));
+            Assert.Equal("True", RunOnMono(site, add));
             // 宿主的缓存已有这一时刻：再加同一时刻被拒绝
-            Assert.Equal("False", RunOnMono(add));
+            Assert.Equal("False", RunOnMono(site, add));
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace Enterprise.Tests
         {
             string code = "typeof(DRASANEX.DataService.DataServiceHandle).GetField(\"tcpChannel\", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, \"tcp://localhost:1/DataCheck\");"
                 + "print(DRASANEX.DataService.DataServiceHandle.AddRemindTime(\"todo\", new DateTime(2031,5,6)));";
-            Assert.Equal("False", RunOnMono(code));
+            Assert.Equal("False", RunOnMono(site, code));
         }
     }
 }

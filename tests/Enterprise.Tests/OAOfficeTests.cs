@@ -139,5 +139,267 @@ namespace Enterprise.Tests
                 Assert.Equal(first, site.Scalar("SELECT 登记时间 FROM OA_考勤记录 WHERE UserID=100002 AND 登记编号=" + setting).ToString());
             }
         }
+        static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        [Fact]
+        public void PlanAndSummaryGoToTheSupervisor()
+        {
+            string plan = Unique("计划"), summary = Unique("总结");
+            var (user, cfg) = Open("100002", "EAFOFFJHW");
+            using (user)
+            {
+                Assert.NotEqual("-1", Insert(user, cfg, new { Type = "1", 姓名 = "张三", 计划日期 = "2026-12-07", 计划内容 = plan, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001", CorpID = "2", UserID = "100002" }));
+                var (_, sum) = Open("100002", "EAFOFFZJW");
+                Assert.NotEqual("-1", Insert(user, sum, new { Type = "2", 姓名 = "张三", 总结日期 = "2026-11-30", 总结内容 = summary, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001", CorpID = "2", UserID = "100002" }));
+            }
+            int planTip = Int("SELECT TipID FROM OA_工作计划 WHERE 计划内容 LIKE '" + plan + "'");
+            Assert.Equal(100001, Int("SELECT UserID FROM CO_MsgTip WHERE ID=" + planTip));
+            Assert.Equal("收到来自张三的周计划，点击查看...", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + planTip).ToString());
+            Assert.Contains("fc=WorkPlanQuery", site.Scalar("SELECT Url FROM CO_MsgTip WHERE ID=" + planTip).ToString());
+            int summaryTip = Int("SELECT TipID FROM OA_工作总结 WHERE 总结内容 LIKE '" + summary + "'");
+            Assert.Equal("收到来自张三的月总结，点击查看...", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + summaryTip).ToString());
+
+            var (admin, query) = Open("100001", "EAFOFFJHQ");
+            using (admin)
+            {
+                Assert.Contains(List(admin, query, "100001"), r => r.GetProperty("计划内容").GetString() == plan);
+                var (_, sumQuery) = Open("100001", "EAFOFFZJQ");
+                Assert.Contains(List(admin, sumQuery, "100001"), r => r.GetProperty("总结内容").GetString() == summary);
+            }
+        }
+
+        [Fact]
+        public void InnerMessageIsSentListedAndRead()
+        {
+            string text = Unique("开会");
+            using (Browser admin = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", admin.Login("100001", "123456"));
+                Assert.Equal(HttpStatusCode.OK, admin.Get("/oa/sms/sendinnersms.aspx").Status);
+                Assert.Equal("", admin.PostForm("/oa/sms/sendinnersms.aspx?act=save", new Dictionary<string, string>
+                {
+                    ["ReceiverID"] = "100002", ["ReceiverName"] = "张三", ["Content"] = text, ["IsSendEmail"] = "0", ["SendTime"] = ""
+                }).Body);
+            }
+            int item = Int("SELECT Item FROM CO_SMS WHERE 内容 LIKE '" + text + "' AND State=1 AND 对象类型=3");
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM CO_MsgTip WHERE Persons='100002' AND Detail LIKE '" + text + "'"));
+
+            var (user, unread) = Open("100002", "EAFOFFDXU");
+            using (user)
+            {
+                Assert.Contains(List(user, unread, "100002"), r => r.GetProperty("Item").GetInt32() == item);
+                Assert.True(RowAction(user, unread, item).GetBoolean());
+                Assert.Equal(1, Int("SELECT COUNT(*) FROM CO_SMSRead WHERE ID=" + item + " AND UserID=100002"));
+                Assert.DoesNotContain(List(user, unread, "100002"), r => r.GetProperty("Item").GetInt32() == item);
+                var (_, received) = Open("100002", "EAFOFFDXR");
+                Assert.Equal(1, List(user, received, "100002").First(r => r.GetProperty("Item").GetInt32() == item).GetProperty("BRead").GetInt32());
+            }
+        }
+
+        [Fact]
+        public void ToDoIsMadeWithItsReminderAndEnded()
+        {
+            DateTime remind = new DateTime(2032, 1, 1).AddSeconds(Random.Shared.Next(1, 30000000));
+            string title = Unique("待办");
+            var (user, cfg) = Open("100002", "EAFOFFDBS");
+            using (user)
+            {
+                string id = Insert(user, cfg, new { 标题 = title, 内容 = "交报表", 提醒时间 = remind.ToString("yyyy-MM-dd HH:mm:ss"), 状态 = "0", CorpID = "2", UserID = "100002" });
+                Assert.Equal(title, site.Scalar("SELECT 标题 FROM OA_待办事宜 WHERE 编号=" + id));
+                // 提醒时间已交给数据服务：同一时刻再交被宿主拒绝
+                Assert.Equal("False", DataServiceTests.RunOnMono(site, "print(DRASANEX.DataService.DataServiceHandle.AddRemindTime(\"todo\", DateTime.Parse(\"" + remind.ToString("yyyy-MM-dd HH:mm:ss") + "\")));"));
+
+                // 到时的提醒（Type=2 事件提醒，IFunc=3 待办事项提醒）在办完时关闭
+                site.Execute("INSERT INTO CO_MsgTip (CorpID, UserID, Type, Title, IFunc, IKeyValue, Enabled) VALUES (2, 100002, 2, N'" + title + "', 3, " + id + ", 1)");
+                Assert.True(Modify(user, cfg, id, new { 状态 = "2" }));
+                Assert.Equal(2, Int("SELECT 状态 FROM OA_待办事宜 WHERE 编号=" + id));
+                Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE IKeyValue=" + id + " AND IFunc=3 AND Title=N'" + title + "'"));
+            }
+        }
+
+        /// <summary>新的办公用品（期初库存 opening），回答其编号</summary>
+        string NewSupply(Browser browser, int opening)
+        {
+            var (_, goods) = Open("100001", "EAFOABYP");
+            string name = Unique("用品");
+            Assert.NotEqual("", Insert(browser, goods, new { ID = "@NewSysID&2&OAB_办公用品信息&ID&6&CorpID=2", 名称 = name, 规格 = "", 单位 = "支", 进货价 = "2", 期初库存 = opening.ToString(), CorpID = "2" }));
+            return site.Scalar("SELECT ID FROM OAB_办公用品信息 WHERE 名称='" + name + "'").ToString();
+        }
+
+        /// <summary>一张单据：先在明细表格加一行明细，再在单据表格新增单据（钩子按单号改库存）</summary>
+        string Voucher(Browser browser, string detailMenu, string menu, string id, int count, object extra)
+        {
+            string no = Unique("D");
+            var (_, detail) = Open("100001", detailMenu);
+            Assert.Equal("1", Insert(browser, detail, detailMenu == "EAFOABRM"
+                ? (object)new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), 单价 = "2", CorpID = "2" }
+                : new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), CorpID = "2" }));
+            var (_, voucher) = Open("100001", menu);
+            var nv = JsonSerializer.Deserialize<Dictionary<string, string>>(JsonSerializer.Serialize(extra));
+            nv["单号"] = no; nv["CorpID"] = "2"; nv["UserID"] = "100001";
+            return Insert(browser, voucher, nv);
+        }
+
+        int Stock(string id) => Int("SELECT 库存数量 FROM OAB_用品库存状况 WHERE 用品编号=" + id);
+
+        [Fact]
+        public void SuppliesAreBoughtUsedReturnedAndCounted()
+        {
+            var (admin, _) = Open("100001", "EAFOABYP");
+            using (admin)
+            {
+                string id = NewSupply(admin, 5);
+                Assert.Equal(5, Stock(id));
+                Assert.Equal("1", Voucher(admin, "EAFOABRM", "EAFOABRK", id, 10, new { 入库类型 = "1", 直接入库 = "1", 供货商 = "文具店", 备注 = "" }));
+                Assert.Equal(15, Stock(id));
+                Assert.Equal(15, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
+                Assert.Equal("1", Voucher(admin, "EAFOABCM", "EAFOABLY", id, 4, new { 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal(11, Stock(id));
+                Assert.Equal(4, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
+                Assert.Equal("1", Voucher(admin, "EAFOABRM", "EAFOABTL", id, 1, new { 入库类型 = "2", 入库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal(12, Stock(id));
+                Assert.Equal(3, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
+                Assert.Equal("1", Voucher(admin, "EAFOABCM", "EAFOABTH", id, 2, new { 出库类型 = "2", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal(10, Stock(id));
+
+                // 盘点：生成本人的盘点明细，改盘点库存，提交盘点单并调整库存
+                var (_, check) = Open("100001", "EAFOABPD");
+                Assert.Equal("", PageAction(admin, check).GetString());
+                var (_, checkDetail) = Open("100001", "EAFOABPM");
+                JsonElement line = List(admin, checkDetail, "100001", "单号 IS NULL AND 用品编号=" + id).First();
+                Assert.Equal(10, line.GetProperty("应有库存").GetInt32());
+                Assert.True(Modify(admin, checkDetail, line.GetProperty("编号").GetInt32(), new { 盘点库存 = "9", 差异库存 = "-1" }));
+                string no = Unique("PD");
+                Assert.Equal("1", Insert(admin, check, new { 单号 = no, 盘点日期 = "@NowDate", 调整库存 = "1", 备注 = "", CorpID = "2", UserID = "100001" }));
+                Assert.Equal(9, Stock(id));
+                Assert.Equal(9, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
+                Assert.Equal(0, Int("SELECT COUNT(*) FROM OAB_库存盘点单明细 WHERE 单号 IS NULL AND UserID=100001"));
+            }
+        }
+
+        [Fact]
+        public void OutVoucherWithoutLinesIsRefusedAndTheStockKept()
+        {
+            // 出库（领用、退货）钩子在单据没有明细时拒绝（库存不动，单据回滚）；首版不查库存是否够出
+            var (admin, useOut) = Open("100001", "EAFOABLY");
+            using (admin)
+            {
+                string id = NewSupply(admin, 1), no = Unique("LY");
+                Assert.Equal("", Insert(admin, useOut, new { 单号 = no, 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "", CorpID = "2", UserID = "100001" }));
+                Assert.Null(site.Scalar("SELECT 单号 FROM OAB_用品出库单 WHERE 单号='" + no + "'"));
+                Assert.Equal(1, Stock(id));
+            }
+        }
+
+        [Fact]
+        public void TaskIsDistributedFedBackAndEnded()
+        {
+            string name = Unique("任务");
+            var (admin, assign) = Open("100001", "EAFOFFRWX");
+            using (admin)
+            {
+                string id = Insert(admin, assign, new { 任务单号 = Unique("RW"), 任务名称 = name, 任务描述 = "整理档案", 附件 = "", 下达人 = "系统管理员", 执行人 = "张三", 执行人编号 = "100002", 完成期限 = "2026-12-31", 任务状态 = "0", CorpID = "2", UserID = "100001" });
+                int tip = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
+                Assert.Equal(100002, Int("SELECT UserID FROM CO_MsgTip WHERE ID=" + tip));
+
+                var (user, mine) = Open("100002", "EAFOFFRWM");
+                using (user)
+                {
+                    Assert.Contains(List(user, mine, "100002"), r => r.GetProperty("任务名称").GetString() == name);
+                    Assert.True(RowAction(user, mine, id).GetBoolean());
+                    Assert.Equal(1, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
+                    Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
+                    int accepted = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
+                    Assert.StartsWith("张三已接受您下达的任务", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE UserID=100001 AND ID=" + accepted).ToString());
+                    Assert.True(RowAction(user, mine, id).GetBoolean());
+                    Assert.Equal(3, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
+                }
+                int endTip = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
+                Assert.StartsWith("张三申请结单", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + endTip).ToString());
+                Assert.True(Modify(admin, assign, id, new { 任务状态 = "2" }));
+                Assert.Equal(2, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
+                Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + endTip));
+            }
+        }
+
+        [Fact]
+        public void QuestionIsSubmittedAndSolved()
+        {
+            string title = Unique("问题");
+            var (user, ask) = Open("100002", "EAFOFFWTF");
+            using (user)
+            {
+                string no = Insert(user, ask, new { 编号 = "@NewSysID&yyyyMMdd&XM_问题反馈&编号&12&", 标题 = title, 内容 = "打印机坏了", 提交人 = "张三", 接收人 = "系统管理员", 接收人编号 = "100001", 处理状态 = "0", CorpID = "2", UserID = "100002" });
+                Assert.StartsWith(DateTime.Now.ToString("yyyyMMdd"), no);
+                int tip = Int("SELECT TipID FROM XM_问题反馈 WHERE 编号='" + no + "'");
+                Assert.Equal(1, Int("SELECT Enabled FROM CO_MsgTip WHERE UserID=100001 AND ID=" + tip));
+
+                var (admin, deal) = Open("100001", "EAFOFFWTC");
+                using (admin)
+                {
+                    Assert.Contains(List(admin, deal, "100001"), r => r.GetProperty("标题").GetString() == title);
+                    Assert.True(Modify(admin, deal, no, new { 处理状态 = "2", 处理结果 = "已换硒鼓" }));
+                }
+                Assert.Equal(2, Int("SELECT 处理状态 FROM XM_问题反馈 WHERE 编号='" + no + "'"));
+                Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
+            }
+        }
+
+        [Fact]
+        public void NoticeIsShownOnlyAfterItsAudit()
+        {
+            string title = Unique("公告");
+            var (admin, post) = Open("100001", "EAFOFFGGF");
+            using (admin)
+            {
+                string id = Insert(admin, post, new { 标题 = title, 内容 = "元旦放假", 发布人 = "系统管理员", 审核人 = "系统管理员", 审核人编号 = "100001", 状态 = "0", CorpID = "2", UserID = "100001" });
+                int tip = Int("SELECT TipID FROM OA_公告通知 WHERE AI=" + id);
+                Assert.Equal("100001", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE ID=" + tip));
+
+                var (user, list) = Open("100002", "EAFOFFGGL");
+                using (user)
+                {
+                    Assert.DoesNotContain(List(user, list, "100002"), r => r.GetProperty("标题").GetString() == title);
+                    var (_, audit) = Open("100001", "EAFOFFGGS");
+                    Assert.Contains(List(admin, audit, "100001"), r => r.GetProperty("标题").GetString() == title);
+                    Assert.True(Modify(admin, audit, id, new { 状态 = "1" }));
+                    Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
+                    Assert.Contains(List(user, list, "100002"), r => r.GetProperty("标题").GetString() == title);
+                }
+            }
+        }
+
+        [Fact]
+        public void MemberPointsAreExchangedAndAChargeIsMade()
+        {
+            string card = Unique("VIP");
+            var (admin, members) = Open("100001", "EAFPOSHY");
+            using (admin)
+            {
+                Assert.Equal("1", Insert(admin, members, new { 会员卡号 = card, 姓名 = "王会员", 手机 = "13900000000", 余额 = "0", 积分 = "1000", CorpID = "2" }));
+                string member = site.Scalar("SELECT ID FROM SY_会员信息 WHERE 会员卡号='" + card + "'").ToString();
+                decimal Balance() => Convert.ToDecimal(site.Scalar("SELECT 余额 FROM SY_会员信息 WHERE ID=" + member));
+
+                // 单位设置 10 积分换 1 元
+                var (_, exchange) = Open("100001", "EAFPOSJF");
+                string toMoney = Insert(admin, exchange, new { 会员标识 = member, 兑换类型 = "1", 兑换积分 = "200", 礼品 = "", 兑换时间 = "@NowTime", CorpID = "2", UserID = "100001" });
+                Assert.Equal(20m, Balance());
+                Assert.Equal(800, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
+                Assert.NotEqual("-1", Insert(admin, exchange, new { 会员标识 = member, 兑换类型 = "2", 兑换积分 = "100", 礼品 = "水杯", 兑换时间 = "@NowTime", CorpID = "2", UserID = "100001" }));
+                Assert.Equal(700, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
+                Assert.True(Delete(admin, exchange, toMoney));
+                Assert.Equal(0m, Balance());
+                Assert.Equal(900, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
+
+                var (_, charge) = Open("100001", "EAFPOSCZ");
+                string id = Insert(admin, charge, new { 会员标识 = member, 充值金额 = "100", 赠送金额 = "10", 当前余额 = "110", 充值时间 = "@NowTime", CorpID = "2", UserID = "100001" });
+                Assert.Equal(110m, Balance());
+                Assert.True(Modify(admin, charge, id, new { 充值金额 = "200" }));
+                Assert.Equal(210m, Balance());
+                Assert.Equal(210m, Convert.ToDecimal(site.Scalar("SELECT 当前余额 FROM SY_充值 WHERE ID=" + id)));
+                Assert.True(Delete(admin, charge, id));
+                Assert.Equal(0m, Balance());
+            }
+        }
     }
 }
