@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -145,6 +146,9 @@ namespace Enterprise.Tests
         public void PlanAndSummaryGoToTheSupervisor()
         {
             string plan = Unique("计划"), summary = Unique("总结");
+            // 给主管的邮件经单位的 SMTP 邮箱发出
+            site.Execute("IF NOT EXISTS (SELECT 1 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID=2) INSERT INTO OA_EmailSMTPSet(类型,发送服务器,发送端口,显示名,邮件地址,帐户,密码,是否默认邮箱,CorpID,UserID) VALUES(1,'127.0.0.1'," + site.SmtpPort + ",N'单位','unit15@example.com','unit15','x',1,2,100001)");
+            int mailed = Regex.Matches(site.SmtpText(), "To: admin@example.com").Count;
             var (user, cfg) = Open("100002", "EAFOFFJHW");
             using (user)
             {
@@ -152,6 +156,8 @@ namespace Enterprise.Tests
                 var (_, sum) = Open("100002", "EAFOFFZJW");
                 Assert.NotEqual("-1", Insert(user, sum, new { Type = "2", 姓名 = "张三", 总结日期 = "2026-11-30", 总结内容 = summary, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001", CorpID = "2", UserID = "100002" }));
             }
+            for (int i = 0; i < 50 && Regex.Matches(site.SmtpText(), "To: admin@example.com").Count < mailed + 2; i++) Thread.Sleep(100);
+            Assert.Equal(mailed + 2, Regex.Matches(site.SmtpText(), "To: admin@example.com").Count);
             int planTip = Int("SELECT TipID FROM OA_工作计划 WHERE 计划内容 LIKE '" + plan + "'");
             Assert.Equal(100001, Int("SELECT UserID FROM CO_MsgTip WHERE ID=" + planTip));
             Assert.Equal("收到来自张三的周计划，点击查看...", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + planTip).ToString());
