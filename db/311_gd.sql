@@ -341,6 +341,7 @@ CREATE TABLE SGD_工单信息修改 (
     AI                int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
     工单号            varchar(50)   NULL,
     修改说明          ntext         NULL,
+    修改原因          int           NULL,                 -- CO_TypeName SGD_工单信息修改.修改原因
     提交人编号        bigint        NULL,
     提交人            nvarchar(50)  NULL,
     提交时间          datetime      NULL DEFAULT GETDATE(),
@@ -439,7 +440,7 @@ CREATE TABLE SGD_工单配件使用 (
 )
 GO
 CREATE TABLE SGD_维修旧件登记 (
-    ID                int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    ID                int           NOT NULL PRIMARY KEY,  -- 表格新增时生成，钩子按它登记到配件使用行
     工单号            varchar(50)   NULL,
     旧件              int           NULL,
     数量              int           NULL,
@@ -458,11 +459,16 @@ CREATE TABLE SGD_维修旧件登记 (
 )
 GO
 CREATE TABLE SGD_工单费用 (
-    ID                int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    ID                int           NOT NULL PRIMARY KEY,  -- 表格新增时生成（单位编号前缀），钩子按它写 TipID
     工单号            varchar(50)   NULL,
+    费用名称          int           NULL,                 -- 1 服务费（服务方式2 改记工单的服务方式）
+    服务方式2         int           NULL,
     费用金额          decimal(18,2) NULL,
     费用说明          nvarchar(200) NULL,
-    状态              int           NULL DEFAULT 1,
+    审核结果1         int           NULL,                 -- 三级审核：0 不通过（状态退回 1）
+    审核结果2         int           NULL,
+    审核结果3         int           NULL,
+    状态              int           NULL DEFAULT 1,       -- 1 待审/退回，3 待二审，4 待三审，5 审核完毕
     TipID             int           NULL,
     CorpID            int           NULL
 )

@@ -2,7 +2,7 @@
 // 增删改经 HDGrid 的 InsertRecord2/ModifyRecord2/DeleteRecord2 调用配置中的 InsertMethod/ModifyMethod/DeleteMethod，
 // 有 ListMethod 时经 GetPagingTable_ByMethod 取行；有 TreeTable 时显示分类树（handler/tree.ashx）。
 // InsertReturnID 为 true 时增加经 InsertRecordReturnID2（钩子多收新行的自增编号）；RowMethod 是每行一个操作（InvokeMethod1，参数为行的主键值），
-// PageMethod 是页上一个操作（InvokeMethod0），按钮文字为 RowMethodText / PageMethodText。
+// PageMethod 是页上一个操作（InvokeMethod0），按钮文字为 RowMethodText / PageMethodText；RowMethodArgs / PageMethodArgs 为操作另要的参数的提示。
 var fc = HDG.qs("fc"), cfg = null, columns = [], queries = [], edits = [], page = 1, pageCount = 1, editing = null, treeNode = null;
 
 function rows(table) { return table ? table.Rows : []; }
@@ -24,7 +24,7 @@ HDG.call(HDG.HDGrid, "GetConfigDataSet", { fc: fc }, function (ds, err) {
     if (cfg.TreeTable) { document.getElementById("tree").style.display = ""; loadTree(); }
     if (cfg.PageMethod) {
         var pb = document.getElementById("btnPage"); pb.value = cfg.PageMethodText || cfg.PageMethod.split(",")[0]; pb.style.display = "";
-        pb.onclick = function () { HDG.call(HDG.HDGrid, "InvokeMethod0", { method: cfg.PageMethod }, acted); };
+        pb.onclick = function () { invoke(cfg.PageMethod, [], cfg.PageMethodArgs); };
     }
     load(1);
 });
@@ -33,6 +33,17 @@ HDG.call(HDG.HDGrid, "GetConfigDataSet", { fc: fc }, function (ds, err) {
 function acted(v, err) {
     HDG.msg(err ? err.Message : (v === false || (typeof v == "string" && v !== "") ? "操作失败：" + v : "已完成"));
     load(page);
+}
+
+// 行或页上的操作：RowMethodArgs / PageMethodArgs 是它另要的参数（逗号分隔的提示，逐个询问），
+// 行的主键值在前，经 InvokeMethod0..4 调用
+function invoke(method, args, prompts) {
+    var asks = prompts ? prompts.split(",") : [];
+    for (var i = 0; i < asks.length; i++) { var v = prompt(asks[i], ""); if (v === null) return; args.push(v); }
+    var call = { method: method };
+    if (args.length == 1) call.param = args[0];
+    else args.forEach(function (a, j) { call["param" + j] = a; });
+    HDG.call(HDG.HDGrid, "InvokeMethod" + args.length, call, acted);
 }
 
 function quote(v) { return "'" + String(v).replace(/'/g, "''") + "'"; }
@@ -65,7 +76,7 @@ function load(p) {
             var td = document.createElement("td");
             if (cfg.RowMethod) {
                 var a = document.createElement("a"); a.href = "javascript:void(0)"; HDG.text(a, cfg.RowMethodText || cfg.RowMethod.split(",")[0]);
-                a.onclick = function () { HDG.call(HDG.HDGrid, "InvokeMethod1", { method: cfg.RowMethod, param: r[cfg.KeyField] }, acted); };
+                a.onclick = function () { invoke(cfg.RowMethod, [r[cfg.KeyField]], cfg.RowMethodArgs); };
                 td.appendChild(a); td.appendChild(document.createTextNode(" "));
             }
             if (!HDG.readOnly && cfg.TableName && edits.length > 0) {

@@ -89,5 +89,13 @@ namespace QUALARA.Components.Utility
             if (string.IsNullOrEmpty(value) || value.IndexOf('.') < 0) return value ?? "";
             return value.TrimEnd('0').TrimEnd('.');
         }
+
+        /// <summary>
+        /// 数字前补 0 到指定长度（如 123、长度 6 得“000123”）；数字本身已够长时原样返回
+        /// </summary>
+        public static string FillZeroToString(long value, int length)
+        {
+            return value.ToString().PadLeft(length, '0');
+        }
     }
 }

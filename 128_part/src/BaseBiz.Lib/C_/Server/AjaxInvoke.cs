@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using HDGrid_dll;
-using HDGrid_dll.Module;
+//using HDGrid_dll.Module;（此命名空间不存在，无须）
 using DorraTor.FrameWork.Utility;
 using DorraTor.EaLogin;
 using DorraTor.WebAdmin;
