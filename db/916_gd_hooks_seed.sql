@@ -86,6 +86,8 @@ INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, Ord
 VALUES ('EAFGDMXGS', 'EAFGDM', N'工单信息修改审核', N'审核工单信息修改申请', '/hdgrid/hdgrid.aspx?fc=GD_WOInfoModifyAudit', 69, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFGDMBWS', 'EAFGDM', N'保外结算审核', N'审核保外单位结算的工单', '/hdgrid/hdgrid.aspx?fc=GD_WOBaoWaiSettleAudit', 70, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDMZJD', 'EAFGDM', N'服务单自检单', N'本人领用中的服务单里未用的单号', '/hdgrid/hdgrid.aspx?fc=GD_ServiceNoteSelfCheck', 71, 0, 1, 0, 0, 0, 0, 1)
 GO
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGDMFKD', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGDMJLA', NULL)

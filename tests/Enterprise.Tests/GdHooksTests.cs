@@ -143,6 +143,18 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SelfCheckNotesAreTheUnusedNumbersOfTheTwoLatestIssues()
+        {
+            // 最近两次领用（较早的在前）里未用的单号；用完的一次略去，更早的不算
+            site.Execute("INSERT INTO SBJ_服务单领用(服务单,数量,起始编号,结尾编号,已使用,工程师编号,出库时间,CorpID) VALUES(1,3,'0001','0003',',0002',100001,'2026-12-01',2)");
+            site.Execute("INSERT INTO SBJ_服务单领用(服务单,数量,起始编号,结尾编号,已使用,工程师编号,出库时间,CorpID) VALUES(2,2,'120','121',',120,121',100001,'2026-12-02',2)");
+            site.Execute("INSERT INTO SBJ_服务单领用(服务单,数量,起始编号,结尾编号,已使用,工程师编号,出库时间,CorpID) VALUES(3,2,'500','501','',100001,'2026-11-01',2)");
+            using Browser admin = Login();
+            Grid notes = Open(admin, "EAFGDMZJD");
+            Assert.Equal(new[] { "1:0001", "1:0003" }, notes.Rows("100001").Select(r => r.GetProperty("服务单") + ":" + r.GetProperty("单号").GetString()).ToArray());
+        }
+
+        [Fact]
         public void DeletingUnitsDeletesTheirContacts()
         {
             using Browser admin = Login();

@@ -1378,7 +1378,7 @@ namespace CALDATO.BIZ.Lib
 				long from = Convert.ToInt64(odr["起始编号"]), to = Convert.ToInt64(odr["结尾编号"]);
 				for (long l = from; l <= to; l++)
 				{
-					if (!QUALARA.Components.Util.Contains(useds, l.ToString()))
+					if (!QUALARA.Components.Util.Contains(useds, findZero ? CommonAPI.FillZeroToString(l, numLen) : l.ToString()))
 					{
 						DataRow newRow = odt1.NewRow();
 						newRow["服务单"] = Convert.ToInt32(odr["服务单"]);
