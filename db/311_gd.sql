@@ -536,6 +536,7 @@ CREATE TABLE SBJ_服务单领用 (
     结尾编号          varchar(50)   NULL,
     已使用            varchar(4000) NULL,
     工程师编号        bigint        NULL,
+    工程师            nvarchar(50)  NULL,
     出库时间          datetime      NULL,
     CorpID            int           NULL
 )

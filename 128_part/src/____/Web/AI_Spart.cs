@@ -1,8 +1,5 @@
 using QUALARA;
-using QUALARA.Presenters;
 using QUALARA.Components.Database;
-using QUALARA.Components.Validation;
-using QUALARA.StyleSkined;
 
 using System;
 using System.Data;
@@ -18,8 +15,6 @@ using System.Web.UI.HtmlControls;
 
 using DorraTor.FrameWork.Utility;
 using DorraTor.EaLogin;
-using HdGrid.ControlLib;
-using HdGrid.ConfigData;
 
 namespace CALDATO.BIZ.Lib
 {
