@@ -226,6 +226,361 @@ namespace Enterprise.Tests
             Assert.StartsWith("ZGBX", no);
             Assert.Equal(5, Int("SELECT 状态 FROM CW_自购件报销 WHERE 单号='" + no + "'"));
             Assert.Equal("自动审批", site.Scalar("SELECT 审批人 FROM CW_自购件报销 WHERE 单号='" + no + "'").ToString());
+            // 删除报销单放开所报的工单配件
+            string gd = WorkOrder();
+            site.Execute("INSERT INTO SGD_工单配件使用 (工单号, 备件, 数量, 配件来源, 报销单号, CorpID) VALUES ('" + gd + "', 1701, 1, 3, '" + no + "', 2)");
+            Assert.True(Del(g, no));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件使用 WHERE 报销单号 IS NULL AND 工单号='" + gd + "'"));
+        }
+
+        const string Spart = "CALDATO.BIZ.Lib.AI_Spart, Enterprise.Web";
+
+        /// <summary>一个新工单（结算状态 2 = 已结算）</summary>
+        string WorkOrder()
+        {
+            string gd = Unique("G17");
+            site.Execute("INSERT INTO SGD_工单信息 (工单号, CorpID, 结算状态, 是否结算工资, 进程状态) VALUES ('" + gd + "', 2, 2, 0, 3)");
+            return gd;
+        }
+
+        [Fact]
+        public void ReconciledStockIsCopiedToTheEngineerStore()
+        {
+            long eng = Engineer(0, 0);
+            site.Execute("INSERT INTO STAT_工程师出库配件明细对账 (工程师编号, 工程师, 备件, 期末数量, f, CorpID) VALUES (" + eng + ", N'赵工', 1701, 4, 0, 2)");
+            int ai = Int("SELECT AI FROM STAT_工程师出库配件明细对账 WHERE 工程师编号=" + eng);
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_StoreCopy");
+            Assert.Equal("", Row(g, ai).GetString());
+            Assert.Equal(4, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件=1701 AND 备件批次='1'"));
+            Assert.Equal(20m, Dec("SELECT 进货单价 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng));
+            // 对账数变了：库存按领用数的差改
+            site.Execute("UPDATE STAT_工程师出库配件明细对账 SET 期末数量=6 WHERE AI=" + ai);
+            Assert.Equal("", Row(g, ai).GetString());
+            Assert.Equal(6, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件=1701 AND 备件批次='1'"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng));
+        }
+
+        [Fact]
+        public void SelectedOutPricesFollowTheSecondFormula()
+        {
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_OutPrice");
+            Assert.Equal("", Ajax(admin, g["FC"], "InvokeMethod2", new { method = "CalSelectedOutPrice," + Spart, param0 = "2", param1 = "1701" }).GetString());
+            Assert.Equal(40m, Dec("SELECT 出库单价2 FROM SBI_备件信息 WHERE ID=1701"));
+            Assert.Equal(0m, Dec("SELECT 出库单价2 FROM SBI_备件信息 WHERE ID=1702"));
+        }
+
+        [Fact]
+        public void ServiceNoteInAddsToTheStockAndItsChangesFollow()
+        {
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_ServiceNodeIn");
+            int before = Int("SELECT 库存数量 FROM SBI_服务单信息 WHERE ID=1701");
+            Assert.Equal("1", Add(g, new { 服务单 = "1701", 数量 = "50", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2" }));
+            Assert.Equal(before + 50, Int("SELECT 库存数量 FROM SBI_服务单信息 WHERE ID=1701"));
+            int id = Int("SELECT MAX(ID) FROM SBJ_服务单入库");
+            Assert.True(Modi(g, id, new { 数量 = "40" }));
+            Assert.Equal(before + 40, Int("SELECT 库存数量 FROM SBI_服务单信息 WHERE ID=1701"));
+            Assert.True(Del(g, id));
+            Assert.Equal(before, Int("SELECT 库存数量 FROM SBI_服务单信息 WHERE ID=1701"));
+        }
+
+        [Fact]
+        public void WorkOrderBuyOrderIsFedBackCancelledAndDeleted()
+        {
+            string gd = WorkOrder(), no = Unique("GDDG");
+            site.Execute("INSERT INTO SGD_工单配件申请 (单号, 工单号, 备件, 数量, 单价, 配件状态, 订购单号, CorpID) VALUES ('SQGD" + gd + "', '" + gd + "', 1702, 2, 40, 1, '" + no + "', 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_BuyOrderGD");
+            AddItem(g, "SBJ_备件订购单明细", new { 工单号 = gd, 备件 = "1702", 数量 = "2", 单价 = "40", CorpID = "2", UserID = "100001" });
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 订购类型 = "0", 供货商订单号 = "S-1", 订购人编号 = "100001", 订购人 = "系统管理员", 订购时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(2, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(no, site.Scalar("SELECT 单号 FROM SBJ_备件订购单明细 WHERE 工单号='" + gd + "'").ToString());
+            Assert.Equal(7, Int("SELECT 进程状态 FROM SGD_工单信息 WHERE 工单号='" + gd + "'"));
+            Assert.Contains("冰箱温控器 WK-17 2026-12-10 10:00:00 S-1", site.Scalar("SELECT 进程描述 FROM SGD_进程反馈 WHERE 工单号='" + gd + "' AND 状态原因=7").ToString());
+
+            Grid items = Open(admin, "BJ_BuyOrderItem");
+            Assert.Equal("", Row(items, Int("SELECT AI FROM SBJ_备件订购单明细 WHERE 工单号='" + gd + "'")).GetString());
+            Assert.Equal(5, Int("SELECT 执行情况 FROM SBJ_备件订购单明细 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(5, Int("SELECT 执行情况 FROM SBJ_备件订购单 WHERE 单号='" + no + "'"));
+            Assert.Equal(-1, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(9, Int("SELECT 状态原因 FROM SGD_工单信息 WHERE 工单号='" + gd + "'"));
+
+            Assert.True(Del(g, no));
+            Assert.Equal(0, Int("SELECT COUNT(*) FROM SBJ_备件订购单明细 WHERE 单号='" + no + "'"));
+            Assert.Equal(1, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件申请 WHERE 订购单号 IS NULL AND 工单号='" + gd + "'"));
+        }
+
+        [Fact]
+        public void StockBuyOrderIsTransferredIn()
+        {
+            string no = Unique("BKDG"), rk = Unique("DRRK");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_BuyOrderBK");
+            AddItem(g, "SBJ_备件订购单明细", new { 单号 = no, 备件 = "1702", 数量 = "3", 单价 = "40", CorpID = "2", UserID = "100001" });
+            AddItem(g, "SBJ_备件订购单明细", new { 单号 = no, 备件 = "1701", 数量 = "1", 单价 = "20", isdel = "1", CorpID = "2", UserID = "100001" });
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 订购类型 = "1", 订购人编号 = "100001", 订购人 = "系统管理员", 订购时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            // 编辑时标了删除的明细随单据保存删去，其余确认
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SBJ_备件订购单明细 WHERE 单号='" + no + "' AND mt=1"));
+            Assert.Equal(0, Int("SELECT COUNT(*) FROM SBJ_备件订购单明细 WHERE 单号='" + no + "' AND 备件=1701"));
+            Assert.True(Modi(g, no, new { 备注 = "加急" }));
+
+            Grid inG = Open(admin, "BJ_BuyOrderIn0");
+            AddItem(inG, "SBJ_入库单明细", new { 业务单号 = no, 备件 = "1702", 数量 = "3", 单价 = "40", CorpID = "2", UserID = "100001" });
+            Assert.Equal(rk, Add(inG, new { 单号 = "@@" + rk, 业务类型 = "0", 仓库 = "1", 入库人编号 = "100001", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(3, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1702 AND 备件批次='" + rk + "'"));
+            Assert.Equal(3, Int("SELECT 已入库数量 FROM SBJ_备件订购单明细 WHERE 单号='" + no + "'"));
+            Assert.Equal(3, Int("SELECT 执行情况 FROM SBJ_备件订购单 WHERE 单号='" + no + "'"));
+            Assert.Equal(Int("SELECT SUM(库存数量) FROM SCK_备件库存状况 WHERE 备件=1702 AND CorpID=2"), Int("SELECT 库存 FROM SBI_备件信息 WHERE ID=1702"));
+        }
+
+        [Fact]
+        public void BuyInWaitsForItsConfirmation()
+        {
+            string no = Unique("BKRK");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_BuyOrderIn");
+            AddItem(g, "SBJ_入库单明细", new { 单号 = no, 备件 = "1702", 数量 = "2", 单价 = "40", CorpID = "2", UserID = "100001" });
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 业务类型 = "1", 仓库 = "1", 直接入库 = "0", 入库人编号 = "100001", 入库人 = "系统管理员", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(0, Int("SELECT COUNT(*) FROM SCK_备件库存状况 WHERE 备件批次='" + no + "'"));
+            Assert.True(Row(g, no).GetBoolean());
+            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1702 AND 备件批次='" + no + "'"));
+            Assert.Equal(1, Int("SELECT 入库状态 FROM SBJ_入库单明细 WHERE 单号='" + no + "'"));
+        }
+
+        [Fact]
+        public void BuyReturnTakesStockOutAndDeleteGivesItBack()
+        {
+            string no = Unique("THCK");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_BuyReturnOut");
+            int store = Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'");
+            AddItem(g, "SBJ_出库单明细", new { 单号 = no, 仓库 = "1", 备件 = "1701", 备件批次 = "B17001", 数量 = "2", 单价 = "20", CorpID = "2", UserID = "100001" });
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 业务类型 = "11", 仓库 = "1", 出库人编号 = "100001", 出库人 = "系统管理员", 出库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(store - 2, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
+            Assert.True(Modi(g, no, new { 备注 = "质量问题" }));
+            Assert.True(Del(g, no));
+            Assert.Equal(store, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
+            Assert.Equal(0, Int("SELECT COUNT(*) FROM SBJ_出库单明细 WHERE 单号='" + no + "'"));
+        }
+
+        [Fact]
+        public void ElectronicApplicationIsTakenOutOrCancelled()
+        {
+            long eng = Engineer(0, 0);
+            string sq = Unique("SQBK"), sq2 = Unique("SQBK"), no = Unique("DZCK");
+            site.Execute("INSERT INTO SBJ_补库配件申请 (单号, 备件, 数量, 单价, 金额, 已出库数量, 配件状态, 需求人编号, CorpID) VALUES ('" + sq + "', 1701, 2, 30, 60, 0, 4, " + eng + ", 2)");
+            site.Execute("INSERT INTO SBJ_补库配件申请 (单号, 备件, 数量, 单价, 金额, 已出库数量, 配件状态, 需求人编号, CorpID) VALUES ('" + sq2 + "', 1701, 3, 30, 90, 0, 4, " + eng + ", 2)");
+            int ai = Int("SELECT AI FROM SBJ_补库配件申请 WHERE 单号='" + sq + "'"), ai2 = Int("SELECT AI FROM SBJ_补库配件申请 WHERE 单号='" + sq2 + "'");
+            int store = Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'");
+            using Browser admin = LogIn("100001");
+            Grid list = Open(admin, "BJ_ElecApplyList");
+            Assert.Equal("", Row(list, ai + "," + sq).GetString());
+            Assert.Equal(2, Int("SELECT SUM(数量) FROM SBJ_出库单明细 WHERE 单号 IS NULL AND UserID=100001 AND 申请单号='" + sq + "'"));
+            Grid g = Open(admin, "BJ_ElecApplyOut");
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 业务类型 = "21", 申请人编号 = eng.ToString(), 申请人 = "钱工", 出库人编号 = "100001", 出库人 = "系统管理员", 出库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(6, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE AI=" + ai));
+            Assert.Equal(store - 2, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
+            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件批次='B17001'"));
+
+            Grid cancel = Open(admin, "BJ_ElecApplyCancel");
+            Assert.Equal("", Row(cancel, ai2 + "," + sq2).GetString());
+            Assert.Equal(8, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE AI=" + ai2));
+            // 取消的申请退回押金
+            Assert.Equal(90m, Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=" + eng));
+        }
+
+        [Fact]
+        public void NewPartReturnIsAppliedCheckedAndTakenIn()
+        {
+            string batch = Unique("R17"), rk = Unique("TLRK");
+            site.Execute("INSERT INTO SCK_工程师新件库存 (工程师编号, 工程师, 备件, 备件批次, 进货单价, 领用数量, 库存数量, CorpID) VALUES (100171, N'王工', 1701, '" + batch + "', 20, 5, 5, 2)");
+            using Browser engineer = LogIn("100171");
+            Grid apply = Open(engineer, "RALVORIA_NewPartReturnApply");
+            Assert.Equal("1", Add(apply, new { 备件 = "1701", 备件批次 = batch, 数量 = "2", 单价 = "30", 配件状态 = "0", 申请人编号 = "100171", 申请人 = "王工", CorpID = "2" }));
+            Assert.Equal("", Page(apply));
+            string sq = site.Scalar("SELECT 单号 FROM SBJ_新件退料申请 WHERE 备件批次='" + batch + "'").ToString();
+            Assert.StartsWith("XJTL", sq);
+            int ai = Int("SELECT AI FROM SBJ_新件退料申请 WHERE 备件批次='" + batch + "'");
+
+            decimal deposit = Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100171");
+            using Browser admin = LogIn("100001");
+            Assert.Equal("", Row(Open(admin, "BJ_NewPartReturnList"), ai).GetString());
+            Grid g = Open(admin, "BJ_NewPartReturnIn");
+            AddItem(g, "SBJ_入库单明细", new { 申请单号 = sq, 备件 = "1701", 备件批次 = batch, 数量 = "2", 进货单价 = "20", CorpID = "2", UserID = "100001" });
+            Assert.Equal(rk, Add(g, new { 单号 = "@@" + rk, 业务类型 = "31", 仓库 = "1", 申请人编号 = "100171", 申请人 = "王工", 入库金额 = "60", 入库人编号 = "100001", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(3, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100171 AND 备件批次='" + batch + "'"));
+            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 仓库=1 AND 备件=1701 AND 备件批次='" + batch + "'"));
+            Assert.Equal(2, Int("SELECT 配件状态 FROM SBJ_新件退料申请 WHERE AI=" + ai));
+            Assert.Equal(deposit + 60, Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100171"));
+        }
+
+        [Fact]
+        public void NewPartReturnBeyondTheEngineerStockIsRefused()
+        {
+            string batch = Unique("R17");
+            site.Execute("INSERT INTO SCK_工程师新件库存 (工程师编号, 工程师, 备件, 备件批次, 库存数量, CorpID) VALUES (100171, N'王工', 1701, '" + batch + "', 1, 2)");
+            using Browser engineer = LogIn("100171");
+            Grid apply = Open(engineer, "RALVORIA_NewPartReturnApply");
+            Assert.Equal("1", Add(apply, new { 备件 = "1701", 备件批次 = batch, 数量 = "4", 配件状态 = "0", 申请人编号 = "100171", 申请人 = "王工", CorpID = "2" }));
+            Assert.Equal("此批次备件库存不足，不能申请退料！", Page(apply));
+            int ai = Int("SELECT AI FROM SBJ_新件退料申请 WHERE 备件批次='" + batch + "'");
+            Assert.Equal(0, Int("SELECT 配件状态 FROM SBJ_新件退料申请 WHERE AI=" + ai));
+            using (Browser admin = LogIn("100001"))
+            {
+                site.Execute("UPDATE SBJ_新件退料申请 SET 配件状态=1 WHERE AI=" + ai);
+                Assert.Equal("选中的第1条记录的批次备件库存不足，不能提交入库！", Row(Open(admin, "BJ_NewPartReturnList"), ai).GetString());
+            }
+        }
+
+        [Fact]
+        public void OldPartReturnIsAppliedTakenInAndSentBackToTheFactory()
+        {
+            string gd = WorkOrder(), rk = Unique("FKRK"), ck = Unique("FCCK");
+            site.Execute("INSERT INTO SCK_工程师旧件库存 (工程师编号, 工程师, 新件, 旧件, 工单号, 库存数量, CorpID) VALUES (100171, N'王工', 1701, 1701, '" + gd + "', 1, 2)");
+            site.Execute("INSERT INTO SGD_维修旧件登记 (工单号, 旧件, 数量, 旧件去向, 工程师编号, CorpID) VALUES ('" + gd + "', 1701, 1, 1, 100171, 2)");
+            using (Browser engineer = LogIn("100171"))
+            {
+                Grid apply = Open(engineer, "RALVORIA_OldPartReturnApply");
+                Assert.Equal("1", Add(apply, new { 工单号 = gd, 旧件 = "1701", 数量 = "1", 配件状态 = "0", 申请人编号 = "100171", 申请人 = "王工", CorpID = "2" }));
+                Assert.Equal("", Page(apply));
+            }
+            string sq = site.Scalar("SELECT 单号 FROM SBJ_旧件返库申请 WHERE 工单号='" + gd + "'").ToString();
+            Assert.StartsWith("JJFK", sq);
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_OldPartReturnIn");
+            AddItem(g, "SBJ_入库单明细", new { 申请单号 = sq, 工单号 = gd, 备件 = "1701", 备件批次 = gd, 数量 = "1", 单价 = "30", CorpID = "2", UserID = "100001" });
+            Assert.Equal(rk, Add(g, new { 单号 = "@@" + rk, 业务类型 = "43", 仓库 = "1", 申请人编号 = "100171", 申请人 = "王工", 入库金额 = "0", 入库人编号 = "100001", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(0, Int("SELECT 库存数量 FROM SCK_工程师旧件库存 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(1, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(4, Int("SELECT 旧件去向 FROM SGD_维修旧件登记 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(2, Int("SELECT 配件状态 FROM SBJ_旧件返库申请 WHERE 工单号='" + gd + "'"));
+            // 旧件返还后工单可重新结算
+            Assert.Equal(2, Int("SELECT 旧件返还 FROM SGD_工单信息 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(0, Int("SELECT 结算状态 FROM SGD_工单信息 WHERE 工单号='" + gd + "'"));
+
+            Grid outG = Open(admin, "BJ_OldPartReturnOut");
+            AddItem(outG, "SBJ_出库单明细", new { 单号 = ck, 仓库 = "1", 备件 = "1701", 备件批次 = gd, 数量 = "1", CorpID = "2", UserID = "100001" });
+            Assert.Equal(ck, Add(outG, new { 单号 = "@@" + ck, 业务类型 = "43", 仓库 = "1", 出库人编号 = "100001", 出库人 = "系统管理员", 出库时间 = "2026-12-10 11:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(0, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(5, Int("SELECT 旧件去向 FROM SGD_维修旧件登记 WHERE 工单号='" + gd + "'"));
+        }
+
+        [Fact]
+        public void OldPartsFromPaperApplicationAreTakenIn()
+        {
+            string gd = WorkOrder(), rk = Unique("JJRK");
+            site.Execute("INSERT INTO SCK_工程师旧件库存 (工程师编号, 工程师, 新件, 旧件, 工单号, 库存数量, CorpID) VALUES (100171, N'王工', 1701, 1701, '" + gd + "', 2, 2)");
+            site.Execute("INSERT INTO SGD_维修旧件登记 (工单号, 旧件, 数量, 旧件去向, 工程师编号, CorpID) VALUES ('" + gd + "', 1701, 2, 1, 100171, 2)");
+            decimal deposit = Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100171");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_OldPartPaperIn");
+            AddItem(g, "SBJ_入库单明细", new { 单号 = rk, 工单号 = gd, 备件 = "1701", 备件批次 = gd, 数量 = "2", 单价 = "30", 进货单价 = "20", CorpID = "2", UserID = "100001" });
+            Assert.Equal(rk, Add(g, new { 单号 = "@@" + rk, 业务类型 = "41", 仓库 = "1", 申请人编号 = "100171", 申请人 = "王工", 入库金额 = "20", 入库人编号 = "100001", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(0, Int("SELECT 库存数量 FROM SCK_工程师旧件库存 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(30m, Dec("SELECT 新件单价 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(4, Int("SELECT 旧件去向 FROM SGD_维修旧件登记 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(deposit + 20, Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100171"));
+        }
+
+        [Fact]
+        public void RecycledOldPartsAreTakenInAndMarkedCollected()
+        {
+            string gd = WorkOrder(), rk = Unique("JJHS");
+            site.Execute("INSERT INTO SGD_工单配件使用 (工单号, 备件, 数量, 旧件回收, CorpID) VALUES ('" + gd + "', 1701, 1, 0, 2)");
+            int used = Int("SELECT AI FROM SGD_工单配件使用 WHERE 工单号='" + gd + "'");
+            site.Execute("INSERT INTO SGD_维修旧件登记 (工单号, 旧件, 数量, 新件AI, 旧件去向, CorpID) VALUES ('" + gd + "', 1701, 1, " + used + ", 1, 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_OldPartRecycleIn");
+            AddItem(g, "SBJ_入库单明细", new { 单号 = rk, 工单号 = gd, 备件 = "1701", 备件批次 = gd, 数量 = "1", 单价 = "30", CorpID = "2", UserID = "100001" });
+            Assert.Equal(rk, Add(g, new { 单号 = "@@" + rk, 业务类型 = "42", 仓库 = "1", 入库人编号 = "100001", 入库人 = "系统管理员", 入库时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(1, Int("SELECT 旧件回收 FROM SGD_工单配件使用 WHERE AI=" + used));
+            Assert.Equal(4, Int("SELECT 旧件去向 FROM SGD_维修旧件登记 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(1, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+        }
+
+        [Fact]
+        public void OldPartStockCheckCorrectsTheOldPartBalance()
+        {
+            string gd = WorkOrder();
+            site.Execute("INSERT INTO SCK_旧件库存状况 (仓库, 备件, 工单号, 入库数量, 库存数量, CorpID) VALUES (1, 1701, '" + gd + "', 3, 3, 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_OldPartsStockCheck");
+            AddItem(g, "SCK_旧件盘点明细", new { 仓库 = "1", 备件 = "1701", 工单号 = gd, 账面库存 = "3", 盘点库存 = "1", 库位 = "4", CorpID = "2", UserID = "100001" });
+            Assert.StartsWith("JJPD", Add(g, new { 单号 = "@NewVoucher&JJPD&SCK_旧件盘点单&单号&3&&", 盘点人 = "系统管理员", 调整库存 = "1", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(1, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(4, Int("SELECT 库位 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
+        }
+
+        [Fact]
+        public void EngineerStockChecksTakeTheirItems()
+        {
+            string batch = Unique("E17"), gd = WorkOrder();
+            using Browser engineer = LogIn("100171");
+            Grid g = Open(engineer, "RALVORIA_NewPartsStockCheck");
+            AddItem(g, "SCK_工程师库存盘点明细", new { 工程师编号 = "100171", 备件 = "1701", 备件批次 = batch, 账面库存 = "2", 盘点库存 = "2", CorpID = "2", UserID = "100171" });
+            string no = Add(g, new { 单号 = "@NewVoucher&GXPD&SCK_工程师库存盘点单&单号&3&&", 工程师编号 = "100171", 工程师 = "王工", CorpID = "2", UserID = "100171" });
+            Assert.Equal(no, site.Scalar("SELECT 单号 FROM SCK_工程师库存盘点明细 WHERE 备件批次='" + batch + "'").ToString());
+
+            Grid old = Open(engineer, "RALVORIA_OldPartsStockCheck");
+            AddItem(old, "SCK_工程师旧件盘点明细", new { 工程师编号 = "100171", 旧件 = "1701", 工单号 = gd, 账面库存 = "1", 盘点库存 = "1", CorpID = "2", UserID = "100171" });
+            string no2 = Add(old, new { 单号 = "@NewVoucher&GJPD&SCK_工程师旧件盘点单&单号&3&&", 工程师编号 = "100171", 工程师 = "王工", CorpID = "2", UserID = "100171" });
+            Assert.StartsWith("GJPD", no2);
+            Assert.Equal(no2, site.Scalar("SELECT 单号 FROM SCK_工程师旧件盘点明细 WHERE 工单号='" + gd + "'").ToString());
+            // 没有明细的盘点单不保存
+            Assert.Equal("", Add(old, new { 单号 = "@NewVoucher&GJPD&SCK_工程师旧件盘点单&单号&3&&", 工程师编号 = "100171", 工程师 = "王工", CorpID = "2", UserID = "100171" }));
+        }
+
+        [Fact]
+        public void NewPartsAreTransferredBetweenEngineers()
+        {
+            long from = Engineer(0, 0), to = Engineer(0, 0);
+            string batch = Unique("T17");
+            site.Execute("INSERT INTO SCK_工程师新件库存 (工程师编号, 工程师, 备件, 备件批次, 库存数量, CorpID) VALUES (" + from + ", N'甲', 1701, '" + batch + "', 5, 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "RALVORIA_NewPartsTransfer");
+            Assert.Equal("1", Add(g, new { 源工程师编号 = from.ToString(), 源工程师 = "甲", 目标工程师编号 = to.ToString(), 目标工程师 = "乙", 备件 = "1701", 备件批次 = batch, 数量 = "2", 调拨时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(3, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + from));
+            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + to + " AND 备件批次='" + batch + "'"));
+        }
+
+        int Column(Grid g, string field, string value, string keyWhere) => Ajax(g.B, g["FC"], "ModifyField1", new { connStr = g["Database"], tableName = g["TableName"], fieldName = Uri.EscapeDataString(field), fieldValue = value, keyWhere = Uri.EscapeDataString(keyWhere), method = g["ModifyMethod"] }).GetInt32();
+
+        [Fact]
+        public void StockCorrectionsKeepThePartStockAndTheEngineerSubUnit()
+        {
+            string batch = Unique("C17");
+            site.Execute("INSERT INTO SCK_备件库存状况 (仓库, 备件, 备件批次, 入库数量, 库存数量, CorpID) VALUES (1, 1702, '" + batch + "', 5, 5, 2)");
+            site.Execute("INSERT INTO SCK_工程师新件库存 (工程师编号, 工程师, 备件, 备件批次, 库存数量, CorpID) VALUES (100171, N'王工', 1702, '" + batch + "', 1, 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "BJ_StockCorrect");
+            Assert.Equal(0, Column(g, "库存数量", "8", "[备件]=1702 AND 备件批次='" + batch + "'"));
+            Assert.Equal(8, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件批次='" + batch + "'"));
+            Assert.Equal(Int("SELECT SUM(库存数量) FROM SCK_备件库存状况 WHERE 备件=1702 AND CorpID=2"), Int("SELECT 库存 FROM SBI_备件信息 WHERE ID=1702"));
+
+            Grid sub = Open(admin, "BJ_StockSubUnit");
+            int id = Int("SELECT ID FROM SCK_备件库存状况 WHERE 备件批次='" + batch + "'");
+            Assert.Equal(1, Column(sub, "子公司", "1", "ID=" + id));
+            Assert.Equal(1, Int("SELECT 子公司 FROM SCK_备件库存状况 WHERE ID=" + id));
+            Assert.Equal(1, Int("SELECT 子公司 FROM SCK_工程师新件库存 WHERE 备件批次='" + batch + "'"));
+        }
+
+        [Fact]
+        public void OldPartWriteOffMarksTheUsedPartsAndDeleteReleasesThem()
+        {
+            string gd = WorkOrder(), no = Unique("JJXZ");
+            site.Execute("INSERT INTO SGD_工单配件使用 (工单号, 备件, 数量, 消账单号, 旧件处理, CorpID) VALUES ('" + gd + "', 1701, 1, '" + no + "', 0, 2)");
+            using Browser admin = LogIn("100001");
+            Grid g = Open(admin, "GD_OldPartXiaoZhang");
+            Assert.Equal(no, Add(g, new { 单号 = "@@" + no, 销账人 = "系统管理员", 销账时间 = "2026-12-10 10:00:00", CorpID = "2", UserID = "100001" }));
+            Assert.Equal(1, Int("SELECT 旧件处理 FROM SGD_工单配件使用 WHERE 工单号='" + gd + "'"));
+            Assert.True(Modi(g, no, new { 备注 = "已核" }));
+            Assert.True(Del(g, no));
+            Assert.Equal(0, Int("SELECT 旧件处理 FROM SGD_工单配件使用 WHERE 工单号='" + gd + "'"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件使用 WHERE 消账单号 IS NULL AND 工单号='" + gd + "'"));
         }
     }
 }

@@ -1211,8 +1211,8 @@ ELSE UPDATE SCK_服务单工程师库存 SET 库存数量=库存数量+{3} WHERE
                 foreach (DataRow dr in dt.Rows)
                 {
 
-                    listSQL.Add(string.Format("UPDATE SGD_维修旧件登记 SET 旧件去向=4,仓库接收人编号={1},仓库接收人='{2}',仓库接收时间='{3}' WHERE 工单号='{0}' AND 旧件={4} AND 旧件去向<4", dr["工单号"], nv["入库人编号"], nv["入库人"], nv["入库时间"], dr["备件"]));
                     listSQL.Add(string.Format("UPDATE SGD_工单配件使用 SET 旧件回收=1 WHERE AI IN(SELECT 新件AI FROM SGD_维修旧件登记 WHERE 工单号='{0}' AND 旧件={1} AND 旧件去向<4)", dr["工单号"], dr["备件"]));
+                    listSQL.Add(string.Format("UPDATE SGD_维修旧件登记 SET 旧件去向=4,仓库接收人编号={1},仓库接收人='{2}',仓库接收时间='{3}' WHERE 工单号='{0}' AND 旧件={4} AND 旧件去向<4", dr["工单号"], nv["入库人编号"], nv["入库人"], nv["入库时间"], dr["备件"]));
 
                     listSQL.Add(string.Format(@"INSERT INTO SCK_旧件库存状况(仓库,备件,工单号,新件单价,进货单价,入库数量,入库时间,库存数量,库位,CorpID,子公司)
                                                 VALUES({0},{1},'{2}',{9},{3},{4},GETDATE(),{5},{6},{7},{8})",
