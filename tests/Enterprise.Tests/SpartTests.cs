@@ -582,5 +582,13 @@ namespace Enterprise.Tests
             Assert.Equal(0, Int("SELECT 旧件处理 FROM SGD_工单配件使用 WHERE 工单号='" + gd + "'"));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件使用 WHERE 消账单号 IS NULL AND 工单号='" + gd + "'"));
         }
+
+        [Fact]
+        public void EngineerOpensHisOwnGridsButNotTheWarehouse()
+        {
+            using Browser engineer = LogIn("100171");
+            Assert.Contains("/hdgrid/grid.js", engineer.Get("/hdgrid/hdgrid.aspx?fc=RALVORIA_PartDeposit").Body);
+            Assert.Contains("没有访问该页面的权限", engineer.Get("/hdgrid/hdgrid.aspx?fc=BJ_PaperApplyOut").Body);
+        }
     }
 }
