@@ -29,7 +29,13 @@ CREATE TABLE JXCI_商品信息 (
     品牌              int            NULL,
     类别编号          int            NULL,
     专属商店          int            NULL,
-    团队结算          decimal(18,2)  NULL,
+    团队结算          decimal(18,2)  NULL DEFAULT 0,
+    进货价            decimal(18,2)  NULL,                 -- 进货价～最低售价、提成比例、兼职提成：业务员提成（问题 12）
+    市场价            decimal(18,2)  NULL,
+    零售价            decimal(18,2)  NULL,
+    最低售价          decimal(18,2)  NULL,
+    提成比例          decimal(18,4)  NULL,
+    兼职提成          decimal(18,4)  NULL,
     CorpID            int            NULL
 )
 GO
@@ -63,6 +69,7 @@ CREATE TABLE JXCX_销售订单明细 (
     数量              decimal(18,2)  NULL DEFAULT 0,
     已出库数量        decimal(18,2)  NULL DEFAULT 0,
     单价              decimal(18,2)  NULL DEFAULT 0,
+    金额              decimal(18,2)  NULL DEFAULT 0,       -- 业务员提成按金额（问题 12）
     入库状态          int            NULL DEFAULT 0,
     结算单号          int            NULL,
     结算状态          int            NULL DEFAULT 0,

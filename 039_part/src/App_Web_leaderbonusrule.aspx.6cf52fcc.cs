@@ -1,15 +1,6 @@
 #pragma warning disable 1591
 
 namespace ASP {
-    using EA.XWPlugin;
-    using EA.XWPlugin.ZXTManager;
-    using JalsaVia.Facades;
-    using JalsaVia.Mypersonaldesk;
-    using JalsaVia.Security;
-    using JalsaVia.Service;
-    using JalsaVia.Sqlutility;
-    using JalsaVia.Utilitys;
-    using DorraTor.AdminAccess;
     using System.Web;
     using System.Web.Caching;
     using System.Web.Configuration;

@@ -501,12 +501,12 @@ namespace DRASANEX.JXC.Lib {
 				if (bNonGoodsSale) strSql = string.Format(
 							"SELECT SUM({1}*ISNULL({2},{3})) AS 提成收入 " +
 							"FROM ZXT_产品销售单明细 T INNER JOIN ZXT_产品信息 T2 " +
-  							"ON 结算单号={0} AND T.结算状态=2 AND T.商品编号=T2.ID GROUP BY 商品编号",
+  							"ON 结算单号={0} AND T.结算状态=2 AND T.商品编号=T2.ID",
 							drSettleVoucher["ID"],strMoneyField,strPercField,perc);
 				else strSql = string.Format(
 							"SELECT SUM({1}*ISNULL({2},{3})) AS 提成收入 " +
 							"FROM JXCX_销售订单明细 T INNER JOIN JXCI_商品信息 T2 " +
-  							"ON 结算单号={0} AND T.结算状态=2 AND T.商品编号=T2.ID GROUP BY 商品编号",
+  							"ON 结算单号={0} AND T.结算状态=2 AND T.商品编号=T2.ID",
 							drSettleVoucher["ID"],strMoneyField,strPercField,perc);
  				DataRow dr = objDB.ExecSqlForDataRow(strSql);
  				if(dr != null && dr[0]!=DBNull.Value) {

@@ -89,5 +89,21 @@ namespace QUALARA.Components.Utility
             if (string.IsNullOrEmpty(value) || value.IndexOf('.') < 0) return value ?? "";
             return value.TrimEnd('0').TrimEnd('.');
         }
+
+        /// <summary>
+        /// 数值去掉小数末尾的 0：80.00 得“80”，0.125 得“0.125”
+        /// </summary>
+        public static string TrimEnd0(decimal value)
+        {
+            return TrimEnd0(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// 某日期所在月份的最后一天（28～31）
+        /// </summary>
+        public static int GetLastDayOfMonth(DateTime date)
+        {
+            return DateTime.DaysInMonth(date.Year, date.Month);
+        }
     }
 }
