@@ -289,6 +289,17 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
         }
 
         [Fact]
+        public void DeletingAProductSaleOrderDeletesItsLines()
+        {
+            using Browser browser = Admin();
+            site.Execute(@"INSERT INTO ZXT_产品销售单 (单号, 销售日期, 业务员编号, 业务员, CorpID) VALUES ('ZXTD12', GETDATE(), 100001, N'系统管理员', 2)
+INSERT INTO ZXT_产品销售单明细 (单号, 商品编号, 数量, 单价, 金额, CorpID) VALUES ('ZXTD12', 1, 1, 5, 5, 2)");
+            Assert.True(Grid(browser, "ZXT_SaleOrder", "DeleteRecord2", new { connStr = "HDSSqlConnStr", fc = "ZXT_SaleOrder", tableName = "ZXT_产品销售单", keyWhere = Uri.EscapeDataString("单号='ZXTD12'"), method = GridMethod(browser, "ZXT_SaleOrder", "DeleteMethod") }).GetBoolean());
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM ZXT_产品销售单明细 WHERE 单号='ZXTD12'")));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM ZXT_产品销售单 WHERE 单号='ZXTD12'")));
+        }
+
+        [Fact]
         public void TheLeaderBonusRuleIsShownWithItsWorkedExamples()
         {
             using Browser browser = Admin();
