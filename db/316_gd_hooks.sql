@@ -7,7 +7,7 @@
   SGD_备件模糊申请      受理后转为一条 SGD_工单配件申请
   SGD_工单收单/交单     网点工程师交单（收单状态 1）、汇总交单、呼叫中心收单（收单状态 2）
   SGD_工单取机          用户取机；实收与结单金额不一致时审核状态 0
-  SCW_工单结算表        结算状态 3 待交单待收单、2 待收单、1 待交单、0 已结清
+  SCW_工单结算表        （表在 312_cw.sql）结算状态 3 待交单待收单、2 待收单、1 待交单、0 已结清
   SBI_激励原因 / SBI_审核结果  基础资料（LS_EAF 四段名解析到同一库）
 */
 CREATE TABLE SGD_用户投诉 (
@@ -162,21 +162,6 @@ CREATE TABLE SGD_工单取机 (
     实收金额          decimal(18,2) NULL,
     审核状态          int           NULL DEFAULT 1,
     取机时间          datetime      NULL DEFAULT GETDATE(),
-    CorpID            int           NULL
-)
-GO
-CREATE TABLE SCW_工单结算表 (
-    ID                int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    工单号            varchar(50)   NULL,
-    工程师编号        bigint        NULL,
-    工程师            nvarchar(50)  NULL,
-    劳务费            decimal(18,2) NULL,
-    费用金额          decimal(18,2) NULL,
-    收费金额          decimal(18,2) NULL,
-    结算金额          decimal(18,2) NULL,
-    结算状态          int           NULL DEFAULT 0,
-    是否结算工资      int           NULL DEFAULT 0,
-    结算时间          datetime      NULL,
     CorpID            int           NULL
 )
 GO

@@ -2,7 +2,7 @@
   备件仓库与工程师库存（issue 17）：CALDATO.BIZ.Lib.AI_Spart / AI_RALVORIA 这两个 HDGrid 业务钩子写的表
   入库单/出库单/订购单及明细、补库/退料/返库申请、临时额度申请、盘点单及明细、旧件库存、工单进程反馈与结算表、
   工程师出库配件对账、工程师配件押金、自购件报销。明细表的 mt/isdel 是表格编辑明细时的“已确认/待删除”标记。
-  SGD_进程反馈、SCW_工单结算表 也由工单流程（issue 16）写：已有时不再建
+  SGD_进程反馈（316_gd_hooks.sql）、SCW_工单结算表（312_cw.sql）也由这些钩子写
 */
 CREATE TABLE SBJ_入库单 (
     单号              varchar(50)   NOT NULL PRIMARY KEY,
@@ -373,28 +373,6 @@ CREATE TABLE CW_自购件报销 (
     TipID             int           NULL,
     申请时间          datetime      NULL,
     UserID            bigint        NULL,
-    CorpID            int           NULL
-)
-GO
-IF OBJECT_ID(N'SGD_进程反馈') IS NULL
-CREATE TABLE SGD_进程反馈 (
-    ID                bigint        NOT NULL PRIMARY KEY,
-    工单号            varchar(50)   NULL,
-    进程状态          int           NULL,
-    状态原因          int           NULL,
-    进程描述          nvarchar(1000) NULL,
-    反馈人编号        bigint        NULL,
-    反馈人            nvarchar(50)  NULL,
-    反馈时间          datetime      NULL,
-    CorpID            int           NULL
-)
-GO
-IF OBJECT_ID(N'SCW_工单结算表') IS NULL
-CREATE TABLE SCW_工单结算表 (
-    ID                int           IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    工单号            varchar(50)   NULL,
-    结算状态          int           NULL DEFAULT 0,
-    是否结算工资      int           NULL DEFAULT 0,
     CorpID            int           NULL
 )
 GO

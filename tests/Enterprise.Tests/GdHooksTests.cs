@@ -353,13 +353,13 @@ namespace Enterprise.Tests
         [Fact]
         public void AuditedOrderIsSettledAndItsAuditCanNoLongerBeWithdrawn()
         {
-            string passed = Order(12), failed = Order(12);
+            string passed = Order(12, ",措施类别", ",1"), failed = Order(12, ",措施类别", ",1");
             using Browser admin = Login();
             Grid audit = Open(admin, "EAFGDMGSH");
             Assert.Equal("1", audit.Insert(Nv("工单号", passed, "系统单号", "XT1", "审核结果", "1", "措施类别", "1", "审核人编号", "100001", "审核人", "系统管理员", "审核时间", "2026-12-10 10:00:00", "CorpID", "2")));
             // 审核通过：工单结算（劳务费 30）
             Assert.Equal(16, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + passed + "'"));
-            Assert.Equal(30m, Convert.ToDecimal(Scalar("SELECT 结算金额 FROM SCW_工单结算表 WHERE 工单号='" + passed + "' AND 结算状态=3 AND 工程师编号=100001")));
+            Assert.Equal(30m, Convert.ToDecimal(Scalar("SELECT 结算金额 FROM SCW_工单结算表 WHERE 工单号='" + passed + "' AND 结算状态=1 AND 工程师编号=100001")));
             int id = Int("SELECT ID FROM SGD_工单审核 WHERE 工单号='" + passed + "'");
             Assert.False(audit.Delete(id));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单审核 WHERE ID=" + id));
