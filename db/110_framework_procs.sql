@@ -594,7 +594,12 @@ BEGIN
         RETURN
     END
 
-    IF EXISTS (SELECT 1 FROM EA_UserGroupUser WHERE UserID = @userID AND GroupCode = 'ADM')
+    -- 授予代理人（@agentID<>0）：须是被代理人本人授予自己的代理人；不受“上级”限制
+    IF @agentID <> 0 AND (NOT EXISTS (SELECT 1 FROM EA_UserGroupAgentUser WHERE UserID = @userID AND AgentUserID = @agentID)
+                          OR (@grantorID <> 0 AND @grantorID <> @userID))
+        RETURN
+
+    IF @agentID = 0 AND EXISTS (SELECT 1 FROM EA_UserGroupUser WHERE UserID = @userID AND GroupCode = 'ADM')
     BEGIN
         SET @result = 3
         RETURN

@@ -1,5 +1,5 @@
 namespace DorraTor.FrameWork.Web.Agent {
-    public partial class ChangeAgent : DorraTor.FrameWork.PageBase, System.Web.SessionState.IRequiresSessionState {
+    public partial class ChangeAgent : DorraTor.FrameWork.Web.PageBase, System.Web.SessionState.IRequiresSessionState {
         
         protected System.Web.UI.HtmlControls.HtmlGenericControl agentList;
         

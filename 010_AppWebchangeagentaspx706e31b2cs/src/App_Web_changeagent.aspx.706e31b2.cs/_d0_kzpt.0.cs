@@ -12,7 +12,7 @@ namespace DorraTor.FrameWork.Web.Agent {
     /// <summary>
     /// 【代理人切换】
     /// </summary>
-    public partial class ChangeAgent : DorraTor.FrameWork.PageBase 
+    public partial class ChangeAgent : DorraTor.FrameWork.Web.PageBase 
     {
         public long BeAgentUserID = 0;
 

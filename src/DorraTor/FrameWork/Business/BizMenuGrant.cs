@@ -19,8 +19,15 @@ namespace DorraTor.FrameWork.Business
         /// </summary>
         public static List<EnSystemGrantTreeItem> GetTree(long userID)
         {
+            return GetTree(userID, EaUser.Instance.AgentUserID);
+        }
+
+        /// <summary>
+        /// 同上；agentUserID 为 0 时是用户本人的
+        /// </summary>
+        public static List<EnSystemGrantTreeItem> GetTree(long userID, long agentUserID)
+        {
             List<EnSystemGrantTreeItem> list = new List<EnSystemGrantTreeItem>();
-            long agentUserID = EaUser.Instance.AgentUserID;
             foreach (DorraTor.FrameWork.Entity.EnSystemMenu system in BizSystemMenu.GetList("", true))
             {
                 DataTable dt = DorraTor.WebAdmin.Purview.Instance.GetUserPurviewMenuAndLastByMenuCode(userID, agentUserID, system.MenuCode);

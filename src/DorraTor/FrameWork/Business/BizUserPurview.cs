@@ -49,8 +49,8 @@ namespace DorraTor.FrameWork.Business
                         "UPDATE EA_UserPurview SET ClassXml=NULL WHERE UserID=@userID AND ISNULL(AgentID,0)=@agentID AND Code=@code", key);
                 return;
             }
-            // 收回：不收回上级（超级管理员组成员）的权限
-            if (StaticSqlDbOperator.ExecuteScalar(Common.FrameWorkSqlConnStr,
+            // 收回：不收回上级（超级管理员组成员）的权限；收回授予代理人的不在此限
+            if (en.AgentID == 0 && StaticSqlDbOperator.ExecuteScalar(Common.FrameWorkSqlConnStr,
                 "SELECT UserID FROM EA_UserGroupUser WHERE UserID=@userID AND GroupCode='ADM'", new SqlParameter[] { new SqlParameter("@userID", en.UserID) }) != null)
                 throw new InvalidOperationException(GetGrantResultText(3));
             StaticSqlDbOperator.ExecSqlCommand(Common.FrameWorkSqlConnStr,

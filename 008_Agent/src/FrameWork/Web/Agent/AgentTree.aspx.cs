@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Partner.Web.Menu;
 using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Business;
 using DorraTor.EaLogin;

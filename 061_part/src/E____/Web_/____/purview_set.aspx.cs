@@ -6,8 +6,6 @@ using System.Web.Profile;
 using System.Web.SessionState;
 using System.Text;
 using Partner.Util.Generic;
-using Partner.Util.Data;
-using Partner.Util.Data.Generic;
 using DorraTor.EaLogin;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Entity;

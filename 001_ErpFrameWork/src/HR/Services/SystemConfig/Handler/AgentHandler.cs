@@ -5,7 +5,6 @@ using System.Web.Services;
 
 using DorraTor.EaLogin;
 using DorraTor.ClassLib;
-using DorraTor.FrameWork.Data;
 using DorraTor.FrameWork.Entity;
 using DorraTor.FrameWork.Business;
 using DorraTor.FrameWork.Utility;
