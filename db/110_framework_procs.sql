@@ -22,7 +22,8 @@
   - 否则由用户所在组的 EA_GroupMenuPurview / EA_GroupFunctionPurview，或个人的 EA_UserPurview(Type=1) 授予；
     个人的 EA_UserPurview(Type=0) 收回组授予的权限（对 ADM 成员无效）；组之间不继承；
   - 代理（@agentUserID<>0，@userID 为被代理人）：须有启用(IsInherit=1)且在代理期内的 EA_UserGroupAgentUser，
-    此时只有 CanAgent=1 的菜单（及其功能）沿用被代理人的权限，另加授予该代理人的 EA_UserPurview(AgentID=代理人)；
+    此时只有 CanAgent=1 的菜单（及其功能）与被代理人的代理组（GroupCode='#被代理人'）中的菜单与功能沿用被代理人的权限，
+    另加授予该代理人的 EA_UserPurview(AgentID=代理人)；
   - 关闭(IsOpen=0)的菜单不显示；开发中(Deving=1)的菜单只对 ADM 成员显示。
 */
 
@@ -211,11 +212,13 @@ BEGIN
     ELSE
         SET @code = UPPER(REPLACE(@code, '-', ''))
 
-    -- 代理人可用：菜单 CanAgent=1，或功能所属菜单 CanAgent=1
+    -- 代理人可用：菜单 CanAgent=1，或功能所属菜单 CanAgent=1，或在被代理人的代理组（#被代理人）中
     SET @canAgent = 0
     IF EXISTS (SELECT 1 FROM EA_SystemMenu WHERE MenuCode = @code AND CanAgent = 1)
        OR EXISTS (SELECT 1 FROM EA_SystemFunction F INNER JOIN EA_SystemMenu M ON M.MenuCode = F.MenuCode
                    WHERE F.FunctionCode = @code AND M.CanAgent = 1)
+       OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview WHERE GroupCode = '#' + CONVERT(varchar(20), @userID) AND MenuCode = @code)
+       OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview WHERE GroupCode = '#' + CONVERT(varchar(20), @userID) AND FunctionCode = @code)
         SET @canAgent = 1
 
     SET @denied = 0
@@ -336,13 +339,13 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
                               AND (
                                   EXISTS (SELECT 1 FROM EA_GroupMenuPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
-                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1))
+                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                                   OR EXISTS (SELECT 1 FROM EA_UserPurview U
                                               WHERE U.UserID = @userID AND ISNULL(U.AgentID, 0) = @agentUserID AND U.Code = L.MenuCode AND ISNULL(U.Type, 1) = 1)
                               )
@@ -383,13 +386,13 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
                               AND (
                                   EXISTS (SELECT 1 FROM EA_GroupMenuPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
-                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1))
+                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                                   OR EXISTS (SELECT 1 FROM EA_UserPurview U
                                               WHERE U.UserID = @userID AND ISNULL(U.AgentID, 0) = @agentUserID AND U.Code = L.MenuCode AND ISNULL(U.Type, 1) = 1)
                               )
@@ -430,13 +433,13 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
                               AND (
                                   EXISTS (SELECT 1 FROM EA_GroupMenuPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
-                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1))
+                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                                   OR EXISTS (SELECT 1 FROM EA_UserPurview U
                                               WHERE U.UserID = @userID AND ISNULL(U.AgentID, 0) = @agentUserID AND U.Code = L.MenuCode AND ISNULL(U.Type, 1) = 1)
                               )
@@ -476,13 +479,13 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
                               AND (
                                   EXISTS (SELECT 1 FROM EA_GroupMenuPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
-                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1))
+                                           WHERE G.UserID = @userID AND P.MenuCode = L.MenuCode AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
                                   OR EXISTS (SELECT 1 FROM EA_UserPurview U
                                               WHERE U.UserID = @userID AND ISNULL(U.AgentID, 0) = @agentUserID AND U.Code = L.MenuCode AND ISNULL(U.Type, 1) = 1)
                               )
@@ -540,13 +543,13 @@ BEGIN
      WHERE @agentOK = 1
        AND LEFT(F.MenuCode, LEN(@menuCode)) = @menuCode
        AND (
-            (@isAdm = 1 AND (@agentUserID = 0 OR M.CanAgent = 1))
+            (@isAdm = 1 AND (@agentUserID = 0 OR M.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.FunctionCode = F.FunctionCode)))
             OR (
                 NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                              WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = F.FunctionCode AND D.Type = 0)
                 AND (
                     EXISTS (SELECT 1 FROM EA_GroupFunctionPurview P INNER JOIN EA_UserGroupUser G ON G.GroupCode = P.GroupCode
-                             WHERE G.UserID = @userID AND P.FunctionCode = F.FunctionCode AND (@agentUserID = 0 OR M.CanAgent = 1))
+                             WHERE G.UserID = @userID AND P.FunctionCode = F.FunctionCode AND (@agentUserID = 0 OR M.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.FunctionCode = F.FunctionCode)))
                     OR EXISTS (SELECT 1 FROM EA_UserPurview U
                                 WHERE U.UserID = @userID AND ISNULL(U.AgentID, 0) = @agentUserID AND U.Code = F.FunctionCode AND ISNULL(U.Type, 1) = 1)
                 )

@@ -6,7 +6,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// 代理：我的代理（AgentList + AgentHandler）、切换代理（changeagent + ChangeAgent 处理程序）、代理人的权限（AgentTree → purview_set → UserDefinedPurview）
-    /// 用户 100081~100086（单位 2，组 ADMWDA）：每个测试用自己的被代理人，100082 为共同的代理人
+    /// 用户 100081~100087（单位 2，组 ADMWDA）：每个测试用自己的被代理人，100082 为共同的代理人
     /// </summary>
     [Collection("site")]
     public class AgentTests
@@ -17,12 +17,12 @@ namespace Enterprise.Tests
         {
             this.site = site;
             var users = new System.Text.StringBuilder();
-            foreach (long id in new long[] { 100081, 100082, 100083, 100084, 100085, 100086 })
+            foreach (long id in new long[] { 100081, 100082, 100083, 100084, 100085, 100086, 100087 })
                 users.Append($"INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen,DefaultSystemCode) VALUES({id},'E10ADC3949BA59ABBE56E057F20F883E',2,'03',2,1,'EAF') ")
                      .Append($"INSERT INTO EAE_User(userid,corpid,username,pwd) VALUES({id},2,N'a{id}','E10ADC3949BA59ABBE56E057F20F883E') ")
                      .Append($"INSERT INTO ZZ_Person(UserID,CorpID,PersonName,PersonCode,DeptID,JobState,IsAdmin) VALUES({id},2,N'代理{id}',N'a{id}','1',1,0) ")
                      .Append($"INSERT INTO EA_UserGroupUser(GroupCode,UserID,IsInherit) VALUES('ADMWDA',{id},1) ");
-            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=100081) BEGIN " + users + "END");
+            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=100087) BEGIN " + users + "END");
         }
 
         /// <summary> 像页面脚本那样 POST 表单：字段名、值交替 </summary>
@@ -137,6 +137,31 @@ namespace Enterprise.Tests
                 Assert.Contains("/ModifyPwd.aspx", menus);
                 Assert.DoesNotContain("/Organ/orguser.aspx", menus);
                 Assert.Contains("/mydesk.aspx", menus);
+            }
+        }
+
+        [Fact]
+        public void AgentGroupPurviewsReachEveryAgentOfThePrincipalOnly()
+        {
+            Appoint(100087);
+            site.Execute("DELETE FROM EA_GroupMenuPurview WHERE GroupCode='#100087'");
+            using (var principal = LoginAs(100087))
+            {
+                string tree = principal.Get("/Agent/AgentTree.aspx").Body;
+                string groupCode = Regex.Match(tree, "grouppurview_set.aspx\\?GroupCode=([0-9A-F]+)").Groups[1].Value;
+                string page = principal.Get("/Agent/grouppurview_set.aspx?GroupCode=" + groupCode).Body;
+                Assert.Contains("var groupCode = '#100087'", page);
+                string pwd = Regex.Match(page, "treeEAFONEPWD = new _t\\([^;]*'([0-9A-F]+)-2'\\)").Groups[1].Value;
+                // 别人的代理组不能改
+                Post(principal, "/Handler/UserGroup/Handler.ashx?action=saveGroupPurview", "groupCode", "#100084", "newMenuList", pwd);
+                Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_GroupMenuPurview WHERE GroupCode='#100084'")));
+                Post(principal, "/Handler/UserGroup/Handler.ashx?action=saveGroupPurview", "groupCode", "#100087", "newMenuList", pwd);
+                Assert.Equal("EAFONEPWD", site.Scalar("SELECT MenuCode FROM EA_GroupMenuPurview WHERE GroupCode='#100087'"));
+            }
+            using (var agent = LoginAs(100082))
+            {
+                Assert.StartsWith("1$", Post(agent, "/Handler/Agent/ChangeAgent.ashx", "BeAgentUserID", "100087"));
+                Assert.Contains("/ModifyPwd.aspx", Menus(agent));
             }
         }
 
