@@ -368,7 +368,7 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact(Skip = "the SQL Server stand-in takes ORDER BY 序号 after SELECT T.序号 over a join as ambiguous, where SQL Server orders by the select-list column")]
+        [Fact]
         public void NameBrandTreesShowTheUnitsChoices()
         {
             using (var browser = Admin())

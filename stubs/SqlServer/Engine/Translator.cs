@@ -145,7 +145,11 @@ internal sealed class Translator
                         string name = se.ColumnName?.Value;
                         if (name != null) x += " AS " + Q(name);
                         else if (se.Expression is ColumnReferenceExpression cr && cr.ColumnType == ColumnType.Regular)
+                        {
                             name = cr.MultiPartIdentifier.Identifiers[^1].Value;
+                            // T.序号 is named 序号, so that ORDER BY 序号 means this column, as on SQL Server (SQLite finds it ambiguous over a join)
+                            if (cr.MultiPartIdentifier.Count > 1) x += " AS " + Q(name);
+                        }
                         else { x += " AS " + Q("__noname" + i); name = ""; }
                         items.Add(x);
                         cols.Add(new OutCol(name, t));
