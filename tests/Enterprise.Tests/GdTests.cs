@@ -463,5 +463,147 @@ namespace Enterprise.Tests
                 Assert.Equal(wo, tip["SKeyValue"]);
             }
         }
+            /// <summary>
+        /// 一张已完工（工单状态 10）的工程师自接单：保内维修，格力挂机
+        /// </summary>
+        string Finished(Browser browser, string name, string phone)
+        {
+            string wo = Register(browser, "/gds/reg.aspx", name, phone);
+            Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string> { ["措施类别"] = "1" }));
+            return wo;
+        }
+
+        /// <summary>
+        /// 如同回访页的“提交”：页面的表单字段与回访结果，加上各回访项目的答案（list）与页面上的总收费金额（结单收费金额）
+        /// </summary>
+        static string Revisit(Browser browser, string wo, string result, params (string Item, string Answer)[] answers)
+        {
+            var form = FormOf(browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body);
+            form["回访结果"] = result;
+            form["用户意见"] = "回访测试";
+            form["list"] = "[" + string.Join(",", answers.Select(a => "{\"回访项目\":\"" + a.Item + "\",\"选项答案\":\"" + a.Answer + "\"}")) + "]";
+            form["结单收费金额"] = form["总收费金额"];
+            return browser.PostForm("/gd/gdrevisit.aspx?act=submit&gid=" + wo, form).Body;
+        }
+
+        [Fact]
+        public void FinishedOrderIsVisitedBackAndClosed()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "回访测试", "13922220101");
+                string page = browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body;
+                Assert.Contains("您好，这里是示例服务中心", page);
+                Assert.Equal("格力挂机", Browser.Hidden(page, "电器名称"));
+                Assert.Contains("id='item_2' class='item' item='2' ct='4'>是否按时上门", page);
+                Assert.Contains("id='item_10'", page);
+                Assert.DoesNotContain("id='item_5'", page);
+                Assert.Contains("<option value=\"2\">不满意</option>", page);
+                Assert.DoesNotContain("<option value=\"3\">", page);
+
+                string id = Revisit(browser, wo, "1", ("1", "1"), ("2", "1"), ("10", "0"));
+                Assert.Matches("^2\\d{8}$", id);
+                var visit = site.Query("SELECT 工单号,用户意见,回访结果,回访人编号,CorpID FROM SGD_工单回访 WHERE ID=" + id).Rows[0];
+                Assert.Equal(new object[] { wo, "回访测试", 1, 100001L, 2 }, visit.ItemArray);
+                Assert.Equal("1;1;0", string.Join(";", site.Query("SELECT 选项答案 FROM SGD_工单回访选项值 WHERE 回访=" + id + " ORDER BY 回访项目").Rows.Cast<System.Data.DataRow>().Select(r => r[0])));
+                var order = site.Query("SELECT 工单状态,回访,回访结果,回访人编号,收费异常 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(new object[] { 12, int.Parse(id), 1, 100001L, 0 }, order.ItemArray);
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SGD_正负激励 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void DissatisfiedVisitChargesTheEngineerForAuditWithATip()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "回访不满意", "13922220102");
+                string id = Revisit(browser, wo, "2", ("1", "2"), ("10", "0"));
+                var incentive = site.Query("SELECT ID,激励对象编号,激励类型,激励原因,激励金额,激励说明,处理状态,TipID FROM SGD_正负激励 WHERE 工单号='" + wo + "'").Rows;
+                Assert.Single(incentive);
+                Assert.Equal(id, incentive[0]["ID"].ToString());
+                Assert.Equal(new object[] { 100001L, -1, 1, -50m, "不满意", 0 }, incentive[0].ItemArray.Skip(1).Take(6).ToArray());
+                var tip = site.Query("SELECT Type,Persons,Title,Detail FROM CO_MsgTip WHERE ID=" + incentive[0]["TipID"]).Rows[0];
+                Assert.Equal(new object[] { 7, "100001", "正负激励审核", "工单回访-不满意" }, tip.ItemArray);
+                var order = site.Query("SELECT 工单状态,回访结果 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(new object[] { 10, 2 }, order.ItemArray);
+            }
+        }
+
+        [Fact]
+        public void PaidAmountOtherThanTheChargesMarksAChargeAnomaly()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "回访收费异常", "13922220103");
+                Assert.Matches("^\\d+$", Revisit(browser, wo, "1", ("1", "1"), ("10", "30")));
+                Assert.Equal(1, site.Scalar("SELECT 收费异常 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+            }
+        }
+
+        [Fact]
+        public void OrdersOfTheSameApplianceAreVisitedTogether()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "同机多单", "13922220104"), wo2 = wo + "B";
+                site.Execute("UPDATE SGD_工单信息 SET 收费金额=60 WHERE 工单号='" + wo + "'");
+                site.Execute("INSERT INTO SGD_工单信息(工单号,用户,用户机器,CorpID,工单类别,保修类型,服务类别,服务方式,工单状态,收费金额,工程师编号,工程师) "
+                    + "SELECT '" + wo2 + "',用户,用户机器,CorpID,工单类别,保修类型,服务类别,服务方式,10,40,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'");
+                string page = browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body;
+                Assert.Equal(wo2, Browser.Hidden(page, "gdids"));
+                Assert.Contains("/hdgrid/hdgrid.aspx?fc=GD_WOReVisit_Same&gid=" + wo, page);
+                Assert.Equal("100", Browser.Hidden(page, "维修收费金额"));
+
+                string id = Revisit(browser, wo, "1", ("1", "1"), ("10", "100"));
+                foreach (string w in new[] { wo, wo2 })
+                {
+                    var order = site.Query("SELECT 工单状态,回访,收费异常 FROM SGD_工单信息 WHERE 工单号='" + w + "'").Rows[0];
+                    Assert.Equal(new object[] { 12, int.Parse(id), 0 }, order.ItemArray);
+                }
+            }
+        }
+
+        [Fact]
+        public void InstallationOfMachinesSettledOneByOneIsSplitWhenTheVisitIsSatisfied()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "分机结算", "13922220105");
+                site.Execute("UPDATE SGD_工单信息 SET 工单类别=0,服务类别=1,机器号='M1,M2,M3' WHERE 工单号='" + wo + "'");
+                site.Execute("UPDATE SBI_用户电器信息 SET 电器名称=12,电器品牌=2 WHERE ID=(SELECT 用户机器 FROM SGD_工单信息 WHERE 工单号='" + wo + "')");
+                Assert.Matches("^\\d+$", Revisit(browser, wo, "1", ("1", "1"), ("10", "0")));
+                var orders = site.Query("SELECT 工单号,工单状态,机器号 FROM SGD_工单信息 WHERE 工单号 LIKE '" + wo + "%' ORDER BY 工单号").Rows.Cast<System.Data.DataRow>();
+                Assert.Equal(new[] { wo + ":12:M1,M2,M3", wo + "-1:12:M1,M2,M3", wo + "-2:12:M1,M2,M3" }, orders.Select(r => string.Join(":", r.ItemArray)));
+            }
+        }
+
+        [Fact]
+        public void TheUnitsOwnVisitQuestionsComeBeforeThePublicOnes()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "单位回访项目", "13922220106");
+                site.Execute("UPDATE SBI_用户电器信息 SET 电器名称=12 WHERE ID=(SELECT 用户机器 FROM SGD_工单信息 WHERE 工单号='" + wo + "')");
+                string page = browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body;
+                Assert.Contains("id='item_4' class='item' item='4' ct='2'>上门次数<select class='item_select'><option value=''></option><option value='5'", page);
+                Assert.DoesNotContain("id='item_1'", page);
+            }
+        }
+
+        [Fact]
+        public void VisitWithoutAResultIsRefusedAndLeavesNothing()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Finished(browser, "回访缺结果", "13922220107");
+                object answers = site.Scalar("SELECT COUNT(*) FROM SGD_工单回访选项值");
+                Assert.DoesNotMatch("^\\d+$", Revisit(browser, wo, "", ("1", "1")));
+                Assert.Equal(0, site.Scalar("SELECT COUNT(*) FROM SGD_工单回访 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(answers, site.Scalar("SELECT COUNT(*) FROM SGD_工单回访选项值"));
+                var order = site.Query("SELECT 工单状态,回访 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(new object[] { 10, System.DBNull.Value }, order.ItemArray);
+            }
+        }
     }
 }

@@ -11,11 +11,7 @@ using QUALARA.AjaxPro;
 using System.Text;
 using System.Data.SqlClient;
 using QUALARA.Components.Database;
-using DorraTor.FrameWork.Security;
-using DorraTor.FrameWork.Configuration;
-using DorraTor.FrameWork.Security.Services;
 using QUALARA.Components.Utility;
-using DorraTor.FrameWork.Build;
 using DorraTor.FrameWork.Utility;
 using DorraTor.WebAdmin;
 #endregion

@@ -82,9 +82,9 @@ namespace QUALARA.Components.Utility
         }
 
         /// <summary>
-        /// 去掉小数末尾的 0（及随之多余的小数点）：“80.00”得“80”，“12.50”得“12.5”；不含小数点的原样返回
+        /// 去掉小数末尾的 0（及随之多余的小数点）：“80.00”得“80”，“12.50”得“12.5”；不含小数点的原样返回（也作 string 的扩展方法，029 gdrevisit 如此调用）
         /// </summary>
-        public static string TrimEnd0(string value)
+        public static string TrimEnd0(this string value)
         {
             if (string.IsNullOrEmpty(value) || value.IndexOf('.') < 0) return value ?? "";
             return value.TrimEnd('0').TrimEnd('.');
