@@ -7,7 +7,7 @@
                          f=1 为单位自己的（CorpID），先于 f=0 的公共组合
   SBI_工单回访项目设置   组合中的回访项目及其次序
   SGD_工单回访 / SGD_工单回访选项值   回访记录与各项目的答案
-  SGD_正负激励           工单的正负激励（工单流程的钩子也写它，故只在没有时建）
+  回访结果的激励记在 SGD_正负激励（db/316_gd_hooks.sql）
 */
 CREATE TABLE SBI_回访结果 (
     ID                int           NOT NULL PRIMARY KEY,
@@ -69,23 +69,5 @@ CREATE TABLE SGD_工单回访选项值 (
     回访              int           NULL,
     回访项目          int           NULL,
     选项答案          nvarchar(500) NULL
-)
-GO
-IF OBJECT_ID(N'SGD_正负激励') IS NULL
-CREATE TABLE SGD_正负激励 (
-    ID                int           NOT NULL PRIMARY KEY,
-    工单号            varchar(50)   NULL,
-    激励对象编号      bigint        NULL,
-    激励对象          nvarchar(50)  NULL,
-    激励类型          int           NULL,                 -- 1 正激励，-1 负激励
-    激励原因          int           NULL,
-    激励金额          decimal(18,2) NULL,
-    激励说明          nvarchar(200) NULL,
-    提交人编号        bigint        NULL,
-    提交人            nvarchar(50)  NULL,
-    提交时间          datetime      NULL,
-    处理状态          int           NULL DEFAULT 0,
-    TipID             int           NULL,
-    CorpID            int           NULL
 )
 GO

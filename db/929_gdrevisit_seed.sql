@@ -1,6 +1,6 @@
 /*
   工单回访（029 gdrevisit）的种子数据：回访结果、回访项目与选项、公共与单位 2 的类别组合，
-  单位 2 的回访开场白与正负激励审核人（管理员 100001，收待办提醒）
+  单位 2 的回访开场白
 */
 
 -- 回访结果：满意无激励；不满意记负激励；收费不满意只用于保外
@@ -43,7 +43,6 @@ GO
 INSERT INTO SBI_电器名称品牌 (ID, 电器名称, 电器品牌, 电器类别, 序号, 是否分机结算, 机器编码位数) VALUES (122, 12, 2, 1, 5, 1, NULL)
 GO
 
--- 单位 2：回访开场白；正负激励审核人
+-- 单位 2：回访开场白（正负激励审核人 ZFIncentiveAudit 见 db/916_gd_hooks_seed.sql）
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'GD_ReVisitOpeningWords', N'您好，这里是示例服务中心，耽误您一分钟做个回访。', 'SYS', 1)
-INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'ZFIncentiveAudit', 'enabled=1;tip=1;persons=100001;roles=', 'SYS', 1)
 GO
