@@ -7,3 +7,8 @@ VALUES ('EAFSYSCAC', 'EAFSYS', N'缓存管理', N'查看与清除程序缓存', 
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFSYSCLR', 'EAFSYS', N'清除数据', N'清除全部单位的业务数据（维护账号）', '/admin/cleardata.aspx', 21, 0, 1, 0, 0, 0, 0, 1)
 GO
+
+-- 清除本单位的业务数据（011 bj_cleardata）
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFSYSBCD', 'EAFSYS', N'清除本单位数据', N'清除本单位的业务单据或全部业务数据', '/WebAdmin/bj_cleardata.aspx', 22, 0, 1, 0, 0, 0, 0, 1)
+GO

@@ -209,5 +209,32 @@ namespace Enterprise.Tests
                 Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF")).Body);
             }
         }
+
+        [Fact]
+        public void UnitDataIsClearedAndOtherUnitsKept()
+        {
+            const string md5 = "E10ADC3949BA59ABBE56E057F20F883E";
+            site.Execute("INSERT INTO ZZ_Unit(ID,PID,Name,IsOA,CorpType) VALUES(31,0,'清除测试单位',1,1)");
+            site.Execute($"INSERT INTO EA_User(UserID,Password,CorpID,JobState,IsOpen) VALUES(300031,'{md5}',31,2,1)");
+            foreach (int corp in new[] { 31, 2 })
+            {
+                site.Execute($"INSERT INTO SGD_工单信息(工单号,CorpID) VALUES('CLR{corp}',{corp})");
+                site.Execute($"INSERT INTO CRM_客户信息(CorpID) VALUES({corp})");
+                site.Execute($"INSERT INTO CW_银行账户(CorpID,账户余额,期初余额) VALUES({corp},500,100)");
+            }
+            using (var browser = site.NewBrowser())
+            {
+                Assert.StartsWith("1$", browser.Login("300031", "123456"));
+                Assert.Equal("操作成功", browser.Get("/WebAdmin/bj_cleardata.aspx?act=submit&type=1").Body.Trim());
+                Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单信息 WHERE CorpID=31")));
+                Assert.Equal(1, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM CRM_客户信息 WHERE CorpID=31")));   // 只清业务单据，保留客户
+                Assert.Equal(100m, System.Convert.ToDecimal(site.Scalar("SELECT 账户余额 FROM CW_银行账户 WHERE CorpID=31")));
+
+                Assert.Equal("操作成功", browser.Get("/WebAdmin/bj_cleardata.aspx?act=submit&type=0").Body.Trim());
+                Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM CRM_客户信息 WHERE CorpID=31")));
+            }
+            Assert.Equal(1, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号='CLR2' AND CorpID=2")));
+            Assert.Equal(500m, System.Convert.ToDecimal(site.Scalar("SELECT 账户余额 FROM CW_银行账户 WHERE CorpID=2")));
+        }
     }
 }
