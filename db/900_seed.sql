@@ -71,6 +71,10 @@ VALUES ('EAFONESOR', 'EAFONE', N'系统排序', N'工作台的系统顺序与显
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFONEAGT', 'EAFONE', N'我的代理', N'设置代理人', '/Agent/AgentList.aspx', 4, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFONEINF', 'EAFONE', N'个人资料', N'昵称、头像与个性签名', '/abc/perinfo.aspx', 5, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFSYSGDE', 'EAFSYS', N'设置向导', N'单位开始使用时的设置步骤与公告', '/SettingsGuide.aspx', 0, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFSYSNTC', 'EAFSYS', N'公告管理', N'发布与管理系统公告', '/NoticeManage/NoticeList.aspx', 1, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFSYSLOG', 'EAFSYS', N'日志查询', N'查询操作日志', '/LogManage/LogList.aspx', 2, 0, 1, 0, 0, 0, 0, 1)
@@ -106,6 +110,7 @@ INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA'
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFONEPWD', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFONESOR', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFONEAGT', NULL)
+INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFONEINF', NULL)
 GO
 
 -- 系统根地址：<BIZ>/... 等地址中的 <KEY> 换成 url。

@@ -122,3 +122,8 @@ VALUES ('EAFGDMXHD', 'EAFGDM', N'电器型号导入', N'从 Excel 文件导入�
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFGDMCSD', 'EAFGDM', N'措施类别导入', N'从 Excel 文件导入措施类别', '/baseinfo/leadinmeasuretype_fromexcel.aspx', 17, 0, 1, 0, 0, 0, 0, 1)
 GO
+
+-- 工单查询：单位的全部工单，每行链到查看、修改、结果反馈与回访页
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGDMCXG', 'EAFGDM', N'工单查询', N'查看、修改、反馈与回访工单', '/hdgrid/jqqrid.aspx?fc=GD_WorkOrders', 3, 0, 1, 0, 0, 0, 0, 1)
+GO

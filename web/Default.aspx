@@ -17,6 +17,7 @@
     <input type="hidden" id="menuname" runat="server" />
     <input type="hidden" id="iNowSysCode" runat="server" />
     <input type="hidden" id="LastClickMenu" runat="server" />
+    <div id="welcome"></div>
     <iframe id="mf0" name="mf0" runat="server" src="/mydesk.aspx" style="width:100%;height:600px;border:0"></iframe>
     <script type="text/javascript">
         var quickStartMenu = { <%= UserQuickStartMenu.ToString() %> _: {} };
@@ -36,6 +37,13 @@
             post('SaveLastSystem', { form: 'SystemID=' + code });
         }
         function Createmenu2(code) { Createmenu(code); }
+        // 欢迎信息（Welcome 处理程序）
+        (function () {
+            var xhr = new XMLHttpRequest();
+            xhr.open('GET', '/Handler/Welcome.ashx?action=readm_1', true);
+            xhr.onreadystatechange = function () { if (xhr.readyState == 4) document.getElementById('welcome').innerHTML = xhr.responseText; };
+            xhr.send();
+        })();
         function setLastClickMenu(code) { post('setLastClickMenu', { query: '&MenuCode=' + code }); }
         function showMenu1(code) { }
         function GetSubMenuConent(code, type) {

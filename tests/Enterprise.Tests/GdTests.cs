@@ -605,5 +605,22 @@ namespace Enterprise.Tests
                 Assert.Equal(new object[] { 10, System.DBNull.Value }, order.ItemArray);
             }
         }
+
+        [Fact]
+        public void WorkOrderListLinksEachOrderToItsHandlingPages()
+        {
+            using (var browser = Admin())
+            {
+                string wo = Register(browser, "/gd/reg.aspx", "列表测试", "13922220099");
+                Assert.Equal(HttpStatusCode.OK, browser.Get((string)site.Scalar("SELECT LinkUrl FROM EA_SystemMenu WHERE MenuCode='EAFGDMCXG'")).Status);
+                string links = System.Xml.Linq.XDocument.Load(Path.Combine(site.Root, "web", "hdgrid", "Data", "GD_WorkOrders.xml")).Root.Element("PageSet").Element("RowLinks").Value;
+                foreach (string link in links.Split(';'))
+                {
+                    Reply page = browser.Get(link.Split('|')[1].Replace("{工单号}", WebUtility.UrlEncode(wo)));
+                    Assert.Equal(HttpStatusCode.OK, page.Status);
+                    Assert.DoesNotContain("Exception", page.Body);
+                }
+            }
+        }
     }
 }

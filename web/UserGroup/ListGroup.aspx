@@ -17,6 +17,7 @@
         <a id="opAdd" href="#">增加子组</a> |
         <a id="opModi" href="#">修改</a> |
         <a id="opMembers" href="#">组成员</a> |
+        <a id="opMembers2" href="#">成员与继承</a> |
         <a id="opAdmin" href="#">可管理的组</a> |
         <a href="#" onclick="delGroup();return false;">删除</a>
     </div>
@@ -32,6 +33,7 @@
             document.getElementById('opAdd').href = 'AddGroup.aspx?ParentCode=' + current;
             document.getElementById('opModi').href = 'ModiGroup.aspx?GroupCode=' + current;
             document.getElementById('opMembers').href = 'MemberList.aspx?GroupCode=' + current;
+            document.getElementById('opMembers2').href = 'groupmembers.aspx?GroupCode=' + current;
             document.getElementById('opAdmin').href = 'AdminGroup.aspx?Code=' + current;
         };
         tree.write(document.getElementById('groupTree'));

@@ -5,6 +5,7 @@
     <meta charset="utf-8" />
     <title>组的功能权限范围</title>
     <script src="/Lib/Purview/tree.js"></script>
+    <script src="/Lib/Purview/classpicker.js"></script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -22,6 +23,7 @@
 <%= json %>
         var inputs = document.querySelectorAll('input.classType');
         for (var i = 0; i < inputs.length; i++) inputs[i].value = typeData['_' + inputs[i].getAttribute('data-type')] || '';
+        addClassPickers(inputs, '/UserGroup/Tree.aspx', false);
         function esc(s) { return s.replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/>/g, '&gt;').replace(/"/g, '&quot;'); }
         function save() {
             var xml = '<Classes>';

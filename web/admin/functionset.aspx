@@ -10,9 +10,9 @@
     <h3>业务参数设置</h3>
     <form id="form1" runat="server" onsubmit="saveConfig(); return false;">
         <p><label>服务区县：</label><input type="text" id="SYS_ServiceDistrictName" runat="server" readonly="readonly" />
-           <label>区县编号（逗号分隔）：</label><input type="text" id="districtIDs" name="SYS_ServiceDistrictID" class="cfg" /><input type="hidden" id="SYS_ServiceDistrictID" runat="server" /></p>
+           <label>区县编号（逗号分隔）：</label><input type="text" id="districtIDs" name="SYS_ServiceDistrictID" class="cfg" /><input type="hidden" id="SYS_ServiceDistrictID" runat="server" /> <a href="/sys/selectcounty.aspx" target="_blank">本市区县</a></p>
         <p><label>服务乡镇：</label><input type="text" id="SYS_ServiceTownName" runat="server" readonly="readonly" />
-           <label>乡镇编号（逗号分隔）：</label><input type="text" id="townIDs" name="SYS_ServiceTownID" class="cfg" /><input type="hidden" id="SYS_ServiceTownID" runat="server" /></p>
+           <label>乡镇编号（逗号分隔）：</label><input type="text" id="townIDs" name="SYS_ServiceTownID" class="cfg" /><input type="hidden" id="SYS_ServiceTownID" runat="server" /> <a href="#" onclick="this.href='/sys/selecttown.aspx?districtids='+encodeURIComponent(document.getElementById('districtIDs').value)" target="_blank">所选区县的乡镇</a> <a href="/baseinfo/serviceareaselect.aspx" target="_blank">服务区域</a></p>
         <p><label>回访开场白：</label><br /><textarea id="GD_ReVisitOpeningWords" runat="server" class="cfg" rows="3" cols="50"></textarea></p>
         <p><label><input type="checkbox" id="CW_DirectlyReceive" runat="server" class="cfg" />直接收款</label>
            <label><input type="checkbox" id="CW_XXYQuantitativeAssessment" runat="server" class="cfg" />信息员量化考核</label></p>

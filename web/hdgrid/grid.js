@@ -2,7 +2,8 @@
 // 增删改经 HDGrid 的 InsertRecord2/ModifyRecord2/DeleteRecord2 调用配置中的 InsertMethod/ModifyMethod/DeleteMethod，
 // 有 ListMethod 时经 GetPagingTable_ByMethod 取行；有 TreeTable 时显示分类树（handler/tree.ashx）。
 // InsertReturnID 为 true 时增加经 InsertRecordReturnID2（钩子多收新行的自增编号）；RowMethod 是每行一个操作（InvokeMethod1，参数为行的主键值），
-// PageMethod 是页上一个操作（InvokeMethod0），按钮文字为 RowMethodText / PageMethodText；RowMethodArgs / PageMethodArgs 为操作另要的参数的提示。
+// PageMethod 是页上一个操作（InvokeMethod0），按钮文字为 RowMethodText / PageMethodText；RowMethodArgs / PageMethodArgs 为操作另要的参数的提示；
+// RowLinks 是每行的链接（“文字|地址”以 ; 分隔，地址中的 {字段} 换成该行的值）。
 var fc = HDG.qs("fc"), cfg = null, columns = [], queries = [], edits = [], page = 1, pageCount = 1, editing = null, treeNode = null;
 
 function rows(table) { return table ? table.Rows : []; }
@@ -79,6 +80,11 @@ function load(p) {
                 a.onclick = function () { invoke(cfg.RowMethod, [r[cfg.KeyField]], cfg.RowMethodArgs); };
                 td.appendChild(a); td.appendChild(document.createTextNode(" "));
             }
+            if (cfg.RowLinks) cfg.RowLinks.split(";").forEach(function (link) {
+                var p = link.split("|"), a = document.createElement("a");
+                a.href = p[1].replace(/\{([^}]+)\}/g, function (m, f) { return encodeURIComponent(r[f]); });
+                a.target = "_blank"; HDG.text(a, p[0]); td.appendChild(a); td.appendChild(document.createTextNode(" "));
+            });
             if (!HDG.readOnly && cfg.TableName && edits.length > 0) {
                 var e = document.createElement("a"); e.href = "javascript:void(0)"; HDG.text(e, "修改"); e.onclick = function () { editRow(r); }; td.appendChild(e);
                 td.appendChild(document.createTextNode(" "));

@@ -31,7 +31,7 @@ namespace InformTool.Cache
                 return dict;
             }
         }
-            /// <summary>
+        /// <summary>
         /// 系统发送邮箱（代码 → 邮箱），取自 COS_EmailSet，缓存 10 分钟
         /// </summary>
         public static Dictionary<string, EmailSet> EmailSet
@@ -41,7 +41,7 @@ namespace InformTool.Cache
                 return Cached("InformTool.EmailSet", delegate
                 {
                     Dictionary<string, EmailSet> dict = new Dictionary<string, EmailSet>(StringComparer.OrdinalIgnoreCase);
-                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(WebConfig.EACommonConnStr, "SELECT 编号,代码,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM COS_EmailSet").Rows)
+                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.EACommonConnStr, "SELECT 编号,代码,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM COS_EmailSet").Rows)
                         dict[row["代码"].ToString()] = ToEmailSet(row);
                     return dict;
                 });
@@ -58,7 +58,7 @@ namespace InformTool.Cache
                 return Cached("InformTool.EmailFunction", delegate
                 {
                     Dictionary<string, EmailFunction> dict = new Dictionary<string, EmailFunction>(StringComparer.OrdinalIgnoreCase);
-                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(WebConfig.EACommonConnStr, "SELECT 编号,功能代码,邮件标题,内容模板,是否来自网页,是否启用 FROM COS_EmailFunction").Rows)
+                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.EACommonConnStr, "SELECT 编号,功能代码,邮件标题,内容模板,是否来自网页,是否启用 FROM COS_EmailFunction").Rows)
                     {
                         EmailFunction ef = new EmailFunction();
                         ef.编号 = Convert.ToInt32(row["编号"]);
@@ -84,7 +84,7 @@ namespace InformTool.Cache
                 return Cached("InformTool.SMFunction", delegate
                 {
                     Dictionary<string, SMFunction> dict = new Dictionary<string, SMFunction>(StringComparer.OrdinalIgnoreCase);
-                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(WebConfig.EACommonConnStr, "SELECT 编号,功能代码,发送者,内容模板,是否启用 FROM COS_SMFunction").Rows)
+                    foreach (DataRow row in StaticSqlDbOperator.ExecSqlForTable(DorraTor.FrameWork.Utility.Common.EACommonConnStr, "SELECT 编号,功能代码,发送者,内容模板,是否启用 FROM COS_SMFunction").Rows)
                     {
                         SMFunction sf = new SMFunction();
                         sf.编号 = Convert.ToInt32(row["编号"]);
@@ -106,7 +106,7 @@ namespace InformTool.Cache
         {
             long id;
             if (!long.TryParse(smtpID, out id)) return null;
-            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(WebConfig.DataSqlConnStr, "SELECT 编号,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM OA_EmailSMTPSet WHERE 编号=@编号", new SqlParameter[] { new SqlParameter("@编号", id) });
+            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, "SELECT 编号,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM OA_EmailSMTPSet WHERE 编号=@编号", new SqlParameter[] { new SqlParameter("@编号", id) });
             return row == null ? null : ToEmailSet(row);
         }
 
@@ -115,7 +115,7 @@ namespace InformTool.Cache
         /// </summary>
         public static EmailSet GetEmailSetByCorp(int corpID)
         {
-            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(WebConfig.DataSqlConnStr, "SELECT 编号,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID=@CorpID", new SqlParameter[] { new SqlParameter("@CorpID", corpID) });
+            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(DorraTor.FrameWork.Utility.Common.DataSqlConnStr, "SELECT 编号,邮件地址,显示名,帐户,密码,发送服务器,发送端口 FROM OA_EmailSMTPSet WHERE 类型=1 AND CorpID=@CorpID", new SqlParameter[] { new SqlParameter("@CorpID", corpID) });
             return row == null ? null : ToEmailSet(row);
         }
 

@@ -475,7 +475,7 @@ namespace InformTool
             }
 
 
-            string mobile = StaticSqlDbOperator.ExecuteScalarForNotNull(Cache.WebConfig.EACommonConnStr, string.Format("SELECT Mobile FROM HR_Person WHERE PersonCode='{0}'", (gongHao ?? "").Replace("'", "''")));
+            string mobile = StaticSqlDbOperator.ExecuteScalarForNotNull(DorraTor.FrameWork.Utility.Common.EACommonConnStr, string.Format("SELECT Mobile FROM HR_Person WHERE PersonCode='{0}'", (gongHao ?? "").Replace("'", "''")));
 
             return _SendSM(corpID, mobile, body, sf.发送者);
         }
@@ -557,7 +557,7 @@ namespace InformTool
         /// <returns></returns>
         public static string GetConfigValue(string varName)
         {
-            return QUALARA.Components.Database.StaticSqlDbOperator.ExecuteScalarForNotNull(InformTool.Cache.WebConfig.EACommonConnStr, string.Format("SELECT [Value] FROM COS_Config WHERE Name='{0}'", (varName ?? "").Replace("'", "''")));
+            return QUALARA.Components.Database.StaticSqlDbOperator.ExecuteScalarForNotNull(DorraTor.FrameWork.Utility.Common.EACommonConnStr, string.Format("SELECT [Value] FROM COS_Config WHERE Name='{0}'", (varName ?? "").Replace("'", "''")));
         }
 
         /// <summary>
