@@ -22,7 +22,6 @@ INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, Ord
 VALUES ('EAFSYSGPT', 'EAFSYS', N'分管角色组', N'我可管理的角色组', '/UserGroup/listmygroups.aspx', 5, 0, 1, 0, 0, 0, 0, 1)
 GO
 
-INSERT INTO EA_ClassConfig (Type, Name) VALUES ('SubSystems', N'子系统')
 INSERT INTO EA_ClassConfig (Type, Name) VALUES ('1', N'业务分类')
 GO
 

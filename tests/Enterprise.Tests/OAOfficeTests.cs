@@ -226,7 +226,7 @@ namespace Enterprise.Tests
         /// <summary>新的办公用品（期初库存 opening），回答其编号</summary>
         string NewSupply(Browser browser, int opening)
         {
-            var (_, goods) = Open("100001", "EAFOABYP");
+            var (_, goods) = Open("100001", "EAFOAB001");
             string name = Unique("用品");
             Assert.NotEqual("", Insert(browser, goods, new { ID = "@NewSysID&2&OAB_办公用品信息&ID&6&CorpID=2", 名称 = name, 规格 = "", 单位 = "支", 进货价 = "2", 期初库存 = opening.ToString(), CorpID = "2" }));
             return site.Scalar("SELECT ID FROM OAB_办公用品信息 WHERE 名称='" + name + "'").ToString();
@@ -237,7 +237,7 @@ namespace Enterprise.Tests
         {
             string no = Unique("D");
             var (_, detail) = Open("100001", detailMenu);
-            Assert.Equal("1", Insert(browser, detail, detailMenu == "EAFOABRM"
+            Assert.Equal("1", Insert(browser, detail, detailMenu == "EAFOAB003"
                 ? (object)new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), 单价 = "2", CorpID = "2" }
                 : new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), CorpID = "2" }));
             var (_, voucher) = Open("100001", menu);
@@ -251,27 +251,27 @@ namespace Enterprise.Tests
         [Fact]
         public void SuppliesAreBoughtUsedReturnedAndCounted()
         {
-            var (admin, _) = Open("100001", "EAFOABYP");
+            var (admin, _) = Open("100001", "EAFOAB001");
             using (admin)
             {
                 string id = NewSupply(admin, 5);
                 Assert.Equal(5, Stock(id));
-                Assert.Equal("1", Voucher(admin, "EAFOABRM", "EAFOABRK", id, 10, new { 入库类型 = "1", 直接入库 = "1", 供货商 = "文具店", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB005", id, 10, new { 入库类型 = "1", 直接入库 = "1", 供货商 = "文具店", 备注 = "" }));
                 Assert.Equal(15, Stock(id));
                 Assert.Equal(15, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOABCM", "EAFOABLY", id, 4, new { 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB007", id, 4, new { 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(11, Stock(id));
                 Assert.Equal(4, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOABRM", "EAFOABTL", id, 1, new { 入库类型 = "2", 入库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB008", id, 1, new { 入库类型 = "2", 入库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(12, Stock(id));
                 Assert.Equal(3, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOABCM", "EAFOABTH", id, 2, new { 出库类型 = "2", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB006", id, 2, new { 出库类型 = "2", 出库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(10, Stock(id));
 
                 // 盘点：生成本人的盘点明细，改盘点库存，提交盘点单并调整库存
-                var (_, check) = Open("100001", "EAFOABPD");
+                var (_, check) = Open("100001", "EAFOAB009");
                 Assert.Equal("", PageAction(admin, check).GetString());
-                var (_, checkDetail) = Open("100001", "EAFOABPM");
+                var (_, checkDetail) = Open("100001", "EAFOAB010");
                 JsonElement line = List(admin, checkDetail, "100001", "单号 IS NULL AND 用品编号=" + id).First();
                 Assert.Equal(10, line.GetProperty("应有库存").GetInt32());
                 Assert.True(Modify(admin, checkDetail, line.GetProperty("编号").GetInt32(), new { 盘点库存 = "9", 差异库存 = "-1" }));
@@ -287,7 +287,7 @@ namespace Enterprise.Tests
         public void OutVoucherWithoutLinesIsRefusedAndTheStockKept()
         {
             // 出库（领用、退货）钩子在单据没有明细时拒绝（库存不动，单据回滚）；首版不查库存是否够出
-            var (admin, useOut) = Open("100001", "EAFOABLY");
+            var (admin, useOut) = Open("100001", "EAFOAB007");
             using (admin)
             {
                 string id = NewSupply(admin, 1), no = Unique("LY");
@@ -379,7 +379,7 @@ namespace Enterprise.Tests
         public void MemberPointsAreExchangedAndAChargeIsMade()
         {
             string card = Unique("VIP");
-            var (admin, members) = Open("100001", "EAFPOSHY");
+            var (admin, members) = Open("100001", "EAFPOS001");
             using (admin)
             {
                 Assert.Equal("1", Insert(admin, members, new { 会员卡号 = card, 姓名 = "王会员", 手机 = "13900000000", 余额 = "0", 积分 = "1000", CorpID = "2" }));
@@ -387,7 +387,7 @@ namespace Enterprise.Tests
                 decimal Balance() => Convert.ToDecimal(site.Scalar("SELECT 余额 FROM SY_会员信息 WHERE ID=" + member));
 
                 // 单位设置 10 积分换 1 元
-                var (_, exchange) = Open("100001", "EAFPOSJF");
+                var (_, exchange) = Open("100001", "EAFPOS002");
                 string toMoney = Insert(admin, exchange, new { 会员标识 = member, 兑换类型 = "1", 兑换积分 = "200", 礼品 = "", 兑换时间 = "@NowTime", CorpID = "2", UserID = "100001" });
                 Assert.Equal(20m, Balance());
                 Assert.Equal(800, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
@@ -397,7 +397,7 @@ namespace Enterprise.Tests
                 Assert.Equal(0m, Balance());
                 Assert.Equal(900, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
 
-                var (_, charge) = Open("100001", "EAFPOSCZ");
+                var (_, charge) = Open("100001", "EAFPOS003");
                 string id = Insert(admin, charge, new { 会员标识 = member, 充值金额 = "100", 赠送金额 = "10", 当前余额 = "110", 充值时间 = "@NowTime", CorpID = "2", UserID = "100001" });
                 Assert.Equal(110m, Balance());
                 Assert.True(Modify(admin, charge, id, new { 充值金额 = "200" }));

@@ -206,7 +206,7 @@ namespace DorraTor.FrameWork.Web
 
             StringBuilder sb = new StringBuilder();
             sb.Append("[");
-            foreach (DataRow dr in drs)
+            foreach (DataRow dr in drs ?? new DataRow[0])
             {
                 if(String.IsNullOrEmpty(dr["UserName"].ToString()))
                 {
@@ -218,7 +218,7 @@ namespace DorraTor.FrameWork.Web
                 }
             }
 
-            if (sb.Length > 0)
+            if (sb.Length > 1)
             {
                 sb.Remove(sb.Length - 1,1);
             }

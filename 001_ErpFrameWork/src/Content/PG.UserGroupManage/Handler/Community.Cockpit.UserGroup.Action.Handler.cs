@@ -89,7 +89,7 @@ namespace DorraTor.FrameWork.Web.Handler.UserGroup
                     sbDicts.AppendFormat("{{ userid:{0},autocode:{1},index:{2} }},", eu.UserID, eu.AutoCode,index++);
 
                 }
-                if (sbDicts.Length > 0)
+                if (sbDicts.Length > 1)
                 {
                     sbDicts.Remove(sbDicts.Length - 1,1);
                 }
