@@ -120,6 +120,25 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>
+        /// 五个树页的脚本：父节点取编码去掉末 3 位，每个 X.add(...) 的 X 都须在前面以 var X 声明过，否则脚本停在那里、树画不出来
+        /// </summary>
+        [Fact]
+        public void TreePagesDeclareEveryNodeTheyAddTo()
+        {
+            using (var admin = LoginAs(100001))
+                foreach (string path in new[] { "/UserGroup/grouppurview_set.aspx?SystemCode=&GroupCode=", "/Purview/UserPurview_Set.aspx?SystemCode=&userid=100002",
+                    "/Purview/PurviewToGroupOrPerson.aspx", "/Purview/GroupPurviews_View.aspx?GroupCode=ADMWDA", "/Purview/UserGroupsAndPurviews_View.aspx?userid=100002" })
+                {
+                    var declared = new HashSet<string> { "tree" };
+                    MatchCollection nodes = Regex.Matches(admin.Get(path).Body, @"var (\w+) = new |(\w+)\.add\(");
+                    foreach (Match m in nodes)
+                        if (m.Groups[1].Success) declared.Add(m.Groups[1].Value);
+                        else Assert.True(declared.Contains(m.Groups[2].Value), path + ": " + m.Groups[2].Value + " is used before it is declared");
+                    Assert.True(nodes.Count > 200, path);
+                }
+        }
+
         [Fact]
         public void ViewPagesListWhatAGroupAndAUserWereGranted()
         {

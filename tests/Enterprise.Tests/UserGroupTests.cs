@@ -79,6 +79,7 @@ namespace Enterprise.Tests
                 var remove = new Dictionary<string, string> { ["groupCode"] = "ADMA52", ["deletedUserList"] = "100002" };
                 Assert.Equal("操作成功", admin.PostForm(Handler + "?action=procGroupMember", remove).Body);
                 Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_UserGroupUser WHERE GroupCode='ADMA52'")));
+                Assert.Equal("{ dict:[],list:[]}", admin.PostForm(Handler + "?action=GetAllGroupUsers", new Dictionary<string, string> { ["groupCode"] = encoded }).Body);
             }
         }
 
