@@ -1,6 +1,6 @@
 #!/bin/bash
 # 启动程序：SQL Server 替身、SMTP 主机、短信网关替身、数据服务宿主、fastcgi-mono-server4 与 nginx。Ctrl-C 停止。
-# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）、SMS_PORT（2580）、DATASERVICE_PORT（6002）
+# 端口取自环境变量：WEB_PORT（默认 8080）、SQL_PORT（14330）、FASTCGI_PORT（9000）、SMTP_PORT（2525）、SMS_PORT（2580）；数据服务宿主在 113 的客户端所指的 tcp://localhost:6002 上
 # 数据库文件：DB_FILE（默认 run/enterprise.db；不存在时用 db/ 的脚本新建）
 set -e
 ROOT="$(cd "$(dirname "$0")" && pwd)"
@@ -26,9 +26,7 @@ cat > "$ROOT/web/local.config" <<CFG
   <add key="DataSqlConnStr" value="$CONN" />
   <add key="HDSSqlConnStr" value="$CONN" />
   <add key="LogSqlConnStr" value="$CONN" />
-  <add key="SmtpPort" value="$SMTP_PORT" />
   <add key="NexmoSmsUrl" value="http://127.0.0.1:$SMS_PORT/sms/json" />
-  <add key="WebPort" value="$WEB_PORT" />
 </appSettings>
 CFG
 
@@ -42,13 +40,21 @@ PIDS="$PIDS $!"
 PIDS="$PIDS $!"
 /usr/bin/python3 "$ROOT/stubs/SmsGateway/sms_gateway.py" --port "$SMS_PORT" --log "$RUN_DIR/sms.log" > "$RUN_DIR/smsgateway.log" 2>&1 &
 PIDS="$PIDS $!"
-# 数据服务宿主（DRASANEX.DataService：tcp://localhost:$DATASERVICE_PORT/DataCheck）
-DATASERVICE_PORT=${DATASERVICE_PORT:-6002} mono "$ROOT/DataServiceHost/bin/Debug/net48/DataServiceHost.exe" > "$RUN_DIR/dataservice.log" 2>&1 &
+# 数据服务宿主（DRASANEX.DataService：tcp://localhost:6002/DataCheck）
+mono "$ROOT/DataServiceHost/bin/Debug/net48/DataServiceHost.exe" > "$RUN_DIR/dataservice.log" 2>&1 &
 PIDS="$PIDS $!"
 for i in $(seq 1 100); do
     grep -q "listening" "$RUN_DIR/sqlserver.log" 2>/dev/null && break
     sleep 0.2
 done
+# 系统根地址（EA_Config 的 SystemRoot）跟随本次的端口：指向本机 127.0.0.1 的根改为 WEB_PORT
+python3 - "$DB_FILE" "$WEB_PORT" <<'PY'
+import re, sqlite3, sys
+db = sqlite3.connect(sys.argv[1])
+for rowid, value in db.execute("SELECT rowid, Value FROM EA_Config WHERE Ip = '0.0.0.0' AND Key = 'SystemRoot'").fetchall():
+    db.execute("UPDATE EA_Config SET Value = ? WHERE rowid = ?", (re.sub(r'url="http://127\.0\.0\.1:\d+', 'url="http://127.0.0.1:' + sys.argv[2], value), rowid))
+db.commit()
+PY
 
 MONO_IOMAP=all fastcgi-mono-server4 "/applications=/:$ROOT/web/" "/socket=tcp:127.0.0.1:$FASTCGI_PORT" > "$RUN_DIR/fastcgi.log" 2>&1 &
 PIDS="$PIDS $!"

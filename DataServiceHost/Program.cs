@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -8,16 +7,15 @@ using System.Threading;
 namespace DRASANEX.DataService
 {
     /// <summary>
-    /// 数据服务宿主：在 TCP 端口（设置 DataServicePort 或环境变量 DATASERVICE_PORT，默认 6002）上发布 DataCheck，直到进程被停止
+    /// 数据服务宿主：在 113 的客户端所指的 tcp://localhost:6002 上发布 DataCheck，直到进程被停止
     /// </summary>
     public class Program
     {
         public static void Main(string[] args)
         {
-            string port = Environment.GetEnvironmentVariable("DATASERVICE_PORT") ?? ConfigurationManager.AppSettings["DataServicePort"] ?? "6002";
-            ChannelServices.RegisterChannel(new TcpChannel(Convert.ToInt32(port)), false);
+            ChannelServices.RegisterChannel(new TcpChannel(6002), false);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(DataServiceRemoting), "DataCheck", WellKnownObjectMode.Singleton);
-            Console.WriteLine("DataCheck listening on tcp://localhost:" + port + "/DataCheck");
+            Console.WriteLine("DataCheck listening on tcp://localhost:6002/DataCheck");
             Thread.Sleep(Timeout.Infinite);
         }
     }

@@ -20,7 +20,7 @@
   权限规则（EA_spCheckPurview 与菜单过程相同）：
   - 超级管理员组 ADM 的成员拥有所有编码；
   - 否则由用户所在组的 EA_GroupMenuPurview / EA_GroupFunctionPurview，或个人的 EA_UserPurview(Type=1) 授予；
-    个人的 EA_UserPurview(Type=0) 收回组授予的权限（对 ADM 成员无效）；组之间不继承；
+    个人的 EA_UserPurview(Type=0) 收回组（或 ADM）授予的权限；组之间不继承；
   - 代理（@agentUserID<>0，@userID 为被代理人）：须有启用(IsInherit=1)且在代理期内的 EA_UserGroupAgentUser，
     此时只有 CanAgent=1 的菜单（及其功能）与被代理人的代理组（GroupCode='#被代理人'）中的菜单与功能沿用被代理人的权限，
     另加授予该代理人的 EA_UserPurview(AgentID=代理人)；
@@ -222,7 +222,7 @@ BEGIN
         SET @canAgent = 1
 
     SET @denied = 0
-    IF @isAdm = 0 AND EXISTS (SELECT 1 FROM EA_UserPurview
+    IF EXISTS (SELECT 1 FROM EA_UserPurview
                                WHERE UserID = @userID AND ISNULL(AgentID, 0) = @agentUserID AND Code = @code AND Type = 0)
         SET @denied = 1
 
@@ -339,7 +339,7 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)) AND NOT EXISTS (SELECT 1 FROM EA_UserPurview D WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
@@ -386,7 +386,7 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)) AND NOT EXISTS (SELECT 1 FROM EA_UserPurview D WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
@@ -433,7 +433,7 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)) AND NOT EXISTS (SELECT 1 FROM EA_UserPurview D WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
@@ -479,7 +479,7 @@ BEGIN
                     WHERE LEFT(L.MenuCode, LEN(M.MenuCode)) = M.MenuCode
                       AND L.IsLastMenu = 1 AND ISNULL(L.IsOpen, 1) <> 0 AND (ISNULL(L.Deving, 0) = 0 OR @isAdm = 1)
                       AND (
-                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)))
+                          (@isAdm = 1 AND (@agentUserID = 0 OR L.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupMenuPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.MenuCode = L.MenuCode)) AND NOT EXISTS (SELECT 1 FROM EA_UserPurview D WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0))
                           OR (
                               NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                                            WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = L.MenuCode AND D.Type = 0)
@@ -543,7 +543,7 @@ BEGIN
      WHERE @agentOK = 1
        AND LEFT(F.MenuCode, LEN(@menuCode)) = @menuCode
        AND (
-            (@isAdm = 1 AND (@agentUserID = 0 OR M.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.FunctionCode = F.FunctionCode)))
+            (@isAdm = 1 AND (@agentUserID = 0 OR M.CanAgent = 1 OR EXISTS (SELECT 1 FROM EA_GroupFunctionPurview A WHERE A.GroupCode = '#' + CONVERT(varchar(20), @userID) AND A.FunctionCode = F.FunctionCode)) AND NOT EXISTS (SELECT 1 FROM EA_UserPurview D WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = F.FunctionCode AND D.Type = 0))
             OR (
                 NOT EXISTS (SELECT 1 FROM EA_UserPurview D
                              WHERE D.UserID = @userID AND ISNULL(D.AgentID, 0) = @agentUserID AND D.Code = F.FunctionCode AND D.Type = 0)

@@ -82,6 +82,8 @@ INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, Ord
 VALUES ('EAFSYSSMM', 'EAFSYS', N'菜单管理', N'系统菜单与功能', '/SystemMenu/ListMenu.aspx', 3, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFSYSGUP', 'EAFSYS', N'角色组管理', N'用户组、组成员与组权限', '/UserGroup/ListGroup.aspx', 4, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFSYSLDS', 'EAFSYS', N'选择系统', N'可授权的系统及其一级菜单', '/SystemMenu/LoadSystem.aspx', 6, 0, 1, 0, 0, 0, 0, 1)
 GO
 
 -- 菜单功能
@@ -114,7 +116,7 @@ INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA'
 GO
 
 -- 系统根地址：<BIZ>/... 等地址中的 <KEY> 换成 url。
--- 端口 8080 是 start.sh 的默认端口；站点换了端口时改这一行（Value）。
+-- 端口 8080 是 start.sh 的默认端口；start.sh 每次启动时把指向 127.0.0.1 的根改为本次的 WEB_PORT。
 INSERT INTO EA_Config (Ip, [Key], Value, DN)
 VALUES ('0.0.0.0', 'SystemRoot',
         N'<roots><root key="BIZ" name="业务系统" url="http://127.0.0.1:8080"/><root key="OA" name="办公系统" url="http://127.0.0.1:8080"/><root key="EA" name="企业应用平台" url="http://127.0.0.1:8080"/></roots>',

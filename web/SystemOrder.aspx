@@ -14,7 +14,7 @@
     </table>
     <p>
         <label for="num">工作台首页显示的系统数：</label>
-        <input type="text" id="num" name="num" size="4" value="<%= defaultNum %>" />
+        <input type="text" id="num" name="num" size="4" value="<%= defaultNum %>" onchange="saveNum(this.value);" />
     </p>
     <p>
         <input type="button" id="btnSave" value="保存" onclick="save();" />
@@ -69,6 +69,17 @@
                 msg.innerHTML = (xhr.status == 200 && xhr.responseText == "0") ? "保存成功" : "保存失败";
             };
             xhr.send("orderedSystemList=" + encodeURIComponent(codes.join(",")) + "&num=" + encodeURIComponent(num));
+        }
+
+        // 只改显示的系统数时立即保存
+        function saveNum(num) {
+            var msg = document.getElementById("msg");
+            if (!/^\d+$/.test(num) || parseInt(num, 10) < 1) { msg.innerHTML = "显示的系统数须为正整数"; return; }
+            var xhr = new XMLHttpRequest();
+            xhr.open("POST", "/Handler/Default.ashx?action=SaveShowSystemNum", true);
+            xhr.setRequestHeader("Content-Type", "application/x-www-form-urlencoded; charset=utf-8");
+            xhr.onreadystatechange = function () { if (xhr.readyState == 4) msg.innerHTML = xhr.status == 200 ? "显示的系统数已保存" : "保存失败"; };
+            xhr.send("num=" + encodeURIComponent(num));
         }
 
         render();

@@ -6,7 +6,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// 代理：我的代理（AgentList + AgentHandler）、切换代理（changeagent + ChangeAgent 处理程序）、代理人的权限（AgentTree → purview_set → UserDefinedPurview）
-    /// 用户 100081~100087（单位 2，组 ADMWDA）：每个测试用自己的被代理人，100082 为共同的代理人
+    /// 用户 100081~100087（单位 2，组 ADMWDA）与 100088（超级管理员组 ADM）：每个测试用自己的被代理人，100082 为共同的代理人
     /// </summary>
     [Collection("site")]
     public class AgentTests
@@ -23,6 +23,11 @@ namespace Enterprise.Tests
                      .Append($"INSERT INTO ZZ_Person(UserID,CorpID,PersonName,PersonCode,DeptID,JobState,IsAdmin) VALUES({id},2,N'代理{id}',N'a{id}','1',1,0) ")
                      .Append($"INSERT INTO EA_UserGroupUser(GroupCode,UserID,IsInherit) VALUES('ADMWDA',{id},1) ");
             site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=100087) BEGIN " + users + "END");
+            site.Execute(@"IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=100088) BEGIN
+                INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen,DefaultSystemCode) VALUES(100088,'E10ADC3949BA59ABBE56E057F20F883E',2,'03',2,1,'EAF')
+                INSERT INTO EAE_User(userid,corpid,username,pwd) VALUES(100088,2,N'a100088','E10ADC3949BA59ABBE56E057F20F883E')
+                INSERT INTO ZZ_Person(UserID,CorpID,PersonName,PersonCode,DeptID,JobState,IsAdmin) VALUES(100088,2,N'代理100088',N'a100088','1',1,0)
+                INSERT INTO EA_UserGroupUser(GroupCode,UserID,IsInherit) VALUES('ADM',100088,1) END");
         }
 
         /// <summary> 像页面脚本那样 POST 表单：字段名、值交替 </summary>
@@ -137,6 +142,30 @@ namespace Enterprise.Tests
                 Assert.Contains("/ModifyPwd.aspx", menus);
                 Assert.DoesNotContain("/Organ/orguser.aspx", menus);
                 Assert.Contains("/mydesk.aspx", menus);
+            }
+        }
+
+        [Fact]
+        public void AnAdministratorsRevokeHoldsForItsAgent()
+        {
+            Appoint(100088);
+            site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100088");
+            using (var principal = LoginAs(100088))
+            {
+                string agentID = Regex.Match(principal.Get("/Agent/AgentTree.aspx?setAgentID=100082").Body, "var defaultAgentID = '([0-9A-F]+)'").Groups[1].Value;
+                string page = principal.Get("/Agent/purview_set.aspx?agentID=" + agentID).Body;
+                string userID = Regex.Match(page, "var userID = '([0-9A-F]+)'").Groups[1].Value;
+                string desk = Regex.Match(page, "treeEAFONEDSK = new WebFXCheckBoxTreeItem\\([^;]*'([0-9A-F]+)-2'\\)").Groups[1].Value;
+                Assert.Equal("操作成功", Post(principal, "/Handler/Purview/UserDefinedPurview.ashx?action=UpdateUserDefinedPurview",
+                    "agentID", agentID, "UserID", userID, "Code", desk, "IsMenu", "true", "type", "false", "option", "0", "IsXmlChanged", "false", "from", "agent"));
+                Assert.Equal("0", site.Scalar("SELECT Type FROM EA_UserPurview WHERE UserID=100088 AND AgentID=100082 AND Code='EAFONEDSK'").ToString());
+            }
+            using (var agent = LoginAs(100082))
+            {
+                Assert.StartsWith("1$", Post(agent, "/Handler/Agent/ChangeAgent.ashx", "BeAgentUserID", "100088"));
+                string menus = Menus(agent);
+                Assert.DoesNotContain("menuEAFONEDSK", menus);
+                Assert.Contains("menuEAFONEORU", menus);
             }
         }
 

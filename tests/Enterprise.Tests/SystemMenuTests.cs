@@ -235,7 +235,8 @@ namespace Enterprise.Tests
             AsAdmin("T7G", admin =>
             {
                 string config = admin.Get("/SystemRootConfig.aspx").Body;
-                Assert.Contains("key=\"BIZ\" value=\"http://127.0.0.1:8080\"", config);
+                // 种子中的根随 start.sh 本次的端口
+                Assert.Contains("key=\"BIZ\" value=\"" + site.BaseUrl + "\"", config);
                 Assert.Contains("url=\"[BIZ]\"", config);
                 Assert.Contains("selectSystem('BIZ')", admin.Get("/SystemMenu/systemroot.aspx?obj=LinkUrl").Body);
 
@@ -247,7 +248,7 @@ namespace Enterprise.Tests
                 AddMenu(admin, "", "T7G", "测试系统G");
                 AddMenu(admin, "T7G", "MNU", "测试菜单G");
                 Assert.Equal("操作成功", AddLastMenu(admin, "T7GMNU", "L01", "业务链接", "0", "<BIZ>/oa/x.aspx"));
-                Assert.Contains("href=\"http://127.0.0.1:8080/oa/x.aspx\"", Workbench(admin, "T7G"));
+                Assert.Contains("href=\"" + site.BaseUrl + "/oa/x.aspx\"", Workbench(admin, "T7G"));
                 admin.PostForm("/Handler/Default.ashx?action=DeleteSystemConfig", Form("key", "SystemRoot"));
             });
         }
