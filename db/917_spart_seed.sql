@@ -115,8 +115,8 @@ INSERT INTO SBI_服务单信息 (ID, 服务单, CorpID, 单据类别, 电器品�
 GO
 
 -- 出库单价公式；押金退款需审批（提醒管理员），自购件报销不需审批（自动通过）
-INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'BJ_OutPriceFomula', '进货价*1.5', 'BJ')
-INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'BJ_OutPriceFomula2', '零售价*0.8', 'BJ')
+INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'BJ_OutPriceFomula', '进货价*1.5', 'SYS')
+INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'BJ_OutPriceFomula2', '零售价*0.8', 'SYS')
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'PartDepositApproval', 'enabled=1;tip=1;persons=100001', 'BJ')
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs) VALUES (2, 2, 'ZGJBaoXiaoApproval', 'enabled=0', 'CW')
 GO

@@ -219,16 +219,37 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void AreaPickersShowTheUnitsDistrictsAndTowns()
+        public void AreaPickersShowTheUnitsDistrictsAndTownsAndFillTheSettings()
         {
             using (var browser = Admin())
             {
-                Assert.Contains("this.nodes['1_110102']=\\\"text:西城区", browser.Get("/sys/selectcounty.aspx").Body);
-                Assert.Contains("xx11010201']=\\\"text:西长安街道", browser.Get("/sys/selecttown.aspx?districtids=110101,110102").Body);
+                string county = browser.Get("/sys/selectcounty.aspx").Body, town = browser.Get("/sys/selecttown.aspx?districtids=110101,110102").Body;
+                Assert.Contains("this.nodes['1_110102']=\\\"text:西城区", county);
+                Assert.Contains("xx11010201']=\\\"text:西长安街道", town);
                 string area = browser.Get("/baseinfo/serviceareaselect.aspx").Body;
                 Assert.Contains("d110102_t11010201", area);
                 Assert.Contains("d110101_t11010101", area);
+
+                // 业务参数打开的选择页：点节点时交给打开者的字段与编号；字段是业务参数页上的编号框，旁有名称框
+                var picks = new[] { Picked(county, "西城区"), Picked(town, "西长安街道"), Picked(area, "东城区"), Picked(area, "东华街道") };
+                Assert.Equal(new[] { "SYS_ServiceDistrictID", "110102", "SYS_ServiceTownID", "11010201", "SYS_ServiceDistrictID", "110101", "SYS_ServiceTownID", "11010101" }, picks.SelectMany(p => p));
+                string set = browser.Get("/admin/functionset.aspx").Body;
+                foreach (var pick in picks)
+                {
+                    Assert.Contains("name=\"" + pick[0] + "\" class=\"cfg\"", set);
+                    Assert.Contains("id=\"" + pick[0].Replace("ID", "Name") + "\"", set);
+                }
             }
+        }
+
+        /// <summary>
+        /// 选择页上点名为 name 的节点时 tree.js 交给打开者 onTreePicked 的字段与编号：节点编号去掉前缀，字段取自页上 treeShow 的选取表
+        /// </summary>
+        static string[] Picked(string page, string name)
+        {
+            Match node = Regex.Match(page, @"nodes\['\w+?_(\D*)(\d+)'\]=\\""text:" + name + ";");
+            Assert.True(node.Success, page);
+            return new[] { Regex.Match(page, "'" + node.Groups[1].Value + "': '(\\w+)'").Groups[1].Value, node.Groups[2].Value };
         }
         [Fact]
         public void OrderIsViewedInDetail()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -43,8 +44,8 @@ namespace Enterprise.Tests
                 Assert.Contains("admin13@example.com", admin.Get("/oa/email/write.aspx").Body);
                 var reply = admin.PostBack("/oa/email/write.aspx", new Dictionary<string, string>
                 {
-                    ["内部收件人账号"] = "100002,100003",
-                    ["内部收件人姓名"] = "user1,admin",
+                    ["内部收件人账号"] = "100002,100171",
+                    ["内部收件人姓名"] = "user1,gcs17",
                     ["外部收件人姓名"] = outside,
                     ["发送邮箱"] = smtpId,
                     ["邮件主题"] = subject,
@@ -53,6 +54,7 @@ namespace Enterprise.Tests
                     ["btnSend"] = "立即发送",
                 });
                 Assert.Contains("alert('发送成功')", reply.Body);
+                Assert.Contains(subject, admin.Get("/oa/email/email.aspx?p=sent").Body);
             }
             var mail = site.Query("SELECT 编号,邮件状态,OutSendState,UserID FROM OA_Email WHERE 邮件主题='" + subject + "'").Rows;
             Assert.Equal(1, mail.Count);
@@ -60,17 +62,25 @@ namespace Enterprise.Tests
             Assert.Equal("1", mail[0]["OutSendState"].ToString());
             string id = mail[0]["编号"].ToString();
             Assert.Contains("To: " + outside, site.SmtpText());
-            Assert.Equal("100002,100003", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE Type=6 AND Persons='100002,100003'"));
+            Assert.Equal("100002,100171", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE Type=6 AND Persons='100002,100171'"));
 
+            // 提示的链接打开收件人的未读邮件；读过后只在收件箱中，另一个收件人仍未读
+            string unread = "<a href=\"read.aspx?id=" + id + "\">" + subject + "</a> (未读)";
             using (var user = LoggedIn("100002"))
             {
-                Assert.Contains("新邮件", user.Get("/Handler/Default.ashx?action=GetMsgTip").Body);
+                string tip = user.Get("/Handler/Default.ashx?action=GetMsgTip").Body;
+                Assert.Contains("新邮件", tip);
+                Assert.Contains(unread, user.Get(new Uri(Regex.Match(tip, "\"url\": \"([^\"]*email\\.aspx[^\"]*)\"").Groups[1].Value).PathAndQuery).Body);
                 Assert.Contains(subject, user.Get("/mydesk.aspx?action=getModuleData&mid=2&PageSize=5&CurPageIndex=1&type=0").Body);
                 Reply read = user.Get("/oa/email/read.aspx?id=" + id);
                 Assert.Equal(HttpStatusCode.OK, read.Status);
                 Assert.Contains("本周工作", read.Body);
                 Assert.Contains("<title>" + subject + " - 读邮件", read.Body);
+                Assert.DoesNotContain(subject, user.Get("/oa/email/email.aspx?p=unread").Body);
+                Assert.Contains("<a href=\"read.aspx?id=" + id + "\">" + subject + "</a></td>", user.Get("/oa/email/email.aspx").Body);
             }
+            using (var engineer = LoggedIn("100171"))
+                Assert.Contains(unread, engineer.Get("/oa/email/email.aspx?p=unread").Body);
             Assert.Equal(1L, Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM OA_EmailRead WHERE ID=" + id + " AND UserID=100002")));
         }
 
@@ -90,6 +100,7 @@ namespace Enterprise.Tests
                 }).Body.Trim();
                 Assert.Matches(@"^\d+$", draftId);
                 Assert.Equal("0", site.Scalar("SELECT 邮件状态 FROM OA_Email WHERE 编号=" + draftId).ToString());
+                Assert.Contains("<a href=\"write.aspx?draft=1&amp;id=" + draftId + "\">" + subject + "</a>", browser.Get("/oa/email/email.aspx?p=draft").Body);
                 Assert.Contains("value=\"" + subject + "\"", browser.Get("/oa/email/write.aspx?draft=1&id=" + draftId).Body);
 
                 var template = new Dictionary<string, string> { ["name"] = name, ["content"] = "<p>模板正文</p>" };
@@ -251,6 +262,33 @@ namespace Enterprise.Tests
                 Assert.Contains(content, browser.Get("/oa/sms/sendsms.aspx?id=" + item).Body);
             }
             Assert.DoesNotContain(content, site.SmsText());
+        }
+
+        [Fact]
+        public void HelpIsEditedWithAnUploadedImageInTheUnitsOwnRow()
+        {
+            string html;
+            using (var admin = LoggedIn("100001"))
+            {
+                string editor = Regex.Match(admin.Get("/oa/htmlview.aspx?id=OA_EmailHelp").Body, "<a href=\"([^\"]*)\"[^>]*>编辑</a>").Groups[1].Value;
+                string page = admin.Get(editor).Body;
+                Assert.Contains("写邮件：内部收件人收到消息提示", page);
+                Assert.Contains("<iframe src=\"/hdgrid/htmleditor/plugins/blogimage/upload.aspx\"", page);
+                Reply upload = admin.PostBackFile("/hdgrid/htmleditor/plugins/blogimage/upload.aspx", new Dictionary<string, string> { ["btnAdd"] = "添加" }, "uploadedFile", "help.png", new byte[] { 137, 80, 78, 71 });
+                string url = Regex.Match(upload.Body, "onFileUploaded\\('(/upload/2/editor/[^']+\\.png)'\\)").Groups[1].Value;
+                Assert.NotEqual("", url);
+                File.Delete(Path.Combine(site.Root, "web", url.TrimStart('/')));
+                html = "<p>" + Unique("帮助") + "</p><img src=\"" + url + "\" />";
+                Assert.Contains("已保存", admin.PostBack(editor, new Dictionary<string, string> { ["h"] = html, ["btnSave"] = "保存" }).Body);
+                Assert.Contains(html, admin.Get("/oa/htmlview.aspx?id=OA_EmailHelp").Body);
+            }
+            Assert.Equal("OA", site.Scalar("SELECT subs FROM CO_HtmlVar WHERE k='OA_EmailHelp' AND c=2"));
+            Assert.Contains("写邮件：", site.Scalar("SELECT h FROM CO_HtmlVar WHERE k='OA_EmailHelp' AND c=0").ToString());
+            using (var user = LoggedIn("100002"))
+            {
+                Assert.Contains(html, user.Get("/oa/htmlview.aspx?id=OA_EmailHelp").Body);
+                Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/aspx/htmleditor.aspx?k=OA_EmailHelp&subs=OA").Body);
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -215,6 +216,21 @@ namespace Enterprise.Tests
             Assert.Equal(60m, Dec("SELECT 出库单价 FROM SBI_备件信息 WHERE ID=1702"));
             // 已有出库单价的不变
             Assert.Equal(30m, Dec("SELECT 出库单价 FROM SBI_备件信息 WHERE ID=1701"));
+        }
+
+        [Fact]
+        public void OutPriceFormulasAreShownAndKeptBySavingTheSettings()
+        {
+            using Browser admin = LogIn("100001");
+            // 业务参数页的保存提交 class="cfg" 的字段，这里取其中出库价公式的文本框，值为页面显示的
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(admin.Get("/admin/functionset.aspx").Body, "<input name=\"(BJ_\\w+)\"[^>]*class=\"cfg\"( value=\"([^\"]*)\")?"))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[3].Value);
+            Assert.Equal("进货价*1.5", form["BJ_OutPriceFomula"]);
+            Assert.Equal("零售价*0.8", form["BJ_OutPriceFomula2"]);
+            Assert.Equal("", admin.PostForm("/admin/functionset.aspx?act=save", form).Body);
+            Assert.Contains("value=\"零售价*0.8\"", admin.Get("/admin/functionset.aspx").Body);
+            Assert.Equal("进货价*1.5", site.Scalar("SELECT Value FROM CO_Config WHERE CorpID=2 AND Type=2 AND Name='BJ_OutPriceFomula'"));
         }
 
         [Fact]

@@ -26,6 +26,13 @@
     <script type="text/javascript">
         document.getElementById('districtIDs').value = document.getElementById('SYS_ServiceDistrictID').value;
         document.getElementById('townIDs').value = document.getElementById('SYS_ServiceTownID').value;
+        // 区域选择页点节点时（tree.js 的 treePick）：编号加进该设置的编号框，名称加进旁边的名称框
+        function onTreePicked(id, name, field) {
+            var ids = document.querySelector('input.cfg[name="' + field + '"]'), names = document.getElementById(field.replace(/ID$/, 'Name'));
+            if (!ids || (',' + ids.value + ',').indexOf(',' + id + ',') >= 0) return;
+            ids.value = ids.value ? ids.value + ',' + id : id;
+            names.value = names.value ? names.value + ',' + name : name;
+        }
     </script>
 </body>
 </html>

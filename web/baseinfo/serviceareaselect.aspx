@@ -9,7 +9,8 @@
 <body>
 <ul id="tree"></ul>
 <script>
-    treeShow(document.getElementById('tree'), function () { eval("<%= TreeData %>"); }, '', false);
+    // 点区县（d 编号）或乡镇（t 编号）：打开者的服务区县或服务乡镇加上它
+    treeShow(document.getElementById('tree'), function () { eval("<%= TreeData %>"); }, '', false, { 'd': 'SYS_ServiceDistrictID', 't': 'SYS_ServiceTownID' });
 </script>
 </body>
 </html>

@@ -9,7 +9,8 @@
 <body>
 <ul id="tree"></ul>
 <script>
-    treeShow(document.getElementById('tree'), function () { eval("<%= TreeData %>"); }, '', false);
+    // 点区县：打开者的服务区县（SYS_ServiceDistrictID）加上它
+    treeShow(document.getElementById('tree'), function () { eval("<%= TreeData %>"); }, '', false, { '': 'SYS_ServiceDistrictID' });
 </script>
 </body>
 </html>
