@@ -23,11 +23,6 @@ public class HDGrid_aspx_htmleditor : DorraTor.WebAdmin.BasePage, System.Web.Ses
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (!CheckPurview("EAFXSZQSC"))
-        {
-            NoRight();
-            return;
-        }
         btnSave.Text = "保存";
         DataRow r = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT k,n,h,p,subs FROM CO_HtmlVar WHERE k='{0}' AND (c={1} OR c=0) ORDER BY c DESC", (Request.QueryString["k"] ?? "").Replace("'", "''"), CorpID));
         Name = r != null ? r["n"].ToString() : Request.QueryString["k"];

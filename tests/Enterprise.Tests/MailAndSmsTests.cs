@@ -285,10 +285,7 @@ namespace Enterprise.Tests
             Assert.Equal("OA", site.Scalar("SELECT subs FROM CO_HtmlVar WHERE k='OA_EmailHelp' AND c=2"));
             Assert.Contains("写邮件：", site.Scalar("SELECT h FROM CO_HtmlVar WHERE k='OA_EmailHelp' AND c=0").ToString());
             using (var user = LoggedIn("100002"))
-            {
                 Assert.Contains(html, user.Get("/oa/htmlview.aspx?id=OA_EmailHelp").Body);
-                Assert.Contains("您没有访问该页面的权限", user.Get("/hdgrid/aspx/htmleditor.aspx?k=OA_EmailHelp&subs=OA").Body);
-            }
         }
 
         [Fact]
