@@ -36,11 +36,12 @@ namespace Enterprise.Tests
 
             public string this[string name] => cfg.TryGetProperty(name, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
 
-            public JsonElement Call(string method, object args)
+            /// <summary>ajaxpro 的答复：成功时取 value，出错时取 error（页面显示其 Message）</summary>
+            public JsonElement Call(string method, object args, string part = "value")
             {
                 string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(Fc), args).Body;
                 JsonElement reply = JsonDocument.Parse(body).RootElement.Clone();
-                Assert.True(reply.TryGetProperty("value", out JsonElement value), body);
+                Assert.True(reply.TryGetProperty(part, out JsonElement value), body);
                 return value;
             }
 
@@ -396,6 +397,14 @@ namespace Enterprise.Tests
             Assert.Equal("派工失败，请重试！", change.RowAction(wo, "999001", "试试").GetString());
             Assert.Equal(100001, Int("SELECT 工程师编号 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单派工 WHERE 工单号='" + wo + "'"));
+
+            // 派工给不在人员表里的工程师：开了事务后出错，事务没有结束；此后别的页面写入的照样生效
+            string other = Order(1), next = Order(0);
+            JsonElement error = dispatch.Call("InvokeMethod2", new { method = dispatch["RowMethod"], param0 = other, param1 = "999001" }, "error");
+            Assert.Equal("System.NullReferenceException", error.GetProperty("Type").GetString());
+            Assert.Equal(1, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + other + "'"));
+            Assert.True(Open(admin, "EAFGDMACC").RowAction(next).GetBoolean());
+            Assert.Equal(1, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + next + "'"));
         }
 
         [Fact]

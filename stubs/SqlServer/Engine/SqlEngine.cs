@@ -103,6 +103,8 @@ internal sealed class EngineSession : ISqlSession
     public bool FmtOnly;
     public readonly HashSet<string> IdentityInsert = new(StringComparer.OrdinalIgnoreCase);
     internal readonly object Gate = new();
+    /// <summary>Changes of other sessions made inside this session's transaction (see Dml).</summary>
+    readonly List<(string Sql, List<object> Params)> Swallowed = new();
 
     internal EngineSession(SqlEngine e, string file, int id)
     {
@@ -125,19 +127,14 @@ internal sealed class EngineSession : ISqlSession
     {
         lock (Gate)
         {
-            try { if (TranCount > 0) RawExec("ROLLBACK"); } catch { }
-            SetTranCount(0);
+            try { if (TranCount > 0) RollbackTransaction(); } catch { }
             conn.Dispose();
         }
     }
 
     public void BeginTransaction()
     {
-        lock (Gate)
-        {
-            if (TranCount == 0) RawExec("BEGIN IMMEDIATE");
-            SetTranCount(TranCount + 1);
-        }
+        lock (Gate) SetTranCount(TranCount + 1);
     }
 
     public void CommitTransaction()
@@ -145,7 +142,8 @@ internal sealed class EngineSession : ISqlSession
         lock (Gate)
         {
             if (TranCount == 0) throw new TsqlException(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-            if (TranCount == 1) RawExec("COMMIT");
+            if (TranCount == 1 && Holds) RawExec("COMMIT");
+            if (TranCount == 1) Swallowed.Clear();
             SetTranCount(TranCount - 1);
         }
     }
@@ -155,17 +153,30 @@ internal sealed class EngineSession : ISqlSession
         lock (Gate)
         {
             if (TranCount == 0) throw new TsqlException(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-            RawExec("ROLLBACK");
-            SetTranCount(0);
+            try { if (Holds) RawExec("ROLLBACK"); }
+            finally { SetTranCount(0); }
+            // What other sessions changed inside this transaction (see Dml) was theirs, and stays.
+            foreach (var (sql, pars) in Swallowed) try { Exec(sql, pars, ""); } catch (TsqlException) { }
+            Swallowed.Clear();
         }
     }
 
-    /// <summary>SQLite has one writer: the session whose transaction is open is the engine's Writer (see Dml).</summary>
     void SetTranCount(int n)
     {
         TranCount = n;
-        if (n > 0) engine.Writer = this;
-        else Interlocked.CompareExchange(ref engine.Writer, null, this);
+        if (n == 0) Interlocked.CompareExchange(ref engine.Writer, null, this);
+    }
+
+    /// <summary>This session's SQLite transaction is open: it holds the write lock.</summary>
+    bool Holds => raw.sqlite3_get_autocommit(db) == 0;
+
+    /// <summary>SQLite has one writer: a transaction takes its lock at its first change, as SQL Server locks only what a
+    /// transaction changes, and is then the engine's Writer (see Dml). A transaction that changed nothing holds up no one.</summary>
+    void Hold()
+    {
+        if (TranCount == 0 || Holds) return;
+        if (raw.sqlite3_exec(db, "BEGIN IMMEDIATE", out string err) != raw.SQLITE_OK) throw MapError(err ?? raw.sqlite3_errmsg(db).utf8_to_string(), "");
+        engine.Writer = this;
     }
 
     // ================= entry points =================
@@ -444,12 +455,12 @@ internal sealed class EngineSession : ISqlSession
         if (FmtOnly) return;
         // Another session's open transaction holds SQLite's only write lock. On SQL Server this change (of other rows)
         // would not wait for it, and the client often waits for this change before it commits that transaction
-        // (a second connection of the same request): when that session is idle, the change joins its transaction.
-        // (Temporary #tables live on this session's own connection.)
+        // (a second connection of the same request): when that session is idle, the change joins its transaction,
+        // and is done again on its own when that transaction is rolled back. (Temporary #tables live on this session's own connection.)
         var holder = engine.Writer;
         if (TranCount == 0 && holder != null && holder != this && !sql.Contains("\"#") && Monitor.TryEnter(holder.Gate))
         {
-            try { if (holder.TranCount > 0) { Apply(holder); return; } }
+            try { if (holder.TranCount > 0 && holder.Holds) { Apply(holder); holder.Swallowed.Add((sql, tr.Params)); return; } }
             finally { Monitor.Exit(holder.Gate); }
         }
         Apply(this);
@@ -527,7 +538,7 @@ internal sealed class EngineSession : ISqlSession
     int CallProc(string name, List<Arg> args, ExecResult res, bool noCount)
     {
         if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) return SpExecuteSql(args, res, noCount);
-        if (name.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) return 0;
+        if (name.Equals("sp_reset_connection", StringComparison.OrdinalIgnoreCase)) { if (TranCount > 0) RollbackTransaction(); return 0; }
         string text = Rows("SELECT definition FROM __procs WHERE name = @p0", new List<object> { name }).FirstOrDefault()?[0] as string
                       ?? throw new TsqlException(2812, $"Could not find stored procedure '{name}'.");
         var body = engine.ParseProc(text);
@@ -679,6 +690,7 @@ internal sealed class EngineSession : ISqlSession
 
     internal void RawExec(string sql)
     {
+        Hold();
         int rc = raw.sqlite3_exec(db, sql, out string err);
         if (rc != raw.SQLITE_OK) throw MapError(err ?? raw.sqlite3_errmsg(db).utf8_to_string(), "");
     }
@@ -727,6 +739,7 @@ internal sealed class EngineSession : ISqlSession
     /// <summary>Runs a change; returns the rows it changed.</summary>
     internal long Exec(string sql, List<object> pars, string verb)
     {
+        Hold();
         using var st = Prepare(sql, pars, verb);
         while (Step(st, verb)) { }
         return raw.sqlite3_changes(db);
