@@ -106,6 +106,15 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
+        /// 像 hdgrid.js 的 HDG.vars 那样换掉表格配置中的变量：@CorpID（单位 2）、@UserID，与页面地址 address 的参数 @Q_名称（地址中没有时为空）
+        /// </summary>
+        public static string GridVars(string text, string user, string address = "")
+        {
+            var query = System.Web.HttpUtility.ParseQueryString(address.Contains('?') ? address.Substring(address.IndexOf('?') + 1) : "");
+            return Regex.Replace(text.Replace("@CorpID", "2").Replace("@UserID", user), "@Q_([A-Za-z0-9_]+)", m => query[m.Groups[1].Value] ?? "");
+        }
+
+        /// <summary>
         /// WebForms 回发（multipart/form-data）：先 GET 页面取出 __VIEWSTATE 等隐藏域，与给定字段及一个文件一起 POST 回同一地址
         /// </summary>
         public Reply PostBackFile(string path, IDictionary<string, string> fields, string fileField, string fileName, byte[] content)

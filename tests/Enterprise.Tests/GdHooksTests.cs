@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -20,34 +21,51 @@ namespace Enterprise.Tests
             this.site = site;
         }
 
-        /// <summary>菜单打开的一个表格页：浏览器与表格配置</summary>
-        sealed class Grid
+        /// <summary>菜单或页面打开的一个表格页：浏览器、页面地址与表格配置</summary>
+        internal sealed class Grid
         {
             readonly Browser browser;
             readonly JsonElement cfg;
-            public readonly string Fc;
+            public readonly string Fc, Address;
 
-            public Grid(Browser browser, string fc)
+            public Grid(Browser browser, string fc, string address = "")
             {
                 this.browser = browser;
                 Fc = fc;
+                Address = address;
                 cfg = Call("GetConfigDataSet", new { fc }).GetProperty("Tables")[0].GetProperty("Rows")[0];
+            }
+
+            /// <summary>打开地址为 url 的表格页（如别的页面里 iframe 的地址）</summary>
+            public static Grid At(Browser browser, string url)
+            {
+                Reply page = browser.Get(url);
+                Assert.Equal(HttpStatusCode.OK, page.Status);
+                Assert.Contains("/hdgrid/grid.js", page.Body);
+                return new Grid(browser, System.Web.HttpUtility.ParseQueryString(url.Substring(url.IndexOf('?') + 1))["fc"], url);
             }
 
             public string this[string name] => cfg.TryGetProperty(name, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
 
-            public JsonElement Call(string method, object args)
+            public JsonElement Call(string method, object args) => Call(browser, Fc, method, args);
+
+            /// <summary>像 hdgrid.js 的 HDG.call 那样调 HDGrid 的 [AjaxMethod]，返回 value</summary>
+            public static JsonElement Call(Browser browser, string fc, string method, object args)
             {
-                string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(Fc), args).Body;
+                string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(fc), args).Body;
                 JsonElement reply = JsonDocument.Parse(body).RootElement.Clone();
                 Assert.True(reply.TryGetProperty("value", out JsonElement value), body);
                 return value;
             }
 
-            /// <summary>表格列出的行（配置的条件，@CorpID/@UserID 换成单位 2 与 user）</summary>
+            /// <summary>行上名为 text 的链接（RowLinks 中的“文字|地址”，{字段} 换成该行的值）</summary>
+            public string Link(JsonElement row, string text) =>
+                Regex.Replace(this["RowLinks"].Split(';').Single(l => l.StartsWith(text + "|")).Split('|')[1], @"\{([^}]+)\}", m => Uri.EscapeDataString(row.GetProperty(m.Groups[1].Value).ToString()));
+
+            /// <summary>表格列出的行（配置的条件，@CorpID/@UserID 换成单位 2 与 user，@Q_ 取自页面地址）</summary>
             public List<JsonElement> Rows(string user)
             {
-                string sqlWhere = this["SqlWhere"].Replace("@CorpID", "2").Replace("@UserID", user);
+                string sqlWhere = Browser.GridVars(this["SqlWhere"], user, Address);
                 JsonElement table = this["ListMethod"] != ""
                     ? Call("GetPagingTable_ByMethod", new { methodName = this["ListMethod"], sqlWhere, orderBy = this["OrderBy"], pageSize = 200, pageIndex = 1 })
                     : Call("GetPagingTable", new { connStr = this["Database"], tableName = this["ViewTableName"], selectedFields = "*", keyField = this["KeyField"], pageSize = 200, pageIndex = 1, sqlWhere, orderBy = this["OrderBy"] });
@@ -96,7 +114,7 @@ namespace Enterprise.Tests
             Reply page = browser.Get(url);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains("/hdgrid/grid.js", page.Body);
-            return new Grid(browser, url.Substring(url.IndexOf("fc=") + 3));
+            return new Grid(browser, url.Substring(url.IndexOf("fc=") + 3), url);
         }
 
         Browser Login(string user = "100001")

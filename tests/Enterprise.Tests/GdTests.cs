@@ -194,13 +194,19 @@ namespace Enterprise.Tests
             {
                 string wo = Register(browser, "/gd/reg.aspx", "报单测试", "13922220003");
                 string user = site.Scalar("SELECT 用户 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").ToString();
+                PartsUsed(wo, "BD-1", 3, 1);
                 string page = browser.Get("/gd/gddeclaration.aspx?gid=" + wo).Body;
                 Assert.Equal("报单测试", Browser.Hidden(page, "用户姓名"));
                 Assert.Equal("格力挂机", Browser.Hidden(page, "电器名称"));
-                Assert.Equal("", browser.PostForm("/gd/gddeclaration.aspx?act=submit", new Dictionary<string, string>
-                {
-                    ["工单号"] = wo, ["用户"] = user, ["IsOldUser"] = "0", ["报单区县"] = "110101", ["报单乡镇"] = "11010102", ["报单村"] = "", ["报单距离"] = "5", ["SubID"] = "1",
-                }).Body);
+                // 配件框：只查询的表格页列出该工单用的配件
+                var parts = GdHooksTests.Grid.At(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
+                Assert.StartsWith("/hdgrid/hdqrid.aspx?fc=GD_PartUsedQuery", parts.Address);
+                Assert.Equal("压缩机电容:BD-1:1", string.Join(";", parts.Rows("100001").Select(r => r.GetProperty("备件名称") + ":" + r.GetProperty("备件批次") + ":" + r.GetProperty("数量"))));
+                // 如同页上的“报单”：改乡镇，报单地区取表单的地区，整个表单提交
+                var form = FormOf(page);
+                form["乡镇"] = "11010102"; form["交通距离"] = "5"; form["SubID"] = "1";
+                form["报单区县"] = form["区县"]; form["报单乡镇"] = form["乡镇"]; form["报单村"] = form["村"]; form["报单距离"] = form["交通距离"];
+                Assert.Equal("", browser.PostForm("/gd/gddeclaration.aspx?act=submit", form).Body);
                 Assert.Equal(1, site.Scalar("SELECT 是否报单 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
                 Assert.Equal(11010102, site.Scalar("SELECT 报单乡镇 FROM SBI_用户信息 WHERE ID=" + user));
             }
@@ -307,9 +313,15 @@ namespace Enterprise.Tests
                 Assert.NotEqual("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo, "save", new Dictionary<string, string> { ["备注"] = "没有修改申请" }));
                 Assert.Null(site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
 
-                string ai = site.Scalar("INSERT INTO SGD_工单信息修改(工单号,修改说明,CorpID,审核状态) VALUES('" + wo + "','改备注',2,0);SELECT SCOPE_IDENTITY()").ToString();
-                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", "gid=" + wo + "&ai=" + ai, "save", new Dictionary<string, string> { ["备注"] = "只改备注" }));
+                // 修改申请（表格 GD_WOInfoModify 新增），审核表格该行的“修改工单”打开修改页（gid 与 ai）
+                string ai = new GdHooksTests.Grid(browser, "GD_WOInfoModify").Insert(new Dictionary<string, string> { ["工单号"] = wo, ["修改原因"] = "1", ["修改说明"] = "改备注", ["提交人编号"] = "100001", ["CorpID"] = "2" });
+                var audit = new GdHooksTests.Grid(browser, "GD_WOInfoModifyAudit");
+                string link = audit.Link(audit.Rows("100001").Single(r => r.GetProperty("AI").ToString() == ai), "修改工单");
+                Assert.Equal("/gd/gdmoidfy.aspx?gid=" + wo + "&ai=" + ai, link);
+                Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", link.Split('?')[1], "save", new Dictionary<string, string> { ["备注"] = "只改备注" }));
                 Assert.Equal("只改备注", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
+                Assert.Equal(3, site.Scalar("SELECT 审核状态 FROM SGD_工单信息修改 WHERE AI=" + ai));
+                Assert.DoesNotContain(audit.Rows("100001"), r => r.GetProperty("AI").ToString() == ai);
                 Assert.Equal(6, Stock("MD-2"));
                 Assert.Equal(0, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
                 Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
@@ -334,15 +346,26 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void EngineerFilterFollowsTheOrdersAreaAndWarranty()
+        public void EngineersFitForTheOrderAreListedAndOnePicked()
         {
             using (var browser = Admin())
             {
                 string wo = Register(browser, "/gd/reg.aspx", "派工筛选测试", "13922220011");
-                string page = WebUtility.HtmlDecode(browser.Get("/gd/hdgrid/selgcs.aspx?gid=" + wo).Body);
-                Assert.Contains("CHARINDEX('2',工程师类别)>0", page);
-                Assert.Contains("CHARINDEX('t11010101',服务区域)>0", page);
-                Assert.Contains("CHARINDEX('p1',保内维修权限)>0", page);
+                string where = WebUtility.HtmlDecode(Regex.Match(browser.Get("/gd/hdgrid/selgcs.aspx?gid=" + wo).Body, "id=\"SqlWhere\" value=\"([^\"]*)\"").Groups[1].Value);
+                Assert.Contains("CHARINDEX('2',工程师类别)>0", where);
+                Assert.Contains("CHARINDEX('t11010101',服务区域)>0", where);
+                Assert.Contains("CHARINDEX('p1',保内维修权限)>0", where);
+                // 页面脚本：本单位符合条件的工程师，选中的派工（WODispatch）；t=1 时改派（WOChangeDispatch，另带改派原因）
+                var engineers = GdHooksTests.Grid.Call(browser, "", "GetPagingTable", new { connStr = "HDSSqlConnStr", tableName = "SBE_工程师", selectedFields = "UserID,工程师,工程师类别", keyField = "UserID", pageSize = 100, pageIndex = 1, sqlWhere = "CorpID=2 AND " + where, orderBy = "ORDER BY UserID" })
+                    .GetProperty("Rows").EnumerateArray().Select(r => r.GetProperty("UserID").ToString()).ToList();
+                Assert.Contains("100001", engineers);
+                Assert.DoesNotContain("100171", engineers);
+                const string hooks = ",CALDATO.BIZ.Lib.AjaxInvoke, Enterprise.Web";
+                Assert.Equal("", GdHooksTests.Grid.Call(browser, "", "InvokeMethod2", new { method = "WODispatch" + hooks, param0 = wo, param1 = "100001" }).GetString());
+                var order = site.Query("SELECT 工单状态,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
+                Assert.Equal(new object[] { 5, 100001L, "系统管理员" }, order.ItemArray);
+                Assert.Equal("", GdHooksTests.Grid.Call(browser, "", "InvokeMethod3", new { method = "WOChangeDispatch" + hooks, param0 = wo, param1 = "100001", param2 = "用户改约" }).GetString());
+                Assert.Equal("0:;1:用户改约", string.Join(";", site.Query("SELECT 是否改派,改派原因 FROM SGD_工单派工 WHERE 工单号='" + wo + "' ORDER BY 单号").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
             }
         }
         [Fact]
@@ -552,7 +575,9 @@ namespace Enterprise.Tests
                     + "SELECT '" + wo2 + "',用户,用户机器,CorpID,工单类别,保修类型,服务类别,服务方式,10,40,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'");
                 string page = browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body;
                 Assert.Equal(wo2, Browser.Hidden(page, "gdids"));
-                Assert.Contains("/hdgrid/hdgrid.aspx?fc=GD_WOReVisit_Same&gid=" + wo, page);
+                var same = GdHooksTests.Grid.At(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
+                Assert.Equal("GD_WOReVisit_Same", same.Fc);
+                Assert.Equal(new[] { wo, wo2 }, same.Rows("100001").Select(r => r.GetProperty("工单号").GetString()));
                 Assert.Equal("100", Browser.Hidden(page, "维修收费金额"));
 
                 string id = Revisit(browser, wo, "1", ("1", "1"), ("10", "100"));

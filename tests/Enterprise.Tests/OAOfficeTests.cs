@@ -48,10 +48,10 @@ namespace Enterprise.Tests
             return value;
         }
 
-        /// <summary>表格的行：有 ListMethod 时经它，否则按配置的表与条件（@CorpID/@UserID 换成当前用户的）</summary>
-        JsonElement.ArrayEnumerator List(Browser browser, JsonElement cfg, string user, string where = "")
+        /// <summary>表格的行：有 ListMethod 时经它，否则按配置的表与条件（@CorpID/@UserID 换成当前用户的，@Q_ 取自页面地址 address）</summary>
+        JsonElement.ArrayEnumerator List(Browser browser, JsonElement cfg, string user, string where = "", string address = "")
         {
-            string sqlWhere = Cfg(cfg, "SqlWhere").Replace("@CorpID", "2").Replace("@UserID", user);
+            string sqlWhere = Browser.GridVars(Cfg(cfg, "SqlWhere"), user, address);
             if (where != "") sqlWhere = sqlWhere == "" ? where : "(" + sqlWhere + ") AND " + where;
             JsonElement table = Cfg(cfg, "ListMethod") != ""
                 ? Call(browser, Fc(cfg), "GetPagingTable_ByMethod", new { methodName = Cfg(cfg, "ListMethod"), sqlWhere, orderBy = Cfg(cfg, "OrderBy"), pageSize = 50, pageIndex = 1 })
@@ -169,6 +169,10 @@ namespace Enterprise.Tests
             using (admin)
             {
                 Assert.Contains(List(admin, query, "100001"), r => r.GetProperty("计划内容").GetString() == plan);
+                // 提示的地址带计划的类别（type=1）：按它只列这类计划
+                string planUrl = site.Scalar("SELECT Url FROM CO_MsgTip WHERE ID=" + planTip).ToString();
+                Assert.Contains(List(admin, query, "100001", address: planUrl), r => r.GetProperty("计划内容").GetString() == plan);
+                Assert.DoesNotContain(List(admin, query, "100001", address: planUrl.Replace("type=1", "type=2")), r => r.GetProperty("计划内容").GetString() == plan);
                 var (_, sumQuery) = Open("100001", "EAFOFFZJQ");
                 Assert.Contains(List(admin, sumQuery, "100001"), r => r.GetProperty("总结内容").GetString() == summary);
             }

@@ -23,9 +23,10 @@ var HDG = {
         return m ? decodeURIComponent(m[1].replace(/\+/g, " ")) : null;
     },
 
-    // 页面变量：@CorpID、@UserID
+    // 页面变量：@CorpID、@UserID，与地址参数 @Q_名称（如 @Q_gid 为地址的 gid，地址中没有时为空）
     vars: function (text) {
-        return (text || "").replace(/@CorpID/g, HDG.corpID).replace(/@UserID/g, HDG.userID);
+        return (text || "").replace(/@CorpID/g, HDG.corpID).replace(/@UserID/g, HDG.userID)
+            .replace(/@Q_(\w+)/g, function (m, name) { return HDG.qs(name) || ""; });
     },
 
     // "this.nodes['pid_id']='text:..;..';" 形式的节点串变成 {key: {属性}}
