@@ -1,6 +1,6 @@
 /*
   收入统计与结算（问题 12）的种子：菜单“收入统计与结算”（EAF → EAFCWM → 末级菜单），
-  单位 2 的业务员提成设置、导师奖金分配规则与信息费标准（CW_XXYFee，元/单）
+  单位 2 的业务员提成设置、导师奖金分配规则、信息费标准（CW_XXYFee，元/单），以及业务员团队与其上月的销售
 */
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFCWM', 'EAF', N'收入统计与结算', N'工单结算、工程师与信息员收入、业务员业绩与收入', NULL, 6, 0, 1, 0, 0, 0, 0, 0)
@@ -40,4 +40,20 @@ INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'C
 INSERT INTO ZXT_导师奖金分配规则 (下级销售额, 上级奖金比例, 领导奖金, 备注, CorpID) VALUES (10000, 0.02, 200, N'下级销售满一万', 2)
 INSERT INTO ZXT_导师奖金分配规则 (下级销售额, 上级奖金比例, 领导奖金, 备注, CorpID) VALUES (50000, 0.04, 2000, N'下级销售满五万', 2)
 INSERT INTO ZXT_导师奖金分配规则 (下级销售额, 上级奖金比例, 领导奖金, 备注, CorpID) VALUES (100000, 0.06, 6000, N'下级销售满十万', 2)
+GO
+
+-- 业务员团队：管理员 100001 为领导，业务员赵（100121）、钱（100122）为其直属下级；
+-- 各人一张上月（按建库之日算）的销售单，商品 100000121 团队结算 1、提成比例 10%、兼职提成 5%
+UPDATE ZZ_Person SET IsSalesman = 1 WHERE UserID = 100001
+INSERT INTO ZZ_Person (UserID, CorpID, PersonName, PersonCode, Mobile, JobState, IsAdmin, IsSalesman, PUserID)
+VALUES (100121, 2, N'业务员赵', N'ywy121', '13800000121', 1, 0, 1, 100001)
+INSERT INTO ZZ_Person (UserID, CorpID, PersonName, PersonCode, Mobile, JobState, IsAdmin, IsSalesman, PUserID)
+VALUES (100122, 2, N'业务员钱', N'ywy122', '13800000122', 1, 0, 1, 100001)
+INSERT INTO JXCI_商品信息 (ID, 编号, 名称, 型号, 团队结算, 提成比例, 兼职提成, CorpID) VALUES (100000121, 'Z121', N'净水器', N'RO-50', 1, 0.1, 0.05, 2)
+INSERT INTO JXCX_销售订单 (单号, 单据日期, 销售日期, 经手人编号, 经手人, 业务员编号, CorpID) VALUES ('XSZXT121', DATEADD(MONTH, -1, GETDATE()), DATEADD(MONTH, -1, GETDATE()), 100001, N'系统管理员', 100001, 2)
+INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 已出库数量, 单价, 金额, CorpID) VALUES ('XSZXT121', 100000121, 3, 3, 1000, 3000, 2)
+INSERT INTO JXCX_销售订单 (单号, 单据日期, 销售日期, 经手人编号, 经手人, 业务员编号, CorpID) VALUES ('XSZXT122', DATEADD(MONTH, -1, GETDATE()), DATEADD(MONTH, -1, GETDATE()), 100121, N'业务员赵', 100121, 2)
+INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 已出库数量, 单价, 金额, CorpID) VALUES ('XSZXT122', 100000121, 8, 8, 1000, 8000, 2)
+INSERT INTO JXCX_销售订单 (单号, 单据日期, 销售日期, 经手人编号, 经手人, 业务员编号, CorpID) VALUES ('XSZXT123', DATEADD(MONTH, -1, GETDATE()), DATEADD(MONTH, -1, GETDATE()), 100122, N'业务员钱', 100122, 2)
+INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 已出库数量, 单价, 金额, CorpID) VALUES ('XSZXT123', 100000121, 6, 6, 1000, 6000, 2)
 GO

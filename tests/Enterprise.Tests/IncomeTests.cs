@@ -227,17 +227,14 @@ INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 单价, 金�
         }
 
         [Fact]
-        public void SalesAreSettledAndSalesmenIncomeAndLeaderBonusCalculated()
+        public void TheSeededTeamsSalesAreSettledAndSalesmenIncomeAndLeaderBonusCalculated()
         {
             using Browser browser = Admin();
-            // 管理员 100001 领导业务员 120201，120201 领导 120202；另一团队 120211 领导 120212（下级销售差一元不到一万）
-            site.Execute(@"UPDATE ZZ_Person SET IsSalesman=1 WHERE UserID=100001
-INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120201, 2, N'业务员甲', 1, 100001)
-INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120202, 2, N'业务员乙', 1, 120201)
+            // 种子的团队：管理员 100001 领导业务员赵 100121（上月销售 8000）与钱 100122（6000），自己销售 3000；
+            // 此外 120202 在赵之下，另一团队 120211 领导 120212（下级销售差一元不到一万）
+            site.Execute(@"INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120202, 2, N'业务员乙', 1, 100121)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120211, 2, N'业务员丙', 1, NULL)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120212, 2, N'业务员丁', 1, 120211)");
-            Sale("ZXT12-1", 100001, 2000);
-            Sale("ZXT12-2", 120201, 10000);
             Sale("ZXT12-3", 120202, 40000);
             Sale("ZXT12-4", 120211, 1000);
             Sale("ZXT12-5", 120212, 9999);
@@ -245,22 +242,24 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             // 业绩结算表格的页上操作：结算上月及以前的销售
             Assert.Equal("", Grid(browser, "ZXT_SaleSettle", "InvokeMethod0", new { method = GridMethod(browser, "ZXT_SaleSettle", "PageMethod") }).GetString());
             DateTime last = DateTime.Now.AddMonths(-1);
-            Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT MIN(结算状态) FROM JXCX_销售订单明细 WHERE 单号 LIKE 'ZXT12-%'")));
-            Assert.Equal(40000m, site.Scalar($"SELECT 团队结算金额 FROM ZXT_业务员业绩结算 WHERE 业务员编号=120202 AND 年度={last.Year} AND 月份={last.Month}"));
+            Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT MIN(结算状态) FROM JXCX_销售订单明细 WHERE 单号 LIKE 'ZXT12-%' OR 单号 LIKE 'XSZXT%'")));
+            Assert.Equal(8000m, site.Scalar($"SELECT 团队结算金额 FROM ZXT_业务员业绩结算 WHERE 业务员编号=100121 AND 年度={last.Year} AND 月份={last.Month}"));
 
             Assert.Contains("CalAll", Text(browser.Get("/employee/xtsz/incomestats.aspx")));
             Assert.Equal("", Text(browser.Get($"/employee/xtsz/incomestats.aspx?action=CalAll&year={last.Year}&month={last.Month}&flag=0")));
-            DataTable income = site.Query($"SELECT 业务员编号,下级团队结算金额,提成收入,奖金收入,总收入 FROM ZXT_业务员收入统计 WHERE 年度={last.Year} AND 月份={last.Month} AND 业务员编号 IN(100001,120201,120202,120211,120212) ORDER BY 业务员编号");
+            DataTable income = site.Query($"SELECT 业务员编号,下级团队结算金额,提成收入,奖金收入,总收入 FROM ZXT_业务员收入统计 WHERE 年度={last.Year} AND 月份={last.Month} AND 业务员编号 IN(100001,100121,100122,120202,120211,120212) ORDER BY 业务员编号");
             decimal Col(long id, string col) => (decimal)income.Select("业务员编号=" + id)[0][col];
-            // 甲：下级 40000 ≥ 10000 一档 2% = 800；乙没有下级
-            Assert.Equal(1000m, Col(120201, "提成收入"));
-            Assert.Equal(40000m, Col(120201, "下级团队结算金额"));
-            Assert.Equal(800m, Col(120201, "奖金收入"));
-            Assert.Equal(1800m, Col(120201, "总收入"));
-            // 管理员：下级团队 50000 到 5 万一档 4% = 2000，减去甲的 800
-            Assert.Equal(50000m, Col(100001, "下级团队结算金额"));
-            Assert.Equal(1200m, Col(100001, "奖金收入"));
-            Assert.Equal(200m, Col(100001, "提成收入"));
+            // 钱：没有下级，提成 6000×10%
+            Assert.Equal(600m, Col(100122, "总收入"));
+            // 赵：下级 40000 ≥ 10000 一档 2% = 800
+            Assert.Equal(800m, Col(100121, "提成收入"));
+            Assert.Equal(40000m, Col(100121, "下级团队结算金额"));
+            Assert.Equal(800m, Col(100121, "奖金收入"));
+            Assert.Equal(1600m, Col(100121, "总收入"));
+            // 管理员：下级团队 8000+6000+40000=54000 到 5 万一档 4% = 2160，减去赵的 800
+            Assert.Equal(54000m, Col(100001, "下级团队结算金额"));
+            Assert.Equal(1360m, Col(100001, "奖金收入"));
+            Assert.Equal(300m, Col(100001, "提成收入"));
             // 丙：下级 9999 不到一万，没有奖金
             Assert.Equal(0m, Col(120211, "奖金收入"));
             Assert.Equal(100m, Col(120211, "总收入"));
@@ -271,15 +270,21 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             Assert.Equal("-1", Text(browser.Get($"/employee/xtsz/incomestats.aspx?action=CalOne&year={last.Year}&month={last.Month}&userid=100002&flag=1")));
             Assert.Equal("0", Text(browser.Get("/employee/xtsz/incomestats.aspx?action=CalAll&year=2001&month=1&flag=1")));
 
-            // 本人收入公式
-            string self = Text(browser.Get($"/zxtd/ywyselfincomecalculate.aspx?action=Query&year={last.Year}&month={last.Month}"));
-            Assert.Contains("您的收入=200+1200", self);
-            Assert.Contains("(10000+40000)", self);
+            // 本人收入：页面打开即是上月的公式，展开链接用 jQuery（npm 包 jquery，页上载入）
+            string self = Text(browser.Get("/zxtd/ywyselfincomecalculate.aspx"));
+            Assert.Contains("<script src=\"/Lib/Script/jquery.min.js\"></script>", self);
+            Assert.StartsWith("/*! jQuery v", Text(browser.Get("/Lib/Script/jquery.min.js")));
+            Assert.Contains("您的收入=300+1360", self);
+            Assert.Contains("onclick=\"$(this).hide();$(this.nextSibling).show();\">54000</a><a style=\"display:none;\"  onclick=\"$(this).hide();$(this.previousSibling).show();\">(8000+40000) + (6000+0)</a>", self);
             Assert.Contains("对不起", Text(browser.Get("/zxtd/ywyselfincomecalculate.aspx?action=Query&year=2001&month=1")));
 
-            // 下级结算记录（ListMethod）与取消、重新结算（行上操作）
-            JsonElement subs = Grid(browser, "ZXT_MySubSettle", "GetPagingTable_ByMethod", new { methodName = GridMethod(browser, "ZXT_MySubSettle", "ListMethod"), sqlWhere = "(SQLWHERE AND CorpID=2)", orderBy = "ORDER BY ID DESC", pageSize = 50, pageIndex = 1 });
-            Assert.Equal(2, subs.GetProperty("Rows").EnumerateArray().Count(r => r.GetProperty("年度").GetInt32() == last.Year && r.GetProperty("月份").GetInt32() == last.Month));
+            // 我的团队、下级结算与收入记录（ListMethod）
+            JsonElement Sub(string fc) => Grid(browser, fc, "GetPagingTable_ByMethod", new { methodName = GridMethod(browser, fc, "ListMethod"), sqlWhere = Browser.GridVars(GridMethod(browser, fc, "SqlWhere"), "100001"), orderBy = GridMethod(browser, fc, "OrderBy"), pageSize = 50, pageIndex = 1 });
+            Assert.Equal("100121,100122,120202", string.Join(",", Sub("ZXT_MySubTeam").GetProperty("Rows").EnumerateArray().Select(r => r.GetProperty("UserID").ToString())));
+            Assert.Equal(3, Sub("ZXT_MySubSettle").GetProperty("Rows").EnumerateArray().Count(r => r.GetProperty("年度").GetInt32() == last.Year && r.GetProperty("月份").GetInt32() == last.Month));
+            Assert.Equal(800m + 600m + 4000m, Sub("ZXT_MySubIncome").GetProperty("Rows").EnumerateArray().Where(r => r.GetProperty("年度").GetInt32() == last.Year && r.GetProperty("月份").GetInt32() == last.Month).Sum(r => r.GetProperty("提成收入").GetDecimal()));
+
+            // 取消结算与重新结算（行上操作）
             int ai = Convert.ToInt32(site.Scalar("SELECT AI FROM JXCX_销售订单明细 WHERE 单号='ZXT12-3'"));
             Assert.Equal("", Grid(browser, "ZXT_SaleSettle", "InvokeMethod1", new { method = GridMethod(browser, "ZXT_SaleSettle", "RowMethod"), param = ai.ToString() }).GetString());
             Assert.Equal(1, Convert.ToInt32(site.Scalar($"SELECT 结算状态 FROM JXCX_销售订单明细 WHERE AI={ai}")));

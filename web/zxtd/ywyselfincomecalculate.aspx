@@ -4,6 +4,7 @@
 <head>
     <meta charset="utf-8" />
     <title>我的收入计算</title>
+    <script src="/Lib/Script/jquery.min.js"></script>
     <script src="/cw/cw.js"></script>
 </head>
 <body>

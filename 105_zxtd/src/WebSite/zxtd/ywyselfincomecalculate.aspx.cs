@@ -29,7 +29,7 @@ public partial class zxtd_ywyselfincomecalculate : DorraTor.WebAdmin.BasePage, S
                 break;
         }
 
-            ltProcess.Text = DRASANEX.JXC.Lib.ZXTManager.GetIncomeCalculateHTML(DateTime.Now.Year  , DateTime.Now.Month  - 1, DorraTor.EaLogin.EaUser.Instance.UserID.ToString());
+            ltProcess.Text = DRASANEX.JXC.Lib.ZXTManager.GetIncomeCalculateHTML(DateTime.Now.AddMonths(-1).Year, DateTime.Now.AddMonths(-1).Month, DorraTor.EaLogin.EaUser.Instance.UserID.ToString());
 
 
     }
