@@ -53,6 +53,15 @@ INSERT INTO EA_UserGroupUser (GroupCode, UserID) VALUES ('ADMWDA', 100002)
 INSERT INTO EA_UserGroupUser (GroupCode, UserID) VALUES ('ADMWDA', 100003)
 GO
 
+-- 维护账号 999999（单位 2，用户名 maint，密码同上）：012 清除数据页的两个按钮只对它启用，083 单位授权页只对它列出个性化功能。
+-- 普通登录账号，不入任何组；个人授予两个菜单，工作台才列出这两处：清除数据 EAFSYSCLR（该页检查本页地址的权限），单位角色 EAFSYSCRL（由它进入 083）
+INSERT INTO EA_User (UserID, Password, CorpID, ClassCode, JobState, IsOpen, DefaultSystemCode)
+VALUES (999999, 'E10ADC3949BA59ABBE56E057F20F883E', 2, '03', 2, 1, 'EAF')
+INSERT INTO EAE_User (userid, corpid, username, pwd) VALUES (999999, 2, N'maint', 'E10ADC3949BA59ABBE56E057F20F883E')
+INSERT INTO EA_UserPurview (UserID, AgentID, Code, IsMenu, Type) VALUES (999999, 0, 'EAFSYSCLR', 1, 1)
+INSERT INTO EA_UserPurview (UserID, AgentID, Code, IsMenu, Type) VALUES (999999, 0, 'EAFSYSCRL', 1, 1)
+GO
+
 -- 系统菜单：EAF 企业应用平台 → EAFONE 个人办公 / EAFSYS 系统管理 → 末级菜单
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAF', '0', N'企业应用平台', N'企业应用平台', '/mydesk.aspx', 1, 0, 1, 0, 0, 0, 0, 0)

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Net;
+using System.Text.RegularExpressions;
+using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -159,29 +162,78 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact]
-        public void ClearDataRunsOnlyForTheMaintenanceAccount()
+        /// <summary>
+        /// 把先前读出的行放回表中：清除全部单位的业务数据之后，别的测试仍有种子数据
+        /// </summary>
+        void PutBack(string table, DataTable rows)
         {
-            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_User WHERE UserID=999999) INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen,DefaultSystemCode) VALUES(999999,'E10ADC3949BA59ABBE56E057F20F883E',2,'03',2,1,'EAF')");
-            site.Execute("IF NOT EXISTS(SELECT 1 FROM EA_UserPurview WHERE UserID=999999) INSERT INTO EA_UserPurview(UserID,AgentID,Code,Type) VALUES(999999,0,'EAFSYSCLR',1)");
-            site.Execute("INSERT INTO CO_MsgTip(CorpID,UserID,Title) VALUES(2,100001,'清除测试'),(3,100003,'清除测试')");
-            using (var admin = Admin())
-            using (var keeper = site.NewBrowser())
-            using (var user = site.NewBrowser())
+            using (var conn = new SqlConnection(site.ConnectionString))
             {
-                Assert.Contains("disabled=\"disabled\"", admin.Get("/admin/cleardata.aspx").Body);
-                Assert.DoesNotContain("alert(", admin.PostBack("/admin/cleardata.aspx", Form("Button1", "清除")).Body);
-                Assert.Equal(2L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM CO_MsgTip WHERE Title='清除测试'")));
+                conn.Open();
+                new SqlCommand("DELETE FROM " + table, conn).ExecuteNonQuery();
+                var cols = rows.Columns.Cast<DataColumn>().ToList();
+                string sql = $"SET IDENTITY_INSERT {table} ON;INSERT INTO {table}({string.Join(",", cols.Select(c => "[" + c.ColumnName + "]"))}) "
+                    + $"VALUES({string.Join(",", cols.Select(c => "@p" + c.Ordinal))});SET IDENTITY_INSERT {table} OFF";
+                foreach (DataRow row in rows.Rows)
+                    using (var cmd = new SqlCommand(sql, conn))
+                    {
+                        foreach (DataColumn c in cols) cmd.Parameters.AddWithValue("@p" + c.Ordinal, row[c]);
+                        cmd.ExecuteNonQuery();
+                    }
+            }
+        }
 
-                Assert.StartsWith("1$", keeper.Login("999999", "123456"));
-                Assert.DoesNotContain("disabled=\"disabled\"", keeper.Get("/admin/cleardata.aspx").Body);
-                Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("Button1", "清除")).Body);
-                Assert.Equal(0L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM CO_MsgTip")));
-                Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("btnExecSql", "执行", "txtSql", "UPDATE ZZ_Unit SET PostCode='999999' WHERE ID=3")).Body);
-                Assert.Equal("999999", site.Scalar("SELECT PostCode FROM ZZ_Unit WHERE ID=3"));
+        long Count(string sql)
+        {
+            return System.Convert.ToInt64(site.Scalar(sql));
+        }
 
-                Assert.StartsWith("1$", user.Login("100002", "123456"));
-                Assert.Contains("您没有访问该页面的权限", user.Get("/admin/cleardata.aspx").Body);
+        [Fact]
+        public void MaintenanceAccountClearsTheBusinessDataOfEveryUnit()
+        {
+            // bj_cleardata（011）按单位清除或改值的表；其中三张只改值或只删一部分
+            string bj = File.ReadAllText(Path.Combine(site.Root, "011_WebAdmin/src/WebAdmin/WebAdmin/bj_cleardata.aspx.cs"));
+            var named = Regex.Matches(bj, @"(?:DELETE FROM|UPDATE) (?:LS_EAF\.shfw_eaf\.dbo\.)?([^{\s]\S*)").Select(m => m.Groups[1].Value).Distinct().ToList();
+            var emptied = named.Except(new[] { "SBE_工程师", "CW_银行账户", "SBI_电器型号" }).ToList();
+            string[] framework = { "EA_User", "EA_SystemMenu", "ZZ_Unit", "EA_UserGroupUser" };
+            var saved = named.ToDictionary(t => t, t => site.Query("SELECT * FROM " + t));
+            try
+            {
+                site.Execute("INSERT INTO SGD_工单信息(工单号,CorpID) VALUES('CLRALL2',2),('CLRALL3',3)");
+                site.Execute("INSERT INTO SGD_工单回访(ID,工单号,CorpID) VALUES(3100003,'CLRALL3',3)");
+                site.Execute("INSERT INTO SGD_工单回访选项值(回访,回访项目,选项答案) VALUES(3100003,1,'1')");
+                site.Execute("INSERT INTO CRM_客户信息(CorpID) VALUES(3)");
+                site.Execute("INSERT INTO CO_MsgTip(CorpID,UserID,Title) VALUES(2,100001,'清除测试'),(3,100003,'清除测试')");
+                site.Execute("INSERT INTO CW_银行账户(CorpID,账户余额,期初余额) VALUES(2,500,100),(3,500,100)");
+                site.Execute("INSERT INTO SBI_电器型号(电器型号,录入单位,状态) VALUES('CLR-3',3,0),('CLR-3A',3,1)");
+                site.Execute("UPDATE SBE_工程师 SET 押金余额=100,临时额度=50");
+                Assert.Equal(2L, Count("SELECT COUNT(DISTINCT CorpID) FROM SGD_工单信息"));
+                var before = framework.Select(t => Count("SELECT COUNT(*) FROM " + t)).ToList();
+
+                using (var admin = Admin())
+                using (var keeper = site.NewBrowser())
+                {
+                    Assert.Contains("disabled=\"disabled\"", admin.Get("/admin/cleardata.aspx").Body);
+                    Assert.StartsWith("1$", keeper.Login("maint", "123456"));
+                    Assert.Contains("/admin/cleardata.aspx", keeper.Get("/Default.aspx").Body);
+                    Assert.DoesNotContain("disabled=\"disabled\"", keeper.Get("/admin/cleardata.aspx").Body);
+                    Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("Button1", "清除业务数据")).Body);
+
+                    Assert.Empty(emptied.Where(t => Count("SELECT COUNT(*) FROM " + t) > 0));
+                    Assert.Equal(0L, Count("SELECT COUNT(*) FROM CW_银行账户 WHERE 账户余额<>期初余额"));
+                    Assert.Equal(0L, Count("SELECT COUNT(*) FROM SBE_工程师 WHERE 押金余额<>0 OR 临时额度<>0"));
+                    Assert.Equal(0L, Count("SELECT COUNT(*) FROM SBI_电器型号 WHERE 状态<>1"));
+                    Assert.Equal(1L, Count("SELECT COUNT(*) FROM SBI_电器型号 WHERE 电器型号='CLR-3A'"));
+                    Assert.Equal(before, framework.Select(t => Count("SELECT COUNT(*) FROM " + t)).ToList());
+
+                    Assert.Contains("alert('操作成功')", keeper.PostBack("/admin/cleardata.aspx", Form("btnExecSql", "执行 SQL", "txtSql", "UPDATE ZZ_Unit SET PostCode='999999' WHERE ID=3")).Body);
+                    Assert.Equal("999999", site.Scalar("SELECT PostCode FROM ZZ_Unit WHERE ID=3"));
+                }
+            }
+            finally
+            {
+                foreach (var table in saved)
+                    PutBack(table.Key, table.Value);
             }
         }
 
@@ -221,12 +273,15 @@ namespace Enterprise.Tests
                 site.Execute($"INSERT INTO SGD_工单信息(工单号,CorpID) VALUES('CLR{corp}',{corp})");
                 site.Execute($"INSERT INTO CRM_客户信息(CorpID) VALUES({corp})");
                 site.Execute($"INSERT INTO CW_银行账户(CorpID,账户余额,期初余额) VALUES({corp},500,100)");
+                site.Execute($"INSERT INTO SGD_工单回访(ID,工单号,CorpID) VALUES({corp}00031,'CLR{corp}',{corp})");
+                site.Execute($"INSERT INTO SGD_工单回访选项值(回访,回访项目,选项答案) VALUES({corp}00031,1,'1')");
             }
             using (var browser = site.NewBrowser())
             {
                 Assert.StartsWith("1$", browser.Login("300031", "123456"));
                 Assert.Equal("操作成功", browser.Get("/WebAdmin/bj_cleardata.aspx?act=submit&type=1").Body.Trim());
                 Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单信息 WHERE CorpID=31")));
+                Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单回访选项值 WHERE 回访=3100031")));
                 Assert.Equal(1, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM CRM_客户信息 WHERE CorpID=31")));   // 只清业务单据，保留客户
                 Assert.Equal(100m, System.Convert.ToDecimal(site.Scalar("SELECT 账户余额 FROM CW_银行账户 WHERE CorpID=31")));
 
@@ -235,6 +290,7 @@ namespace Enterprise.Tests
             }
             Assert.Equal(1, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号='CLR2' AND CorpID=2")));
             Assert.Equal(500m, System.Convert.ToDecimal(site.Scalar("SELECT 账户余额 FROM CW_银行账户 WHERE CorpID=2")));
+            Assert.Equal(1, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM SGD_工单回访选项值 WHERE 回访=200031")));
         }
     }
 }

@@ -106,12 +106,9 @@ namespace Enterprise.Tests
         [Fact]
         public void RolesAndSpecialFunctionsAreGrantedToAUnit()
         {
-            // 本测试的单位 61 及其管理员，和平台运营账号 999999（只有它能授予个性化功能）
+            // 本测试的单位 61 及其管理员；种子中的维护账号 999999（只有它能授予个性化功能）
             site.Execute("INSERT INTO ZZ_Unit(ID,PID,Name,AdminID,IsOA,CorpType) VALUES(61,0,'授权测试单位',106101,1,1)");
             site.Execute("INSERT INTO ZZ_Person(UserID,CorpID,PersonName,PersonCode,JobState,IsAdmin) VALUES(106101,61,'单位管理员','grant10admin',1,1)");
-            site.Execute("INSERT INTO EA_User(UserID,Password,CorpID,ClassCode,JobState,IsOpen) VALUES(999999,'E10ADC3949BA59ABBE56E057F20F883E',2,'01',2,1)");
-            site.Execute("INSERT INTO ZZ_Person(UserID,CorpID,PersonName,PersonCode,JobState,IsAdmin) VALUES(999999,2,'平台运营','operator10',1,0)");
-            site.Execute("INSERT INTO EA_UserGroupUser(GroupCode,UserID) VALUES('ADM',999999)");
             using (var browser = site.NewBrowser())
             {
                 Login(browser, "999999");

@@ -136,8 +136,8 @@ namespace DorraTor.WebAdmin
             sqll.Add(string.Format("DELETE FROM SGD_备件模糊申请 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单费用 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单附件 WHERE CorpID={0}", corpid));
-            sqll.Add(string.Format("DELETE FROM SGD_工单回访 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单回访选项值 WHERE 回访 IN(SELECT ID FROM SGD_工单回访 WHERE CorpID={0})", corpid));
+            sqll.Add(string.Format("DELETE FROM SGD_工单回访 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单交单 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单派工 WHERE CorpID={0}", corpid));
             sqll.Add(string.Format("DELETE FROM SGD_工单配件申请 WHERE CorpID={0}", corpid));

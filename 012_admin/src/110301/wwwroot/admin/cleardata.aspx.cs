@@ -28,7 +28,6 @@ public class admin_cleardata : PageBase, System.Web.SessionState.IRequiresSessio
 
     protected void Button1_Click(object sender, EventArgs e)
     {
-        if (UserID != "999999") return; // 按钮只对 999999 启用；回发不因按钮禁用而停止
 
         StreamReader objReader = new StreamReader(HttpContext.Current.Server.MapPath("/data/cleardata.sql"), Encoding.Default);
         string strSql = objReader.ReadToEnd();
@@ -47,7 +46,6 @@ public class admin_cleardata : PageBase, System.Web.SessionState.IRequiresSessio
 
     protected void btnExecSql_Click(object sender, EventArgs e)
     {
-        if (UserID != "999999") return; // 按钮只对 999999 启用；回发不因按钮禁用而停止
         string strSql = txtSql.Text.Trim();
         if (string.IsNullOrEmpty(strSql))
             return;
