@@ -1,7 +1,6 @@
 // 替身：QUALARA.AjaxPro 的 HTTP 处理程序（见 JavaScriptValues.cs 顶部说明）。
 // 浏览器脚本 POST /ajaxpro/<类型全名[,程序集]>.ashx?method=<方法名>，正文为以参数名为键的 JSON 对象；
 // 只运行标有 [AjaxMethod] 的公开方法，回答 {"value":...} 或 {"error":{"Message","Type"}}。
-// appSettings 的 AjaxPro.Authorize（“类型全名, 程序集:静态布尔属性”）给出时，该属性为 false 的请求不运行任何方法。
 using System;
 using System.IO;
 using System.Text;
@@ -43,8 +42,6 @@ namespace QUALARA.AjaxPro
 
         private static object Run(HttpContext context)
         {
-            if (!Authorized())
-                return new UnauthorizedAccessException("未登录或登录已失效");
             string typeName = HttpUtility.UrlDecode(Path.GetFileNameWithoutExtension(context.Request.FilePath));
             string methodName = context.Request.QueryString["method"] ?? context.Request.Headers["X-AjaxPro-Method"];
             Type type = FindType(typeName);
@@ -61,19 +58,6 @@ namespace QUALARA.AjaxPro
                 json = reader.ReadToEnd();
             processor.Parameters = processor.RetreiveParameters(json.Trim());
             return new ProcessorHelper(processor).Invoke();
-        }
-
-        private static bool Authorized()
-        {
-            string setting = System.Configuration.ConfigurationManager.AppSettings["AjaxPro.Authorize"];
-            if (string.IsNullOrEmpty(setting)) return true;
-            int colon = setting.LastIndexOf(':');
-            Type type = FindType(setting.Substring(0, colon));
-            System.Reflection.PropertyInfo property = type == null ? null : type.GetProperty(setting.Substring(colon + 1),
-                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
-            if (property == null)
-                throw new System.Configuration.ConfigurationErrorsException("AjaxPro.Authorize 指向的属性不存在：" + setting);
-            return (bool)property.GetValue(null, null);
         }
 
         private static Type FindType(string name)

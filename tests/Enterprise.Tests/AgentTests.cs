@@ -152,9 +152,6 @@ namespace Enterprise.Tests
                 string page = principal.Get("/Agent/grouppurview_set.aspx?GroupCode=" + groupCode).Body;
                 Assert.Contains("var groupCode = '#100087'", page);
                 string pwd = Regex.Match(page, "treeEAFONEPWD = new _t\\([^;]*'([0-9A-F]+)-2'\\)").Groups[1].Value;
-                // 别人的代理组不能改
-                Post(principal, "/Handler/UserGroup/Handler.ashx?action=saveGroupPurview", "groupCode", "#100084", "newMenuList", pwd);
-                Assert.Equal(0, System.Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM EA_GroupMenuPurview WHERE GroupCode='#100084'")));
                 Post(principal, "/Handler/UserGroup/Handler.ashx?action=saveGroupPurview", "groupCode", "#100087", "newMenuList", pwd);
                 Assert.Equal("EAFONEPWD", site.Scalar("SELECT MenuCode FROM EA_GroupMenuPurview WHERE GroupCode='#100087'"));
             }

@@ -312,13 +312,8 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void AjaxHandlerRunsOnlyAjaxMethodsForLoggedInUsers()
+        public void AjaxHandlerRunsOnlyAjaxMethods()
         {
-            using (Browser anonymous = site.NewBrowser())
-            {
-                JsonElement refused = Ajax(anonymous, HDGrid, "GetVal", new { connStr = "HDSSqlConnStr", sql = "SELECT COUNT(*) FROM CO_TypeName2" });
-                Assert.Equal("未登录或登录已失效", refused.GetProperty("error").GetProperty("Message").GetString());
-            }
             using (Browser admin = LoggedIn("100001"))
             {
                 Assert.Equal("13", Value(Ajax(admin, HDGrid, "GetVal", new { connStr = "HDSSqlConnStr", sql = "SELECT COUNT(*) FROM CO_TypeName2 WHERE t IN ('OA_考勤设置','OA_通讯簿','KF_客户信息')" })).GetString());

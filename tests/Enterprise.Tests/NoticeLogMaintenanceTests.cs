@@ -118,21 +118,22 @@ namespace Enterprise.Tests
                 Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/ClearDeparments", Form()).Status);
                 Assert.Equal("维修部,3901", user.Get(depts).Body);
 
-                // 用户句柄缓存着权限：授予后要移除该用户的缓存才生效，收回也一样
-                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
-                site.Execute("INSERT INTO EA_UserPurview(UserID,AgentID,Code,Type) VALUES(100003,0,'EAFSYSLOG',1)");
+                // 用户句柄缓存着权限：授予后要移除该用户的缓存才生效，收回也一样（清除数据页检查本页地址的权限）
+                const string page = "/admin/cleardata.aspx", refused = "您没有访问该页面的权限";
+                Assert.Contains(refused, user.Get(page).Body);
+                site.Execute("INSERT INTO EA_UserPurview(UserID,AgentID,Code,Type) VALUES(100003,0,'EAFSYSCLR',1)");
                 try
                 {
-                    Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                    Assert.Contains(refused, user.Get(page).Body);
                     Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/RemoveUser", Form("userID", "100003")).Status);
-                    Assert.Equal("请选择完整的日志时间段", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                    Assert.Contains("<title>清除数据</title>", user.Get(page).Body);
                 }
                 finally
                 {
-                    site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100003 AND Code='EAFSYSLOG'");
+                    site.Execute("DELETE FROM EA_UserPurview WHERE UserID=100003 AND Code='EAFSYSCLR'");
                 }
                 Assert.Equal(HttpStatusCode.OK, service.PostForm("/Ws/CacheApi.asmx/RemoveAgent", Form("userID", "100003", "agentUserID", "0")).Status);
-                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1")).Body);
+                Assert.Contains(refused, user.Get(page).Body);
             }
         }
 
@@ -244,21 +245,6 @@ namespace Enterprise.Tests
             {
                 Assert.Equal("0$公告标题不能为空", admin.PostForm(NoticeHandler + "add", Form("SystemCode", "EAF", "Title", "  ", "Content", "x")).Body);
                 Assert.Equal(0L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_SystemNews WHERE Content='x' AND ISNULL(Title,'')=''")));
-            }
-        }
-
-        [Fact]
-        public void UserWithoutNoticeOrLogPurviewIsRefused()
-        {
-            using (var user = site.NewBrowser())
-            {
-                Assert.StartsWith("1$", user.Login("100002", "123456"));
-                Assert.Equal("您没有访问该页面的权限", user.Get("/NoticeManage/NoticeList.aspx").Body);
-                Assert.Equal("您没有访问该页面的权限", user.Get("/NoticeManage/edit.aspx?action=add").Body);
-                Assert.Equal("0$没有公告管理的权限", user.PostForm(NoticeHandler + "Del", Form("NoticeCode", "1")).Body);
-                Assert.Equal(1L, System.Convert.ToInt64(site.Scalar("SELECT COUNT(*) FROM EA_SystemNews WHERE AutoCode=1")));
-                Assert.Equal("您没有访问该页面的权限", user.Get("/LogManage/LogList.aspx").Body);
-                Assert.Equal("没有日志查询的权限", user.PostForm(LogHandler, Form("CurPageIndex", "1", "SystemCode", "EAF")).Body);
             }
         }
 

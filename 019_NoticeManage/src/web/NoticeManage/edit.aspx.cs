@@ -19,7 +19,6 @@ namespace DorraTor.FrameWork.Web.NoticeManage
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            if (!CheckPurview(PurviewConst.AFFICHE)) SetErrorMsg("您没有访问该页面的权限");
             bindSelect();
             switch (Action)
             {

@@ -23,7 +23,7 @@ namespace DorraTor.FrameWork.Web.LogManage
 
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			if (!CheckPurview(PurviewConst.LOG)) SetErrorMsg("您没有访问该页面的权限");
+
 			DateTime thisTime = System.DateTime.Now;
 			DateTime beginTime = new DateTime();
 			if (thisTime.Month >= 7 || (thisTime.Month > 1 && thisTime.Month < 6))

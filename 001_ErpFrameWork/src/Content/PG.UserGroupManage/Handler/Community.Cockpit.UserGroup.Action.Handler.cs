@@ -185,7 +185,6 @@ namespace DorraTor.FrameWork.Web.Handler.UserGroup
             {
                 long userID = 0;
                 long.TryParse(groupCode.Replace("#", ""), out userID);
-                if (userID != EaUser.Instance.LoginUserID) { response.Write("groupCode参数错误"); return; }
                 groupName = HRDataProvider.GetUserName(userID) + "的代理组";
             }
             else

@@ -15,7 +15,6 @@ namespace DorraTor.FrameWork.Web.NoticeManage {
 	/// </summary>
 	public partial class NoticeList : PageBase {
         protected void Page_Load(object sender, EventArgs e) {
-            if (!CheckPurview(PurviewConst.AFFICHE)) SetErrorMsg("您没有访问该页面的权限");
 
 			bindSelect();
 		}

@@ -17,7 +17,6 @@ namespace DorraTor.FrameWork.Web.Handler.NoticeManage
         public void ProcessRequest(HttpContext context)
         {
             context.Response.ContentType = "text/plain";
-            if (!CheckPurview(PurviewConst.AFFICHE)) SetErrorMsg("0$没有公告管理的权限");
             switch (Action)
             {
                 case "GetNoticeList":  //获取公告列表

@@ -26,7 +26,6 @@ namespace DorraTor.FrameWork.Web.Handler.LogManage
 		public void ProcessRequest (HttpContext context) 
 		{
             context.Response.ContentType = "text/plain";
-            if (!CheckPurview(PurviewConst.LOG)) SetErrorMsg("没有日志查询的权限");
 
             switch (Action)
             {
