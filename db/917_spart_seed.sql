@@ -82,6 +82,22 @@ INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, Ord
 VALUES ('EAFGCS008', 'EAFGCS', N'自购件报销', N'自购件报销', '/hdgrid/hdgrid.aspx?fc=RALVORIA_ZGJBaoXiao', 8, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFBJM029', 'EAFBJM', N'自购件报销审批', N'自购件报销审批', '/hdgrid/hdgrid.aspx?fc=CW_ZGJBaoXiaoApproval', 29, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM030', 'EAFBJM', N'入库明细', N'入库单的明细行：单号留空的行由调入、退料、返库入库单保存时归单', '/hdgrid/hdgrid.aspx?fc=BJ_InDetail', 30, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM031', 'EAFBJM', N'出库明细', N'出库单的明细行（退货、领用、返厂出库按单号归单）', '/hdgrid/hdgrid.aspx?fc=BJ_OutDetail', 31, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM032', 'EAFBJM', N'新件盘点明细', N'新件库存盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=BJ_NewPartsCheckDetail', 32, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM033', 'EAFBJM', N'旧件盘点明细', N'旧件库存盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=BJ_OldPartsCheckDetail', 33, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM034', 'EAFBJM', N'工单待订购配件', N'待订购的工单配件申请：填上要下的工单订购单号', '/hdgrid/hdgrid.aspx?fc=BJ_BuyOrderGDApply', 34, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFBJM035', 'EAFBJM', N'旧件销账配件', N'未销账的工单配件：填上旧件销账单号', '/hdgrid/hdgrid.aspx?fc=GD_OldPartXiaoZhangParts', 35, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGCS009', 'EAFGCS', N'工程师新件盘点明细', N'工程师新件盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=RALVORIA_NewPartsCheckDetail', 9, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGCS010', 'EAFGCS', N'工程师旧件盘点明细', N'工程师旧件盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=RALVORIA_OldPartsCheckDetail', 10, 0, 1, 0, 0, 0, 0, 1)
 GO
 
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS001', NULL)
@@ -92,6 +108,8 @@ INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA'
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS006', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS007', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS008', NULL)
+INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS009', NULL)
+INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS010', NULL)
 GO
 
 -- 工程师 100171（密码 123456），在单位 2 的售后服务部
