@@ -5,14 +5,12 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// HDGrid 业务钩子：工单流程（CALDATO.BIZ.Lib.AjaxInvoke）。每个菜单打开一个表格页，像 grid.js 那样按表格配置调用 HDGrid 的 ajaxpro 方法，
+    /// HDGrid 业务钩子：工单流程（CALDATO.BIZ.Lib.AjaxInvoke）。每个菜单打开一个表格页，像 grid.js 那样按表格配置调用 HDGrid 的 ajaxpro 方法（GridPage），
     /// 钩子由配置里的 InsertMethod/ModifyMethod/DeleteMethod/RowMethod/PageMethod 按名称调用；工单由测试自己写入
     /// </summary>
     [Collection("site")]
     public class GdHooksTests
     {
-        const string HDGrid = "QUALARA.AjaxInvoke.HDGrid,Enterprise.Web";
-
         readonly Site site;
 
         public GdHooksTests(Site site)
@@ -20,84 +18,8 @@ namespace Enterprise.Tests
             this.site = site;
         }
 
-        /// <summary>菜单打开的一个表格页：浏览器与表格配置</summary>
-        sealed class Grid
-        {
-            readonly Browser browser;
-            readonly JsonElement cfg;
-            public readonly string Fc;
-
-            public Grid(Browser browser, string fc)
-            {
-                this.browser = browser;
-                Fc = fc;
-                cfg = Call("GetConfigDataSet", new { fc }).GetProperty("Tables")[0].GetProperty("Rows")[0];
-            }
-
-            public string this[string name] => cfg.TryGetProperty(name, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
-
-            public JsonElement Call(string method, object args)
-            {
-                string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(Fc), args).Body;
-                JsonElement reply = JsonDocument.Parse(body).RootElement.Clone();
-                Assert.True(reply.TryGetProperty("value", out JsonElement value), body);
-                return value;
-            }
-
-            /// <summary>表格列出的行（配置的条件，@CorpID/@UserID 换成单位 2 与 user）</summary>
-            public List<JsonElement> Rows(string user)
-            {
-                string sqlWhere = this["SqlWhere"].Replace("@CorpID", "2").Replace("@UserID", user);
-                JsonElement table = this["ListMethod"] != ""
-                    ? Call("GetPagingTable_ByMethod", new { methodName = this["ListMethod"], sqlWhere, orderBy = this["OrderBy"], pageSize = 200, pageIndex = 1 })
-                    : Call("GetPagingTable", new { connStr = this["Database"], tableName = this["ViewTableName"], selectedFields = "*", keyField = this["KeyField"], pageSize = 200, pageIndex = 1, sqlWhere, orderBy = this["OrderBy"] });
-                return table.GetProperty("Rows").EnumerateArray().ToList();
-            }
-
-            public bool Lists(string user, string field, string value) => Rows(user).Any(r => r.GetProperty(field).ToString() == value);
-
-            /// <summary>新增：InsertReturnID 时答新行编号，否则 "1" 或生成的编号；失败为 "-1" 或 ""</summary>
-            public string Insert(Dictionary<string, string> nv)
-            {
-                object args = new { connStr = this["Database"], tableName = this["TableName"], nv, method = this["InsertMethod"] };
-                return cfg.GetProperty("InsertReturnID").GetBoolean()
-                    ? Call("InsertRecordReturnID2", args).GetInt32().ToString()
-                    : Call("InsertRecord2", args).GetString();
-            }
-
-            string KeyWhere(object key) => Uri.EscapeDataString(this["KeyField"] + "='" + key + "'");
-
-            public bool Modify(object key, Dictionary<string, string> nv) =>
-                Call("ModifyRecord2", new { connStr = this["Database"], tableName = this["TableName"], nv, keyWhere = KeyWhere(key), method = this["ModifyMethod"] }).GetBoolean();
-
-            public bool Delete(object key) => DeleteWhere(KeyWhere(key));
-
-            public bool DeleteWhere(string keyWhere) =>
-                Call("DeleteRecord2", new { connStr = this["Database"], fc = Fc, tableName = this["TableName"], keyWhere, method = this["DeleteMethod"] }).GetBoolean();
-
-            /// <summary>行上的操作：行的主键值在前，RowMethodArgs 询问的参数随后</summary>
-            public JsonElement RowAction(params object[] args) => Invoke(this["RowMethod"], args);
-
-            public JsonElement PageAction(params object[] args) => Invoke(this["PageMethod"], args);
-
-            JsonElement Invoke(string method, object[] args)
-            {
-                var call = new Dictionary<string, object> { ["method"] = method };
-                if (args.Length == 1) call["param"] = args[0];
-                else for (int i = 0; i < args.Length; i++) call["param" + i] = args[i];
-                return Call("InvokeMethod" + args.Length, call);
-            }
-        }
-
-        /// <summary>以 user 登录，从菜单 menu 打开它的表格页</summary>
-        Grid Open(Browser browser, string menu)
-        {
-            string url = site.Scalar("SELECT LinkUrl FROM EA_SystemMenu WHERE MenuCode='" + menu + "'").ToString();
-            Reply page = browser.Get(url);
-            Assert.Equal(HttpStatusCode.OK, page.Status);
-            Assert.Contains("/hdgrid/grid.js", page.Body);
-            return new Grid(browser, url.Substring(url.IndexOf("fc=") + 3));
-        }
+        /// <summary>从菜单 menu 打开它的表格页</summary>
+        GridPage Open(Browser browser, string menu) => new GridPage(site, browser, menu);
 
         Browser Login(string user = "100001")
         {
@@ -122,8 +44,6 @@ namespace Enterprise.Tests
             for (int i = 0; i < kv.Length; i += 2) nv[kv[i]] = kv[i + 1];
             return nv;
         }
-        /// <summary>表格新增时隐藏字段的缺省值（@NewSysID 编号、@UserID、@CorpID）</summary>
-        static string NewID(string table) => "@NewSysID&2&" + table + "&ID&9&CorpID=2";
 
         /// <summary>钩子给审核人的提示：发给 100001，地址是下一步的表格</summary>
         void AssertTip(object tipId, string fc, int enabled = 1)
@@ -137,8 +57,8 @@ namespace Enterprise.Tests
         public void ServiceAreaTownsAreThoseOfTheUnitsDistricts()
         {
             using Browser admin = Login();
-            Grid towns = Open(admin, "EAFGDMTWN");
-            List<string> names = towns.Rows("100001").Select(r => r.GetProperty("TownName").GetString()).ToList();
+            GridPage towns = Open(admin, "EAFGDMTWN");
+            List<string> names = towns.Rows().Select(r => r.GetProperty("TownName").GetString()).ToList();
             Assert.Equal(new[] { "东华街道", "景山街道", "西长安街道" }, names);
         }
 
@@ -150,29 +70,29 @@ namespace Enterprise.Tests
             site.Execute("INSERT INTO SBJ_服务单领用(服务单,数量,起始编号,结尾编号,已使用,工程师编号,出库时间,CorpID) VALUES(2,2,'120','121',',120,121',100001,'2026-12-02',2)");
             site.Execute("INSERT INTO SBJ_服务单领用(服务单,数量,起始编号,结尾编号,已使用,工程师编号,出库时间,CorpID) VALUES(3,2,'500','501','',100001,'2026-11-01',2)");
             using Browser admin = Login();
-            Grid notes = Open(admin, "EAFGDMZJD");
-            Assert.Equal(new[] { "1:0001", "1:0003" }, notes.Rows("100001").Select(r => r.GetProperty("服务单") + ":" + r.GetProperty("单号").GetString()).ToArray());
+            GridPage notes = Open(admin, "EAFGDMZJD");
+            Assert.Equal(new[] { "1:0001", "1:0003" }, notes.Rows().Select(r => r.GetProperty("服务单") + ":" + r.GetProperty("单号").GetString()).ToArray());
         }
 
         [Fact]
         public void DeletingUnitsDeletesTheirContacts()
         {
             using Browser admin = Login();
-            Grid units = Open(admin, "EAFGDMUNT"), contacts = Open(admin, "EAFGDMUNC"), batch = Open(admin, "EAFGDMUNB");
+            GridPage units = Open(admin, "EAFGDMUNT"), contacts = Open(admin, "EAFGDMUNC"), batch = Open(admin, "EAFGDMUNB");
             var ids = new List<int>();
             foreach (string name in new[] { "甲", "乙", "丙" })
             {
                 string unit = "往来" + name + Guid.NewGuid().ToString("N").Substring(0, 6);
-                Assert.Equal("1", units.Insert(Nv("客户名称", unit, "销售商场", "0", "序号", "1", "CorpID", "2")));
+                Assert.Equal("1", units.Add(Nv("客户名称", unit, "销售商场", "0", "序号", "1")));
                 int id = Int("SELECT ID FROM CRM_客户信息 WHERE 客户名称=N'" + unit + "'");
-                Assert.Equal("1", contacts.Insert(Nv("单位编号", id.ToString(), "联系人", "联系人" + name, "电话", "010-1", "CorpID", "2")));
+                Assert.Equal("1", contacts.Add(Nv("单位编号", id.ToString(), "联系人", "联系人" + name, "电话", "010-1")));
                 ids.Add(id);
             }
-            Assert.True(units.Delete(ids[0]));
+            Assert.True(units.Delete(units.Key(ids[0])));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM CRM_客户联系人 WHERE 单位编号=" + ids[0]));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM CRM_客户联系人 WHERE 单位编号=" + ids[1]));
 
-            Assert.True(batch.DeleteWhere(Uri.EscapeDataString("ID IN(" + ids[1] + "," + ids[2] + ")")));
+            Assert.True(batch.DeleteSelected(batch.Key(ids[1]), batch.Key(ids[2])));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM CRM_客户信息 WHERE ID IN(" + ids[1] + "," + ids[2] + ")"));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM CRM_客户联系人 WHERE 单位编号 IN(" + ids[1] + "," + ids[2] + ")"));
         }
@@ -182,12 +102,12 @@ namespace Enterprise.Tests
         {
             string one = Order(0), two = Order(0), three = Order(0);
             using Browser admin = Login();
-            Grid accept = Open(admin, "EAFGDMACC");
-            Assert.True(accept.Lists("100001", "工单号", one));
-            Assert.True(accept.RowAction(one).GetBoolean());
+            GridPage accept = Open(admin, "EAFGDMACC");
+            Assert.True(accept.Lists("工单号", one));
+            Assert.True(accept.RowAction(accept.Key(one)).GetBoolean());
             Assert.Equal(1, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + one + "'"));
             Assert.Equal(100001, Int("SELECT 接收人编号 FROM SGD_工单信息 WHERE 工单号='" + one + "'"));
-            Assert.False(accept.Lists("100001", "工单号", one));
+            Assert.False(accept.Lists("工单号", one));
 
             Assert.True(accept.PageAction(two + ";" + three).GetBoolean());
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号 IN('" + two + "','" + three + "') AND 工单状态=1 AND 接收人=N'系统管理员'"));
@@ -198,18 +118,18 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid complaint = Open(admin, "EAFGDMTSD"), deal = Open(admin, "EAFGDMTSA");
-            string id = complaint.Insert(Nv("ID", NewID("SGD_用户投诉"), "工单号", wo, "投诉对象编号", "100001", "投诉对象", "系统管理员", "投诉内容", "迟到两小时", "投诉人", "王五", "CorpID", "2"));
+            GridPage complaint = Open(admin, "EAFGDMTSD"), deal = Open(admin, "EAFGDMTSA");
+            string id = complaint.Add(Nv("工单号", wo, "投诉对象编号", "100001", "投诉对象", "系统管理员", "投诉内容", "迟到两小时", "投诉人", "王五"));
             Assert.StartsWith("2", id);
             object tip = Scalar("SELECT TipID FROM SGD_用户投诉 WHERE ID=" + id);
             AssertTip(tip, "GD_UserComplaint_Admin");
             Assert.Equal("迟到两小时", Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + tip));
 
-            Assert.True(deal.Lists("100001", "ID", id));
-            Assert.True(deal.Modify(id, Nv("受理状态", "5", "受理说明", "属实", "负激励原因", "1", "负激励金额", "-50")));
+            Assert.True(deal.Lists("ID", id));
+            Assert.True(deal.Modify(deal.Key(id), Nv("受理状态", "5", "受理说明", "属实", "负激励原因", "1", "负激励金额", "-50")));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_正负激励 WHERE 工单号='" + wo + "' AND 激励类型=-1 AND 激励金额=-50 AND 激励对象编号=100001 AND 处理状态=0"));
             AssertTip(tip, "GD_UserComplaint_Admin", 0);
-            Assert.False(deal.Lists("100001", "ID", id));
+            Assert.False(deal.Lists("ID", id));
         }
 
         [Fact]
@@ -217,8 +137,8 @@ namespace Enterprise.Tests
         {
             string wo = Order(1);
             using Browser user = Login("100002");
-            Grid feedback = Open(user, "EAFGDMFKD");
-            Assert.StartsWith("2", feedback.Insert(Nv("ID", NewID("SGD_进程反馈"), "工单号", wo, "进程状态", "3", "状态原因", "2", "预约上门时间", "2026-12-12 10:00", "进程描述", "约好上门", "反馈人编号", "100002", "反馈时间", "2026-12-10 10:00:00", "CorpID", "2")));
+            GridPage feedback = Open(user, "EAFGDMFKD");
+            Assert.StartsWith("2", feedback.Add(Nv("工单号", wo, "进程状态", "3", "状态原因", "2", "预约上门时间", "2026-12-12 10:00", "进程描述", "约好上门")));
             Assert.Equal(5, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             Assert.Equal(3, Int("SELECT 进程状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             Assert.Equal(new DateTime(2026, 12, 12, 10, 0, 0), Convert.ToDateTime(Scalar("SELECT 预约上门时间 FROM SGD_工单信息 WHERE 工单号='" + wo + "'")));
@@ -229,33 +149,33 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid expense = Open(admin, "EAFGDMFYD"), one = Open(admin, "EAFGDMFY1"), two = Open(admin, "EAFGDMFY2"), three = Open(admin, "EAFGDMFY3");
+            GridPage expense = Open(admin, "EAFGDMFYD"), one = Open(admin, "EAFGDMFY1"), two = Open(admin, "EAFGDMFY2"), three = Open(admin, "EAFGDMFY3");
             // 服务费（费用名称 1）改记工单的服务方式
-            string id = expense.Insert(Nv("ID", NewID("SGD_工单费用"), "工单号", wo, "费用名称", "1", "服务方式2", "2", "费用金额", "40", "费用说明", "远程上门费", "CorpID", "2"));
+            string id = expense.Add(Nv("工单号", wo, "费用名称", "1", "服务方式2", "2", "费用金额", "40", "费用说明", "远程上门费"));
             Assert.Equal(2, Int("SELECT 服务方式 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             AssertTip(Scalar("SELECT TipID FROM SGD_工单费用 WHERE ID=" + id), "GD_ExpenseAudit1");
-            Assert.True(expense.Lists("100001", "ID", id));
+            Assert.True(expense.Lists("ID", id));
 
             // 每一级只列出前一级通过的费用
-            Assert.True(one.Lists("100001", "ID", id));
-            Assert.False(two.Lists("100001", "ID", id));
-            Assert.False(three.Lists("100001", "ID", id));
-            Assert.True(one.Modify(id, Nv("审核结果1", "1")));
+            Assert.True(one.Lists("ID", id));
+            Assert.False(two.Lists("ID", id));
+            Assert.False(three.Lists("ID", id));
+            Assert.True(one.Modify(one.Key(id), Nv("审核结果1", "1")));
             Assert.Equal(3, Int("SELECT 状态 FROM SGD_工单费用 WHERE ID=" + id));
             AssertTip(Scalar("SELECT TipID FROM SGD_工单费用 WHERE ID=" + id), "GD_ExpenseAudit2");
             // 审核过的费用不再列在登记表格里，不能再改
-            Assert.False(expense.Lists("100001", "ID", id));
-            Assert.False(one.Lists("100001", "ID", id));
-            Assert.False(three.Lists("100001", "ID", id));
+            Assert.False(expense.Lists("ID", id));
+            Assert.False(one.Lists("ID", id));
+            Assert.False(three.Lists("ID", id));
 
-            Assert.True(two.Modify(id, Nv("审核结果2", "1")));
+            Assert.True(two.Modify(two.Key(id), Nv("审核结果2", "1")));
             Assert.Equal(4, Int("SELECT 状态 FROM SGD_工单费用 WHERE ID=" + id));
             AssertTip(Scalar("SELECT TipID FROM SGD_工单费用 WHERE ID=" + id), "GD_ExpenseAudit3");
-            Assert.True(three.Lists("100001", "ID", id));
-            Assert.True(three.Modify(id, Nv("审核结果3", "1")));
+            Assert.True(three.Lists("ID", id));
+            Assert.True(three.Modify(three.Key(id), Nv("审核结果3", "1")));
             Assert.Equal(5, Int("SELECT 状态 FROM SGD_工单费用 WHERE ID=" + id));
             Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + Scalar("SELECT TipID FROM SGD_工单费用 WHERE ID=" + id)));
-            Assert.False(expense.Lists("100001", "ID", id));
+            Assert.False(expense.Lists("ID", id));
         }
 
         [Fact]
@@ -263,13 +183,13 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid expense = Open(admin, "EAFGDMFYD"), one = Open(admin, "EAFGDMFY1"), two = Open(admin, "EAFGDMFY2");
-            string id = expense.Insert(Nv("ID", NewID("SGD_工单费用"), "工单号", wo, "费用名称", "2", "服务方式2", "", "费用金额", "15", "费用说明", "停车费", "CorpID", "2"));
-            Assert.True(one.Modify(id, Nv("审核结果1", "1")));
-            Assert.True(two.Modify(id, Nv("审核结果2", "0")));
+            GridPage expense = Open(admin, "EAFGDMFYD"), one = Open(admin, "EAFGDMFY1"), two = Open(admin, "EAFGDMFY2");
+            string id = expense.Add(Nv("工单号", wo, "费用名称", "2", "服务方式2", "", "费用金额", "15", "费用说明", "停车费"));
+            Assert.True(one.Modify(one.Key(id), Nv("审核结果1", "1")));
+            Assert.True(two.Modify(two.Key(id), Nv("审核结果2", "0")));
             Assert.Equal(1, Int("SELECT 状态 FROM SGD_工单费用 WHERE ID=" + id));
-            Assert.True(expense.Lists("100001", "ID", id));
-            Assert.True(one.Lists("100001", "ID", id));
+            Assert.True(expense.Lists("ID", id));
+            Assert.True(one.Lists("ID", id));
         }
 
         [Fact]
@@ -278,27 +198,27 @@ namespace Enterprise.Tests
             string wo = Order();
             site.Execute("INSERT INTO SGD_工单附件(工单号,业务类型,附件类型,文件,UserID,CorpID) VALUES('" + wo + "',1,N'照片','a.jpg',100001,2)");
             using Browser admin = Login();
-            Grid apply = Open(admin, "EAFGDMTSQ"), one = Open(admin, "EAFGDMTS1"), two = Open(admin, "EAFGDMTS2"), three = Open(admin, "EAFGDMTS3");
+            GridPage apply = Open(admin, "EAFGDMTSQ"), one = Open(admin, "EAFGDMTS1"), two = Open(admin, "EAFGDMTS2"), three = Open(admin, "EAFGDMTS3");
             // 责任认定：审核完毕后写一条服务责任兑现
-            string id = apply.Insert(Nv("ID", NewID("SGD_特殊申请"), "单号", "ZRDX" + wo, "工单号", wo, "申请类别", "6", "申请说明", "工程师损坏面板",
-                "EXTS1", "", "EXTI1", "100002", "EXTS2", "张三", "EXTN1", "80", "提交人编号", "100001", "提交时间", "2026-12-10 10:00:00", "CorpID", "2"));
+            string id = apply.Add(Nv("单号", "ZRDX" + wo, "工单号", wo, "申请类别", "6", "申请说明", "工程师损坏面板",
+                "EXTS1", "", "EXTI1", "100002", "EXTS2", "张三", "EXTN1", "80"));
             Assert.Equal(id, Scalar("SELECT 业务单号 FROM SGD_工单附件 WHERE 工单号='" + wo + "'").ToString());
             AssertTip(Scalar("SELECT TipID FROM SGD_特殊申请 WHERE ID=" + id), "GD_SpecialApplyAudit1");
 
-            Assert.False(two.Lists("100001", "ID", id));
-            Assert.True(one.Modify(id, Nv("审核结果1", "1")));
+            Assert.False(two.Lists("ID", id));
+            Assert.True(one.Modify(one.Key(id), Nv("审核结果1", "1")));
             Assert.Equal(3, Int("SELECT 状态 FROM SGD_特殊申请 WHERE ID=" + id));
-            Assert.False(three.Lists("100001", "ID", id));
-            Assert.True(two.Modify(id, Nv("审核结果2", "1")));
+            Assert.False(three.Lists("ID", id));
+            Assert.True(two.Modify(two.Key(id), Nv("审核结果2", "1")));
             Assert.Equal(4, Int("SELECT 状态 FROM SGD_特殊申请 WHERE ID=" + id));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_服务责任兑现 WHERE 工单号='" + wo + "'"));
-            Assert.True(three.Modify(id, Nv("审核结果3", "1")));
+            Assert.True(three.Modify(three.Key(id), Nv("审核结果3", "1")));
             Assert.Equal(5, Int("SELECT 状态 FROM SGD_特殊申请 WHERE ID=" + id));
             Assert.Equal(80m, Convert.ToDecimal(Scalar("SELECT 责任兑现金额 FROM SGD_服务责任兑现 WHERE 单号='DXZR" + wo + "' AND 责任人编号=100002")));
 
             // 一键完工：一级审核不通过退回
-            string done = apply.Insert(Nv("ID", NewID("SGD_特殊申请"), "单号", "YJWG" + wo, "工单号", wo, "申请类别", "8", "申请说明", "已修好", "EXTS1", "", "EXTI1", "", "EXTS2", "", "EXTN1", "", "提交人编号", "100001", "提交时间", "2026-12-10 10:00:00", "CorpID", "2"));
-            Assert.True(one.Modify(done, Nv("审核结果1", "0")));
+            string done = apply.Add(Nv("单号", "YJWG" + wo, "工单号", wo, "申请类别", "8", "申请说明", "已修好", "EXTS1", "", "EXTI1", "", "EXTS2", "", "EXTN1", ""));
+            Assert.True(one.Modify(one.Key(done), Nv("审核结果1", "0")));
             Assert.Equal(1, Int("SELECT 状态 FROM SGD_特殊申请 WHERE ID=" + done));
             Assert.Equal(5, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
         }
@@ -308,17 +228,17 @@ namespace Enterprise.Tests
         {
             string wo = Order(), big = Order();
             using Browser admin = Login();
-            Grid parts = Open(admin, "EAFGDMPJS"), submit = Open(admin, "EAFGDMPJT");
-            Assert.Equal("1", parts.Insert(Nv("工单号", wo, "备件", "1", "数量", "2", "单价", "15", "配件状态", "0", "CorpID", "2")));
-            Assert.Equal("1", parts.Insert(Nv("工单号", big, "备件", "1", "数量", "1000", "单价", "15", "配件状态", "0", "CorpID", "2")));
+            GridPage parts = Open(admin, "EAFGDMPJS"), submit = Open(admin, "EAFGDMPJT");
+            Assert.Equal("1", parts.Add(Nv("工单号", wo, "备件", "1", "数量", "2", "单价", "15")));
+            Assert.Equal("1", parts.Add(Nv("工单号", big, "备件", "1", "数量", "1000", "单价", "15")));
             decimal deposit = Convert.ToDecimal(Scalar("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100001"));
 
             // 额度（信用额度 + 押金余额 + 临时额度）不够：不改任何行
-            Assert.Equal("对不起，工程师的配件申请额度不足，请先交纳配件款或申请临时额度！", submit.RowAction(big).GetString());
+            Assert.Equal("对不起，工程师的配件申请额度不足，请先交纳配件款或申请临时额度！", submit.RowAction(submit.Key(big)).GetString());
             Assert.Equal(0, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + big + "'"));
 
-            Assert.True(submit.Lists("100001", "工单号", wo));
-            Assert.Equal("[压缩机电容]库存不足，备件状态为【待定购】", submit.RowAction(wo).GetString());
+            Assert.True(submit.Lists("工单号", wo));
+            Assert.Equal("[压缩机电容]库存不足，备件状态为【待定购】", submit.RowAction(submit.Key(wo)).GetString());
             Assert.Equal(1, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + wo + "' AND 单号 LIKE 'SQGD%' AND 金额=30"));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_进程反馈 WHERE 工单号='" + wo + "' AND 进程状态=7 AND 状态原因=5"));
             Assert.Equal(deposit - 30, Convert.ToDecimal(Scalar("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100001")));
@@ -330,23 +250,22 @@ namespace Enterprise.Tests
         {
             string wo = Order(), wo2 = Order();
             using Browser admin = Login();
-            Grid fuzzy = Open(admin, "EAFGDMMHS"), deal = Open(admin, "EAFGDMMHL"), deal2 = Open(admin, "EAFGDMMH2");
-            string id = fuzzy.Insert(Nv("ID", NewID("SGD_备件模糊申请"), "工单号", wo, "备件名称", "电容", "备件描述", "外机启动电容", "机器型号", "KFR-35GW", "机器编号", "A1", "申请数量", "1", "申请人编号", "100001", "申请人", "系统管理员", "申请时间", "2026-12-10 10:00:00", "CorpID", "2"));
+            GridPage fuzzy = Open(admin, "EAFGDMMHS"), deal = Open(admin, "EAFGDMMHL"), deal2 = Open(admin, "EAFGDMMH2");
+            string id = fuzzy.Add(Nv("工单号", wo, "备件名称", "电容", "备件描述", "外机启动电容", "机器型号", "KFR-35GW", "机器编号", "A1", "申请数量", "1", "申请人", "系统管理员"));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_进程反馈 WHERE 工单号='" + wo + "' AND 进程状态=7 AND 状态原因=4"));
             object tip = Scalar("SELECT TipID FROM SGD_备件模糊申请 WHERE ID=" + id);
             AssertTip(tip, "BJ_FuzzyApply_Deal");
 
-            Assert.True(deal.Modify(id, Nv("指定备件ID", "1", "受理状态", "1")));
+            Assert.True(deal.Modify(deal.Key(id), Nv("指定备件ID", "1", "受理状态", "1")));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件申请 WHERE 工单号='" + wo + "' AND 模糊申请ID=" + id + " AND 备件=1 AND 单价=15 AND 配件状态=1"));
             AssertTip(tip, "BJ_FuzzyApply_Deal", 0);
 
             // 说明原因的受理（ModifyRecord3 答空串为成功）：申请数量超出额度时答原因，不加配件申请
-            string many = fuzzy.Insert(Nv("ID", NewID("SGD_备件模糊申请"), "工单号", wo2, "备件名称", "电容", "备件描述", "", "机器型号", "", "机器编号", "", "申请数量", "1000", "申请人编号", "100001", "申请人", "系统管理员", "申请时间", "2026-12-10 10:00:00", "CorpID", "2"));
-            object args(string key) => new { connStr = deal2["Database"], tableName = deal2["TableName"], nv = Nv("指定备件ID", "1", "受理状态", "1"), keyWhere = Uri.EscapeDataString("ID='" + key + "'"), method = deal2["ModifyMethod"] };
-            Assert.Equal("对不起，工程师的配件申请额度不足，请先交纳配件款或申请临时额度！", deal2.Call("ModifyRecord3", args(many)).GetString());
+            string many = fuzzy.Add(Nv("工单号", wo2, "备件名称", "电容", "备件描述", "", "机器型号", "", "机器编号", "", "申请数量", "1000", "申请人", "系统管理员"));
+            Assert.Equal("对不起，工程师的配件申请额度不足，请先交纳配件款或申请临时额度！", deal2.Save(deal2.Key(many), Nv("指定备件ID", "1", "受理状态", "1")).GetString());
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_工单配件申请 WHERE 模糊申请ID=" + many));
-            site.Execute("UPDATE SGD_备件模糊申请 SET 申请数量=2 WHERE ID=" + many);
-            Assert.Equal("", deal2.Call("ModifyRecord3", args(many)).GetString());
+            Assert.True(fuzzy.Modify(fuzzy.Key(many), Nv("申请数量", "2")));
+            Assert.Equal("", deal2.Save(deal2.Key(many), Nv("指定备件ID", "1", "受理状态", "1")).GetString());
             Assert.Equal(2, Int("SELECT 数量 FROM SGD_工单配件申请 WHERE 模糊申请ID=" + many));
         }
 
@@ -355,22 +274,22 @@ namespace Enterprise.Tests
         {
             string passed = Order(12, ",措施类别", ",1"), failed = Order(12, ",措施类别", ",1");
             using Browser admin = Login();
-            Grid audit = Open(admin, "EAFGDMGSH");
-            Assert.Equal("1", audit.Insert(Nv("工单号", passed, "系统单号", "XT1", "审核结果", "1", "措施类别", "1", "审核人编号", "100001", "审核人", "系统管理员", "审核时间", "2026-12-10 10:00:00", "CorpID", "2")));
+            GridPage audit = Open(admin, "EAFGDMGSH");
+            Assert.Equal("1", audit.Add(Nv("工单号", passed, "系统单号", "XT1", "审核结果", "1", "措施类别", "1", "审核人", "系统管理员")));
             // 审核通过：工单结算（劳务费 30）
             Assert.Equal(16, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + passed + "'"));
             Assert.Equal(30m, Convert.ToDecimal(Scalar("SELECT 结算金额 FROM SCW_工单结算表 WHERE 工单号='" + passed + "' AND 结算状态=1 AND 工程师编号=100001")));
             int id = Int("SELECT ID FROM SGD_工单审核 WHERE 工单号='" + passed + "'");
-            Assert.False(audit.Delete(id));
+            Assert.False(audit.Delete(audit.Key(id)));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单审核 WHERE ID=" + id));
 
             // 维修不规范：负激励 20 待审核，不结算；删去审核记录则工单回到待审核
-            Assert.Equal("1", audit.Insert(Nv("工单号", failed, "系统单号", "XT2", "审核结果", "2", "措施类别", "1", "审核人编号", "100001", "审核人", "系统管理员", "审核时间", "2026-12-10 10:00:00", "CorpID", "2")));
+            Assert.Equal("1", audit.Add(Nv("工单号", failed, "系统单号", "XT2", "审核结果", "2", "措施类别", "1", "审核人", "系统管理员")));
             Assert.Equal(14, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + failed + "' AND 审核通过=0"));
             object tip = Scalar("SELECT TipID FROM SGD_正负激励 WHERE 工单号='" + failed + "' AND 激励类型=-1 AND 激励金额=-20 AND 激励原因=2");
             AssertTip(tip, "GD_ZFIncentiveAudit");
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SCW_工单结算表 WHERE 工单号='" + failed + "'"));
-            Assert.True(audit.Delete(Int("SELECT ID FROM SGD_工单审核 WHERE 工单号='" + failed + "'")));
+            Assert.True(audit.Delete(audit.Key(Int("SELECT ID FROM SGD_工单审核 WHERE 工单号='" + failed + "'"))));
             Assert.Equal(12, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + failed + "' AND 审核结果 IS NULL"));
         }
 
@@ -379,21 +298,21 @@ namespace Enterprise.Tests
         {
             string wo = Order(1);
             using Browser admin = Login();
-            Grid dispatch = Open(admin, "EAFGDMPGD"), change = Open(admin, "EAFGDMGPD");
+            GridPage dispatch = Open(admin, "EAFGDMPGD"), change = Open(admin, "EAFGDMGPD");
             Assert.Equal("工程师编号", dispatch["RowMethodArgs"]);
-            Assert.Equal("", dispatch.RowAction(wo, "100002").GetString());
+            Assert.Equal("", dispatch.RowAction(dispatch.Key(wo), "100002").GetString());
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号='" + wo + "' AND 工单状态=5 AND 工程师编号=100002 AND 工程师=N'张三' AND 派单人编号=100001"));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单派工 WHERE 工单号='" + wo + "' AND 工程师编号=100002 AND 是否改派=0 AND 单号 LIKE 'PG%'"));
 
             // 改派：改派记录，未定购的配件申请作废
             site.Execute("INSERT INTO SGD_工单配件申请(工单号,备件,数量,单价,配件状态,CorpID) VALUES('" + wo + "',1,1,15,1,2)");
-            Assert.True(change.Lists("100001", "工单号", wo));
-            Assert.Equal("", change.RowAction(wo, "100001", "张三请假").GetString());
+            Assert.True(change.Lists("工单号", wo));
+            Assert.Equal("", change.RowAction(change.Key(wo), "100001", "张三请假").GetString());
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单派工 WHERE 工单号='" + wo + "' AND 工程师编号=100001 AND 是否改派=1 AND 改派原因=N'张三请假'"));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_工单配件申请 WHERE 工单号='" + wo + "'"));
 
             // 不在人员表里的工程师：改派失败，工单不变
-            Assert.Equal("派工失败，请重试！", change.RowAction(wo, "999001", "试试").GetString());
+            Assert.Equal("派工失败，请重试！", change.RowAction(change.Key(wo), "999001", "试试").GetString());
             Assert.Equal(100001, Int("SELECT 工程师编号 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单派工 WHERE 工单号='" + wo + "'"));
         }
@@ -403,25 +322,25 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid used = Open(admin, "EAFGDMPJY"), submit = Open(admin, "EAFGDMPJU"), old = Open(admin, "EAFGDMJJD"), cancel = Open(admin, "EAFGDMQXP");
+            GridPage used = Open(admin, "EAFGDMPJY"), submit = Open(admin, "EAFGDMPJU"), old = Open(admin, "EAFGDMJJD"), cancel = Open(admin, "EAFGDMQXP");
             int stock = Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100001 AND 备件=1 AND 备件批次='P2026001'");
-            Assert.Equal("1", used.Insert(Nv("工单号", wo, "备件", "1", "备件批次", "P2026001", "数量", "2", "单价", "15", "配件来源", "0", "工程师编号", "100001", "工程师", "系统管理员", "状态", "0", "CorpID", "2")));
+            Assert.Equal("1", used.Add(Nv("工单号", wo, "备件", "1", "备件批次", "P2026001", "数量", "2", "单价", "15", "配件来源", "0", "工程师编号", "100001", "工程师", "系统管理员")));
             int ai = Int("SELECT AI FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'");
             // 换下的旧件登记到新件上
-            string oldId = old.Insert(Nv("ID", NewID("SGD_维修旧件登记"), "工单号", wo, "旧件", "1", "数量", "2", "新件AI", ai.ToString(), "旧件去向", "1", "是否返厂", "1", "工程师编号", "100001", "CorpID", "2"));
+            string oldId = old.Add(Nv("工单号", wo, "旧件", "1", "数量", "2", "新件AI", ai.ToString(), "旧件去向", "1", "是否返厂", "1"));
             Assert.Equal(oldId, Scalar("SELECT 旧件登记 FROM SGD_工单配件使用 WHERE AI=" + ai).ToString());
             Assert.Equal(1, Int("SELECT 是否返厂 FROM SGD_工单配件使用 WHERE AI=" + ai));
-            Assert.True(old.Modify(oldId, Nv("数量", "1")));
+            Assert.True(old.Modify(old.Key(oldId), Nv("数量", "1")));
 
-            Assert.True(submit.Lists("100001", "工单号", wo));
-            Assert.Equal("", submit.RowAction(wo).GetString());
+            Assert.True(submit.Lists("工单号", wo));
+            Assert.Equal("", submit.RowAction(submit.Key(wo)).GetString());
             Assert.Equal(stock - 2, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100001 AND 备件=1 AND 备件批次='P2026001'"));
             Assert.Equal(1, Int("SELECT 状态 FROM SGD_工单配件使用 WHERE AI=" + ai));
-            Assert.False(submit.Lists("100001", "工单号", wo));
+            Assert.False(submit.Lists("工单号", wo));
 
             // 取消已提交的配件使用：库存还回，旧件登记删去
-            Assert.True(cancel.Lists("100001", "AI", ai.ToString()));
-            Assert.True(cancel.Delete(ai));
+            Assert.True(cancel.Lists("AI", ai.ToString()));
+            Assert.True(cancel.Delete(cancel.Key(ai)));
             Assert.Equal(stock, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100001 AND 备件=1 AND 备件批次='P2026001'"));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_维修旧件登记 WHERE ID=" + oldId));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_工单配件使用 WHERE AI=" + ai));
@@ -432,12 +351,12 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid used = Open(admin, "EAFGDMPJY"), old = Open(admin, "EAFGDMJJD");
-            Assert.Equal("1", used.Insert(Nv("工单号", wo, "备件", "1", "备件批次", "P2026001", "数量", "1", "单价", "15", "配件来源", "0", "工程师编号", "100001", "工程师", "系统管理员", "状态", "0", "CorpID", "2")));
+            GridPage used = Open(admin, "EAFGDMPJY"), old = Open(admin, "EAFGDMJJD");
+            Assert.Equal("1", used.Add(Nv("工单号", wo, "备件", "1", "备件批次", "P2026001", "数量", "1", "单价", "15", "配件来源", "0", "工程师编号", "100001", "工程师", "系统管理员")));
             int ai = Int("SELECT AI FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'");
-            string oldId = old.Insert(Nv("ID", NewID("SGD_维修旧件登记"), "工单号", wo, "旧件", "1", "数量", "1", "新件AI", ai.ToString(), "旧件去向", "1", "是否返厂", "0", "工程师编号", "100001", "CorpID", "2"));
+            string oldId = old.Add(Nv("工单号", wo, "旧件", "1", "数量", "1", "新件AI", ai.ToString(), "旧件去向", "1", "是否返厂", "0"));
             int stock = Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100001 AND 备件=1 AND 备件批次='P2026001'");
-            Assert.True(used.Delete(ai));
+            Assert.True(used.Delete(used.Key(ai)));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SGD_维修旧件登记 WHERE ID=" + oldId));
             Assert.Equal(stock, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=100001 AND 备件=1 AND 备件批次='P2026001'"));
         }
@@ -449,9 +368,9 @@ namespace Enterprise.Tests
             site.Execute("INSERT INTO SCW_工单结算表(工单号,结算状态,是否结算工资,CorpID) VALUES('" + a + "',3,0,2)");
             string vno = "SD" + a;
             using Browser admin = Login();
-            Grid hand = Open(admin, "EAFGDMJDD"), hand2 = Open(admin, "EAFGDMJD2"), collect = Open(admin, "EAFGDMJDH"), get = Open(admin, "EAFGDMSDD");
+            GridPage hand = Open(admin, "EAFGDMJDD"), hand2 = Open(admin, "EAFGDMJD2"), collect = Open(admin, "EAFGDMJDH"), get = Open(admin, "EAFGDMSDD");
             // 交单：收单金额按工单的交单金额合计
-            Assert.Equal("1", hand.Insert(Nv("单号", vno, "工单号", a + "," + b, "收单金额", "0", "备注", "", "收单人编号", "100001", "CorpID", "2")));
+            Assert.Equal("1", hand.Add(Nv("单号", vno, "工单号", a + "," + b, "收单金额", "0", "备注", "")));
             Assert.Equal(120m, Convert.ToDecimal(Scalar("SELECT 收单金额 FROM SGD_工单收单 WHERE 单号='" + vno + "'")));
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单收单明细 WHERE 收单号='" + vno + "' AND 状态=0"));
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号 IN('" + a + "','" + b + "') AND 收单状态=1 AND 交单人=N'系统管理员'"));
@@ -462,14 +381,14 @@ namespace Enterprise.Tests
             Assert.Equal("", collect.PageAction(a + ";" + b, "两单").GetString());
             string jd = Scalar("SELECT 交单号 FROM SGD_工单收单明细 WHERE 工单号='" + a + "'").ToString();
             Assert.Equal(2, Int("SELECT 工单数 FROM SGD_工单交单 WHERE 单号='" + jd + "' AND 备注=N'两单'"));
-            Assert.True(get.Lists("100001", "单号", jd));
-            Assert.True(get.RowAction(jd).GetBoolean());
+            Assert.True(get.Lists("单号", jd));
+            Assert.True(get.RowAction(get.Key(jd)).GetBoolean());
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号 IN('" + a + "','" + b + "') AND 收单状态=2 AND 收单人=N'系统管理员'"));
             Assert.Equal(2, Int("SELECT COUNT(*) FROM SGD_工单收单明细 WHERE 交单号='" + jd + "' AND 状态=1"));
-            Assert.False(get.Lists("100001", "单号", jd));
+            Assert.False(get.Lists("单号", jd));
 
             // 交单并直接收单
-            Assert.Equal("1", hand2.Insert(Nv("单号", "SD" + c, "工单号", c, "收单金额", "0", "备注", "", "收单人编号", "100001", "CorpID", "2")));
+            Assert.Equal("1", hand2.Add(Nv("单号", "SD" + c, "工单号", c, "收单金额", "0", "备注", "")));
             Assert.Equal(2, Int("SELECT 收单状态 FROM SGD_工单信息 WHERE 工单号='" + c + "'"));
             Assert.Equal(1, Int("SELECT 状态 FROM SGD_工单收单明细 WHERE 工单号='" + c + "'"));
         }
@@ -479,15 +398,15 @@ namespace Enterprise.Tests
         {
             string wo = Order(10), same = Order(10);
             using Browser admin = Login();
-            Grid take = Open(admin, "EAFGDMQJD"), audit = Open(admin, "EAFGDMQJS");
-            Assert.Equal("1", take.Insert(Nv("工单号", same, "结单金额", "100", "实收金额", "100", "审核状态", "1", "CorpID", "2")));
+            GridPage take = Open(admin, "EAFGDMQJD"), audit = Open(admin, "EAFGDMQJS");
+            Assert.Equal("1", take.Add(Nv("工单号", same, "结单金额", "100", "实收金额", "100")));
             Assert.Equal(1, Int("SELECT 审核状态 FROM SGD_工单取机 WHERE 工单号='" + same + "'"));
-            Assert.Equal("1", take.Insert(Nv("工单号", wo, "结单金额", "100", "实收金额", "80", "审核状态", "1", "CorpID", "2")));
+            Assert.Equal("1", take.Add(Nv("工单号", wo, "结单金额", "100", "实收金额", "80")));
             Assert.Equal(1, Int("SELECT 取机状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
             int id = Int("SELECT ID FROM SGD_工单取机 WHERE 工单号='" + wo + "' AND 审核状态=0");
-            Assert.True(audit.Lists("100001", "ID", id.ToString()));
-            Assert.False(audit.Lists("100001", "工单号", same));
-            Assert.True(audit.Modify(id, Nv("审核状态", "1")));
+            Assert.True(audit.Lists("ID", id.ToString()));
+            Assert.False(audit.Lists("工单号", same));
+            Assert.True(audit.Modify(audit.Key(id), Nv("审核状态", "1")));
             Assert.Equal(80m, Convert.ToDecimal(Scalar("SELECT 收费金额 FROM SGD_工单信息 WHERE 工单号='" + wo + "'")));
         }
 
@@ -496,12 +415,12 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid add = Open(admin, "EAFGDMJLD"), audit = Open(admin, "EAFGDMJLS"), again = Open(admin, "EAFGDMJLR");
-            string id = add.Insert(Nv("ID", NewID("SGD_正负激励"), "工单号", wo, "激励对象编号", "100002", "激励对象", "张三", "激励类型", "-1", "激励原因", "1", "激励金额", "-30", "激励说明", "", "提交人编号", "100001", "提交时间", "2026-12-10 10:00:00", "CorpID", "2"));
+            GridPage add = Open(admin, "EAFGDMJLD"), audit = Open(admin, "EAFGDMJLS"), again = Open(admin, "EAFGDMJLR");
+            string id = add.Add(Nv("工单号", wo, "激励对象编号", "100002", "激励对象", "张三", "激励类型", "-1", "激励原因", "1", "激励金额", "-30", "激励说明", ""));
             AssertTip(Scalar("SELECT TipID FROM SGD_正负激励 WHERE ID=" + id), "GD_ZFIncentiveAudit");
             Assert.Equal("用户投诉", Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + Scalar("SELECT TipID FROM SGD_正负激励 WHERE ID=" + id)));
 
-            Assert.True(audit.Modify(id, Nv("处理状态", "1", "审核意见", "属实")));
+            Assert.True(audit.Modify(audit.Key(id), Nv("处理状态", "1", "审核意见", "属实")));
             object toEngineer = Scalar("SELECT TipID FROM SGD_正负激励 WHERE ID=" + id);
             Assert.Equal("100002", Scalar("SELECT Persons FROM CO_MsgTip WHERE ID=" + toEngineer).ToString());
             Assert.Equal("用户投诉(-30.00)", Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + toEngineer).ToString());
@@ -509,15 +428,15 @@ namespace Enterprise.Tests
 
             using (Browser engineer = Login("100002"))
             {
-                Grid appeal = Open(engineer, "EAFGDMJLA");
-                Assert.True(appeal.Lists("100002", "ID", id));
-                Assert.True(appeal.Modify(id, Nv("申诉理由", "用户不在家", "处理状态", "3")));
+                GridPage appeal = Open(engineer, "EAFGDMJLA");
+                Assert.True(appeal.Lists("ID", id));
+                Assert.True(appeal.Modify(appeal.Key(id), Nv("申诉理由", "用户不在家", "处理状态", "3")));
             }
             object toAuditor = Scalar("SELECT TipID FROM SGD_正负激励 WHERE ID=" + id);
             AssertTip(toAuditor, "GD_ZFIncentiveAppealAudit");
             Assert.Equal("工程师【张三】负激励申诉再审核", Scalar("SELECT Title FROM CO_MsgTip WHERE ID=" + toAuditor));
-            Assert.True(again.Lists("100001", "ID", id));
-            Assert.True(again.Modify(id, Nv("处理状态", "4", "审核意见", "撤销")));
+            Assert.True(again.Lists("ID", id));
+            Assert.True(again.Modify(again.Key(id), Nv("处理状态", "4", "审核意见", "撤销")));
             Assert.Equal(4, Int("SELECT 处理状态 FROM SGD_正负激励 WHERE ID=" + id));
             Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + toAuditor));
         }
@@ -527,35 +446,35 @@ namespace Enterprise.Tests
         {
             string wo = Order();
             using Browser admin = Login();
-            Grid request = Open(admin, "EAFGDMXGD"), audit = Open(admin, "EAFGDMXGS");
-            string ai = request.Insert(Nv("工单号", wo, "修改原因", "1", "修改说明", "电话登记错", "提交人编号", "100001", "CorpID", "2"));
+            GridPage request = Open(admin, "EAFGDMXGD"), audit = Open(admin, "EAFGDMXGS");
+            string ai = request.Add(Nv("工单号", wo, "修改原因", "1", "修改说明", "电话登记错"));
             Assert.True(int.Parse(ai) > 0);
             object tip = Scalar("SELECT TipID FROM SGD_工单信息修改 WHERE AI=" + ai);
             AssertTip(tip, "GD_WOInfoModifyAudit");
             Assert.Equal("登记错误", Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + tip));
-            Assert.True(audit.Modify(ai, Nv("审核状态", "3")));
+            Assert.True(audit.Modify(audit.Key(ai), Nv("审核状态", "3")));
             Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
-            Assert.False(audit.Lists("100001", "AI", ai));
+            Assert.False(audit.Lists("AI", ai));
         }
 
         [Fact]
         public void OutOfWarrantySettlementIsAuditedToDoneOrBack()
         {
             using Browser admin = Login();
-            Grid settle = Open(admin, "EAFGDMBWS");
+            GridPage settle = Open(admin, "EAFGDMBWS");
             string yes = Order(9), no = Order(9);
             foreach (string wo in new[] { yes, no })
             {
                 site.Execute("INSERT INTO CO_MsgTip(CorpID,Persons,Type,Title,Url,Enabled) VALUES(2,'100001',3,N'保外单位结算工单审核','" + wo + "',1)");
                 site.Execute("UPDATE SGD_工单信息 SET TipID=(SELECT MAX(ID) FROM CO_MsgTip WHERE Url='" + wo + "') WHERE 工单号='" + wo + "'");
             }
-            Assert.True(settle.Lists("100001", "工单号", yes));
-            Assert.True(settle.RowAction(yes, "1").GetBoolean());
-            Assert.True(settle.RowAction(no, "0").GetBoolean());
+            Assert.True(settle.Lists("工单号", yes));
+            Assert.True(settle.RowAction(settle.Key(yes), "1").GetBoolean());
+            Assert.True(settle.RowAction(settle.Key(no), "0").GetBoolean());
             Assert.Equal(10, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
             Assert.Equal(5, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + no + "'"));
             Assert.Equal(0, Int("SELECT COUNT(*) FROM CO_MsgTip WHERE Url IN('" + yes + "','" + no + "') AND Enabled=1"));
-            Assert.False(settle.Lists("100001", "工单号", yes));
+            Assert.False(settle.Lists("工单号", yes));
         }
     }
 }

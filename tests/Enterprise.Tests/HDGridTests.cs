@@ -270,7 +270,7 @@ namespace Enterprise.Tests
             {
                 string keyWhere = Uri.EscapeDataString("i=" + id);
                 Assert.True(Value(Ajax(browser, HDGrid, "ModifyRecord2", new { connStr = "HDSSqlConnStr", tableName = "CO_TypeName2", nv = new { v = "试改" }, keyWhere, method = "" })).GetBoolean());
-                Assert.Equal(1, Value(Ajax(browser, HDGrid, "ModifyField", new { connStr = "HDSSqlConnStr", tableName = "CO_TypeName2", fieldName = "v", fieldValue = "'试改'", keyWhere })).GetInt32());
+                Assert.Equal(1, Value(Ajax(browser, HDGrid, "ModifyField1", new { connStr = "HDSSqlConnStr", tableName = "CO_TypeName2", fieldName = "v", fieldValue = "'试改'", keyWhere, method = "" })).GetInt32());
                 Assert.True(Value(Ajax(browser, HDGrid, "DeleteRecord2", new { connStr = "HDSSqlConnStr", fc = "CO_TypeName2", tableName = "CO_TypeName2", keyWhere, method = "" })).GetBoolean());
                 Assert.Equal("原值", site.Scalar("SELECT v FROM CO_TypeName2 WHERE i=" + id));
                 Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT isdel FROM CO_TypeName2 WHERE i=" + id)));

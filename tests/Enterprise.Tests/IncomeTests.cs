@@ -13,7 +13,6 @@ namespace Enterprise.Tests
     [Collection("site")]
     public class IncomeTests
     {
-        const string HDGrid = "QUALARA.AjaxInvoke.HDGrid,Enterprise.Web";
         readonly Site site;
 
         public IncomeTests(Site site)
@@ -201,19 +200,8 @@ INSERT INTO SGD_工单费用 (ID, 工单号, 费用金额, 费用说明, 状态,
             Assert.StartsWith("共统计成功", Text(browser.Get("/cw/xxyincomestats.aspx?act=statsLastMonthAll")));
         }
 
-        JsonElement Grid(Browser browser, string fc, string method, object args)
-        {
-            string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + fc, args).Body;
-            JsonElement reply = JsonDocument.Parse(body).RootElement.Clone();
-            Assert.True(reply.TryGetProperty("value", out JsonElement value), body);
-            return value;
-        }
-
-        string GridMethod(Browser browser, string fc, string field)
-        {
-            JsonElement cfg = Grid(browser, fc, "GetConfigDataSet", new { fc }).GetProperty("Tables")[0].GetProperty("Rows")[0];
-            return cfg.GetProperty(field).GetString();
-        }
+        /// <summary>菜单 menu 打开的表格页（GridPage：像 grid.js 那样调 HDGrid）</summary>
+        GridPage Grid(Browser browser, string menu) => new GridPage(site, browser, menu);
 
         /// <summary>上月的一张销售单：经手人 seller，金额 amount（商品 120299：团队结算 1，提成比例 0.1）</summary>
         void Sale(string no, long seller, decimal amount)
@@ -243,7 +231,7 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             Sale("ZXT12-5", 120212, 9999);
 
             // 业绩结算表格的页上操作：结算上月及以前的销售
-            Assert.Equal("", Grid(browser, "ZXT_SaleSettle", "InvokeMethod0", new { method = GridMethod(browser, "ZXT_SaleSettle", "PageMethod") }).GetString());
+            Assert.Equal("", Grid(browser, "EAFCWMYWJ").PageAction().GetString());
             DateTime last = DateTime.Now.AddMonths(-1);
             Assert.Equal(2, Convert.ToInt32(site.Scalar("SELECT MIN(结算状态) FROM JXCX_销售订单明细 WHERE 单号 LIKE 'ZXT12-%'")));
             Assert.Equal(40000m, site.Scalar($"SELECT 团队结算金额 FROM ZXT_业务员业绩结算 WHERE 业务员编号=120202 AND 年度={last.Year} AND 月份={last.Month}"));
@@ -278,14 +266,34 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             Assert.Contains("对不起", Text(browser.Get("/zxtd/ywyselfincomecalculate.aspx?action=Query&year=2001&month=1")));
 
             // 下级结算记录（ListMethod）与取消、重新结算（行上操作）
-            JsonElement subs = Grid(browser, "ZXT_MySubSettle", "GetPagingTable_ByMethod", new { methodName = GridMethod(browser, "ZXT_MySubSettle", "ListMethod"), sqlWhere = "(SQLWHERE AND CorpID=2)", orderBy = "ORDER BY ID DESC", pageSize = 50, pageIndex = 1 });
-            Assert.Equal(2, subs.GetProperty("Rows").EnumerateArray().Count(r => r.GetProperty("年度").GetInt32() == last.Year && r.GetProperty("月份").GetInt32() == last.Month));
+            List<JsonElement> subs = Grid(browser, "EAFCWMXSJ").Rows();
+            Assert.Equal(2, subs.Count(r => r.GetProperty("年度").GetInt32() == last.Year && r.GetProperty("月份").GetInt32() == last.Month));
             int ai = Convert.ToInt32(site.Scalar("SELECT AI FROM JXCX_销售订单明细 WHERE 单号='ZXT12-3'"));
-            Assert.Equal("", Grid(browser, "ZXT_SaleSettle", "InvokeMethod1", new { method = GridMethod(browser, "ZXT_SaleSettle", "RowMethod"), param = ai.ToString() }).GetString());
+            GridPage settle = Grid(browser, "EAFCWMYWJ");
+            Assert.Equal("", settle.RowAction(settle.Key(ai)).GetString());
             Assert.Equal(1, Convert.ToInt32(site.Scalar($"SELECT 结算状态 FROM JXCX_销售订单明细 WHERE AI={ai}")));
             object voucher = site.Scalar($"SELECT ID FROM ZXT_业务员业绩结算 WHERE 业务员编号=120202 AND 年度={last.Year} AND 月份={last.Month}");
-            Assert.True(Grid(browser, "ZXT_SettleVoucher", "InvokeMethod1", new { method = GridMethod(browser, "ZXT_SettleVoucher", "RowMethod"), param = voucher.ToString() }).GetBoolean());
+            GridPage vouchers = Grid(browser, "EAFCWMJSD");
+            Assert.True(vouchers.RowAction(vouchers.Key(voucher)).GetBoolean());
             Assert.Null(site.Scalar($"SELECT 结算金额 FROM ZXT_业务员业绩结算 WHERE ID={voucher}"));
+        }
+
+        [Fact]
+        public void SelectedSalesAreSettledIntoTheMonthAsked()
+        {
+            using Browser browser = Admin();
+            Sale("ZXT26-1", 120221, 300);
+            Sale("ZXT26-2", 120221, 500);
+            Sale("ZXT26-3", 120221, 700);
+            int Line(string no) => Convert.ToInt32(site.Scalar("SELECT AI FROM JXCX_销售订单明细 WHERE 单号='" + no + "'"));
+            // 业绩结算表格上选中两条销售明细，“结算选中的销售”问结算月份（0 为本月）
+            GridPage settle = Grid(browser, "EAFCWMYWJ");
+            Assert.Equal("", settle.SelectAction(new[] { settle.Key(Line("ZXT26-1")), settle.Key(Line("ZXT26-2")) }, "0").GetString());
+            DateTime now = DateTime.Now;
+            DataRow voucher = site.Query($"SELECT ID,结算金额 FROM ZXT_业务员业绩结算 WHERE 业务员编号=120221 AND 年度={now.Year} AND 月份={now.Month}").Rows[0];
+            Assert.Equal(800m, voucher["结算金额"]);
+            Assert.Equal(2, Convert.ToInt32(site.Scalar($"SELECT COUNT(*) FROM JXCX_销售订单明细 WHERE 结算状态=2 AND 结算单号={voucher["ID"]} AND 单号 IN('ZXT26-1','ZXT26-2')")));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT 结算状态 FROM JXCX_销售订单明细 WHERE 单号='ZXT26-3'")));
         }
 
         [Fact]
@@ -294,7 +302,8 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             using Browser browser = Admin();
             site.Execute(@"INSERT INTO ZXT_产品销售单 (单号, 销售日期, 业务员编号, 业务员, CorpID) VALUES ('ZXTD12', GETDATE(), 100001, N'系统管理员', 2)
 INSERT INTO ZXT_产品销售单明细 (单号, 商品编号, 数量, 单价, 金额, CorpID) VALUES ('ZXTD12', 1, 1, 5, 5, 2)");
-            Assert.True(Grid(browser, "ZXT_SaleOrder", "DeleteRecord2", new { connStr = "HDSSqlConnStr", fc = "ZXT_SaleOrder", tableName = "ZXT_产品销售单", keyWhere = Uri.EscapeDataString("单号='ZXTD12'"), method = GridMethod(browser, "ZXT_SaleOrder", "DeleteMethod") }).GetBoolean());
+            GridPage orders = Grid(browser, "EAFCWMCPX");
+            Assert.True(orders.Delete(orders.Key("ZXTD12")));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM ZXT_产品销售单明细 WHERE 单号='ZXTD12'")));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT COUNT(*) FROM ZXT_产品销售单 WHERE 单号='ZXTD12'")));
         }

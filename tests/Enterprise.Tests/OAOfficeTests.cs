@@ -7,13 +7,11 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// HDGrid 业务钩子：OA 办公（DRASANEX.OA.Lib.AjaxInvoke）与 POS 会员（DRASANEX.JXC.Lib.AI_SY）。
-    /// 像 grid.js 那样：先取表格配置，再按配置里的 ListMethod/InsertMethod/ModifyMethod/DeleteMethod/RowMethod/PageMethod 调 HDGrid 的 ajaxpro 方法
+    /// 像 grid.js 那样（GridPage）：先取表格配置，再按配置里的 ListMethod/InsertMethod/ModifyMethod/DeleteMethod/RowMethod/PageMethod 调 HDGrid 的 ajaxpro 方法
     /// </summary>
     [Collection("site")]
     public class OAOfficeTests
     {
-        const string HDGrid = "QUALARA.AjaxInvoke.HDGrid,Enterprise.Web";
-
         readonly Site site;
 
         public OAOfficeTests(Site site)
@@ -22,74 +20,13 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// 登录后打开菜单里的表格页，返回浏览器与表格配置（PageSet 行）
+        /// 登录后打开菜单里的表格页，返回浏览器与表格页
         /// </summary>
-        (Browser, JsonElement) Open(string user, string menuCode)
+        (Browser, GridPage) Open(string user, string menuCode)
         {
             Browser browser = site.NewBrowser();
             Assert.StartsWith("1$", browser.Login(user, "123456"));
-            string url = site.Scalar("SELECT LinkUrl FROM EA_SystemMenu WHERE MenuCode='" + menuCode + "'").ToString();
-            Reply page = browser.Get(url);
-            Assert.Equal(HttpStatusCode.OK, page.Status);
-            Assert.Contains("/hdgrid/grid.js", page.Body);
-            string fc = url.Substring(url.IndexOf("fc=") + 3);
-            JsonElement config = Call(browser, fc, "GetConfigDataSet", new { fc });
-            return (browser, config.GetProperty("Tables")[0].GetProperty("Rows")[0]);
-        }
-
-        static string Fc(JsonElement cfg) => cfg.GetProperty("FC").GetString();
-        static string Cfg(JsonElement cfg, string name) => cfg.GetProperty(name).GetString();
-
-        JsonElement Call(Browser browser, string fc, string method, object args)
-        {
-            string body = browser.PostJson("/hdgrid/ajaxpro/" + HDGrid + ".ashx?method=" + method + "&fc=" + Uri.EscapeDataString(fc), args).Body;
-            JsonElement reply = JsonDocument.Parse(body).RootElement.Clone();
-            Assert.True(reply.TryGetProperty("value", out JsonElement value), body);
-            return value;
-        }
-
-        /// <summary>表格的行：有 ListMethod 时经它，否则按配置的表与条件（@CorpID/@UserID 换成当前用户的）</summary>
-        JsonElement.ArrayEnumerator List(Browser browser, JsonElement cfg, string user, string where = "")
-        {
-            string sqlWhere = Cfg(cfg, "SqlWhere").Replace("@CorpID", "2").Replace("@UserID", user);
-            if (where != "") sqlWhere = sqlWhere == "" ? where : "(" + sqlWhere + ") AND " + where;
-            JsonElement table = Cfg(cfg, "ListMethod") != ""
-                ? Call(browser, Fc(cfg), "GetPagingTable_ByMethod", new { methodName = Cfg(cfg, "ListMethod"), sqlWhere, orderBy = Cfg(cfg, "OrderBy"), pageSize = 50, pageIndex = 1 })
-                : Call(browser, Fc(cfg), "GetPagingTable", new { connStr = Cfg(cfg, "Database"), tableName = Cfg(cfg, "ViewTableName"), selectedFields = "*", keyField = Cfg(cfg, "KeyField"), pageSize = 50, pageIndex = 1, sqlWhere, orderBy = Cfg(cfg, "OrderBy") });
-            return table.GetProperty("Rows").EnumerateArray();
-        }
-
-        /// <summary>“新增”后保存：InsertReturnID 时回答新行编号，否则 "1" 或生成的编号；失败为 -1 或 ""</summary>
-        string Insert(Browser browser, JsonElement cfg, object nv)
-        {
-            object args = new { connStr = Cfg(cfg, "Database"), tableName = Cfg(cfg, "TableName"), nv, method = Cfg(cfg, "InsertMethod") };
-            return cfg.GetProperty("InsertReturnID").GetBoolean()
-                ? Call(browser, Fc(cfg), "InsertRecordReturnID2", args).GetInt32().ToString()
-                : Call(browser, Fc(cfg), "InsertRecord2", args).GetString();
-        }
-
-        string KeyWhere(JsonElement cfg, object key) => Uri.EscapeDataString(Cfg(cfg, "KeyField") + "='" + key + "'");
-
-        bool Modify(Browser browser, JsonElement cfg, object key, object nv)
-        {
-            return Call(browser, Fc(cfg), "ModifyRecord2", new { connStr = Cfg(cfg, "Database"), tableName = Cfg(cfg, "TableName"), nv, keyWhere = KeyWhere(cfg, key), method = Cfg(cfg, "ModifyMethod") }).GetBoolean();
-        }
-
-        bool Delete(Browser browser, JsonElement cfg, object key)
-        {
-            return Call(browser, Fc(cfg), "DeleteRecord2", new { connStr = Cfg(cfg, "Database"), fc = Fc(cfg), tableName = Cfg(cfg, "TableName"), keyWhere = KeyWhere(cfg, key), method = Cfg(cfg, "DeleteMethod") }).GetBoolean();
-        }
-
-        /// <summary>行上的操作：RowMethod(行的主键值)</summary>
-        JsonElement RowAction(Browser browser, JsonElement cfg, object key)
-        {
-            return Call(browser, Fc(cfg), "InvokeMethod1", new { method = Cfg(cfg, "RowMethod"), param = key });
-        }
-
-        /// <summary>页上的操作：PageMethod()</summary>
-        JsonElement PageAction(Browser browser, JsonElement cfg)
-        {
-            return Call(browser, Fc(cfg), "InvokeMethod0", new { method = Cfg(cfg, "PageMethod") });
+            return (browser, new GridPage(site, browser, menuCode));
         }
 
         int Int(string sql) => Convert.ToInt32(site.Scalar(sql));
@@ -101,26 +38,26 @@ namespace Enterprise.Tests
             using (browser)
             {
                 int setting = Int("SELECT 编号 FROM OA_考勤设置 WHERE CorpID=2 AND 登记类型=1");
-                JsonElement row = List(browser, cfg, "100001").First(r => r.GetProperty("编号").GetInt32() == setting);
+                JsonElement row = cfg.Rows().First(r => r.GetProperty("编号").GetInt32() == setting);
                 Assert.Equal(JsonValueKind.Null, row.GetProperty("登记时间").ValueKind);
-                Assert.True(RowAction(browser, cfg, setting).GetBoolean());
+                Assert.True(cfg.RowAction(cfg.Key(setting)).GetBoolean());
                 Assert.Equal(1, Int("SELECT COUNT(*) FROM OA_考勤记录 WHERE UserID=100001 AND 登记编号=" + setting + " AND 登记类型=1 AND 姓名=N'系统管理员' AND 日期=" + DateTime.Now.Day));
-                Assert.NotEqual(JsonValueKind.Null, List(browser, cfg, "100001").First(r => r.GetProperty("编号").GetInt32() == setting).GetProperty("登记时间").ValueKind);
+                Assert.NotEqual(JsonValueKind.Null, cfg.Rows().First(r => r.GetProperty("编号").GetInt32() == setting).GetProperty("登记时间").ValueKind);
             }
 
             var (admin, data) = Open("100001", "EAFOFFKQD");
             using (admin)
             {
                 foreach (string day in new[] { "2026-11-02", "2026-11-03", "2026-11-04" })
-                    Assert.Equal("1", Insert(admin, data, new { UserID = "100151", 姓名 = "考勤员", 部门 = "行政部", 日期 = day, 应到 = "8", 实到 = day.EndsWith("4") ? "6" : "8", 平日加班 = "0", 周末加班 = "0", 节假日加班 = "0", 是否旷工 = "0", CorpID = "2" }));
+                    Assert.Equal("1", data.Add(new { UserID = "100151", 姓名 = "考勤员", 部门 = "行政部", 日期 = day, 应到 = "8", 实到 = day.EndsWith("4") ? "6" : "8", 平日加班 = "0", 周末加班 = "0", 节假日加班 = "0", 是否旷工 = "0" }));
                 var (_, report) = Open("100001", "EAFOFFKQM");
-                JsonElement month = Assert.Single(List(admin, report, "100001", "UserID=100151"));
+                JsonElement month = Assert.Single(report.Rows().Where(r => GridPage.Text(r, "UserID") == "100151"));
                 Assert.Equal(11, month.GetProperty("月份").GetInt32());
                 Assert.Equal(3, month.GetProperty("工作天数").GetInt32());
                 Assert.Equal(24m, month.GetProperty("应到时间").GetDecimal());
                 Assert.Equal(2m, month.GetProperty("少做时间").GetDecimal());
                 var (_, dept) = Open("100001", "EAFOFFKQB");
-                Assert.Contains(List(admin, dept, "100001"), r => r.GetProperty("部门").GetString() == "行政部");
+                Assert.Contains(dept.Rows(), r => r.GetProperty("部门").GetString() == "行政部");
             }
         }
 
@@ -131,11 +68,11 @@ namespace Enterprise.Tests
             using (browser)
             {
                 int setting = Int("SELECT 编号 FROM OA_考勤设置 WHERE CorpID=2 AND 登记类型=0");
-                Assert.True(RowAction(browser, cfg, setting).GetBoolean());
+                Assert.True(cfg.RowAction(cfg.Key(setting)).GetBoolean());
                 string first = site.Scalar("SELECT 登记时间 FROM OA_考勤记录 WHERE UserID=100002 AND 登记编号=" + setting).ToString();
                 Thread.Sleep(1100);
                 // 上班登记当天再登记：不新加一行，登记时间不变（只改备注与照片）
-                Assert.True(RowAction(browser, cfg, setting).GetBoolean());
+                Assert.True(cfg.RowAction(cfg.Key(setting)).GetBoolean());
                 Assert.Equal(1, Int("SELECT COUNT(*) FROM OA_考勤记录 WHERE UserID=100002 AND 登记编号=" + setting));
                 Assert.Equal(first, site.Scalar("SELECT 登记时间 FROM OA_考勤记录 WHERE UserID=100002 AND 登记编号=" + setting).ToString());
             }
@@ -152,9 +89,9 @@ namespace Enterprise.Tests
             var (user, cfg) = Open("100002", "EAFOFFJHW");
             using (user)
             {
-                Assert.NotEqual("-1", Insert(user, cfg, new { Type = "1", 姓名 = "张三", 计划日期 = "2026-12-07", 计划内容 = plan, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001", CorpID = "2", UserID = "100002" }));
+                Assert.NotEqual("-1", cfg.Add(new { Type = "1", 姓名 = "张三", 计划日期 = "2026-12-07", 计划内容 = plan, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001" }));
                 var (_, sum) = Open("100002", "EAFOFFZJW");
-                Assert.NotEqual("-1", Insert(user, sum, new { Type = "2", 姓名 = "张三", 总结日期 = "2026-11-30", 总结内容 = summary, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001", CorpID = "2", UserID = "100002" }));
+                Assert.NotEqual("-1", sum.Add(new { Type = "2", 姓名 = "张三", 总结日期 = "2026-11-30", 总结内容 = summary, 附件 = "", 上级主管 = "系统管理员", 上级主管编号 = "100001" }));
             }
             for (int i = 0; i < 50 && Regex.Matches(site.SmtpText(), "To: admin@example.com").Count < mailed + 2; i++) Thread.Sleep(100);
             Assert.Equal(mailed + 2, Regex.Matches(site.SmtpText(), "To: admin@example.com").Count);
@@ -168,9 +105,9 @@ namespace Enterprise.Tests
             var (admin, query) = Open("100001", "EAFOFFJHQ");
             using (admin)
             {
-                Assert.Contains(List(admin, query, "100001"), r => r.GetProperty("计划内容").GetString() == plan);
+                Assert.Contains(query.Rows(), r => r.GetProperty("计划内容").GetString() == plan);
                 var (_, sumQuery) = Open("100001", "EAFOFFZJQ");
-                Assert.Contains(List(admin, sumQuery, "100001"), r => r.GetProperty("总结内容").GetString() == summary);
+                Assert.Contains(sumQuery.Rows(), r => r.GetProperty("总结内容").GetString() == summary);
             }
         }
 
@@ -193,12 +130,12 @@ namespace Enterprise.Tests
             var (user, unread) = Open("100002", "EAFOFFDXU");
             using (user)
             {
-                Assert.Contains(List(user, unread, "100002"), r => r.GetProperty("Item").GetInt32() == item);
-                Assert.True(RowAction(user, unread, item).GetBoolean());
+                Assert.Contains(unread.Rows(), r => r.GetProperty("Item").GetInt32() == item);
+                Assert.True(unread.RowAction(unread.Key(item)).GetBoolean());
                 Assert.Equal(1, Int("SELECT COUNT(*) FROM CO_SMSRead WHERE ID=" + item + " AND UserID=100002"));
-                Assert.DoesNotContain(List(user, unread, "100002"), r => r.GetProperty("Item").GetInt32() == item);
+                Assert.DoesNotContain(unread.Rows(), r => r.GetProperty("Item").GetInt32() == item);
                 var (_, received) = Open("100002", "EAFOFFDXR");
-                Assert.Equal(1, List(user, received, "100002").First(r => r.GetProperty("Item").GetInt32() == item).GetProperty("BRead").GetInt32());
+                Assert.Equal(1, received.Rows().First(r => r.GetProperty("Item").GetInt32() == item).GetProperty("BRead").GetInt32());
             }
         }
 
@@ -210,14 +147,14 @@ namespace Enterprise.Tests
             var (user, cfg) = Open("100002", "EAFOFFDBS");
             using (user)
             {
-                string id = Insert(user, cfg, new { 标题 = title, 内容 = "交报表", 提醒时间 = remind.ToString("yyyy-MM-dd HH:mm:ss"), 状态 = "0", CorpID = "2", UserID = "100002" });
+                string id = cfg.Add(new { 标题 = title, 内容 = "交报表", 提醒时间 = remind.ToString("yyyy-MM-dd HH:mm:ss") });
                 Assert.Equal(title, site.Scalar("SELECT 标题 FROM OA_待办事宜 WHERE 编号=" + id));
                 // 提醒时间已交给数据服务：同一时刻再交被宿主拒绝
                 Assert.Equal("False", DataServiceTests.RunOnMono(site, "print(DRASANEX.DataService.DataServiceHandle.AddRemindTime(\"todo\", DateTime.Parse(\"" + remind.ToString("yyyy-MM-dd HH:mm:ss") + "\")));"));
 
                 // 到时的提醒（Type=2 事件提醒，IFunc=3 待办事项提醒）在办完时关闭
                 site.Execute("INSERT INTO CO_MsgTip (CorpID, UserID, Type, Title, IFunc, IKeyValue, Enabled) VALUES (2, 100002, 2, N'" + title + "', 3, " + id + ", 1)");
-                Assert.True(Modify(user, cfg, id, new { 状态 = "2" }));
+                Assert.True(cfg.Modify(cfg.Key(id), new { 状态 = "2" }));
                 Assert.Equal(2, Int("SELECT 状态 FROM OA_待办事宜 WHERE 编号=" + id));
                 Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE IKeyValue=" + id + " AND IFunc=3 AND Title=N'" + title + "'"));
             }
@@ -228,7 +165,7 @@ namespace Enterprise.Tests
         {
             var (_, goods) = Open("100001", "EAFOAB001");
             string name = Unique("用品");
-            Assert.NotEqual("", Insert(browser, goods, new { ID = "@NewSysID&2&OAB_办公用品信息&ID&6&CorpID=2", 名称 = name, 规格 = "", 单位 = "支", 进货价 = "2", 期初库存 = opening.ToString(), CorpID = "2" }));
+            Assert.NotEqual("", goods.Add(new { 名称 = name, 规格 = "", 单位 = "支", 进货价 = "2", 期初库存 = opening.ToString() }));
             return site.Scalar("SELECT ID FROM OAB_办公用品信息 WHERE 名称='" + name + "'").ToString();
         }
 
@@ -237,13 +174,13 @@ namespace Enterprise.Tests
         {
             string no = Unique("D");
             var (_, detail) = Open("100001", detailMenu);
-            Assert.Equal("1", Insert(browser, detail, detailMenu == "EAFOAB003"
-                ? (object)new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), 单价 = "2", CorpID = "2" }
-                : new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), CorpID = "2" }));
+            Assert.Equal("1", detail.Add(detailMenu == "EAFOAB003"
+                ? (object)new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString(), 单价 = "2" }
+                : new { 单号 = no, 用品编号 = id, 用品名称 = "用品", 数量 = count.ToString() }));
             var (_, voucher) = Open("100001", menu);
             var nv = JsonSerializer.Deserialize<Dictionary<string, string>>(JsonSerializer.Serialize(extra));
-            nv["单号"] = no; nv["CorpID"] = "2"; nv["UserID"] = "100001";
-            return Insert(browser, voucher, nv);
+            nv["单号"] = no;
+            return voucher.Add(nv);
         }
 
         int Stock(string id) => Int("SELECT 库存数量 FROM OAB_用品库存状况 WHERE 用品编号=" + id);
@@ -256,27 +193,27 @@ namespace Enterprise.Tests
             {
                 string id = NewSupply(admin, 5);
                 Assert.Equal(5, Stock(id));
-                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB005", id, 10, new { 入库类型 = "1", 直接入库 = "1", 供货商 = "文具店", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB005", id, 10, new { 直接入库 = "1", 供货商 = "文具店", 备注 = "" }));
                 Assert.Equal(15, Stock(id));
                 Assert.Equal(15, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB007", id, 4, new { 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB007", id, 4, new { 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(11, Stock(id));
                 Assert.Equal(4, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB008", id, 1, new { 入库类型 = "2", 入库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB008", id, 1, new { 入库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(12, Stock(id));
                 Assert.Equal(3, Int("SELECT 用量 FROM OAB_办公用品信息 WHERE ID=" + id));
-                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB006", id, 2, new { 出库类型 = "2", 出库时间 = "@NowTime", 备注 = "" }));
+                Assert.Equal("1", Voucher(admin, "EAFOAB004", "EAFOAB006", id, 2, new { 出库时间 = "@NowTime", 备注 = "" }));
                 Assert.Equal(10, Stock(id));
 
                 // 盘点：生成本人的盘点明细，改盘点库存，提交盘点单并调整库存
                 var (_, check) = Open("100001", "EAFOAB009");
-                Assert.Equal("", PageAction(admin, check).GetString());
+                Assert.Equal("", check.PageAction().GetString());
                 var (_, checkDetail) = Open("100001", "EAFOAB010");
-                JsonElement line = List(admin, checkDetail, "100001", "单号 IS NULL AND 用品编号=" + id).First();
+                JsonElement line = checkDetail.Rows().Where(r => GridPage.Text(r, "单号") == "" && GridPage.Text(r, "用品编号") == id).First();
                 Assert.Equal(10, line.GetProperty("应有库存").GetInt32());
-                Assert.True(Modify(admin, checkDetail, line.GetProperty("编号").GetInt32(), new { 盘点库存 = "9", 差异库存 = "-1" }));
+                Assert.True(checkDetail.Modify(checkDetail.Key(line.GetProperty("编号").GetInt32()), new { 盘点库存 = "9", 差异库存 = "-1" }));
                 string no = Unique("PD");
-                Assert.Equal("1", Insert(admin, check, new { 单号 = no, 盘点日期 = "@NowDate", 调整库存 = "1", 备注 = "", CorpID = "2", UserID = "100001" }));
+                Assert.Equal("1", check.Add(new { 单号 = no, 盘点日期 = "@NowDate", 调整库存 = "1", 备注 = "" }));
                 Assert.Equal(9, Stock(id));
                 Assert.Equal(9, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
                 Assert.Equal(0, Int("SELECT COUNT(*) FROM OAB_库存盘点单明细 WHERE 单号 IS NULL AND UserID=100001"));
@@ -291,7 +228,7 @@ namespace Enterprise.Tests
             using (admin)
             {
                 string id = NewSupply(admin, 1), no = Unique("LY");
-                Assert.Equal("", Insert(admin, useOut, new { 单号 = no, 出库类型 = "1", 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "", CorpID = "2", UserID = "100001" }));
+                Assert.Equal("", useOut.Add(new { 单号 = no, 领用人 = "张三", 出库时间 = "@NowTime", 备注 = "" }));
                 Assert.Null(site.Scalar("SELECT 单号 FROM OAB_用品出库单 WHERE 单号='" + no + "'"));
                 Assert.Equal(1, Stock(id));
             }
@@ -304,25 +241,25 @@ namespace Enterprise.Tests
             var (admin, assign) = Open("100001", "EAFOFFRWX");
             using (admin)
             {
-                string id = Insert(admin, assign, new { 任务单号 = Unique("RW"), 任务名称 = name, 任务描述 = "整理档案", 附件 = "", 下达人 = "系统管理员", 执行人 = "张三", 执行人编号 = "100002", 完成期限 = "2026-12-31", 任务状态 = "0", CorpID = "2", UserID = "100001" });
+                string id = assign.Add(new { 任务单号 = Unique("RW"), 任务名称 = name, 任务描述 = "整理档案", 附件 = "", 下达人 = "系统管理员", 执行人 = "张三", 执行人编号 = "100002", 完成期限 = "2026-12-31", 任务状态 = "0" });
                 int tip = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
                 Assert.Equal(100002, Int("SELECT UserID FROM CO_MsgTip WHERE ID=" + tip));
 
                 var (user, mine) = Open("100002", "EAFOFFRWM");
                 using (user)
                 {
-                    Assert.Contains(List(user, mine, "100002"), r => r.GetProperty("任务名称").GetString() == name);
-                    Assert.True(RowAction(user, mine, id).GetBoolean());
+                    Assert.Contains(mine.Rows(), r => r.GetProperty("任务名称").GetString() == name);
+                    Assert.True(mine.RowAction(mine.Key(id)).GetBoolean());
                     Assert.Equal(1, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
                     Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
                     int accepted = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
                     Assert.StartsWith("张三已接受您下达的任务", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE UserID=100001 AND ID=" + accepted).ToString());
-                    Assert.True(RowAction(user, mine, id).GetBoolean());
+                    Assert.True(mine.RowAction(mine.Key(id)).GetBoolean());
                     Assert.Equal(3, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
                 }
                 int endTip = Int("SELECT TipID FROM XM_任务单 WHERE 编号=" + id);
                 Assert.StartsWith("张三申请结单", site.Scalar("SELECT Detail FROM CO_MsgTip WHERE ID=" + endTip).ToString());
-                Assert.True(Modify(admin, assign, id, new { 任务状态 = "2" }));
+                Assert.True(assign.Modify(assign.Key(id), new { 任务状态 = "2" }));
                 Assert.Equal(2, Int("SELECT 任务状态 FROM XM_任务单 WHERE 编号=" + id));
                 Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + endTip));
             }
@@ -335,7 +272,7 @@ namespace Enterprise.Tests
             var (user, ask) = Open("100002", "EAFOFFWTF");
             using (user)
             {
-                string no = Insert(user, ask, new { 编号 = "@NewSysID&yyyyMMdd&XM_问题反馈&编号&12&", 标题 = title, 内容 = "打印机坏了", 提交人 = "张三", 接收人 = "系统管理员", 接收人编号 = "100001", 处理状态 = "0", CorpID = "2", UserID = "100002" });
+                string no = ask.Add(new { 标题 = title, 内容 = "打印机坏了", 提交人 = "张三", 接收人 = "系统管理员", 接收人编号 = "100001" });
                 Assert.StartsWith(DateTime.Now.ToString("yyyyMMdd"), no);
                 int tip = Int("SELECT TipID FROM XM_问题反馈 WHERE 编号='" + no + "'");
                 Assert.Equal(1, Int("SELECT Enabled FROM CO_MsgTip WHERE UserID=100001 AND ID=" + tip));
@@ -343,8 +280,8 @@ namespace Enterprise.Tests
                 var (admin, deal) = Open("100001", "EAFOFFWTC");
                 using (admin)
                 {
-                    Assert.Contains(List(admin, deal, "100001"), r => r.GetProperty("标题").GetString() == title);
-                    Assert.True(Modify(admin, deal, no, new { 处理状态 = "2", 处理结果 = "已换硒鼓" }));
+                    Assert.Contains(deal.Rows(), r => r.GetProperty("标题").GetString() == title);
+                    Assert.True(deal.Modify(deal.Key(no), new { 处理状态 = "2", 处理结果 = "已换硒鼓" }));
                 }
                 Assert.Equal(2, Int("SELECT 处理状态 FROM XM_问题反馈 WHERE 编号='" + no + "'"));
                 Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
@@ -358,19 +295,19 @@ namespace Enterprise.Tests
             var (admin, post) = Open("100001", "EAFOFFGGF");
             using (admin)
             {
-                string id = Insert(admin, post, new { 标题 = title, 内容 = "元旦放假", 发布人 = "系统管理员", 审核人 = "系统管理员", 审核人编号 = "100001", 状态 = "0", CorpID = "2", UserID = "100001" });
+                string id = post.Add(new { 标题 = title, 内容 = "元旦放假", 发布人 = "系统管理员", 审核人 = "系统管理员", 审核人编号 = "100001" });
                 int tip = Int("SELECT TipID FROM OA_公告通知 WHERE AI=" + id);
                 Assert.Equal("100001", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE ID=" + tip));
 
                 var (user, list) = Open("100002", "EAFOFFGGL");
                 using (user)
                 {
-                    Assert.DoesNotContain(List(user, list, "100002"), r => r.GetProperty("标题").GetString() == title);
+                    Assert.DoesNotContain(list.Rows(), r => r.GetProperty("标题").GetString() == title);
                     var (_, audit) = Open("100001", "EAFOFFGGS");
-                    Assert.Contains(List(admin, audit, "100001"), r => r.GetProperty("标题").GetString() == title);
-                    Assert.True(Modify(admin, audit, id, new { 状态 = "1" }));
+                    Assert.Contains(audit.Rows(), r => r.GetProperty("标题").GetString() == title);
+                    Assert.True(audit.Modify(audit.Key(id), new { 状态 = "1" }));
                     Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
-                    Assert.Contains(List(user, list, "100002"), r => r.GetProperty("标题").GetString() == title);
+                    Assert.Contains(list.Rows(), r => r.GetProperty("标题").GetString() == title);
                 }
             }
         }
@@ -382,28 +319,32 @@ namespace Enterprise.Tests
             var (admin, members) = Open("100001", "EAFPOS001");
             using (admin)
             {
-                Assert.Equal("1", Insert(admin, members, new { 会员卡号 = card, 姓名 = "王会员", 手机 = "13900000000", 余额 = "0", 积分 = "1000", CorpID = "2" }));
+                Assert.Equal("1", members.Add(new { 会员卡号 = card, 姓名 = "王会员", 手机 = "13900000000", 余额 = "0", 积分 = "1000" }));
                 string member = site.Scalar("SELECT ID FROM SY_会员信息 WHERE 会员卡号='" + card + "'").ToString();
                 decimal Balance() => Convert.ToDecimal(site.Scalar("SELECT 余额 FROM SY_会员信息 WHERE ID=" + member));
 
                 // 单位设置 10 积分换 1 元
                 var (_, exchange) = Open("100001", "EAFPOS002");
-                string toMoney = Insert(admin, exchange, new { 会员标识 = member, 兑换类型 = "1", 兑换积分 = "200", 礼品 = "", 兑换时间 = "@NowTime", CorpID = "2", UserID = "100001" });
+                string toMoney = exchange.Add(new { 会员标识 = member, 兑换类型 = "1", 兑换积分 = "200", 礼品 = "", 兑换时间 = "@NowTime" });
                 Assert.Equal(20m, Balance());
                 Assert.Equal(800, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
-                Assert.NotEqual("-1", Insert(admin, exchange, new { 会员标识 = member, 兑换类型 = "2", 兑换积分 = "100", 礼品 = "水杯", 兑换时间 = "@NowTime", CorpID = "2", UserID = "100001" }));
+                // 修改只送改过的兑换积分：余额与积分按差额改
+                Assert.True(exchange.Modify(exchange.Key(toMoney), new { 兑换积分 = "300" }));
+                Assert.Equal(30m, Balance());
                 Assert.Equal(700, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
-                Assert.True(Delete(admin, exchange, toMoney));
+                Assert.NotEqual("-1", exchange.Add(new { 会员标识 = member, 兑换类型 = "2", 兑换积分 = "100", 礼品 = "水杯", 兑换时间 = "@NowTime" }));
+                Assert.Equal(600, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
+                Assert.True(exchange.Delete(exchange.Key(toMoney)));
                 Assert.Equal(0m, Balance());
                 Assert.Equal(900, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
 
                 var (_, charge) = Open("100001", "EAFPOS003");
-                string id = Insert(admin, charge, new { 会员标识 = member, 充值金额 = "100", 赠送金额 = "10", 当前余额 = "110", 充值时间 = "@NowTime", CorpID = "2", UserID = "100001" });
+                string id = charge.Add(new { 会员标识 = member, 充值金额 = "100", 赠送金额 = "10", 当前余额 = "110", 充值时间 = "@NowTime" });
                 Assert.Equal(110m, Balance());
-                Assert.True(Modify(admin, charge, id, new { 充值金额 = "200" }));
+                Assert.True(charge.Modify(charge.Key(id), new { 充值金额 = "200" }));
                 Assert.Equal(210m, Balance());
                 Assert.Equal(210m, Convert.ToDecimal(site.Scalar("SELECT 当前余额 FROM SY_充值 WHERE ID=" + id)));
-                Assert.True(Delete(admin, charge, id));
+                Assert.True(charge.Delete(charge.Key(id)));
                 Assert.Equal(0m, Balance());
             }
         }

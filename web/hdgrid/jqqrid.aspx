@@ -23,6 +23,8 @@
         <input type="button" value="下一页" onclick="load(page + 1)" />
         <input type="button" id="btnAdd" value="新增" onclick="editRow(null)" />
         <input type="button" id="btnPage" style="display:none" />
+        <input type="button" id="btnSelect" style="display:none" />
+        <input type="button" id="btnDeleteSelected" style="display:none" />
     </p>
     <form id="editForm" style="display:none" onsubmit="saveRow(); return false;">
         <div id="editFields"></div>
