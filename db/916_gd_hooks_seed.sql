@@ -104,6 +104,8 @@ INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'S
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'FuzzyPartApply', 'enabled=1;tip=1;persons=100001;roles=', 'SYS', 1)
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'ZFIncentiveAudit', 'enabled=1;tip=1;persons=100001;roles=', 'SYS', 1)
 INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'WOInfoModifyAudit', 'enabled=1;tip=1;persons=100001;roles=', 'SYS', 1)
+-- 保外单位结算的工单提交后待审核（工单状态 9），提醒管理员
+INSERT INTO CO_Config (CorpID, Type, Name, Value, subs, IsShow) VALUES (2, 2, 'BaoWaiSettleAudit', 'enabled=1;tip=1;persons=100001;roles=', 'SYS', 1)
 GO
 
 -- 激励原因、审核结果（审核结果的激励金额不为 0 时审核写一条正负激励）、工单信息修改原因

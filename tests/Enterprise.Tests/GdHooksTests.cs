@@ -456,25 +456,5 @@ namespace Enterprise.Tests
             Assert.Equal(0, Int("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
             Assert.False(audit.Lists("AI", ai));
         }
-
-        [Fact]
-        public void OutOfWarrantySettlementIsAuditedToDoneOrBack()
-        {
-            using Browser admin = Login();
-            GridPage settle = Open(admin, "EAFGDMBWS");
-            string yes = Order(9), no = Order(9);
-            foreach (string wo in new[] { yes, no })
-            {
-                site.Execute("INSERT INTO CO_MsgTip(CorpID,Persons,Type,Title,Url,Enabled) VALUES(2,'100001',3,N'保外单位结算工单审核','" + wo + "',1)");
-                site.Execute("UPDATE SGD_工单信息 SET TipID=(SELECT MAX(ID) FROM CO_MsgTip WHERE Url='" + wo + "') WHERE 工单号='" + wo + "'");
-            }
-            Assert.True(settle.Lists("工单号", yes));
-            Assert.True(settle.RowAction(settle.Key(yes), "1").GetBoolean());
-            Assert.True(settle.RowAction(settle.Key(no), "0").GetBoolean());
-            Assert.Equal(10, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
-            Assert.Equal(5, Int("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + no + "'"));
-            Assert.Equal(0, Int("SELECT COUNT(*) FROM CO_MsgTip WHERE Url IN('" + yes + "','" + no + "') AND Enabled=1"));
-            Assert.False(settle.Lists("工单号", yes));
-        }
     }
 }

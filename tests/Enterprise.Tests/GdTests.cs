@@ -268,6 +268,30 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void OutOfWarrantySettlementWaitsForItsAuditToDoneOrBack()
+        {
+            using (var browser = Admin())
+            {
+                // 单位设置 BaoWaiSettleAudit：填了保外结算单位的工单提交后待审核（9），提醒审核人
+                string yes = Register(browser, "/gds/reg.aspx", "保外结算甲", "13922220027"), no = Register(browser, "/gds/reg.aspx", "保外结算乙", "13922220028");
+                foreach (string wo in new[] { yes, no })
+                    Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string> { ["措施类别"] = "1", ["保外结算单位ID"] = "1", ["保外结算单位"] = "保外单位" }));
+                Assert.Equal(9, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
+                object tip = site.Scalar("SELECT TipID FROM SGD_工单信息 WHERE 工单号='" + yes + "'");
+                Assert.Equal("100001", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE ID=" + tip));
+                Assert.EndsWith("fc=GD_WOBaoWaiSettleAudit", site.Scalar("SELECT Url FROM CO_MsgTip WHERE ID=" + tip).ToString());
+
+                var settle = new GridPage(site, browser, "EAFGDMBWS");
+                Assert.True(settle.RowAction(settle.Key(yes), "1").GetBoolean());
+                Assert.True(settle.RowAction(settle.Key(no), "0").GetBoolean());
+                Assert.Equal(10, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + no + "'"));
+                Assert.Equal(0, site.Scalar("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
+                Assert.False(settle.Lists("工单号", yes));
+            }
+        }
+
+        [Fact]
         public void ResultSavedAsDraftKeepsStateAndStock()
         {
             using (var browser = Admin())
