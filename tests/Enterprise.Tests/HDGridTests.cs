@@ -258,6 +258,42 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void NewGridConfigurationIsMadeFromTheModel()
+        {
+            string fc = "N" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string data = Path.Combine(site.Root, "web", "hdgrid", "Data"), model = Path.Combine(data, "config_model.xml");
+            byte[] original = File.ReadAllBytes(model);
+            try
+            {
+                using (Browser browser = LoggedIn("100001"))
+                {
+                    // 表格设计页打开不存在的功能代码：按 config_model.xml 新建，模型第一次被用时记下试用的起始时间与期限
+                    Assert.Equal(HttpStatusCode.OK, browser.Get("/hdgrid/griddesign.aspx?fc=" + fc).Status);
+                    JsonElement pageSet = Value(Ajax(browser, GridDesign, "GetConfigDataSet", new { fc }, fc)).GetProperty("Tables")[0].GetProperty("Rows")[0];
+                    Assert.Equal(fc, pageSet.GetProperty("FC").GetString());
+                    Assert.Equal("HDSSqlConnStr", pageSet.GetProperty("Database").GetString());
+                    var stamped = new System.Data.DataSet();
+                    stamped.ReadXml(model);
+                    Assert.NotEqual("", stamped.Tables["PageSet"].Rows[0]["CreatedTime"].ToString());
+                    Assert.NotEqual("", stamped.Tables["PageSet"].Rows[0]["Code"].ToString());
+
+                    string change = JsonSerializer.Serialize(new { PageSet = new { Title = "新表格", TableName = "CO_TypeName2", ViewTableName = "CO_TypeName2", KeyField = "i" } });
+                    Assert.Equal("ok", Value(Ajax(browser, GridDesign, "SaveConfigToDataSet", new { fc, config = change }, fc)).GetString());
+                    Assert.True(Value(Ajax(browser, GridDesign, "SaveCacheConfigDataSet", new { fc }, fc)).GetBoolean());
+                    var saved = new System.Data.DataSet();
+                    saved.ReadXml(Path.Combine(data, fc + ".xml"));
+                    Assert.Equal("新表格", saved.Tables["PageSet"].Rows[0]["Title"]);
+                    Assert.Equal(fc, saved.Tables["PageSet"].Rows[0]["FC"]);
+                }
+            }
+            finally
+            {
+                File.WriteAllBytes(model, original);
+                File.Delete(Path.Combine(data, fc + ".xml"));
+            }
+        }
+
+        [Fact]
         public void TrialUnitIsRefusedChanges()
         {
             // 单位 1 是 HDGrid 的试用单位：种子里没有它的用户，这里临时建一个

@@ -31,7 +31,7 @@ namespace QUALARA.AjaxInvoke
         /// 数据目录
         /// </summary>
         public static string dataPath = ConfigurationSettings.AppSettings["ConfigXMLPath"];
-        private static string configPath = "HDGrid/Data/";
+        private static string configPath = "hdgrid/Data/";
         /// <summary>
         /// 缓存时间默认为12个小时
         /// </summary>
