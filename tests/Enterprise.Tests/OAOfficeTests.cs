@@ -217,6 +217,14 @@ namespace Enterprise.Tests
                 Assert.Equal(9, Stock(id));
                 Assert.Equal(9, Int("SELECT 库存 FROM OAB_办公用品信息 WHERE ID=" + id));
                 Assert.Equal(0, Int("SELECT COUNT(*) FROM OAB_库存盘点单明细 WHERE 单号 IS NULL AND UserID=100001"));
+
+                // 待入库的采购入库单（直接入库 0）在修改时确认入库
+                Assert.Equal("1", Voucher(admin, "EAFOAB003", "EAFOAB005", id, 3, new { 直接入库 = "0", 供货商 = "", 备注 = "待到货" }));
+                Assert.Equal(9, Stock(id));
+                var (_, buyIn) = Open("100001", "EAFOAB005");
+                Assert.True(buyIn.Modify(buyIn.Row("备注", "待到货"), new { 备注 = "已到货" }));
+                Assert.Equal(12, Stock(id));
+                Assert.Equal(1, Int("SELECT 入库状态 FROM OAB_用品入库单 WHERE 备注=N'已到货'"));
             }
         }
 

@@ -581,7 +581,7 @@ GROUP BY 年份,月份,部门", eaUser.CorpID);
             string sqlCmd = "";
             DorraTor.EaLogin.EaUser eaUser = DorraTor.EaLogin.EaUser.Instance;
 
-            sqlCmd += string.Format(@"UPDATE OAB_用品入库单 SET 入库状态=1,入库人编号={2},入库人='{3}',入库时间='{4}' WHERE {0};UPDATE OAB_用品入库单明细 SET 入库状态=1 WHERE {0}"
+            sqlCmd += string.Format(@"UPDATE OAB_用品入库单 SET 入库状态=1,入库人编号={1},入库人='{2}',入库时间='{3}' WHERE {0};UPDATE OAB_用品入库单明细 SET 入库状态=1 WHERE {0}"
                 , keyWhere, eaUser.UserID, eaUser.UserName, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             bResult = objDB.ExecSqlCommand(sqlCmd);
             if (!bResult)
