@@ -271,6 +271,7 @@ namespace CALDATO.BIZ.Lib
                 listHTML = s3 + s4; //返回tr+tds
 
                 s2 = s2.Substring(i3 + 5);
+                i2 = s2.ToLower().IndexOf("</table");
                 int i4 = s2.ToLower().IndexOf("<tr");
                 int i5 = s2.ToLower().IndexOf("</tr");
                 string s5 = s2.Substring(i4, i5 - i4 + 4) + ">";
