@@ -199,9 +199,9 @@ namespace Enterprise.Tests
                 Assert.Equal("报单测试", Browser.Hidden(page, "用户姓名"));
                 Assert.Equal("格力挂机", Browser.Hidden(page, "电器名称"));
                 // 配件框：只查询的表格页列出该工单用的配件
-                var parts = GdHooksTests.Grid.At(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
+                var parts = new GridPage(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
                 Assert.StartsWith("/hdgrid/hdqrid.aspx?fc=GD_PartUsedQuery", parts.Address);
-                Assert.Equal("压缩机电容:BD-1:1", string.Join(";", parts.Rows("100001").Select(r => r.GetProperty("备件名称") + ":" + r.GetProperty("备件批次") + ":" + r.GetProperty("数量"))));
+                Assert.Equal("压缩机电容:BD-1:1", string.Join(";", parts.Rows().Select(r => r.GetProperty("备件名称") + ":" + r.GetProperty("备件批次") + ":" + r.GetProperty("数量"))));
                 // 如同页上的“报单”：改乡镇，报单地区取表单的地区，整个表单提交
                 var form = FormOf(page);
                 form["乡镇"] = "11010102"; form["交通距离"] = "5"; form["SubID"] = "1";
@@ -295,6 +295,30 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void OutOfWarrantySettlementWaitsForItsAuditToDoneOrBack()
+        {
+            using (var browser = Admin())
+            {
+                // 单位设置 BaoWaiSettleAudit：填了保外结算单位的工单提交后待审核（9），提醒审核人
+                string yes = Register(browser, "/gds/reg.aspx", "保外结算甲", "13922220027"), no = Register(browser, "/gds/reg.aspx", "保外结算乙", "13922220028");
+                foreach (string wo in new[] { yes, no })
+                    Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string> { ["措施类别"] = "1", ["保外结算单位ID"] = "1", ["保外结算单位"] = "保外单位" }));
+                Assert.Equal(9, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
+                object tip = site.Scalar("SELECT TipID FROM SGD_工单信息 WHERE 工单号='" + yes + "'");
+                Assert.Equal("100001", site.Scalar("SELECT Persons FROM CO_MsgTip WHERE ID=" + tip));
+                Assert.EndsWith("fc=GD_WOBaoWaiSettleAudit", site.Scalar("SELECT Url FROM CO_MsgTip WHERE ID=" + tip).ToString());
+
+                var settle = new GridPage(site, browser, "EAFGDMBWS");
+                Assert.True(settle.RowAction(settle.Key(yes), "1").GetBoolean());
+                Assert.True(settle.RowAction(settle.Key(no), "0").GetBoolean());
+                Assert.Equal(10, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + yes + "'"));
+                Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + no + "'"));
+                Assert.Equal(0, site.Scalar("SELECT Enabled FROM CO_MsgTip WHERE ID=" + tip));
+                Assert.False(settle.Lists("工单号", yes));
+            }
+        }
+
+        [Fact]
         public void ResultSavedAsDraftKeepsStateAndStock()
         {
             using (var browser = Admin())
@@ -335,14 +359,14 @@ namespace Enterprise.Tests
                 Assert.Null(site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
 
                 // 修改申请（表格 GD_WOInfoModify 新增），审核表格该行的“修改工单”打开修改页（gid 与 ai）
-                string ai = new GdHooksTests.Grid(browser, "GD_WOInfoModify").Insert(new Dictionary<string, string> { ["工单号"] = wo, ["修改原因"] = "1", ["修改说明"] = "改备注", ["提交人编号"] = "100001", ["CorpID"] = "2" });
-                var audit = new GdHooksTests.Grid(browser, "GD_WOInfoModifyAudit");
-                string link = audit.Link(audit.Rows("100001").Single(r => r.GetProperty("AI").ToString() == ai), "修改工单");
+                string ai = new GridPage(site, browser, "GD_WOInfoModify").Add(new { 工单号 = wo, 修改原因 = "1", 修改说明 = "改备注" });
+                var audit = new GridPage(site, browser, "GD_WOInfoModifyAudit");
+                string link = audit.Link(audit.Key(ai), "修改工单");
                 Assert.Equal("/gd/gdmoidfy.aspx?gid=" + wo + "&ai=" + ai, link);
                 Assert.Equal("", Submit(browser, "/gd/gdmoidfy.aspx", link.Split('?')[1], "save", new Dictionary<string, string> { ["备注"] = "只改备注" }));
                 Assert.Equal("只改备注", site.Scalar("SELECT 备注 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
                 Assert.Equal(3, site.Scalar("SELECT 审核状态 FROM SGD_工单信息修改 WHERE AI=" + ai));
-                Assert.DoesNotContain(audit.Rows("100001"), r => r.GetProperty("AI").ToString() == ai);
+                Assert.False(audit.Lists("AI", ai));
                 Assert.Equal(6, Stock("MD-2"));
                 Assert.Equal(0, site.Scalar("SELECT 状态 FROM SGD_工单配件使用 WHERE 工单号='" + wo + "'"));
                 Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
@@ -377,15 +401,15 @@ namespace Enterprise.Tests
                 Assert.Contains("CHARINDEX('t11010101',服务区域)>0", where);
                 Assert.Contains("CHARINDEX('p1',保内维修权限)>0", where);
                 // 页面脚本：本单位符合条件的工程师，选中的派工（WODispatch）；t=1 时改派（WOChangeDispatch，另带改派原因）
-                var engineers = GdHooksTests.Grid.Call(browser, "", "GetPagingTable", new { connStr = "HDSSqlConnStr", tableName = "SBE_工程师", selectedFields = "UserID,工程师,工程师类别", keyField = "UserID", pageSize = 100, pageIndex = 1, sqlWhere = "CorpID=2 AND " + where, orderBy = "ORDER BY UserID" })
+                var engineers = GridPage.Call(browser, "", "GetPagingTable", new { connStr = "HDSSqlConnStr", tableName = "SBE_工程师", selectedFields = "UserID,工程师,工程师类别", keyField = "UserID", pageSize = 100, pageIndex = 1, sqlWhere = "CorpID=2 AND " + where, orderBy = "ORDER BY UserID" })
                     .GetProperty("Rows").EnumerateArray().Select(r => r.GetProperty("UserID").ToString()).ToList();
                 Assert.Contains("100001", engineers);
                 Assert.DoesNotContain("100171", engineers);
                 const string hooks = ",CALDATO.BIZ.Lib.AjaxInvoke, Enterprise.Web";
-                Assert.Equal("", GdHooksTests.Grid.Call(browser, "", "InvokeMethod2", new { method = "WODispatch" + hooks, param0 = wo, param1 = "100001" }).GetString());
+                Assert.Equal("", GridPage.Call(browser, "", "InvokeMethod2", new { method = "WODispatch" + hooks, param0 = wo, param1 = "100001" }).GetString());
                 var order = site.Query("SELECT 工单状态,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
                 Assert.Equal(new object[] { 5, 100001L, "系统管理员" }, order.ItemArray);
-                Assert.Equal("", GdHooksTests.Grid.Call(browser, "", "InvokeMethod3", new { method = "WOChangeDispatch" + hooks, param0 = wo, param1 = "100001", param2 = "用户改约" }).GetString());
+                Assert.Equal("", GridPage.Call(browser, "", "InvokeMethod3", new { method = "WOChangeDispatch" + hooks, param0 = wo, param1 = "100001", param2 = "用户改约" }).GetString());
                 Assert.Equal("0:;1:用户改约", string.Join(";", site.Query("SELECT 是否改派,改派原因 FROM SGD_工单派工 WHERE 工单号='" + wo + "' ORDER BY 单号").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
             }
         }
@@ -487,26 +511,6 @@ namespace Enterprise.Tests
             }
         }
 
-        [Fact]
-        public void OutOfWarrantySettlementWaitsForAuditWithATip()
-        {
-            site.Execute("INSERT INTO CO_Config(CorpID,Type,Name,Value,subs) VALUES(2,2,'BaoWaiSettleAudit','enabled=1;tip=1;persons=100001;roles=','SYS')");
-            using (var browser = Admin())
-            {
-                string wo = Register(browser, "/gds/reg.aspx", "保外结算测试", "13922220012");
-                Assert.Equal("", Submit(browser, "/gd/resultfeedback.aspx", "gid=" + wo, "submit", new Dictionary<string, string>
-                {
-                    ["保修类型"] = "1", ["措施类别"] = "1", ["收费金额"] = "120", ["保外结算单位ID"] = "1", ["保外结算单位"] = "示例电器商场",
-                }));
-                var order = site.Query("SELECT 工单状态,TipID FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
-                Assert.Equal(9, order["工单状态"]);
-                var tip = site.Query("SELECT Type,Persons,Title,SKeyValue FROM CO_MsgTip WHERE ID=" + order["TipID"]).Rows[0];
-                Assert.Equal(1, tip["Type"]);
-                Assert.Equal("100001", tip["Persons"]);
-                Assert.Equal("保外单位结算工单审核", tip["Title"]);
-                Assert.Equal(wo, tip["SKeyValue"]);
-            }
-        }
             /// <summary>
         /// 一张已完工（工单状态 10）的工程师自接单：保内维修，格力挂机
         /// </summary>
@@ -596,9 +600,9 @@ namespace Enterprise.Tests
                     + "SELECT '" + wo2 + "',用户,用户机器,CorpID,工单类别,保修类型,服务类别,服务方式,10,40,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'");
                 string page = browser.Get("/gd/gdrevisit.aspx?gid=" + wo).Body;
                 Assert.Equal(wo2, Browser.Hidden(page, "gdids"));
-                var same = GdHooksTests.Grid.At(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
+                var same = new GridPage(browser, Regex.Match(page, "<iframe src=\"([^\"]+)\"").Groups[1].Value);
                 Assert.Equal("GD_WOReVisit_Same", same.Fc);
-                Assert.Equal(new[] { wo, wo2 }, same.Rows("100001").Select(r => r.GetProperty("工单号").GetString()));
+                Assert.Equal(new[] { wo, wo2 }, same.Rows().Select(r => r.GetProperty("工单号").GetString()));
                 Assert.Equal("100", Browser.Hidden(page, "维修收费金额"));
 
                 string id = Revisit(browser, wo, "1", ("1", "1"), ("10", "100"));
