@@ -239,7 +239,8 @@ namespace Enterprise.Tests
             Assert.Equal(0, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + big + "'"));
 
             Assert.True(submit.Lists("工单号", wo));
-            Assert.Equal("[压缩机电容]库存不足，备件状态为【待定购】", submit.RowAction(submit.Key(wo)).GetString());
+            // 钩子答各配件的状态，页上原样显示
+            Assert.Equal("[压缩机电容]库存不足，备件状态为【待定购】", submit.Shown(submit.RowAction(submit.Key(wo))));
             Assert.Equal(1, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + wo + "' AND 单号 LIKE 'SQGD%' AND 金额=30"));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_进程反馈 WHERE 工单号='" + wo + "' AND 进程状态=7 AND 状态原因=5"));
             Assert.Equal(deposit - 30, Convert.ToDecimal(Scalar("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=100001")));

@@ -73,6 +73,7 @@ namespace Enterprise.Tests
             {
                 if (select.Groups[2].Value.Contains("disabled=")) continue;
                 Match sel = Regex.Match(select.Groups[3].Value, @"<option selected=""selected"" value=""([^""]*)""");
+                if (!sel.Success) sel = Regex.Match(select.Groups[3].Value, @"<option\b[^>]*\bvalue=""([^""]*)""");
                 form[select.Groups[1].Value] = sel.Success ? sel.Groups[1].Value : "";
             }
             return form;
@@ -382,6 +383,10 @@ namespace Enterprise.Tests
                 Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["反映情况"] = "改为漏水", ["住址"] = "新住址 1 号" }));
                 Assert.Equal("改为漏水", site.Scalar("SELECT 反映情况 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
                 Assert.Equal("新住址 1 号", site.Scalar("SELECT 住址 FROM SBI_用户信息 WHERE 电话1='13922220010'"));
+                // 保外的工单打开时选中保外，只改别的字段保存后仍是保外
+                Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["保修类型"] = "1" }));
+                Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["反映情况"] = "又漏水" }));
+                Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT 保修类型 FROM SGD_工单信息 WHERE 工单号='" + wo + "'")));
 
                 Assert.Contains("name=\"姓名\"", browser.Get("/gd/modi.aspx?id=" + wo).Body);
                 site.Execute("UPDATE SGD_工单信息 SET 工单状态=10 WHERE 工单号='" + wo + "'");
@@ -409,6 +414,11 @@ namespace Enterprise.Tests
                 Assert.Equal("", GridPage.Call(browser, "", "InvokeMethod2", new { method = "WODispatch" + hooks, param0 = wo, param1 = "100001" }).GetString());
                 var order = site.Query("SELECT 工单状态,工程师编号,工程师 FROM SGD_工单信息 WHERE 工单号='" + wo + "'").Rows[0];
                 Assert.Equal(new object[] { 5, 100001L, "系统管理员" }, order.ItemArray);
+                // 改派表格的行链接打开改派模式（t=1）的本页，选中的工程师经 WOChangeDispatch 改派，另带改派原因
+                GridPage change = new GridPage(site, browser, "GD_WOChangeDispatch");
+                string link = change.Link(change.Key(wo), "选工程师改派");
+                Assert.Equal("/gd/hdgrid/selgcs.aspx?gid=" + wo + "&t=1", link);
+                Assert.Contains("id=\"IsApplyPart\"", browser.Get(link).Body);
                 Assert.Equal("", GridPage.Call(browser, "", "InvokeMethod3", new { method = "WOChangeDispatch" + hooks, param0 = wo, param1 = "100001", param2 = "用户改约" }).GetString());
                 Assert.Equal("0:;1:用户改约", string.Join(";", site.Query("SELECT 是否改派,改派原因 FROM SGD_工单派工 WHERE 工单号='" + wo + "' ORDER BY 单号").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
             }

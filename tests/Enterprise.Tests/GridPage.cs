@@ -218,6 +218,12 @@ namespace Enterprise.Tests
             return Call("InvokeMethod" + args.Count, call);
         }
 
+        /// <summary>行、页或选中的行上的操作答 answer 后页上显示的文字：在 Jint 中运行站点的 grid.js 的 acted()</summary>
+        public string Shown(JsonElement answer) => new Jint.Engine()
+            .Execute("var shown, HDG = { qs: function () { return ''; }, call: function () { }, msg: function (m) { shown = m; } };")
+            .Execute(browser.Get("/hdgrid/grid.js").Body)
+            .Evaluate("acted(" + answer.GetRawText() + ", null); shown").ToString();
+
         /// <summary>逐列修改（ModifyFields 中的字段）：新值为数字或空时原样，否则加引号；答 ModifyField1 的值（-1 为失败）</summary>
         public int ModifyField(JsonElement row, string field, string value)
         {

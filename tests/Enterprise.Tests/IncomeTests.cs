@@ -263,6 +263,10 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             Assert.Contains("<script src=\"/Lib/Script/jquery.min.js\"></script>", self);
             Assert.StartsWith("/*! jQuery v", Text(browser.Get("/Lib/Script/jquery.min.js")));
             Assert.Contains("您的收入=300+1360", self);
+            // 年、月框由页上脚本填为结果所属的上个月，“查询”即查它
+            Jint.Engine script = new Jint.Engine().Execute("var boxes = {}; function cwEl(id) { return boxes[id] = boxes[id] || {}; }");
+            script.Execute(System.Text.RegularExpressions.Regex.Match(self, "<script>(.*?)</script>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value);
+            Assert.Equal(last.Year + "-" + last.Month, script.Evaluate("boxes.year.value + '-' + boxes.month.value").ToString());
             Assert.Contains("onclick=\"$(this).hide();$(this.nextSibling).show();\">54000</a><a style=\"display:none;\"  onclick=\"$(this).hide();$(this.previousSibling).show();\">(8000+40000) + (6000+0)</a>", self);
             Assert.Contains("对不起", Text(browser.Get("/zxtd/ywyselfincomecalculate.aspx?action=Query&year=2001&month=1")));
 
@@ -290,14 +294,17 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
             Sale("ZXT26-1", 120221, 300);
             Sale("ZXT26-2", 120221, 500);
             Sale("ZXT26-3", 120221, 700);
+            Sale("ZXT26-4", 120222, 900);
             int Line(string no) => Convert.ToInt32(site.Scalar("SELECT AI FROM JXCX_销售订单明细 WHERE 单号='" + no + "'"));
-            // 业绩结算表格上选中两条销售明细，“结算选中的销售”问结算月份（0 为本月）
+            // 业绩结算表格上选中两个业务员的三条销售明细，“结算选中的销售”问结算月份（0 为本月）：每人一张结算单，各自的明细带各自的单号
             GridPage settle = Grid(browser, "EAFCWMYWJ");
-            Assert.Equal("", settle.SelectAction(new[] { settle.Key(Line("ZXT26-1")), settle.Key(Line("ZXT26-2")) }, "0").GetString());
+            Assert.Equal("", settle.SelectAction(new[] { settle.Key(Line("ZXT26-1")), settle.Key(Line("ZXT26-4")), settle.Key(Line("ZXT26-2")) }, "0").GetString());
             DateTime now = DateTime.Now;
             DataRow voucher = site.Query($"SELECT ID,结算金额 FROM ZXT_业务员业绩结算 WHERE 业务员编号=120221 AND 年度={now.Year} AND 月份={now.Month}").Rows[0];
             Assert.Equal(800m, voucher["结算金额"]);
-            Assert.Equal(2, Convert.ToInt32(site.Scalar($"SELECT COUNT(*) FROM JXCX_销售订单明细 WHERE 结算状态=2 AND 结算单号={voucher["ID"]} AND 单号 IN('ZXT26-1','ZXT26-2')")));
+            Assert.Equal("ZXT26-1,ZXT26-2", string.Join(",", site.Query($"SELECT 单号 FROM JXCX_销售订单明细 WHERE 结算状态=2 AND 结算单号={voucher["ID"]} ORDER BY 单号").Rows.Cast<DataRow>().Select(r => r[0])));
+            object other = site.Scalar($"SELECT ID FROM ZXT_业务员业绩结算 WHERE 业务员编号=120222 AND 年度={now.Year} AND 月份={now.Month} AND 结算金额=900");
+            Assert.Equal("ZXT26-4", site.Scalar($"SELECT 单号 FROM JXCX_销售订单明细 WHERE 结算单号={other}"));
             Assert.Equal(0, Convert.ToInt32(site.Scalar("SELECT 结算状态 FROM JXCX_销售订单明细 WHERE 单号='ZXT26-3'")));
         }
 

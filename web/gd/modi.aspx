@@ -43,7 +43,7 @@
     <label>系统单号 <input type="text" id="系统单号" runat="server" /></label>
     <label>商场报单号 <input type="text" id="商场报单号" runat="server" /></label>
     <label><input type="checkbox" id="是否工程机" runat="server" value="1" />是否工程机</label>
-    <label>保修类型 <select name="保修类型"><option value="0">保内</option><option value="1">保外</option></select></label>
+    <label>保修类型 <select id="保修类型" runat="server"><option value="0">保内</option><option value="1">保外</option></select></label>
     <input type="button" value="提交" onclick="doAct('submit')" />
 </form>
 <script>

@@ -38,9 +38,9 @@ HDG.call(HDG.HDGrid, "GetConfigDataSet", { fc: fc }, function (ds, err) {
     load(1);
 });
 
-// 行或页上的操作做完：false 或非空的文字是失败
+// 行或页上的操作做完：false 是失败，非空的文字是钩子的回答（失败的原因或结果），原样显示
 function acted(v, err) {
-    HDG.msg(err ? err.Message : (v === false || (typeof v == "string" && v !== "") ? "操作失败：" + v : "已完成"));
+    HDG.msg(err ? err.Message : (v === false ? "操作失败" : typeof v == "string" && v !== "" ? v : "已完成"));
     load(page);
 }
 

@@ -12,7 +12,7 @@
     <p><input type="text" id="year" size="4" />年 <input type="text" id="month" size="2" />月 <input type="button" value="查询" onclick="query()" /></p>
     <div id="result"><asp:Literal ID="ltProcess" runat="server" /></div>
     <script>
-        var now = new Date(); cwEl('year').value = now.getFullYear(); cwEl('month').value = now.getMonth() + 1;
+        var now = new Date(); now.setDate(1); now.setMonth(now.getMonth() - 1); cwEl('year').value = now.getFullYear(); cwEl('month').value = now.getMonth() + 1;
         function query() { cwEl('result').innerHTML = cwGet('ywyselfincomecalculate.aspx?action=Query&year=' + cwEl('year').value + '&month=' + cwEl('month').value); }
     </script>
 </body>

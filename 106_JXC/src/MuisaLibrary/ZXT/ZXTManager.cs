@@ -182,8 +182,8 @@ namespace DRASANEX.JXC.Lib {
    							bln = objDB.ExecSqlCommandForAffectRow(strSql,objParam)>0;
    							if(!bln) break;
   						}
-  						if (bNonGoodsSale) listSql.Add(string.Format("UPDATE ZXT_产品销售单明细 SET 结算单号={0},结算状态=2 WHERE {1}",settleCode,keysWhere));
-						else listSql.Add(string.Format("UPDATE JXCX_销售订单明细 SET 结算单号={0},结算状态=2 WHERE {1}",settleCode,keysWhere));
+  						if (bNonGoodsSale) listSql.Add(string.Format("UPDATE ZXT_产品销售单明细 SET 结算单号={0},结算状态=2 WHERE {1} AND 单号 IN(SELECT 单号 FROM ZXT_产品销售单 WHERE 业务员编号='{2}')",settleCode,keysWhere,dr["业务员编号"]));
+						else listSql.Add(string.Format("UPDATE JXCX_销售订单明细 SET 结算单号={0},结算状态=2 WHERE {1} AND 单号 IN(SELECT 单号 FROM JXCX_销售订单 WHERE 经手人编号='{2}')",settleCode,keysWhere,dr["业务员编号"]));
    					}
    					if(!bln) break;
    					

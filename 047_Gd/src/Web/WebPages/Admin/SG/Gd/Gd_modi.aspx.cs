@@ -243,6 +243,7 @@ public partial class gd_modi: BasePage
         this.要求服务时间.Value = rw["要求服务时间"].ToString();
         this.反映情况.Value = rw["反映情况"].ToString();
         this.信息来源.Value = rw["信息来源"].ToString();
+        this.保修类型.Value = rw["保修类型"].ToString();
         this.系统单号.Value = rw["系统单号"].ToString();
         this.商场报单号.Value = rw["商场报单号"].ToString();
         dboperator.Dispose();

@@ -23,6 +23,7 @@ public partial class gd_modi
     protected HtmlSelect 服务类别;
     protected HtmlSelect 服务方式;
     protected HtmlSelect 信息来源;
+    protected HtmlSelect 保修类型;
     protected HtmlInputText 姓名;
     protected HtmlInputText 电话1;
     protected HtmlInputText 电话2;
