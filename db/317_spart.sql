@@ -376,3 +376,9 @@ CREATE TABLE CW_自购件报销 (
     CorpID            int           NULL
 )
 GO
+-- 电子申请待出库、电子申请取消两个表格列出的申请：补库配件申请与工单配件申请（单号 SQGD 开头）并列，钩子按“AI,单号”的单号分辨两种
+CREATE VIEW V_BJ_电子申请 AS
+SELECT AI,单号,备件,数量,单价,金额,已出库数量,配件状态,需求人编号,需求人,申请时间,CorpID FROM SBJ_补库配件申请
+UNION ALL
+SELECT AI,单号,备件,数量,单价,金额,已出库数量,配件状态,需求人编号,需求人,申请时间,CorpID FROM SGD_工单配件申请
+GO

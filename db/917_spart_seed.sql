@@ -98,6 +98,8 @@ INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, Ord
 VALUES ('EAFGCS009', 'EAFGCS', N'工程师新件盘点明细', N'工程师新件盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=RALVORIA_NewPartsCheckDetail', 9, 0, 1, 0, 0, 0, 0, 1)
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
 VALUES ('EAFGCS010', 'EAFGCS', N'工程师旧件盘点明细', N'工程师旧件盘点的明细行，由盘点单保存时归单', '/hdgrid/hdgrid.aspx?fc=RALVORIA_OldPartsCheckDetail', 10, 0, 1, 0, 0, 0, 0, 1)
+INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)
+VALUES ('EAFGCS011', 'EAFGCS', N'自购件报销配件', N'本人未报销的自购件：填上自购件报销单号', '/hdgrid/hdgrid.aspx?fc=RALVORIA_ZGJBaoXiaoParts', 11, 0, 1, 0, 0, 0, 0, 1)
 GO
 
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS001', NULL)
@@ -110,6 +112,7 @@ INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA'
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS008', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS009', NULL)
 INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS010', NULL)
+INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode, ClassXml) VALUES ('ADMWDA', 'EAFGCS011', NULL)
 GO
 
 -- 工程师 100171（密码 123456），在单位 2 的售后服务部

@@ -202,9 +202,13 @@ namespace Enterprise.Tests
             Assert.StartsWith("ZGBX", no);
             Assert.Equal(5, Int("SELECT 状态 FROM CW_自购件报销 WHERE 单号='" + no + "'"));
             Assert.Equal("自动审批", site.Scalar("SELECT 审批人 FROM CW_自购件报销 WHERE 单号='" + no + "'").ToString());
-            // 删除报销单放开所报的工单配件
+            // 本人未报销的自购件填上报销单号；删除报销单放开所报的工单配件
             string gd = WorkOrder();
-            site.Execute("INSERT INTO SGD_工单配件使用 (工单号, 备件, 数量, 配件来源, 报销单号, CorpID) VALUES ('" + gd + "', 1701, 1, 3, '" + no + "', 2)");
+            site.Execute("INSERT INTO SGD_工单配件使用 (工单号, 备件, 数量, 配件来源, 工程师编号, CorpID) VALUES ('" + gd + "', 1701, 1, 3, 100171, 2)");
+            GridPage parts = Open(engineer, "RALVORIA_ZGJBaoXiaoParts");
+            Assert.True(parts.Modify(parts.Row("工单号", gd), new { 报销单号 = no }));
+            Assert.False(parts.Lists("工单号", gd));
+            Assert.Equal(no, site.Scalar("SELECT 报销单号 FROM SGD_工单配件使用 WHERE 工单号='" + gd + "'"));
             Assert.True(g.Delete(g.Row("单号", no)));
             Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件使用 WHERE 报销单号 IS NULL AND 工单号='" + gd + "'"));
         }
@@ -337,32 +341,50 @@ namespace Enterprise.Tests
             Assert.Equal(0, Int("SELECT COUNT(*) FROM SBJ_出库单明细 WHERE 单号='" + no + "'"));
         }
 
+        /// <summary>工程师 eng 的一张新工单，经“工单配件申请”与“提交配件需求”申请一个有库存的排水泵（待出库，状态 4），返回工单号</summary>
+        string WorkOrderApplication(Browser admin, long eng)
+        {
+            string gd = WorkOrder();
+            site.Execute("UPDATE SGD_工单信息 SET 工单状态=5, 工程师编号=" + eng + ", 工程师=N'钱工' WHERE 工单号='" + gd + "'");
+            Assert.Equal("1", Open(admin, "EAFGDMPJS").Add(new { 工单号 = gd, 备件 = "1701", 数量 = "1", 单价 = "30" }));
+            GridPage submit = Open(admin, "EAFGDMPJT");
+            Assert.Equal("[洗衣机排水泵]有库存，备件状态为【待出库】", submit.RowAction(submit.Key(gd)).GetString());
+            return gd;
+        }
+
         [Fact]
         public void ElectronicApplicationIsTakenOutOrCancelled()
         {
-            long eng = Engineer(0, 0);
+            long eng = Engineer(0, 100);
             string sq = Unique("SQBK"), sq2 = Unique("SQBK");
             site.Execute("INSERT INTO SBJ_补库配件申请 (单号, 备件, 数量, 单价, 金额, 已出库数量, 配件状态, 需求人编号, CorpID) VALUES ('" + sq + "', 1701, 2, 30, 60, 0, 4, " + eng + ", 2)");
             site.Execute("INSERT INTO SBJ_补库配件申请 (单号, 备件, 数量, 单价, 金额, 已出库数量, 配件状态, 需求人编号, CorpID) VALUES ('" + sq2 + "', 1701, 3, 30, 90, 0, 4, " + eng + ", 2)");
-            int ai = Int("SELECT AI FROM SBJ_补库配件申请 WHERE 单号='" + sq + "'"), ai2 = Int("SELECT AI FROM SBJ_补库配件申请 WHERE 单号='" + sq2 + "'");
             int store = Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'");
             using Browser admin = LogIn("100001");
-            // 选中的申请按“AI,申请单号”写成出库明细，出库单保存时归单
+            string gd = WorkOrderApplication(admin, eng), gd2 = WorkOrderApplication(admin, eng);
+            string Apply(string order) => site.Scalar("SELECT 单号 FROM SGD_工单配件申请 WHERE 工单号='" + order + "'").ToString();
+            // 补库申请与工单配件申请并列；选中的按“AI,申请单号”写成出库明细，出库单保存时归单
             GridPage list = Open(admin, "BJ_ElecApplyList");
-            Assert.Equal("", list.SelectAction(new[] { list.Row("AI", ai) }).GetString());
-            Assert.Equal(2, Int("SELECT SUM(数量) FROM SBJ_出库单明细 WHERE 单号 IS NULL AND UserID=100001 AND 申请单号='" + sq + "'"));
+            Assert.Equal("", list.SelectAction(new[] { list.Row("单号", sq), list.Row("单号", Apply(gd)) }).GetString());
+            Assert.Equal(3, Int("SELECT SUM(数量) FROM SBJ_出库单明细 WHERE 单号 IS NULL AND UserID=100001 AND 申请单号 IN('" + sq + "','" + Apply(gd) + "')"));
             string no = Open(admin, "BJ_ElecApplyOut").Add(new { 申请人编号 = eng.ToString(), 申请人 = "钱工", 出库人 = "系统管理员", 出库时间 = Now });
             Assert.StartsWith("DZCK", no);
-            Assert.Equal(6, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE AI=" + ai));
-            Assert.Equal(store - 2, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
-            Assert.Equal(2, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件批次='B17001'"));
+            Assert.Equal(6, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE 单号='" + sq + "'"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单配件申请 WHERE 工单号='" + gd + "' AND 配件状态=6 AND 已出库数量=1 AND 出库单号='" + no + "' AND 入库单号='B17001'"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_进程反馈 WHERE 工单号='" + gd + "' AND 进程状态=7 AND 状态原因=11"));
+            Assert.Equal(1, Int("SELECT COUNT(*) FROM SGD_工单信息 WHERE 工单号='" + gd + "' AND 进程状态=7 AND 状态原因=11"));
+            Assert.Equal(store - 3, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
+            Assert.Equal(3, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件批次='B17001'"));
 
+            // 加入出库明细的工单配件申请与补库申请一并取消
+            Assert.Equal("", list.SelectAction(new[] { list.Row("单号", Apply(gd2)) }).GetString());
             GridPage cancel = Open(admin, "BJ_ElecApplyCancel");
-            Assert.False(cancel.Lists("AI", ai));
-            Assert.Equal("", cancel.SelectAction(new[] { cancel.Row("AI", ai2) }).GetString());
-            Assert.Equal(8, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE AI=" + ai2));
-            // 取消的申请退回押金
-            Assert.Equal(90m, Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=" + eng));
+            Assert.False(cancel.Lists("单号", sq));
+            Assert.Equal("", cancel.SelectAction(new[] { cancel.Row("单号", sq2), cancel.Row("单号", Apply(gd2)) }).GetString());
+            Assert.Equal(8, Int("SELECT 配件状态 FROM SBJ_补库配件申请 WHERE 单号='" + sq2 + "'"));
+            Assert.Equal(8, Int("SELECT 配件状态 FROM SGD_工单配件申请 WHERE 工单号='" + gd2 + "'"));
+            // 提交配件需求扣的押金（两次 30）与补库申请的 90，取消的退回
+            Assert.Equal(60m, Dec("SELECT 押金余额 FROM SBE_工程师 WHERE UserID=" + eng));
         }
 
         [Fact]
