@@ -83,7 +83,7 @@ namespace DorraTor.FrameWork.Web.Handler.NoticeManage
         {
             EnSystemNews entry = dataSoruce as EnSystemNews;
 
-            return "<a href='###' onclick=\"edit_window('edit'," + entry.AutoCode + ")\" >" + StrLib.LeftStr(entry.Title, 60, true) + "</a>";
+            return "<a href='###' onclick=\"edit_window('edit'," + entry.AutoCode + ")\" >" + HttpUtility.HtmlEncode(StrLib.LeftStr(entry.Title, 60, true)) + "</a>";
         }
         string Operator(object dataSoruce)
         {
