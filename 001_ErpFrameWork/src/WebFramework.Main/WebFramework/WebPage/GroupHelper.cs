@@ -171,7 +171,7 @@ namespace DorraTor.FrameWork.Web
                         {
                             administrateGroups[entry.BeAdminGroupCode].AdminType
                                 = administrateGroups[entry.BeAdminGroupCode].AdminType
-                                + entry.AdminType;
+                                | entry.AdminType;
                         }
                     }
                 }
@@ -244,7 +244,7 @@ namespace DorraTor.FrameWork.Web
                         }
                         else
                         {
-                            helperEntry.AdminType = helperEntry.AdminType + administrateGroups[baseCode].AdminType;
+                            helperEntry.AdminType = helperEntry.AdminType | administrateGroups[baseCode].AdminType;
                         }
                     }
                     helperEntry.BaseGroupCode = baseCode;
@@ -283,7 +283,7 @@ namespace DorraTor.FrameWork.Web
                         if ((helperEntry1.AdminType & administrateGroups[code].AdminType)
                             != administrateGroups[code].AdminType)
                         {
-                            helperEntry1.AdminType = helperEntry1.AdminType + administrateGroups[code].AdminType;
+                            helperEntry1.AdminType = helperEntry1.AdminType | administrateGroups[code].AdminType;
                         }
                     }
                     resultList[i] = helperEntry1;
