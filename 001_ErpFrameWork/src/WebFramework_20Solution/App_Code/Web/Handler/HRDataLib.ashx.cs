@@ -25,6 +25,10 @@ namespace DorraTor.FrameWork.Web.Handler
 			context.Response.ContentType = "text/plain";
 
             string cb = PTNRequest.GetQueryString("callback");
+            if (!string.IsNullOrEmpty(cb) && !Regex.IsMatch(cb, @"^[A-Za-z_$][A-Za-z0-9_$]*(\.[A-Za-z_$][A-Za-z0-9_$]*)*$"))
+            {
+                cb = string.Empty;
+            }
 			string returnInfo = string.Empty;
 
 			switch (Action)
