@@ -169,11 +169,11 @@ namespace DorraTor.FrameWork.Web.Handler.LogManage
 
             if (_log.AgentUserID > 0)
             {
-                return string.Format(@"{0}({1})<br /><br />{2}({3})代", _log.UserName, _log.UserID, _log.AgentUserName, _log.AgentUserID);
+                return string.Format(@"{0}({1})<br /><br />{2}({3})代", HttpUtility.HtmlEncode(_log.UserName), _log.UserID, HttpUtility.HtmlEncode(_log.AgentUserName), _log.AgentUserID);
             }
             else
             {
-                return string.Format(@"{0}({1})<br /><br />", _log.UserName, _log.UserID);
+                return string.Format(@"{0}({1})<br /><br />", HttpUtility.HtmlEncode(_log.UserName), _log.UserID);
             }
         }
 
@@ -191,7 +191,7 @@ namespace DorraTor.FrameWork.Web.Handler.LogManage
             content.Append(_log.LogDetail);
 
             content.Append("<br /><br />Source:");
-            content.Append(_log.Url);
+            content.Append(HttpUtility.HtmlEncode(_log.Url));
 
             return content.ToString();
 
