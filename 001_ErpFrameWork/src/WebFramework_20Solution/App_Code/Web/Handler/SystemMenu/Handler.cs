@@ -123,6 +123,12 @@ namespace DorraTor.FrameWork.Web.Handler.SystemMenu
 
             EnSystemFunction entity = BizSystemFunction.GetEntry(Convert.ToInt32(autocode));
 
+            if (entity != null && !Tools.CheckPurviewType(PurviewConst.SYSTEM_MENU_MANAGE_MANAGE, entity.ParentCode, "SubSystems"))
+            {
+                response.Write("权限不足");
+                return;
+            }
+
             if (entity != null)
             {
                 BizSystemFunction.Delete(int.Parse(autocode));
@@ -245,6 +251,12 @@ namespace DorraTor.FrameWork.Web.Handler.SystemMenu
                 if (!StringHelper.IsInteger(autocode))
                 {
                     response.Write("ID参数错误");
+                    return;
+                }
+                EnSystemFunction oldEntity = BizSystemFunction.GetEntry(int.Parse(autocode));
+                if (oldEntity != null && !Tools.CheckPurviewType(PurviewConst.SYSTEM_MENU_MANAGE_MANAGE, oldEntity.ParentCode, "SubSystems"))
+                {
+                    response.Write("权限不足");
                     return;
                 }
                 entity.AutoCode = int.Parse(autocode);
