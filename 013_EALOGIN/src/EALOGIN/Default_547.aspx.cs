@@ -63,6 +63,13 @@ namespace DorraTor.FrameWork.Web
                 //initUrl
                 string initUrl =
                     PTNRequest.GetQueryString("initUrl") == "" ? "" : Server.UrlDecode(PTNRequest.GetQueryString("initUrl")).Replace("&amp;", "&");
+                Uri initUri;
+                if (initUrl != "" && !(Uri.TryCreate(Request.Url, initUrl, out initUri)
+                    && (initUri.Scheme == Uri.UriSchemeHttp || initUri.Scheme == Uri.UriSchemeHttps)
+                    && IsSystemHost(initUri.Host)))
+                {
+                    initUrl = "";//只允许本站点与系统根地址的主机
+                }
                 if (initUrl != "")
                 {
                     NameValueCollection c = Request.QueryString;
@@ -378,6 +385,17 @@ namespace DorraTor.FrameWork.Web
                 return subsname.Substring(0, 8) + "..";
             }
             return subsname;
+        }
+        //是否本站点或某个系统根地址所在的主机
+        private bool IsSystemHost(string host)
+        {
+            if (string.Equals(host, Request.Url.Host, StringComparison.OrdinalIgnoreCase)) return true;
+            foreach (string root in Const.SystemRoot_UrlToKey.Keys)
+            {
+                Uri rootUri;
+                if (Uri.TryCreate(root, UriKind.Absolute, out rootUri) && string.Equals(rootUri.Host, host, StringComparison.OrdinalIgnoreCase)) return true;
+            }
+            return false;
         }
         protected System.Web.UI.HtmlControls.HtmlGenericControl banner_text;
         protected System.Web.UI.HtmlControls.HtmlGenericControl systemMenu;
