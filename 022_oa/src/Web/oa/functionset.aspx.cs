@@ -17,6 +17,8 @@ public partial class oa_functionset : BasePage, System.Web.SessionState.IRequire
     protected HtmlInputText txtNexmoSecret;
     protected HtmlInputText SMS_MaximumWordsOfOne;
 
+    private static readonly string[] AllowedNames = new string[] { "SMS_Enabled", "SMS_CatFrom", "SMS_PortNO", "SMS_NexmoKey", "SMS_MaximumWordsOfOne" };
+
     protected DefaultProfile Profile
     {
         get { return (DefaultProfile)Context.Profile; }
@@ -89,6 +91,10 @@ public partial class oa_functionset : BasePage, System.Web.SessionState.IRequire
         DbOperator bridge = DbBridge.GetDbOperator();
         foreach (string name in Request.Form.AllKeys)
         {
+            if (Array.IndexOf(AllowedNames, name) < 0)
+            {
+                continue;
+            }
             string safeName = SqlEscape(name);
             string safeValue = SqlEscape(Request.Form[name]);
             if (bridge.CheckExistRecord("CO_Config", string.Format("Type=2 AND Name='{0}' AND CorpID={1}", safeName, CorpID)))
