@@ -166,6 +166,8 @@ public partial class admin_functionset : DorraTor.WebAdmin.BasePage, System.Web.
 
     private static string SafeIdList(string value)
     {
-        return value == null ? null : Regex.Replace(value, "[^0-9,]", "");
+        if (value == null) return null;
+        string ids = Regex.Replace(value, "[^0-9,]", "").Trim(',');
+        return ids.Length == 0 ? "NULL" : ids;
     }
 }
