@@ -7,6 +7,7 @@ public class inv_functionset : DorraTor.WebAdmin.BasePage, System.Web.SessionSta
     protected System.Web.UI.HtmlControls.HtmlInputText JXC_ZDPrice;
     protected System.Web.UI.HtmlControls.HtmlInputCheckBox JXC_StockByPatch;
     protected System.Web.UI.HtmlControls.HtmlInputCheckBox JXC_DirectlySaleOut;
+    private static readonly string[] ConfigKeys = new string[] { "JXC_StockByPatch", "JXC_ProductTaxRate", "JXC_SCPrice", "JXC_LSPrice", "JXC_PFPrice", "JXC_HYPrice", "JXC_ZDPrice", "JXC_DirectlySaleOut" };
     protected void Page_Load(object sender, System.EventArgs e) {
         string act = base.Request.QueryString["act"];
         if (act == "save") {
@@ -57,6 +58,9 @@ public class inv_functionset : DorraTor.WebAdmin.BasePage, System.Web.SessionSta
     private void save() {
         QUALARA.Components.Database.DbOperator dbOperator = QUALARA.Components.Database.DbBridge.GetDbOperator();
         foreach (string key in base.Request.Form.AllKeys) {
+            if (System.Array.IndexOf(ConfigKeys, key) < 0) {
+                continue;
+            }
             string name = SqlEscape(key);
             string value = SqlEscape(base.Request.Form[key]);
             if (dbOperator.CheckExistRecord("CO_Config", string.Format("Type=2 AND Name='{0}' AND CorpID={1}", name, base.CorpID))) {
