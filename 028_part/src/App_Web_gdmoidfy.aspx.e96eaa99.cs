@@ -366,10 +366,13 @@ public class gd_gdmoidfy : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
         else
         {
             IsOldUser.Value = "1";
-            DataRow drTown = dbEA.ExecSqlForDataRow(string.Format("SELECT TownID AS ID,TownName AS Name FROM COD_Town WHERE TownID={0} ", drUser["乡镇"]));
-            乡镇.Items.Insert(0, new ListItem(drTown["Name"].ToString(), drTown["ID"].ToString()));
             if (!string.IsNullOrEmpty(drUser["乡镇"].ToString()))
             {
+                DataRow drTown = dbEA.ExecSqlForDataRow(string.Format("SELECT TownID AS ID,TownName AS Name FROM COD_Town WHERE TownID={0} ", drUser["乡镇"]));
+                if (drTown != null)
+                {
+                    乡镇.Items.Insert(0, new ListItem(drTown["Name"].ToString(), drTown["ID"].ToString()));
+                }
                 DataRow drVillage = dbEA.ExecSqlForDataRow(string.Format("SELECT VillageID AS ID,VillageName AS Name FROM COD_Village WHERE VillageID={0}", drUser["村"]));
                 if (drVillage != null)
                 {
@@ -646,6 +649,7 @@ public class gd_gdmoidfy : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
         string message = string.Empty;
         bool ok = true;
         string strSqlExec = string.Empty;
+        string depositSQL = string.Empty;
 
         QUALARA.Components.Database.DbOperator dbEA = QUALARA.Components.Database.DbBridge.GetDbOperator(DorraTor.FrameWork.Utility.Common.EACommonConnStr);
         QUALARA.Components.Database.DbOperator db = QUALARA.Components.Database.DbBridge.GetDbOperator(DorraTor.FrameWork.Utility.Common.DataSqlConnStr);
@@ -894,11 +898,7 @@ ELSE UPDATE SCK_工程师旧件库存 SET 库存数量=库存数量+{7} WHERE �
                     }
                     if (otherSQL.Count > 0)
                     {
-                        ok = dbEA.ExecSqlCommand(string.Join(";", otherSQL.ToArray()));
-                        if (!ok)
-                        {
-                            goto End;
-                        }
+                        depositSQL = string.Join(";", otherSQL.ToArray());
                     }
                 }
 
@@ -924,6 +924,10 @@ ELSE UPDATE SCK_工程师旧件库存 SET 库存数量=库存数量+{7} WHERE �
             if (ok)
             {
                 db.CommitTrans();
+                if (!string.IsNullOrEmpty(depositSQL) && !dbEA.ExecSqlCommand(depositSQL))
+                {
+                    message = dbEA.GetLastErrorMsg();
+                }
             }
             else
             {
