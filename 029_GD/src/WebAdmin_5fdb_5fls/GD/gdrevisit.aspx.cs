@@ -216,8 +216,8 @@ public partial class gd_gdrevisit : BasePage
             string whr = string.Format(@"'{0}','{1}'", SqlStr(gid), ids.Replace(",", "','"));
             安装材料金额.Value = dbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(T.数量*T.零售单价) FROM SGD_工单配件使用 T INNER JOIN SBI_备件信息 T1 ON T1.CorpID={0} AND T.备件=T1.ID WHERE T.工单号 IN({1}) AND T1.备件类别=2", CorpID, whr)).TrimEnd0();
             加管收费金额.Value = dbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(加管金额) FROM SGD_空调加管登记 WHERE 工单号 IN({0})", whr)).TrimEnd0();
-            维修收费金额.Value = dbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(ISNULL(收费金额,0)) FROM SGD_工单信息 WHERE 工单号 IN({0})", whr)).TrimEnd0();
-            其他收费金额.Value = dbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(ISNULL(其他收费金额,0)) FROM SGD_工单信息 WHERE 工单号 IN({0})", whr)).TrimEnd0();
+            维修收费金额.Value = ldbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(ISNULL(收费金额,0)) FROM SGD_工单信息 WHERE 工单号 IN({0})", whr)).TrimEnd0();
+            其他收费金额.Value = ldbc.ExecuteScalarForNotNull(string.Format("SELECT SUM(ISNULL(其他收费金额,0)) FROM SGD_工单信息 WHERE 工单号 IN({0})", whr)).TrimEnd0();
         }
         总收费金额.Value = Math.Round(
             Convert.ToDouble(string.IsNullOrEmpty(安装材料金额.Value) ? "0" : 安装材料金额.Value) +
