@@ -44,7 +44,7 @@ public class oa_htmlview : BasePage
 
         if (EaUser.CheckPurview("EAFXSZQSC"))
         {
-            ltEdit.Text = "<a href=\"/hdgrid/aspx/htmleditor.aspx?k=" + Request.QueryString["id"] + "&subs=" + (r != null ? r["subs"] : "") + "\" target=\"_blank\" style=\" position:absolute;top:10px;right:10px;\">编辑</a>";
+            ltEdit.Text = "<a href=\"/hdgrid/aspx/htmleditor.aspx?k=" + HttpUtility.UrlEncode(Request.QueryString["id"]) + "&subs=" + (r != null ? r["subs"] : "") + "\" target=\"_blank\" style=\" position:absolute;top:10px;right:10px;\">编辑</a>";
         }
     }
 
