@@ -12,7 +12,7 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
     protected void btnSubmit_Click(object sender, EventArgs e)
     {
         int fileSize = 10000;//10M
-        string fileTypeLimit = "*";
+        string fileTypeLimit = "xls,xlsx";
 
         string strUploadPath = string.Format("/upload/{0}/fromexcel/model", this.CorpID);
 
@@ -48,6 +48,8 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
         string fileName = fileUpload.PostedFile.FileName;
         if (fileName.IndexOf("\\") != -1)
             fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
+        if (fileName.IndexOf("/") != -1)
+            fileName = fileName.Substring(fileName.LastIndexOf("/") + 1);
 
         try
         {
@@ -72,7 +74,7 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
         else
         {
             //执行错误
-            Page.ClientScript.RegisterStartupScript(typeof(Page), "ksjfs", string.Format("ReturnResult('{0}');", errorDetailed), true);
+            Page.ClientScript.RegisterStartupScript(typeof(Page), "ksjfs", string.Format("ReturnResult('{0}');", System.Web.HttpUtility.JavaScriptStringEncode(errorDetailed)), true);
         }
     }
 
@@ -182,12 +184,20 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
                 command = SQL_INPUT;
 
                 System.Data.SqlClient.SqlParameter[] sqlParams = new System.Data.SqlClient.SqlParameter[lstParams.Count + 2];
+                bool rowMissing = false;
                 for (int j = 0,j_max = lstColumns.Count; j < j_max; j++)
                 {
                     if (dictKV.ContainsKey(j))
                     {
                         tempVal = dr[j].ToString().Trim();
-                        sqlParams[j] = new System.Data.SqlClient.SqlParameter(lstParams[j], String.IsNullOrEmpty(tempVal) ? (object)DBNull.Value : dictKV[j][tempVal]);
+                        string keyVal = null;
+                        if (!String.IsNullOrEmpty(tempVal) && !dictKV[j].TryGetValue(tempVal, out keyVal))
+                        {
+                            rowMissing = true;
+                            lstFailedMsg.Add(string.Format("第{0}条记录【{1}为{2}】导入失败（原因：{3}）", (i + 1), dt.Columns[j].ColumnName, tempVal, "基础数据不存在"));
+                            break;
+                        }
+                        sqlParams[j] = new System.Data.SqlClient.SqlParameter(lstParams[j], String.IsNullOrEmpty(tempVal) ? (object)DBNull.Value : keyVal);
                         if (String.IsNullOrEmpty(tempVal))
                         {
                             command = command.Replace("=" + lstParams[j], " IS NULL");
@@ -202,6 +212,14 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
                             command = command.Replace("=" + lstParams[j], " IS NULL");
                         }
                     }
+                }
+                if (rowMissing)
+                {
+                    flagSuccess = false;
+                    if (lstFailedMsg.Count > 5)
+                        break;
+                    else
+                        continue;
                 }
                 sqlParams[lstParams.Count] = new System.Data.SqlClient.SqlParameter("@corpID", (object)user.CorpID ?? DBNull.Value);
                 sqlParams[lstParams.Count + 1] = new System.Data.SqlClient.SqlParameter("@userName", user.UserName ?? "");
@@ -254,7 +272,7 @@ public partial class Baseinfo_inputmodeldata_fromexcel : DorraTor.WebAdmin.BaseP
         }
         else
         {
-            return string.Format("成功导入{0}条记录！忽略已存在{1}条记录！\\r\\n{2}", iCountSuccess, iCountIgnore, string.Join("\\r\\n", lstFailedMsg.ToArray()));
+            return string.Format("成功导入{0}条记录！忽略已存在{1}条记录！\r\n{2}", iCountSuccess, iCountIgnore, string.Join("\r\n", lstFailedMsg.ToArray()));
         }
     }
 
