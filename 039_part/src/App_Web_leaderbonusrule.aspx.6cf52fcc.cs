@@ -83,7 +83,7 @@ namespace ASP {
             string AverageMonthlySales = DorraTor.FrameWork.Utility.CorpCache.Get(this.CorpID).GetConfig("ZXT_AverageMonthlySales");
             string AverageMonthlyDevelop = DorraTor.FrameWork.Utility.CorpCache.Get(this.CorpID).GetConfig("ZXT_AverageMonthlyDevelop");
             if (string.IsNullOrEmpty(AverageMonthlySales) || string.IsNullOrEmpty(AverageMonthlyDevelop)) { return; }
-            this.TP = Convert.ToDecimal(TiChenProportion);
+            this.TP = string.IsNullOrEmpty(TiChenProportion) ? 0m : Convert.ToDecimal(TiChenProportion);
             this.Sn = Convert.ToDecimal(AverageMonthlySales);
             this.Dn = Convert.ToDecimal(AverageMonthlyDevelop);
             StringBuilder ltStr = new StringBuilder();
