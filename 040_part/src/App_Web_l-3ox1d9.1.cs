@@ -26,7 +26,7 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
     protected void btnSubmit_Click(object sender, System.EventArgs e)
     {
         int intMaxSize = 10000;
-        string strAllowFileType = "*";
+        string strAllowFileType = "xls,xlsx";
         string fileSavePath = string.Format("/upload/{0}/fromexcel/measuretype", CorpID);
         if (((fileUpload.PostedFile == null) 
                     || (fileUpload.PostedFile.ContentLength == 0)) 
@@ -58,9 +58,9 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
             fileSavePhysalPath = (fileSavePhysalPath + "\\");
         }
         string fileName = fileUpload.PostedFile.FileName;
-        if ((fileName.IndexOf("\\") != -1))
+        if ((fileName.IndexOfAny(new char[] { '\\', '/' }) != -1))
         {
-            fileName = fileName.Substring((fileName.LastIndexOf("\\") + 1));
+            fileName = fileName.Substring((fileName.LastIndexOfAny(new char[] { '\\', '/' }) + 1));
         }
         try
         {
@@ -93,7 +93,7 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
         if ((ds == null) 
                     || (ds.Tables.Count == 0))
         {
-            return QUALARA.Components.ClassLib.ExcelOperator.GetLastErrorMsg();
+            return EscapeJs(QUALARA.Components.ClassLib.ExcelOperator.GetLastErrorMsg());
         }
         System.Data.DataTable dt = ds.Tables[0];
         int colCount = dt.Columns.Count;
@@ -284,7 +284,7 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
                     else
                     {
                         convertedValue = currentDataRow[jCellValue].ToString().Trim();
-                        rowParams[jCellValue] = new System.Data.SqlClient.SqlParameter(namedParamsList[jCellValue], convertedValue);
+                        rowParams[jCellValue] = new System.Data.SqlClient.SqlParameter(namedParamsList[jCellValue], (string.IsNullOrEmpty(convertedValue) ? (object)System.DBNull.Value : convertedValue));
                         if (string.IsNullOrEmpty(convertedValue))
                         {
                             // 替换SQL，使用IS NULL
@@ -303,9 +303,9 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
                     executeResult = false;
                     failMessages.Add(string.Format("第{0}条记录【{1}为{2}】导入失败（原因：{3}）", new object[] {
                                         (iPropValue + 1),
-                                        dt.Columns[invalidIndex].ColumnName,
-                                        currentDataRow[invalidIndex].ToString(),
-                                        GetDbOp.GetLastErrorMsg()}));
+                                        EscapeJs(dt.Columns[invalidIndex].ColumnName),
+                                        EscapeJs(currentDataRow[invalidIndex].ToString()),
+                                        EscapeJs(GetDbOp.GetLastErrorMsg())}));
                     if ((failMessages.Count > 5))
                     {
                         break;
@@ -326,7 +326,7 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
         }
         catch (System.Exception ex)
         {
-            failMessages.Add(ex.ToString());
+            failMessages.Add("导入过程出现异常");
             executeResult = false;
         }
         finally
@@ -356,6 +356,15 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
                 return string.Format("成功导入{0}条记录！忽略已存在{1}条记录！\\r\\n{2}", successNum, ignoreNum, string.Join("\\r\\n", failMessages.ToArray()));
             }
         }
+    }
+
+    private static string EscapeJs(string text)
+    {
+        if (text == null)
+        {
+            return "";
+        }
+        return text.Replace("\\", "\\\\").Replace("\'", "\\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("<", "\\x3c");
     }
 
     public static string GetStringDBValue(string str)
