@@ -56,7 +56,7 @@ namespace DorraTor.FrameWork.Web
                 EaUser client = EaUser.Instance;
                 if (action != "change")
                 {
-                    li_loginCheck_word.InnerHtml = string.Format("<p>您当前以<span style='font-weight: bold'>{0}({1})</span>登录，如需切换用户请点击<a href='javascript:void(0)' onclick='toggleLogin();'>切换登录</a>，否则点<a href='{2}'>这里>></a>直接访问EA</p>", string.IsNullOrEmpty(client.UserName) ? client.Account : client.UserName, client.UserID, DorraTor.FrameWork.Utility.Const.FrameWorkUrl);
+                    li_loginCheck_word.InnerHtml = string.Format("<p>您当前以<span style='font-weight: bold'>{0}({1})</span>登录，如需切换用户请点击<a href='javascript:void(0)' onclick='toggleLogin();'>切换登录</a>，否则点<a href='{2}'>这里>></a>直接访问EA</p>", HttpUtility.HtmlEncode(string.IsNullOrEmpty(client.UserName) ? client.Account : client.UserName), HttpUtility.HtmlEncode(client.UserID.ToString()), DorraTor.FrameWork.Utility.Const.FrameWorkUrl);
                     li_loginCheck.Style.Add(HtmlTextWriterStyle.Display, "block");
                     loginContainer.Style.Add(HtmlTextWriterStyle.Display, "none");
                     loginbtnContainer.Style.Add(HtmlTextWriterStyle.Display, "none");
