@@ -84,7 +84,7 @@ namespace DorraTor.FrameWork.Web.Purview
 			
 			#region 判断访问参数是否正确
 
-			this.code = this.Request.QueryString["code"];      
+			this.code = StringHelper.FilterSql(this.Request.QueryString["code"] + "");      
             EnSystemFunction ensf = BizSystemFunction.GetEntryByFunctionCode(this.code);
             if (ensf != null)
             {
