@@ -80,7 +80,7 @@ namespace DorraTor.FrameWork.Web.Purview
             }
 
             //功能权限
-            code = Request.QueryString["code"];
+            code = StringHelper.FilterSql(Request.QueryString["code"] + "");
             EnSystemFunction func = BizSystemFunction.GetEntryByFunctionCode(code);
             if (func != null)
             {
@@ -123,7 +123,7 @@ namespace DorraTor.FrameWork.Web.Purview
             {
                 string[] users;
                 users = user.Split('|');
-                userJson.AppendFormat("{{username:'{0}',userid:'{1}',isForbid:'{2}',ec_userid:'{3}'}},\n", HRDataProvider.UserNameDescript((long.Parse(users[0])), true), users[0], users[1], Tools.Encode(users[0], "uid"));
+                userJson.AppendFormat("{{username:'{0}',userid:'{1}',isForbid:'{2}',ec_userid:'{3}'}},\n", HttpUtility.JavaScriptStringEncode(HRDataProvider.UserNameDescript((long.Parse(users[0])), true)), HttpUtility.JavaScriptStringEncode(users[0]), HttpUtility.JavaScriptStringEncode(users[1]), HttpUtility.JavaScriptStringEncode(Tools.Encode(users[0], "uid")));
             }
             if (userJson.Length > 0) userJson.Remove(userJson.Length - 2, 1); //清除最后一个"," 
 
