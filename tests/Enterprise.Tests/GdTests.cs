@@ -388,6 +388,8 @@ namespace Enterprise.Tests
                 Assert.Equal("", Submit(browser, "/gd/modi.aspx", "id=" + wo, "submit", new Dictionary<string, string> { ["反映情况"] = "又漏水" }));
                 Assert.Equal(1, Convert.ToInt32(site.Scalar("SELECT 保修类型 FROM SGD_工单信息 WHERE 工单号='" + wo + "'")));
 
+                // 没有乡镇的老用户的工单也能打开
+                site.Execute("UPDATE SBI_用户信息 SET 乡镇=NULL WHERE 电话1='13922220010'");
                 Assert.Contains("name=\"姓名\"", browser.Get("/gd/modi.aspx?id=" + wo).Body);
                 site.Execute("UPDATE SGD_工单信息 SET 工单状态=10 WHERE 工单号='" + wo + "'");
                 string page = browser.Get("/gd/modi.aspx?id=" + wo).Body;

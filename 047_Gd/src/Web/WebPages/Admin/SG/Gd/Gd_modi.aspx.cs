@@ -151,11 +151,11 @@ public partial class gd_modi: BasePage
         else
         {
             this.IsOldUser.Value = "1";
-            DataRow rwowt=dboperator.ExecSqlForDataRow(string.Format("SELECT TownID AS ID,TownName AS Name FROM COD_Town WHERE TownID={0} ", rwuser["乡镇"]));
-               
-            this.乡镇.Items.Insert(0, new System.Web.UI.WebControls.ListItem(rwowt["Name"].ToString(), rwowt["ID"].ToString()));
             if (!string.IsNullOrEmpty(rwuser["乡镇"].ToString()))
             {
+                DataRow rwowt=dboperator.ExecSqlForDataRow(string.Format("SELECT TownID AS ID,TownName AS Name FROM COD_Town WHERE TownID={0} ", rwuser["乡镇"]));
+                if (rwowt != null)
+                    this.乡镇.Items.Insert(0, new System.Web.UI.WebControls.ListItem(rwowt["Name"].ToString(), rwowt["ID"].ToString()));
                 DataRow rw1 = dboperator.ExecSqlForDataRow(string.Format("SELECT VillageID AS ID,VillageName AS Name FROM COD_Village WHERE VillageID={0}", rwuser["村"]));
                 if (rw1 != null)
                     this.村.Items.Insert(0, new System.Web.UI.WebControls.ListItem(rw1["Name"].ToString(), rw1["ID"].ToString()));
