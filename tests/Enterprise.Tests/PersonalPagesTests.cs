@@ -25,6 +25,7 @@ namespace Enterprise.Tests
                 Assert.Equal("True", browser.Get("/ModifyPwd.aspx?action=ModifyPassword&pwd=654321").Body.Trim());
                 Assert.StartsWith("1$", browser.Login("100002", "654321"));
                 Assert.StartsWith("1$", browser.Login("user1", "654321"));
+                Assert.Equal("", browser.Get("/ModifyPwd.aspx?action=CheckOldPassword&pwd=654321").Body.Trim());
                 Assert.Equal("True", browser.Get("/ModifyPwd.aspx?action=ModifyPassword&pwd=123456").Body.Trim());
             }
         }

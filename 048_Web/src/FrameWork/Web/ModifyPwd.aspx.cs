@@ -61,18 +61,26 @@ namespace DorraTor.FrameWork.Web
             string pwd = Request.QueryString["pwd"];
             string oldPwd = BizPassword.GetOldPassword(EaUser.Instance.UserID);
             if (StrLib.Encrypt_MD5(pwd).Equals(oldPwd))
+            {
+                Session["ModifyPwdOldPwdChecked"] = EaUser.Instance.UserID;
                 return "";
+            }
             else
                 return "原密码不正确";
         }
 
         private bool ModifyPassword()
         {
+            if (!EaUser.IsLogin) { return false; }
+
             string pwd = Request.QueryString["pwd"];
             long userid = EaUser.Instance.UserID;
+            object oldPwdChecked = Session["ModifyPwdOldPwdChecked"];
+            if (oldPwdChecked == null || (long)oldPwdChecked != userid) { return false; }
             bool alSuccess = BizPassword.ModifyPassword(userid, pwd) == 1;
             if (alSuccess)
             {
+                Session.Remove("ModifyPwdOldPwdChecked");
                 StaticSqlDbOperator.ExecSqlCommandForAffectRow(DorraTor.FrameWork.Utility.Common.EACommonConnStr, 
                     string.Format("UPDATE EAE_User SET pwd='{0}' WHERE userid={1}", StrLib.Encrypt_MD5(pwd), userid));
                 Log.Instance.Add("EAFONEPWD", "修改密码");
