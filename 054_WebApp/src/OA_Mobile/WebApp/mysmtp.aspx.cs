@@ -61,7 +61,7 @@ public class mysmtp : BasePage, System.Web.SessionState.IRequiresSessionState
             long smtpId;
             if (!long.TryParse(Request.QueryString["id"], out smtpId))
             { return; }
-            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码,是否默认邮箱 FROM OA_EmailSMTPSet WHERE 类型=0 AND 编号={0}", smtpId));
+            DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码,是否默认邮箱 FROM OA_EmailSMTPSet WHERE 类型=0 AND 编号={0} AND CorpID='{1}' AND UserID='{2}'", smtpId, this.CorpID, this.UserID));
             if (dr == null)
             { return; }
 
@@ -118,8 +118,8 @@ VALUES(@发送服务器,@发送端口,@显示名,@邮件地址,@帐户,@密码,@
         }
         else//修改SMTP服务器。
         {
-            Insertsql = "UPDATE OA_EmailSMTPSet SET 发送服务器=@发送服务器,发送端口=@发送端口,显示名=@显示名,邮件地址=@邮件地址,帐户=@帐户,密码=@密码,是否默认邮箱=@是否默认邮箱 WHERE 类型=0 AND 编号=@编号";
-            SqlParameter[] ps = new SqlParameter[8]{ 
+            Insertsql = "UPDATE OA_EmailSMTPSet SET 发送服务器=@发送服务器,发送端口=@发送端口,显示名=@显示名,邮件地址=@邮件地址,帐户=@帐户,密码=@密码,是否默认邮箱=@是否默认邮箱 WHERE 类型=0 AND 编号=@编号 AND CorpID=@CorpID AND UserID=@UserID";
+            SqlParameter[] ps = new SqlParameter[10]{ 
                 new SqlParameter("@发送服务器",Request.Form["server"]),
                 new SqlParameter("@发送端口",Request.Form["port"]),
                 new SqlParameter("@显示名",Request.Form["showname"]),
@@ -127,7 +127,9 @@ VALUES(@发送服务器,@发送端口,@显示名,@邮件地址,@帐户,@密码,@
                 new SqlParameter("@帐户",Request.Form["username"]),
                 new SqlParameter("@密码",Request.Form["pwd"]),
                 new SqlParameter("@是否默认邮箱",Request.Form["isDefault"]),
-                new SqlParameter("@编号",Request.QueryString["id"])
+                new SqlParameter("@编号",Request.QueryString["id"]),
+                new SqlParameter("@CorpID",this.CorpID),
+                new SqlParameter("@UserID",this.UserID)
             };
             isSuccess = Dboperator.ExecSqlCommandForAffectRow(Insertsql, ps) > 0;
         }
@@ -144,7 +146,7 @@ VALUES(@发送服务器,@发送端口,@显示名,@邮件地址,@帐户,@密码,@
         long smtpId;
         if (!long.TryParse(Request.QueryString["id"], out smtpId))
             return "error";
-        DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=0 AND 编号={0}", smtpId));
+        DataRow dr = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT 发送服务器,发送端口,显示名,邮件地址,帐户,密码 FROM OA_EmailSMTPSet WHERE 类型=0 AND 编号={0} AND CorpID='{1}' AND UserID='{2}'", smtpId, this.CorpID, this.UserID));
         if (dr == null)
             return "error";
         string showName = dr["显示名"].ToString();
