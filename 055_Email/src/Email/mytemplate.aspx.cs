@@ -75,7 +75,7 @@ public class Email_mytemplate : BasePage, IRequiresSessionState
         {
             return "删除失败";
         }
-        if (StaticSqlDbOperator.ExecSqlCommandForAffectRow(string.Format("DELETE FROM  OA_EmailTemplate WHERE 编号={0}", id)) > 0)
+        if (StaticSqlDbOperator.ExecSqlCommandForAffectRow(string.Format("DELETE FROM  OA_EmailTemplate WHERE 编号={0} AND UserID={1}", id, UserID)) > 0)
         {
             return "";
         }
@@ -88,7 +88,7 @@ public class Email_mytemplate : BasePage, IRequiresSessionState
        {
            return "";
        }
-       string strSql=string.Format("SELECT 模板内容 FROM  OA_EmailTemplate WHERE 编号={0}", id);
+       string strSql=string.Format("SELECT 模板内容 FROM  OA_EmailTemplate WHERE 编号={0} AND UserID={1}", id, UserID);
        return StaticSqlDbOperator.ExecuteScalarForNotNull(strSql);
     }
 }
