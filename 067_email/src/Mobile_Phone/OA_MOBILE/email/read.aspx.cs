@@ -71,7 +71,7 @@ public class Email_read : BasePage, System.Web.SessionState.IRequiresSessionStat
         DataRow dr = db.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0}", id));
         EmailSubject = dr["邮件主题"] + " - 读邮件 - " + Const.SystemName;
 
-        ltSubject.Text = dr["邮件主题"].ToString();
+        ltSubject.Text = HttpUtility.HtmlEncode(dr["邮件主题"].ToString());
         ltSender.Text = dr["发件人"].ToString();
         ltReceiver.Text = dr["内部收件人姓名"].ToString();
         ltSendTime.Text = dr["发送时间"].ToString();
