@@ -341,18 +341,19 @@ VALUES(@ID,@姓名,1,@电话1,@电话2,@电话3,@电话4,@省,@市,@区县,@乡�
             {
                 if (Request.Form["IsOldUser"] == "1")
                 {
-                    strSql = "UPDATE SBI_用户信息 SET 电话2=@电话2,电话3=@电话3,电话4=@电话4 WHERE ID=@ID";
+                    strSql = "UPDATE SBI_用户信息 SET 电话2=@电话2,电话3=@电话3,电话4=@电话4 WHERE ID=@ID AND CorpID=@CorpID";
                     SqlParameter[] pars11 ={
                                         new SqlParameter("@电话2",Request.Form["电话2"]),
                                         new SqlParameter("@电话3",Request.Form["电话3"]),
                                         new SqlParameter("@电话4",Request.Form["电话4"]),
-                                        new SqlParameter("@ID",userId)
+                                        new SqlParameter("@ID",userId),
+                                        new SqlParameter("@CorpID",CorpID)
                                     };
                     result = dbo.ExecSqlCommandForAffectRow(strSql, pars11) > 0;
                 }
                 else
                 {
-                    strSql = "UPDATE SBI_用户信息 SET 姓名=@姓名,电话1=@电话1,电话2=@电话2,电话3=@电话3,电话4=@电话4,区县=@区县,乡镇=@乡镇,村=@村,住址=@住址,交通距离=@交通距离 WHERE ID=@ID";
+                    strSql = "UPDATE SBI_用户信息 SET 姓名=@姓名,电话1=@电话1,电话2=@电话2,电话3=@电话3,电话4=@电话4,区县=@区县,乡镇=@乡镇,村=@村,住址=@住址,交通距离=@交通距离 WHERE ID=@ID AND CorpID=@CorpID";
                     SqlParameter[] pars1 ={
                                         new SqlParameter("@姓名",Request.Form["姓名"]),
                                         new SqlParameter("@电话1",Request.Form["电话1"]),
@@ -364,7 +365,8 @@ VALUES(@ID,@姓名,1,@电话1,@电话2,@电话3,@电话4,@省,@市,@区县,@乡�
                                         new SqlParameter("@村",Request.Form["村"]),
                                         new SqlParameter("@住址",Request.Form["住址"]),
                                         new SqlParameter("@交通距离",Request.Form["交通距离"]),
-                                        new SqlParameter("@ID",userId)
+                                        new SqlParameter("@ID",userId),
+                                        new SqlParameter("@CorpID",CorpID)
                                     };
                     result = dbo.ExecSqlCommandForAffectRow(strSql, pars1) > 0;
                 }
@@ -473,7 +475,7 @@ VALUES(@工单号,@用户,@用户机器,@工单类别,@SubID,@保修类型0,@服
                         SqlParameter[] pars3 ={
                                                 new SqlParameter("@工单号",wo),
                                                 new SqlParameter("@用户",userId),
-                                                new SqlParameter("@用户机器",IsGangong?dqIdList[i]:dqId),
+                                                new SqlParameter("@用户机器",IsGangong && i < dqIdList.Count?dqIdList[i]:dqId),
                                                 new SqlParameter("@工单类别",Request.Form["工单类别"]),
                                                 new SqlParameter("@SubID",Request.Form["SubID"]),
                                                 new SqlParameter("@保修类型0",Request.Form["保修类型"]),
