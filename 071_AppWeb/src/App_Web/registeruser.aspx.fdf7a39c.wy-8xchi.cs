@@ -211,13 +211,13 @@ public partial class admin_registeruser : DorraTor.WebAdmin.PageBase, System.Web
                 {
                     foreach (string s in ss)
                     {
-                        if (!string.IsNullOrEmpty(s))
+                        if (!string.IsNullOrEmpty(s) && dbo.CheckExistRecord("EA_UserGroup", string.Format("ParentCode='ADM' AND GroupCode<>'ADMSUP' AND GroupCode<>'ADMSYA' AND GroupCode<>'ADMGSW' AND GroupCode='{0}'", s.Replace("'", "''"))))
                         {
                             BizUserGroupUser.AddList(s, userid, true);
                         }
                     }
                 }
-                if (bOnly999999 && !string.IsNullOrEmpty(sgxh))
+                if (bOnly999999 && EaUser.Instance.UserID == 999999 && !string.IsNullOrEmpty(sgxh))
                 {
                     //给公司添加个性化功能
                     dbo.ExecSqlCommand(string.Format("UPDATE ZZ_Unit SET Belong='{0}' WHERE ID={1}", sgxh.Replace("'", "''"), strUnitID));
@@ -236,7 +236,10 @@ public partial class admin_registeruser : DorraTor.WebAdmin.PageBase, System.Web
                 this.Page.ClientScript.RegisterStartupScript(typeof(Page), "ksjsdfs", "alert('注册失败');", true);
             }
         }
-        catch { }
+        catch
+        {
+            this.Page.ClientScript.RegisterStartupScript(typeof(Page), "ksjsdfserr", "alert('注册失败');", true);
+        }
         dbo.Dispose();
     }
 
