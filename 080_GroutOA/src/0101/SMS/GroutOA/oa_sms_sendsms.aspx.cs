@@ -55,11 +55,14 @@ public class oa_sms_sendsms : HDGrid.BasePage, IRequiresSessionState
         long itemID;
         if (!string.IsNullOrEmpty(id) && long.TryParse(id, out itemID))
         {
-            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT * FROM SMS_发送短信 WHERE Item={0}", itemID));
-            ReceiverID.Value = row["接收者号码"].ToString();
-            ReceiverName.Value = row["接收者名称"].ToString();
-            Content.Value = row["短信内容"].ToString();
-            SenderName.Value = row["发送者名称"].ToString();//发送者名称
+            DataRow row = StaticSqlDbOperator.ExecSqlForDataRow(string.Format("SELECT * FROM SMS_发送短信 WHERE Item={0} AND CorpID={1}", itemID, CorpID));
+            if (row != null)
+            {
+                ReceiverID.Value = row["接收者号码"].ToString();
+                ReceiverName.Value = row["接收者名称"].ToString();
+                Content.Value = row["短信内容"].ToString();
+                SenderName.Value = row["发送者名称"].ToString();//发送者名称
+            }
         }
         DataTable dt = StaticSqlDbOperator.ExecSqlForTable(string.Format("SELECT Name,Value FROM CO_Config WHERE Type=2 AND CorpID={0} AND subs='OA'", CorpID));
         dt.PrimaryKey = new DataColumn[] { dt.Columns[0] };
@@ -150,7 +153,7 @@ public class oa_sms_sendsms : HDGrid.BasePage, IRequiresSessionState
                 //需要清除草稿
                 if (!string.IsNullOrEmpty(Request.Form["id"]))
                 {
-                    sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item";
+                    sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item AND CorpID=" + corpID;
                     StaticSqlDbOperator.ExecSqlCommandForAffectRow(sql, new SqlParameter[] { new SqlParameter("@Item", Request.Form["id"]) });
                 }
                 return "";
@@ -217,7 +220,7 @@ public class oa_sms_sendsms : HDGrid.BasePage, IRequiresSessionState
                     }) > 0;
                     if (result && !string.IsNullOrEmpty(Request.Form["id"]))
                     {
-                        sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item";
+                        sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item AND CorpID=" + corpID;
                         StaticSqlDbOperator.ExecSqlCommandForAffectRow(sql, new SqlParameter[] { new SqlParameter("@Item", Request.Form["id"]) });
                     }
                     //减扣
@@ -301,7 +304,7 @@ public class oa_sms_sendsms : HDGrid.BasePage, IRequiresSessionState
                     }) > 0;
                     if (result && !string.IsNullOrEmpty(Request.Form["id"]))
                     {
-                        sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item";
+                        sql = "DELETE FROM SMS_发送短信 WHERE Item=@Item AND CorpID=" + corpID;
                         StaticSqlDbOperator.ExecSqlCommandForAffectRow(sql, new SqlParameter[] { new SqlParameter("@Item", Request.Form["id"]) });
                     }
                 }
