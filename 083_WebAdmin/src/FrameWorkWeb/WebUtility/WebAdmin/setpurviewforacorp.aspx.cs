@@ -120,6 +120,18 @@ public class admin_setpurviewforacorp : BasePage, IRequiresSessionState
         string unitid = Request.QueryString["id"];
 
         DbOperator db = DbBridge.GetDbOperator(Common.FrameWorkSqlConnStr);
+        long adminCorpID;
+        if (!long.TryParse(unitid, out adminCorpID))
+        {
+            db.Dispose();
+            return;
+        }
+        userid = db.ExecuteScalarForNotNull(string.Format("SELECT UserID FROM ZZ_Person WHERE CorpID={0} AND IsAdmin=1", adminCorpID));
+        if (string.IsNullOrEmpty(userid))
+        {
+            db.Dispose();
+            return;
+        }
         //给公司授权行业号
         long corpID;
         if (bOnly999999 && EaUser.Instance.UserID == 999999 && long.TryParse(unitid, out corpID))
@@ -161,7 +173,7 @@ public class admin_setpurviewforacorp : BasePage, IRequiresSessionState
 
         foreach (string c in arrNewCodes)
         {
-            if (!oldList.Contains(c))
+            if (!oldList.Contains(c) && db.CheckExistRecord("EA_UserGroup", string.Format("ParentCode='ADM' AND GroupCode<>'ADMSUP' AND GroupCode<>'ADMSYA' AND GroupCode<>'ADMGSW' AND GroupCode='{0}'", c.Replace("'", "''"))))
             {
                 toAddCodes.Add(c);
             }
