@@ -232,7 +232,7 @@ GROUP BY DD ORDER BY DD", CorpID, wh, wh.Replace("单据日期", "入库时间")
             else if (Convert.ToInt32(nMax) > 1000) v_y = 100;
             else if (Convert.ToInt32(nMax) > 100) v_y = 10;
             if (v_y < Convert.ToInt32(nMax) / n) v_y = Convert.ToInt32(nMax) / n;
-            c.Y_Axis.SetRange(0, Convert.ToDouble(nMax) + v_y, Convert.ToInt32(nMax) / n);
+            c.Y_Axis.SetRange(0, Convert.ToDouble(nMax) + v_y, v_y);
         }
         c.Y_Axis.Offset = false;
         c.Y_Axis.TickLength = 4;
