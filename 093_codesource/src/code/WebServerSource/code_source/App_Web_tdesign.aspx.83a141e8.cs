@@ -350,7 +350,7 @@ public class inv_print_tdesign : HDGrid.BasePage, System.Web.SessionState.IRequi
         else
         {
             ///更新表单模板
-            sql = string.Format("UPDATE {0} SET 模板名称=@模板名称,模板设置=@模板设置,{1}=@模板内容 WHERE 编号={2}", bill_name, content_name, ToSqlInt(id));
+            sql = string.Format("UPDATE {0} SET 模板名称=@模板名称,模板设置=@模板设置,{1}=@模板内容 WHERE 编号={2} AND CorpID={3}", bill_name, content_name, ToSqlInt(id), this.CorpID);
 
             ///添加对象
             System.Data.SqlClient.SqlParameter[] parameters ={
