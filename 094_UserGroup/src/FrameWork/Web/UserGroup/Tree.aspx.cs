@@ -62,12 +62,12 @@ namespace DorraTor.FrameWork.Web.UserGroup
                 if (i_option.ParentValue == "" || i_option.ParentValue == "0")
                 {
                     s_tree.AppendFormat("var ti{1} = new WebFXCheckBoxTreeItem('{0}','','','','','','{1}',lockImg);tree.add(ti{1});{2}",
-                        i_option.Text, i_option.Value, Environment.NewLine, 0);
+                        HttpUtility.JavaScriptStringEncode(i_option.Text), i_option.Value, Environment.NewLine, 0);
                 }
                 else
                 {
                     s_tree.AppendFormat("var ti{1} = new WebFXCheckBoxTreeItem('{0}','','','','','','{1}',lockImg);{3}.add(ti{1});{2}",
-                        i_option.Text, i_option.Value, Environment.NewLine, "ti" + i_option.ParentValue, 0);
+                        HttpUtility.JavaScriptStringEncode(i_option.Text), i_option.Value, Environment.NewLine, "ti" + i_option.ParentValue, 0);
                 }
                 dict.AppendFormat("_dict['{0}']={1};", i_option.Value, i);
             }
