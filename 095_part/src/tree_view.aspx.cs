@@ -129,11 +129,11 @@ namespace DorraTor.FrameWork.Web.Purview
         {
             if (entry.ParentValue == "" || entry.ParentValue == "0")
                 sb.AppendFormat("var ti{1} = new WebFXTreeItem('{0}','','','','','','{1}');" + "" +
-                                "tree.add(ti{1});{2}", entry.Text, entry.Value, Environment.NewLine, 0);
+                                "tree.add(ti{1});{2}", System.Web.HttpUtility.JavaScriptStringEncode(entry.Text), entry.Value, Environment.NewLine, 0);
             else
                 sb.AppendFormat(
                     "var ti{1} = new WebFXTreeItem('{0}','','','','','','{1}');{3}" + "" + ".add(ti{1});{2}", 
-                    entry.Text, entry.Value, Environment.NewLine, "ti" + entry.ParentValue, 0);
+                    System.Web.HttpUtility.JavaScriptStringEncode(entry.Text), entry.Value, Environment.NewLine, "ti" + entry.ParentValue, 0);
         }
 
         /// <summary>
