@@ -41,7 +41,7 @@ namespace DorraTor.FrameWork.Web.Purview
             SB.Append("var json={};" + Environment.NewLine);
             foreach(EnUserGroup group in userGroups)
             {
-                SB.AppendFormat("json[\"_{0}\"]=\"{1}\";{2}",group.GroupCode,group.GroupName,Environment.NewLine);
+                SB.AppendFormat("json[\"_{0}\"]=\"{1}\";{2}",group.GroupCode,HttpUtility.JavaScriptStringEncode(group.GroupName),Environment.NewLine);
             }
             json = SB.ToString();
             SB.Remove(0, SB.Length);
@@ -113,7 +113,7 @@ namespace DorraTor.FrameWork.Web.Purview
                         dict[firstMenuCode].Standby += (int)TreeItemState.ExistUp;//添加已处理的标识
                     }
                     GetUpRiverTree(firstMenuCode, SB);
-                    firstMenuName = dict[firstMenuCode].Name;
+                    firstMenuName = HttpUtility.JavaScriptStringEncode(dict[firstMenuCode].Name);
                     openicon = GetMenuIco(item.Value.Standby);
                     if (firstMenuCode.Length == 3)
                     {
@@ -153,7 +153,7 @@ namespace DorraTor.FrameWork.Web.Purview
                         continue;
                     }
                     dict[c].Standby += (int)TreeItemState.ExistUp;//添加已处理的标识
-                    menuName = dict[c].Name;
+                    menuName = HttpUtility.JavaScriptStringEncode(dict[c].Name);
                 }
                 else
                 {
