@@ -244,7 +244,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
         }
         else
         { //编辑
-            sql = string.Format("UPDATE OA_Email SET 内部收件人姓名=@内部收件人姓名,内部收件人账号=@内部收件人账号,外部收件人姓名=@外部收件人姓名,外部收件人账号=@外部收件人账号,发送邮箱编号=@发送邮箱编号,邮件主题=@邮件主题,邮件重要度=@邮件重要度,邮件内容=@邮件内容,附件=@附件,发件人=@发件人,发送时间=@发送时间,邮件状态={0},OutSendState={1} WHERE 编号=@编号", state, sendok ? 1 : 0);
+            sql = string.Format("UPDATE OA_Email SET 内部收件人姓名=@内部收件人姓名,内部收件人账号=@内部收件人账号,外部收件人姓名=@外部收件人姓名,外部收件人账号=@外部收件人账号,发送邮箱编号=@发送邮箱编号,邮件主题=@邮件主题,邮件重要度=@邮件重要度,邮件内容=@邮件内容,附件=@附件,发件人=@发件人,发送时间=@发送时间,邮件状态={0},OutSendState={1} WHERE 编号=@编号 AND UserID={2} AND CorpID={3}", state, sendok ? 1 : 0, UserID, CorpID);
         }
 
         SqlParameter[] ps ={
@@ -303,7 +303,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
         }
         else
         { //编辑
-            sql = string.Format("UPDATE OA_Email SET 内部收件人姓名=@内部收件人姓名,内部收件人账号=@内部收件人账号,外部收件人姓名=@外部收件人姓名,外部收件人账号=@外部收件人账号,发送邮箱编号=@发送邮箱编号,邮件主题=@邮件主题,邮件重要度=@邮件重要度,邮件内容=@邮件内容,附件=@附件,发件人=@发件人,修改时间=@修改时间,邮件状态={0} WHERE 编号=@编号", state);
+            sql = string.Format("UPDATE OA_Email SET 内部收件人姓名=@内部收件人姓名,内部收件人账号=@内部收件人账号,外部收件人姓名=@外部收件人姓名,外部收件人账号=@外部收件人账号,发送邮箱编号=@发送邮箱编号,邮件主题=@邮件主题,邮件重要度=@邮件重要度,邮件内容=@邮件内容,附件=@附件,发件人=@发件人,修改时间=@修改时间,邮件状态={0} WHERE 编号=@编号 AND UserID={1} AND CorpID={2}", state, UserID, CorpID);
         }
 
         SqlParameter[] ps ={
