@@ -344,20 +344,25 @@ namespace Enterprise.Tests
                 Assert.True(exchange.Modify(exchange.Key(toMoney), new { 兑换积分 = "300" }));
                 Assert.Equal(30m, Balance());
                 Assert.Equal(700, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
-                Assert.NotEqual("-1", exchange.Add(new { 会员标识 = member, 兑换类型 = "2", 兑换积分 = "100", 礼品 = "水杯", 兑换时间 = "@NowTime" }));
+                string gift = exchange.Add(new { 会员标识 = member, 兑换类型 = "2", 兑换积分 = "100", 礼品 = "水杯", 兑换时间 = "@NowTime" });
                 Assert.Equal(600, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
+                // 礼品改为兑换余额：余额加上这些积分换的钱
+                Assert.True(exchange.Modify(exchange.Key(gift), new { 兑换类型 = "1" }));
+                Assert.Equal(40m, Balance());
                 Assert.True(exchange.Delete(exchange.Key(toMoney)));
-                Assert.Equal(0m, Balance());
+                Assert.Equal(10m, Balance());
                 Assert.Equal(900, Int("SELECT 积分 FROM SY_会员信息 WHERE ID=" + member));
 
                 var (_, charge) = Open("100001", "EAFPOS003");
                 string id = charge.Add(new { 会员标识 = member, 充值金额 = "100", 赠送金额 = "10", 当前余额 = "110", 充值时间 = "@NowTime" });
                 Assert.Equal(110m, Balance());
+                // 其后又充值一笔：改、删前一笔只按它的差额改余额
+                Assert.NotEqual("-1", charge.Add(new { 会员标识 = member, 充值金额 = "50", 赠送金额 = "0", 当前余额 = "160", 充值时间 = "@NowTime" }));
                 Assert.True(charge.Modify(charge.Key(id), new { 充值金额 = "200" }));
-                Assert.Equal(210m, Balance());
+                Assert.Equal(260m, Balance());
                 Assert.Equal(210m, Convert.ToDecimal(site.Scalar("SELECT 当前余额 FROM SY_充值 WHERE ID=" + id)));
                 Assert.True(charge.Delete(charge.Key(id)));
-                Assert.Equal(0m, Balance());
+                Assert.Equal(50m, Balance());
             }
         }
     }

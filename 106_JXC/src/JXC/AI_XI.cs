@@ -33,7 +33,7 @@ namespace DRASANEX.JXC.Lib
             string fieldList = objDB.GetTableFieldList("JXCI_商品信息").Replace("Enabled", "[Enabled]");
 
             //批量拷贝的商品的ID赋值规则，以文本ID为例：把WHERE条件中专属商店为“上海三林”的商品都拷贝到“上海高桥”的SQL语句中，在SELECT过程中，把商品信息数据库表的每条数据的字段“ID”的值替换为“ID+数据库表中GoodsID的最大值”的新值，复制到指定数据库表中
-            string newFieldList = fieldList.Replace("ID,", string.Format("ID+{0},", Convert.ToInt64(maxID.Length == 9 ? maxID.Substring(5) : maxID))).Replace("专属商店", desStoreID).Replace("sync", "1");
+            string newFieldList = ("," + fieldList).Replace(",ID,", string.Format(",ID+{0},", string.IsNullOrEmpty(maxID) ? 0 : Convert.ToInt64(maxID.Length == 9 ? maxID.Substring(5) : maxID))).Substring(1).Replace("专属商店", desStoreID).Replace("sync", "1");
 
             string sql = @"INSERT INTO JXCI_商品信息({0})SELECT {1} FROM JXCI_商品信息 WHERE 专属商店={2} AND CorpID={4} AND 编号 NOT IN(SELECT 编号 FROM JXCI_商品信息 WHERE 专属商店={3} AND CorpID={4})";
             string exeSql = string.Format(sql, fieldList, newFieldList, srcStoreID, desStoreID,eu.CorpID);
@@ -111,7 +111,7 @@ namespace DRASANEX.JXC.Lib
                 if (item["兑换类型"].ToString() == "1")
                 {
                     sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0}+{1},积分=积分+{2}-@Points,sync=2,ut=GETDATE() WHERE ID={3}",
-                        Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig), Convert.ToInt32(nv["兑换积分"]) / Convert.ToInt32(pointConfig), item["兑换积分"], item["会员标识"]);
+                        Convert.ToDecimal(item["兑换积分"]) / Convert.ToDecimal(pointConfig), Convert.ToDecimal(nv["兑换积分"]) / Convert.ToDecimal(pointConfig), item["兑换积分"], item["会员标识"]);
                     isSuccess = (objDB.ExecSqlCommandForAffectRow(sql, parameters) > 0);
                 }
                 else
@@ -125,17 +125,17 @@ namespace DRASANEX.JXC.Lib
                 if (nv["兑换类型"] == "1" && item["兑换类型"].ToString() == "2")
                 {
                     if (string.IsNullOrEmpty(nv["兑换积分"]))
-                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},sync=2 WHERE ID={1}", (Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig)), item["会员标识"]);
+                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额+{0},sync=2 WHERE ID={1}", (Convert.ToDecimal(item["兑换积分"]) / Convert.ToDecimal(pointConfig)), item["会员标识"]);
                     else
-                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},积分=积分+{1}-@Points,sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig)), item["兑换积分"], item["会员标识"]);
+                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额+{0},积分=积分+{1}-@Points,sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToDecimal(nv["兑换积分"]) / Convert.ToDecimal(pointConfig)), item["兑换积分"], item["会员标识"]);
                     isSuccess = (objDB.ExecSqlCommandForAffectRow(sql, parameters) > 0);
                 }
                 else if (nv["兑换类型"] == "2" && item["兑换类型"].ToString() == "1")
                 {
                     if (string.IsNullOrEmpty(nv["兑换积分"]))
-                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},sync=2 WHERE ID={1}", (Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig)), item["会员标识"]);
+                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},sync=2 WHERE ID={1}", (Convert.ToDecimal(item["兑换积分"]) / Convert.ToDecimal(pointConfig)), item["会员标识"]);
                     else
-                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},积分=积分+{1}-@Points,sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig)), item["兑换积分"], item["会员标识"]);
+                        sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},积分=积分+{1}-@Points,sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToDecimal(item["兑换积分"]) / Convert.ToDecimal(pointConfig)), item["兑换积分"], item["会员标识"]);
                     isSuccess = (objDB.ExecSqlCommandForAffectRow(sql, parameters) > 0);
                 }
             }
@@ -160,7 +160,7 @@ namespace DRASANEX.JXC.Lib
             //若兑换类型为余额则会员余额减少
             if (item["兑换类型"].ToString() == "1")
             {
-                sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},积分=积分+{1},sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToInt32(item["兑换积分"]) / Convert.ToInt32(pointConfig)), item["兑换积分"], item["会员标识"]);
+                sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},积分=积分+{1},sync=2,ut=GETDATE() WHERE ID={2}", (Convert.ToDecimal(item["兑换积分"]) / Convert.ToDecimal(pointConfig)), item["兑换积分"], item["会员标识"]);
                 isSuccess = (objDB.ExecSqlCommandForAffectRow(sql) > 0);
             }
             else
@@ -199,7 +199,7 @@ namespace DRASANEX.JXC.Lib
 
             if (objDB.ExecSqlCommandForAffectRow(sql) > 0)
             {
-                sql = string.Format("UPDATE SY_会员信息 SET 余额={0},sync=2,ut=GETDATE() WHERE ID={1}", newBalance, item["会员标识"]);
+                sql = string.Format("UPDATE SY_会员信息 SET 余额=余额+{0},sync=2,ut=GETDATE() WHERE ID={1}", newBalance - Convert.ToDecimal(item["当前余额"]), item["会员标识"]);
                 return (objDB.ExecSqlCommandForAffectRow(sql) > 0);
             }
             else
@@ -216,7 +216,7 @@ namespace DRASANEX.JXC.Lib
             //获取充值信息,当前余额
             DataRow item = objDB.ExecSqlForDataRow(string.Format("SELECT 会员标识,充值金额,赠送金额,当前余额 FROM SY_充值 WHERE {0}", keyWhere));
             decimal newBalance = Convert.ToDecimal(item["当前余额"]) - Convert.ToDecimal(item["充值金额"]) - Convert.ToDecimal(item["赠送金额"]);
-            string sql = string.Format("UPDATE SY_会员信息 SET 余额={0},sync=2,ut=GETDATE() WHERE ID={1}", newBalance, item["会员标识"]);
+            string sql = string.Format("UPDATE SY_会员信息 SET 余额=余额-{0},sync=2,ut=GETDATE() WHERE ID={1}", Convert.ToDecimal(item["当前余额"]) - newBalance, item["会员标识"]);
             return (objDB.ExecSqlCommandForAffectRow(sql) > 0);
         }
     }
