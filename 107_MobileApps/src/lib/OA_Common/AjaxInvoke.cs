@@ -13,6 +13,11 @@ namespace DRASANEX.OA.Lib
 {
     public class AjaxInvoke
     {
+        private static string SqlText(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         #region ----考勤登记管理
 
         public static DataTable GetKaoQinRegisterDT(object sqlWhere, object orderBy, object pageSize, object pageIndex)
@@ -61,8 +66,13 @@ from OA_考勤设置 T WHERE 上班日={1}
                     else
                     {
                         typeRows = typeTB.Select("上班日=0");
-                        sql = string.Format(sql, eaUser.UserID, typeRows[0]["上班日"], typeRows[0]["排班类型"]);
-                        resultDT = objDB.ExecSqlForTable(sql);
+                        if (typeRows.Length > 0)
+                        {
+                            sql = string.Format(sql, eaUser.UserID, typeRows[0]["上班日"], typeRows[0]["排班类型"]);
+                            resultDT = objDB.ExecSqlForTable(sql);
+                        }
+                        else
+                            resultDT = objDB.ExecSqlForTable("SELECT *,0 AS 操作 FROM OA_考勤设置 WHERE 0=1");
                     }
                 }
             }
@@ -119,7 +129,7 @@ from OA_考勤设置 T WHERE 上班日={1}
                 sql = @"INSERT INTO OA_考勤记录(登记编号,排班类型,班次,登记类型,姓名,年度,月份,日期,登记时间,违规类型,违规分钟数,IP,照片,备注,CorpID,UserID)VALUES(@登记编号,@排班类型,@班次,@登记类型,@姓名,@年度,@月份,@日期,@登记时间,@违规类型,@违规分钟数,@IP,@照片,@备注,@CorpID,@UserID)";
                 SqlParameter[] param = { new SqlParameter("@登记编号",id),new SqlParameter("@排班类型",settingRow["排班类型"]),new SqlParameter("@班次",settingRow["班次"]),new SqlParameter("@登记类型",settingRow["登记类型"]),new SqlParameter("@姓名",eaUser.UserName)
                                               , new SqlParameter("@年度",DateTime.Now.Year),new SqlParameter("@月份",DateTime.Now.Month),new SqlParameter("@日期",DateTime.Now.Day)
-                                              , new SqlParameter("@登记时间",DateTime.Now),new SqlParameter("@违规类型",violationType),new SqlParameter("@违规分钟数",minutes),new SqlParameter("@IP",ip),new SqlParameter("@照片",path),new SqlParameter("@备注",remark)
+                                              , new SqlParameter("@登记时间",DateTime.Now),new SqlParameter("@违规类型",violationType),new SqlParameter("@违规分钟数",minutes),new SqlParameter("@IP",ip),new SqlParameter("@照片",(object)path ?? DBNull.Value),new SqlParameter("@备注",(object)remark ?? DBNull.Value)
                                               ,new SqlParameter("@CorpID",eaUser.CorpID),new SqlParameter("@UserID",eaUser.UserID) };
 
                 result = DB.ExecSqlCommandForAffectRow(sql, param) > 0;
@@ -133,7 +143,7 @@ from OA_考勤设置 T WHERE 上班日={1}
                     else
                         sql = string.Format(@"UPDATE OA_考勤记录 SET 照片=@照片,备注=@备注 WHERE 编号={0}", obj);
 
-                    SqlParameter[] param = { new SqlParameter("@备注", remark), new SqlParameter("@照片", (object)path ?? DBNull.Value) };
+                    SqlParameter[] param = { new SqlParameter("@备注", (object)remark ?? DBNull.Value), new SqlParameter("@照片", (object)path ?? DBNull.Value) };
                     result = DB.ExecSqlCommandForAffectRow(sql, param) > 0;
                 }
                 else if (regType == 1)
@@ -143,7 +153,7 @@ from OA_考勤设置 T WHERE 上班日={1}
                     else
                         sql = string.Format(@"UPDATE OA_考勤记录 SET 登记时间=@登记时间,违规类型=@违规类型,违规分钟数=@违规分钟数,IP=@IP,照片=@照片,备注=@备注 WHERE 编号={0}", obj);
 
-                    SqlParameter[] param = { new SqlParameter("@登记时间", DateTime.Now), new SqlParameter("@违规类型", violationType), new SqlParameter("@违规分钟数", minutes), new SqlParameter("@IP", ip), new SqlParameter("@备注", remark), new SqlParameter("@照片", (object)path ?? DBNull.Value) };
+                    SqlParameter[] param = { new SqlParameter("@登记时间", DateTime.Now), new SqlParameter("@违规类型", violationType), new SqlParameter("@违规分钟数", minutes), new SqlParameter("@IP", ip), new SqlParameter("@备注", (object)remark ?? DBNull.Value), new SqlParameter("@照片", (object)path ?? DBNull.Value) };
                     result = DB.ExecSqlCommandForAffectRow(sql, param) > 0;
                 }
             }
@@ -501,11 +511,11 @@ GROUP BY 年份,月份,部门", eaUser.CorpID);
 
             if (!string.IsNullOrEmpty(nv["期初库存"]) && nv["期初库存"] != "0")
             {
-                sqlCmd = string.Format(  @"IF EXISTS(SELECT 1 FROM OAB_用品库存状况 WHERE 用品编号={0})
-                                UPDATE OAB_用品库存状况 SET 入库数量={1},期初数量={1} WHERE 用品编号={0} ELSE 
-                                INSERT INTO OAB_用品库存状况(用品编号,用品名称,进货单价,入库数量,入库时间,库存数量,期初数量,CorpID)VALUES({0},'{2}',{3},{1},GETDATE(),{1},{1},{4})"
-                                        , nv["ID"],nv["期初库存"], nv["名称"], nv["进货价"],eaUser.CorpID);
-                bResult = objDB.ExecSqlCommand(sqlCmd);
+                sqlCmd = @"IF EXISTS(SELECT 1 FROM OAB_用品库存状况 WHERE 用品编号=@用品编号)
+                                UPDATE OAB_用品库存状况 SET 入库数量=@数量,期初数量=@数量 WHERE 用品编号=@用品编号 ELSE 
+                                INSERT INTO OAB_用品库存状况(用品编号,用品名称,进货单价,入库数量,入库时间,库存数量,期初数量,CorpID)VALUES(@用品编号,@用品名称,@进货单价,@数量,GETDATE(),@数量,@数量,@CorpID)";
+                SqlParameter[] param = { new SqlParameter("@用品编号", (object)nv["ID"] ?? DBNull.Value), new SqlParameter("@数量", nv["期初库存"]), new SqlParameter("@用品名称", (object)nv["名称"] ?? DBNull.Value), new SqlParameter("@进货单价", (object)nv["进货价"] ?? DBNull.Value), new SqlParameter("@CorpID", eaUser.CorpID) };
+                bResult = objDB.ExecSqlCommandForAffectRow(sqlCmd, param) > 0;
                 if(!bResult)
                     return false;
             }
@@ -547,13 +557,13 @@ GROUP BY 年份,月份,部门", eaUser.CorpID);
             if (nv["直接入库"] == "1")
             {
                 //修改状态
-                sqlCmd += string.Format(@"UPDATE OAB_用品入库单 SET 入库状态=1 WHERE 单号='{0}';UPDATE OAB_用品入库单明细 SET 入库状态=1 WHERE 单号='{0}'", nv["单号"]);
+                sqlCmd += string.Format(@"UPDATE OAB_用品入库单 SET 入库状态=1 WHERE 单号='{0}';UPDATE OAB_用品入库单明细 SET 入库状态=1 WHERE 单号='{0}'", SqlText(nv["单号"]));
                 bResult = objDB.ExecSqlCommand(sqlCmd);
                 if (!bResult)
                     return false;
 
                 //修改库存
-                DataTable DT = objDB.ExecSqlForTable(string.Format(@"SELECT 用品编号,用品名称,数量,单价 FROM OAB_用品入库单明细 WHERE 单号='{0}'", nv["单号"]));
+                DataTable DT = objDB.ExecSqlForTable(string.Format(@"SELECT 用品编号,用品名称,数量,单价 FROM OAB_用品入库单明细 WHERE 单号='{0}'", SqlText(nv["单号"])));
                 DataRow DR;
                 List<string> allCmd = new List<string>();
                 foreach (DataRow DRItem in DT.Rows)
@@ -562,7 +572,7 @@ GROUP BY 年份,月份,部门", eaUser.CorpID);
                     allCmd.Add(string.Format(@"IF EXISTS(SELECT 1 FROM OAB_用品库存状况 WHERE 用品编号={0})
                                 UPDATE OAB_用品库存状况 SET 库存数量=库存数量+{1},用品名称='{2}',进货单价={3},入库数量=入库数量+{1},入库时间='{4}',供货商={5} WHERE 用品编号={0} ELSE 
                                 INSERT INTO OAB_用品库存状况(用品编号,用品名称,进货单价,入库数量,入库时间,库存数量,供货商,CorpID)VALUES({0},'{2}',{3},{1},'{4}',{1},{5},{6})"
-                    , DR["用品编号"], DR["数量"],DR["用品名称"], DR["单价"], DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), string.IsNullOrEmpty(nv["供货商"]) ? "NULL": "'"+nv["供货商"]+"'",eaUser.CorpID));
+                    , DR["用品编号"], DR["数量"],DR["用品名称"], DR["单价"], DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), string.IsNullOrEmpty(nv["供货商"]) ? "NULL": "'"+SqlText(nv["供货商"])+"'",eaUser.CorpID));
 
                     allCmd.Add(string.Format(@"UPDATE OAB_办公用品信息 SET 库存=(SELECT SUM(库存数量) FROM OAB_用品库存状况 WHERE 用品编号={0}) WHERE ID={0}", DR["用品编号"]));
                 }
@@ -850,7 +860,7 @@ SELECT 用品编号,用品名称,进货单价,库存数量,库存数量,0,{1},{0
             bool bResult = true;
             DorraTor.EaLogin.EaUser eaUser = DorraTor.EaLogin.EaUser.Instance;
 
-            sqlCmd = string.Format(@"UPDATE OAB_库存盘点单明细 SET 单号='{0}' WHERE 单号 IS NULL AND UserID={1}", nv["单号"], eaUser.UserID);
+            sqlCmd = string.Format(@"UPDATE OAB_库存盘点单明细 SET 单号='{0}' WHERE 单号 IS NULL AND UserID={1}", SqlText(nv["单号"]), eaUser.UserID);
             bResult = objDB.ExecSqlCommandForAffectRow(sqlCmd) > 0;
             if (!bResult)
                 return false;
@@ -862,7 +872,7 @@ SELECT 用品编号,用品名称,进货单价,库存数量,库存数量,0,{1},{0
             //修改库存
             if (bAdjust)
             {
-                DataTable DT = objDB.ExecSqlForTable(string.Format(@"SELECT 用品编号,盘点库存 FROM OAB_库存盘点单明细 WHERE 单号='{0}'", nv["单号"]));
+                DataTable DT = objDB.ExecSqlForTable(string.Format(@"SELECT 用品编号,盘点库存 FROM OAB_库存盘点单明细 WHERE 单号='{0}'", SqlText(nv["单号"])));
                 DataRow DR;
                 List<string> allCmd = new List<string>();
                 foreach (DataRow DRItem in DT.Rows)
@@ -905,7 +915,7 @@ SELECT 用品编号,用品名称,进货单价,库存数量,库存数量,0,{1},{0
 <div style='padding-tp[:10px;'>{2}:{3}</div>
 <div><a href='{4}' target='_blank'>{5}</a></div>", nv["任务名称"], nv["任务描述"], "下达人", nv["下达人"], SystemRootConfig.UrlTrans("<BIZ>/hdgrid/hdgrid.aspx?fc=OA_XM_MyTask&dw=任务状态=0"), "打开系统链接查看"), nv["附件"], Convert.ToInt32(nv["CorpID"]));
                 }
-                catch { return true; }
+                catch { }
 
                 if (objDB.ExecSqlCommand(string.Format(@"UPDATE XM_任务单 SET TipID={0} WHERE 编号={1}", tipKey, id)) == true)
                     return true;
@@ -1010,7 +1020,7 @@ SELECT 用品编号,用品名称,进货单价,库存数量,库存数量,0,{1},{0
             int tipKey = MsgTip.InsertTip_One(MsgTip.TipType.List, Convert.ToInt64(nv["接收人编号"]), "新的问题反馈", nv["标题"], SystemRootConfig.UrlTrans("<BIZ>/hdgrid/hdgrid.aspx?fc=OA_XM_MyQuestionDeal&dw=处理状态=0"));
             if (tipKey > 0)
             {
-                if (objDB.ExecSqlCommand(string.Format(@"UPDATE XM_问题反馈 SET TipID={0} WHERE 编号='{1}'", tipKey, nv["编号"])) == true)
+                if (objDB.ExecSqlCommand(string.Format(@"UPDATE XM_问题反馈 SET TipID={0} WHERE 编号='{1}'", tipKey, SqlText(nv["编号"]))) == true)
                     return true;
             }
             return false;
