@@ -201,15 +201,15 @@ namespace DRASANEX.Webs.Lib
             switch (type)
             {
                 case "0":
-                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX('{0}',内部收件人账号)>0 AND BRead=0", eaUser.UserID);
+                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX(',{0},',','+内部收件人账号+',')>0 AND BRead=0", eaUser.UserID);
                     noDataInfo = "暂无未读电子邮件";
                     break;
                 case "1":
-                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX('{0}',内部收件人账号)>0 AND BRead=1", eaUser.UserID);
+                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX(',{0},',','+内部收件人账号+',')>0 AND BRead=1", eaUser.UserID);
                     noDataInfo = "暂无已读电子邮件";
                     break;
                 default:
-                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX('{0}',内部收件人账号)>0", eaUser.UserID);
+                    strWhere = string.Format("邮件状态=2 AND isdel=0 AND CHARINDEX(',{0},',','+内部收件人账号+',')>0", eaUser.UserID);
                     noDataInfo = "暂无电子邮件";
                     break;
             }
@@ -293,9 +293,9 @@ namespace DRASANEX.Webs.Lib
             List<string> userGroupsConds = new List<string>();
             foreach (string userGroup in userGroups)
             {
-                userGroupsConds.Add(string.Format("CHARINDEX('{0}',Roles)>0", userGroup == null ? null : userGroup.Replace("'", "''")));
+                userGroupsConds.Add(string.Format("CHARINDEX(',{0},',','+Roles+',')>0", userGroup == null ? null : userGroup.Replace("'", "''")));
             }
-            strWhere = string.Format("CorpID={0} AND [Type]=1 AND [Enabled]=1 AND (UserID={1} OR (Persons IS NOT NULL AND CHARINDEX('{1}',Persons)>0){2})", eaUser.CorpID, eaUser.UserID, userGroupsConds.Count == 0 ? "" : string.Format(" OR (Roles IS NOT NULL AND ({0}))", string.Join(" OR ", userGroupsConds.ToArray())));
+            strWhere = string.Format("CorpID={0} AND [Type]=1 AND [Enabled]=1 AND (UserID={1} OR (Persons IS NOT NULL AND CHARINDEX(',{1},',','+Persons+',')>0){2})", eaUser.CorpID, eaUser.UserID, userGroupsConds.Count == 0 ? "" : string.Format(" OR (Roles IS NOT NULL AND ({0}))", string.Join(" OR ", userGroupsConds.ToArray())));
             noDataInfo = "暂无待办工作";
              
             StringBuilder sbModuleData = new StringBuilder();
