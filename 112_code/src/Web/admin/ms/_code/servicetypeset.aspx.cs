@@ -86,7 +86,7 @@ public class gd_ms_servicetypeset : DorraTor.WebAdmin.PageBase, System.Web.Sessi
                 }
             }
         }
-        else if (!string.IsNullOrEmpty(jgdlx_del_ids))
+        if (!string.IsNullOrEmpty(jgdlx_del_ids))
         {
             string[] del_ids = jgdlx_del_ids.Split(',');
             foreach (string id in del_ids)
