@@ -10,7 +10,10 @@ namespace DRASANEX.DataService
 
         public bool AddRemindTime(string type, DateTime dt)
         {
-            Cache.DateTimeCheck.Add(dt, type);
+            lock (Cache.DateTimeCheck)
+            {
+                Cache.DateTimeCheck.Add(dt, type);
+            }
             return true;
         }
 
