@@ -79,7 +79,7 @@ namespace DorraTor.FrameWork.Web.UserGroup
         {
 
           TreeJson.AppendFormat("var tree{1} = new WebFXTreeItem('{0}',null,null,'','','{1}-{3}-{4}');tree.add(tree{1});{2}"
-            , row.GroupName, row.GroupCode, Environment.NewLine, row.IsLastLevel
+            , HttpUtility.JavaScriptStringEncode(row.GroupName), row.GroupCode, Environment.NewLine, row.IsLastLevel
             , row.GroupType);
 
         }
@@ -88,7 +88,7 @@ namespace DorraTor.FrameWork.Web.UserGroup
 				else
 				{
           TreeJson.AppendFormat("var tree{1} = new WebFXTreeItem('{0}',null,null,'','','{1}-{4}-{5}');{3}.add(tree{1});{2}"
-            , row.GroupName, row.GroupCode, Environment.NewLine
+            , HttpUtility.JavaScriptStringEncode(row.GroupName), row.GroupCode, Environment.NewLine
             , "tree" + row.ParentCode, row.IsLastLevel, row.GroupType);
         }
 			}
