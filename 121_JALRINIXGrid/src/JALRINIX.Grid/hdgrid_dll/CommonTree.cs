@@ -74,7 +74,7 @@ namespace HDGrid
             {
                 dr = dt.Rows[i];
                 builder.Append("this.nodes['" + (string.IsNullOrEmpty(dr["pid"].ToString())?"1":dr["pid"].ToString()) + "_" + dr["id"] + "']='");
-                builder.Append( "text:" + dr["name"] + ";");
+                builder.Append( "text:" + EncodeJsString(dr["name"].ToString()) + ";");
                 builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                 builder.Append("showno:" + dr["sort"] + ";");
                 builder.Append("';");
@@ -110,27 +110,27 @@ namespace HDGrid
                     result = newID;
                     break;
                 case "rename":
-                    sql = "UPDATE " + tableName + " SET name=@Name WHERE id=@ID";
+                    sql = "UPDATE " + tableName + " SET name=@Name WHERE id=@ID AND CorpID=" + EaUser.Instance.CorpID;
                     parameters.Add(CreateParameter("@Name", request.QueryString["Name"] ?? string.Empty));
                     parameters.Add(CreateParameter("@ID", request.QueryString["ID"]));
                     break;
                 case "delete":
-                    sql = "DELETE FROM " + tableName + " WHERE id=@ID";
+                    sql = "DELETE FROM " + tableName + " WHERE id=@ID AND CorpID=" + EaUser.Instance.CorpID;
                     parameters.Add(CreateParameter("@ID", request.QueryString["ID"]));
                     int deleteID;
                     if (int.TryParse(request.QueryString["ID"], out deleteID))
-                        sql += ";DELETE FROM " + tableName + " where id IN(" + GetAllSubClassIDs(deleteID.ToString()) + ")";
+                        sql += ";DELETE FROM " + tableName + " where id IN(" + GetAllSubClassIDs(deleteID.ToString()) + ") AND CorpID=" + EaUser.Instance.CorpID;
                     break;                                      
                 case "moveto":
                     int pid = Convert.ToInt32(DorraTor.ClassLib.SqlHelper.ExecuteScalar(DorraTor.FrameWork.Utility.Common.HDSSqlConnStr, CommandType.Text, "SELECT ISNULL(MAX(sort),0) FROM " + tableName + " WHERE pid=@DesID", CreateParameter("@DesID", request.QueryString["DesID"])));
-                    sql = "UPDATE " + tableName + " SET pid=@DesID,sort=" + (pid + 1) + " WHERE id=@SrcID";
+                    sql = "UPDATE " + tableName + " SET pid=@DesID,sort=" + (pid + 1) + " WHERE id=@SrcID AND CorpID=" + EaUser.Instance.CorpID;
                     parameters.Add(CreateParameter("@DesID", request.QueryString["DesID"]));
                     parameters.Add(CreateParameter("@SrcID", request.QueryString["SrcID"]));
                     break;
                 case "moveup":
                 case "movedown":
-                    sql = "UPDATE " + tableName + " SET sort=@SrcShowNO WHERE id=@DesID";
-                    sql += ";UPDATE " + tableName + " SET sort=@DesShowNO WHERE id=@SrcID";
+                    sql = "UPDATE " + tableName + " SET sort=@SrcShowNO WHERE id=@DesID AND CorpID=" + EaUser.Instance.CorpID;
+                    sql += ";UPDATE " + tableName + " SET sort=@DesShowNO WHERE id=@SrcID AND CorpID=" + EaUser.Instance.CorpID;
                     parameters.Add(CreateParameter("@SrcShowNO", request.QueryString["SrcShowNO"]));
                     parameters.Add(CreateParameter("@DesID", request.QueryString["DesID"]));
                     parameters.Add(CreateParameter("@DesShowNO", request.QueryString["DesShowNO"]));
@@ -149,6 +149,19 @@ namespace HDGrid
         private static SqlParameter CreateParameter(string name, string value)
         {
             return new SqlParameter(name, (object)value ?? DBNull.Value);
+        }
+
+        private static string EncodeJsString(string value)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in value)
+            {
+                if (c == '\\' || c == '\'' || c == '"' || c == '<' || c == '>' || c == '&' || c < ' ' || c == '\u2028' || c == '\u2029')
+                    sb.Append("\\u" + ((int)c).ToString("x4"));
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         /// <summary>
@@ -251,7 +264,7 @@ namespace HDGrid
                     strClassID = strClassID + ","+drSubClass["id"].ToString(); 
                 }
                 else
-                    strClassID += GetSubClassIDs(dt, drSubClass["id"].ToString());
+                    strClassID += GetZJSubClassIDs(dt, drSubClass["id"].ToString());
                     
             }
             return strClassID;
@@ -270,7 +283,7 @@ namespace HDGrid
 
             foreach (DataColumn dc in drTreeNode.Table.Columns)
             {
-                builder.Add("\"" + dc.ColumnName + "\":\"" + drTreeNode[dc.ColumnName].ToString() + "\"");
+                builder.Add("\"" + dc.ColumnName + "\":\"" + EncodeJsString(drTreeNode[dc.ColumnName].ToString()) + "\"");
             }
 
             return "({" + string.Join(",", builder.ToArray()) + "})";
@@ -347,7 +360,7 @@ namespace HDGrid
                 {
                     dr = dt.Rows[i];
                     builder.Append("this.nodes['" + dr["pid"] + "_" + dr["id"] + "']='");
-                    builder.Append("text:" + dr["name"] + ";");
+                    builder.Append("text:" + EncodeJsString(dr["name"].ToString()) + ";");
                     builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                     builder.Append("showno:" + dr["sort"] + ";");
                     builder.Append("islast:" + dr["islast"] + ";");
@@ -404,7 +417,7 @@ namespace HDGrid
                 {
                     dr = dt.Rows[i];
                     builder.Append("this.nodes['" + dr["pid"] + "_" + dr["id"] + "']='");
-                    builder.Append("text:" + dr["name"] + ";");
+                    builder.Append("text:" + EncodeJsString(dr["name"].ToString()) + ";");
                     builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                     builder.Append("showno:" + dr["sort"] + ";");
                     builder.Append("';");
