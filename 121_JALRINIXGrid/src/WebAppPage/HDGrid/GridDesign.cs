@@ -175,6 +175,7 @@ namespace QUALARA.AjaxInvoke
             DataSet ds = GetCacheConfigDataSet(fc);
             if (ds != null)
             {
+                ds = ds.Copy();
                 DataRow dr = ds.Tables[0].Rows[0];
                 dr["Info"] = "{\"ApplicationPath\":\"" + basePath + "\",\"CurrentUser\":\"" + EaUser.Instance.UserID.ToString()
                     + "\",\"DesignOpen\":" + (EaUser.Instance.UserID.ToString().Equals("999999") || EaUser.CheckPurview("EAFXTPHDG") ? "true" : ConfigurationSettings.AppSettings["DesignOpen"]) + ",\"CorpID\":"
@@ -228,6 +229,7 @@ namespace QUALARA.AjaxInvoke
         /// <returns></returns>
         public static DataSet GetConfigDataSetFromXML(string fc)
         {
+            if (!IsSafeFc(fc)) return null;
             string filePath = System.Web.HttpContext.Current.Server.MapPath(dataPath + fc + ".xml");
             DataSet ds = null;
             if (System.IO.File.Exists(filePath))
@@ -369,6 +371,7 @@ namespace QUALARA.AjaxInvoke
                 }
                 if (ds.Tables.Count > 4) ds.Tables.RemoveAt(4);
                 if (fc == null) fc = ds.Tables[0].Rows[0]["FC"].ToString();
+                if (!IsSafeFc(fc)) return false;
 
                 string filePath = System.Web.HttpContext.Current.Server.MapPath(dataPath + fc + ".xml");
                 ds.WriteXml(filePath, XmlWriteMode.WriteSchema); //将数据集写回到磁盘
@@ -414,6 +417,10 @@ namespace QUALARA.AjaxInvoke
                 if (pageSet.Contains("FC") && pageSet["FC"].ToString() != fc)
                 {
                     //当功能代码修改,需要创建新文件,文件命名为新的功能代码,原文件移除
+                    if (!IsSafeFc(fc) || !IsSafeFc(pageSet["FC"].ToString()))
+                    {
+                        return "1$功能代码无效！";
+                    }
                     string fcFilePath = System.Web.HttpContext.Current.Server.MapPath(dataPath + pageSet["FC"].ToString() + ".xml");
                     if (System.IO.File.Exists(fcFilePath))
                     {
@@ -674,6 +681,11 @@ namespace QUALARA.AjaxInvoke
 
         public GridDesign()
         {
+        }
+
+        private static bool IsSafeFc(string fc)
+        {
+            return fc != null && fc.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0;
         }
     }
 
