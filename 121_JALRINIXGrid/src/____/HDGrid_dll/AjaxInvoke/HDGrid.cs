@@ -451,7 +451,7 @@ namespace QUALARA.AjaxInvoke
                     else if (!Convert.ToBoolean(ret))
                         newID = -1;
 
-                    if (newID < 0)
+                    if (ret == null || !Convert.ToBoolean(ret))
                     {
                         objDB.RollTrans();
                         objDB.Dispose();
@@ -526,6 +526,7 @@ namespace QUALARA.AjaxInvoke
             catch
             {
                 objDB.RollTrans();
+                newID = -1;
             }
             objDB.Dispose();
             return newID;
@@ -820,6 +821,7 @@ namespace QUALARA.AjaxInvoke
             catch
             {
                 objDB.RollTrans();
+                iResult = -1;
             }
             objDB.Dispose();
             return iResult;
@@ -956,6 +958,7 @@ namespace QUALARA.AjaxInvoke
             catch
             {
                 objDB.RollTrans();
+                bResult = false;
             }
             objDB.Dispose();
 
@@ -1105,6 +1108,7 @@ namespace QUALARA.AjaxInvoke
         [AjaxMethod]
         public static string GetDataList(string connStr, string sql)
         {
+            sql = ValidateSql(sql);
             if (!_cached || HttpContext.Current.Cache[sql] == null)
             {
                 string ret = "";
@@ -1166,8 +1170,10 @@ namespace QUALARA.AjaxInvoke
 
         private static string ValidateSql(string sql)
         {
-            Regex myReg = new Regex("(delete)|(update)|(insert)|(truncate)|(sp_)", RegexOptions.IgnoreCase);
-            return myReg.Replace(sql, "");
+            Regex myReg = new Regex(@"\b((delete)|(update)|(insert)|(truncate)|(drop)|(alter)|(create)|(exec)|(execute)|(merge)|(grant))\b|\bsp_|\bxp_", RegexOptions.IgnoreCase);
+            string prev;
+            do { prev = sql; sql = myReg.Replace(sql, ""); } while (sql != prev);
+            return sql;
         }
 
         [AjaxMethod]
@@ -1322,7 +1328,7 @@ namespace QUALARA.AjaxInvoke
                     connStr = ConfigurationManager.ConnectionStrings[connStr].ConnectionString;
             }
             DbOperator objDB = DbBridge.GetDbOperator(connStr);
-            string ret = objDB.ExecuteScalarForNotNull(string.Format("SELECT [Value] FROM CO_Config WHERE Name='{0}' AND CorpID={1}", (name ?? "").Replace("'", "''"), corpID == null ? EaUser.Instance.CorpID.ToString() : corpID));
+            string ret = objDB.ExecuteScalarForNotNull(string.Format("SELECT [Value] FROM CO_Config WHERE Name='{0}' AND CorpID={1}", (name ?? "").Replace("'", "''"), corpID == null ? EaUser.Instance.CorpID.ToString() : Convert.ToInt64(corpID).ToString()));
             objDB.Dispose();
 
             if (string.IsNullOrEmpty(ret))
