@@ -29,7 +29,7 @@ namespace QUALARA.Components.Ajax
 
             if (HttpContext.Current.Request.Path.ToLower().IndexOf("hdexplorer") != -1)
                 basePath = HttpContext.Current.Request.Path.Substring(0, HttpContext.Current.Request.Path.ToLower().IndexOf("hdexplorer"));
-            else
+            else if (HttpContext.Current.Request.Path.ToLower().IndexOf("hdgrid") == -1)
                 basePath = "/";
 
             if (string.IsNullOrEmpty(dataPath))
@@ -42,6 +42,8 @@ namespace QUALARA.Components.Ajax
         [AjaxMethod()]
         public static DataTable GetConfigInfo(String fc)
         {
+            if (fc == null || fc.IndexOf("..") != -1 || fc.IndexOfAny(new char[] { '/', '\\' }) != -1)
+                return null;
             string dFilePath = HttpContext.Current.Server.MapPath(dataPath + fc + ".xml");
             DataSet dsFileInfo = null;
 
