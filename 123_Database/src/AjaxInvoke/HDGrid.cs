@@ -306,6 +306,7 @@ namespace QUALARA.AjaxInvoke {
 		public string GetDataList(string connStr, string sql) {
 			string dataList = "";
 			string aID = "";
+			sql = ValidateSql(sql);
 			DbOperator dbo = DbBridge.GetDbOperator(connStr);
 			DataTable dataFrom = dbo.ExecSqlForTable(sql);
 			dbo.Dispose();
@@ -339,7 +340,7 @@ namespace QUALARA.AjaxInvoke {
 		/// <param name="sql"></param>
 		/// <returns></returns>
 		private string ValidateSql(string sql) {
-			return new Regex("(delete)|(update)|(insert)|(truncate)|(sp_)", RegexOptions.IgnoreCase).Replace(sql, "");
+			return new Regex(@"\b(delete|update|insert|truncate)\b|\bsp_", RegexOptions.IgnoreCase).Replace(sql, "");
 		}
 		#endregion
 
