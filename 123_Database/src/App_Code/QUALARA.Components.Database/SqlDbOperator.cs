@@ -539,6 +539,7 @@ namespace QUALARA.Components.Database
             }
 
             SqlDataAdapter da = new SqlDataAdapter(commandText, m_Conn);
+            if (m_InTransaction) da.SelectCommand.Transaction = m_Trans;
             try
             {
                 if (Clear)
@@ -728,7 +729,7 @@ namespace QUALARA.Components.Database
                     {
                         m_Cmd.Parameters.Clear();
                     }
-                    SqlParameter ImageParam = new SqlParameter(":" + FieldName, SqlDbType.Text);
+                    SqlParameter ImageParam = new SqlParameter("@" + FieldName, SqlDbType.Text);
                     ImageParam.Value = FieldValue;  // Set the value of the parameter
                     m_Cmd.Parameters.Add(ImageParam); //Add the parameter to the command
                 }
@@ -898,6 +899,11 @@ namespace QUALARA.Components.Database
                 SetLastErrorMsg("执行存储过程出现异常！【异常代码】" + ex.ToString());
                 return false;
             }
+            finally
+            {
+                m_Cmd.Parameters.Clear();
+                m_Cmd.CommandType = CommandType.Text;
+            }
         }
 
         public bool ExecProcedure(string TableName, string ProcedureName, ref CParamsPack ParamsPack)
@@ -922,7 +928,10 @@ namespace QUALARA.Components.Database
 
                 for (int i = 0; i < ParamsNum; i++)
                 {
-                    param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]), Int32.Parse(ParamsPack[i].ParamLength));
+                    if (ParamsPack[i].ParamType == "P" || ParamsPack[i].ParamType == "T")
+                        param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]));
+                    else
+                        param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]), Int32.Parse(ParamsPack[i].ParamLength));
                     param[i].Value = ParamsPack[i].ParamValue;
                     m_Command.SelectCommand.Parameters.Add(param[i]);
                 }
@@ -960,7 +969,10 @@ namespace QUALARA.Components.Database
                 SqlParameter[] param = new SqlParameter[ParamsNum];
                 for (int i = 0; i < ParamsNum; i++)
                 {
-                    param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]), Int32.Parse(ParamsPack[i].ParamLength));
+                    if (ParamsPack[i].ParamType == "P" || ParamsPack[i].ParamType == "T")
+                        param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]));
+                    else
+                        param[i] = new SqlParameter("@" + ParamsPack[i].ParamName, FormatParamType(ParamsPack[i]), Int32.Parse(ParamsPack[i].ParamLength));
                     param[i].Value = ParamsPack[i].ParamValue;
                     m_Cmd.Parameters.Add(param[i]);
                 }
@@ -974,6 +986,11 @@ namespace QUALARA.Components.Database
             {
                 SetLastErrorMsg("执行存储过程出现异常！【异常代码】" + ex.ToString());
                 return null;
+            }
+            finally
+            {
+                m_Cmd.Parameters.Clear();
+                m_Cmd.CommandType = CommandType.Text;
             }
         }
 
