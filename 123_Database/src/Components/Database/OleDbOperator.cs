@@ -768,6 +768,7 @@ namespace QUALARA.Components.Database
             }
 
             OleDbDataAdapter myDA = new OleDbDataAdapter(commandText, this.m_Conn);
+            if (this.m_InTransaction) myDA.SelectCommand.Transaction = this.m_Trans;
             try
             {
                 if (Clear)
@@ -1076,7 +1077,7 @@ namespace QUALARA.Components.Database
                 }
                 else
                 {
-                    if (sqlWhere != "") sqlWhere = " where " + sqlWhere;
+                    if (!string.IsNullOrEmpty(sqlWhere)) sqlWhere = " where " + sqlWhere;
                 }
 
                 //如果库名称中包含select则表名采用后面的替换方式
@@ -1220,7 +1221,7 @@ namespace QUALARA.Components.Database
         {
             if (tableName.ToLower().IndexOf("select") != -1) tableName = ("(" + tableName.Replace("\r\n", " ") + ") TBN");
 
-            tableName = tableName.Replace("{0}", sqlWhere);
+            if (tableName.IndexOf("{0}") != -1) { tableName = tableName.Replace("{0}", sqlWhere); sqlWhere = ""; }
 
             string strSql = string.Empty;
 
