@@ -119,6 +119,7 @@ namespace QUALARA.Components.Database{
 		public Boolean ModifyItem(string FieldName, object FieldValue)
 		{
 			int cindex = FindIndex(FieldName);
+			if (cindex < 0) return false;
 			SField c = (SField) m_FieldList[cindex];
 			c.FieldValue = FieldValue;
 			m_FieldList[cindex] = c;
