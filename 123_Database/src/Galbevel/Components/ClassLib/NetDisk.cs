@@ -345,7 +345,8 @@ namespace QUALARA.Components.ClassLib
 			{
 				string aPath = HttpContext.Current.Request.ApplicationPath;
 				if(aPath!="/")aPath+="/";
-                if (Path.HasExtension(path))
+                newText = Path.GetFileName(newText);
+                if (!Directory.Exists(HttpContext.Current.Server.MapPath(aPath + path)))
                 {
                     FileInfo f = new FileInfo(HttpContext.Current.Server.MapPath(aPath + path));
                     if (f.Name != newText)
@@ -383,6 +384,7 @@ namespace QUALARA.Components.ClassLib
 				string aPath = HttpContext.Current.Request.ApplicationPath;
 				if(aPath!="/")aPath+="/";
                 string path;
+                text = Path.GetFileName(text);
                 path = HttpContext.Current.Server.MapPath(aPath + parentDir) + "\\" + text;
                 if (Path.HasExtension(path))
                 {
@@ -604,14 +606,14 @@ namespace QUALARA.Components.ClassLib
                         {
                             if (fileSize.StartsWith(">"))
                             {
-                                if (Convert.ToInt64(fileSize.Substring(1)) < fileInfo.Length * 1000)
+                                if (fileInfo.Length * 1000 < Convert.ToInt64(fileSize.Substring(1)))
                                 {
                                     continue;
                                 }
                             }
                             else if (fileSize.StartsWith("<"))
                             {
-                                if (Convert.ToInt64(fileSize.Substring(1)) > fileInfo.Length * 1000)
+                                if (fileInfo.Length * 1000 > Convert.ToInt64(fileSize.Substring(1)))
                                 {
                                     continue;
                                 }
@@ -1009,10 +1011,6 @@ namespace QUALARA.Components.ClassLib
                     if (fileType != "file")
                     {
                         if (f.Extension.ToLower() != "." + fileType.ToLower())
-                        {
-                            continue;
-                        }
-                        if (FileManager.IsTextFile(f.Extension))
                         {
                             continue;
                         }
