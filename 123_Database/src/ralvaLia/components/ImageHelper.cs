@@ -37,15 +37,16 @@ namespace QUALARA.Components.ClassLib
 
             Image NewImageFile = OldImageFile.GetThumbnailImage(NewImageWidth, NewImageHeight, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
             Bitmap NewBitmap = new Bitmap(NewImageFile);
+            OldImageFile.Dispose();
+            NewImageFile.Dispose();
 
             string SaveImagePath2 = UploadDirectory + NewFileName;
             NewBitmap.Save(SaveImagePath2, GetImageFormat(ThumbnailImageType));
 
-            OldImageFile.Dispose();
-            NewImageFile.Dispose();
             NewBitmap.Dispose();
 
-            File.Delete(OldImagePath + OldFileName);
+            if (!string.Equals(OldImagePath + OldFileName, SaveImagePath2, StringComparison.OrdinalIgnoreCase))
+                File.Delete(OldImagePath + OldFileName);
 
         }
 
@@ -245,7 +246,7 @@ namespace QUALARA.Components.ClassLib
         public static void GetThumbnailImage(string filePath, int width)
         {
             FileInfo file = new FileInfo(filePath);
-            string fileExtension = file.Extension;
+            string fileExtension = file.Extension.TrimStart('.');
             string IamgeName = filePath.Replace(file.Name, "small" + file.Name);
 
             Image iSource = Image.FromFile(filePath);
@@ -269,7 +270,7 @@ namespace QUALARA.Components.ClassLib
         public static void GetThumbnailImage(string filePath, int width, string newFilePath)
         {
             FileInfo file = new FileInfo(filePath);
-            string fileExtension = file.Extension;
+            string fileExtension = file.Extension.TrimStart('.');
 
             Image iSource = Image.FromFile(filePath);
             int height = int.Parse(Math.Floor(Height(iSource, width)).ToString());
