@@ -367,6 +367,7 @@ namespace QUALARA.Components.Database
 		/// <returns></returns>
 		public override int ExecCmd(string commandText)
 		{
+			m_Cmd.Connection = m_Conn;
 			m_Cmd.CommandText =commandText;
              if(m_InTransaction)
                 m_Cmd.Transaction=m_Trans;
@@ -384,12 +385,14 @@ namespace QUALARA.Components.Database
 		/// <returns>返回结果</returns>
 		public override int GetDS(string TBName,string Keys,string commandText,bool Clear,DataSet DS)
 		{ 
-			if (commandText.Substring(0,6).ToUpper() != "SELECT")
+			if (commandText.Length < 6 || commandText.Substring(0,6).ToUpper() != "SELECT")
 			{ 
 				return -1;
 			} 
 
 			OracleDataAdapter Adapter =new OracleDataAdapter(commandText,m_Conn);
+			if (m_InTransaction)
+				Adapter.SelectCommand.Transaction = m_Trans;
 			try
 			{
 				if (Clear)
@@ -674,8 +677,8 @@ namespace QUALARA.Components.Database
                 tableName = "(" + tableName.Replace("\r\n", " ") + ") TBN";
 			totalCount = Convert.ToInt32(ExecuteScalar("select count(*) from " + tableName + sqlWhere)); 
 			if (pageSize==0) return ExecSqlForTable("select "+selectedFields+" from " + tableName +sqlWhere + orderBy);
-			if(pageIndex==1)sqlStr="select top " + pageSize + " " + selectedFields + " from " + tableName  + sqlWhere + orderBy;
-			else sqlStr = "select " + selectedFields + " from (select top " + (pageIndex * pageSize) + " * from " + tableName  + sqlWhere + orderBy + ") AR where AR." + keyField + " not in (select top " + ((pageIndex - 1) * pageSize) + " "  + keyField + " from " + tableName + sqlWhere + orderBy + ")"; 
+			if(pageIndex==1)sqlStr="select * from (select " + selectedFields + " from " + tableName  + sqlWhere + orderBy + ") where rownum <= " + pageSize;
+			else sqlStr = "select " + selectedFields + " from (select AR.*, rownum RN_ from (select * from " + tableName  + sqlWhere + orderBy + ") AR where rownum <= " + (pageIndex * pageSize) + ") where RN_ > " + ((pageIndex - 1) * pageSize); 
 			return ExecSqlForTable(sqlStr);
 		}
 	} 
