@@ -11,6 +11,7 @@ namespace DorraTor.EaLogin
     public class LangCache
     {
         static Dictionary<string, Hashtable> _LangLib = new Dictionary<string, Hashtable>();
+        static readonly object _lock = new object();
 
         public static Dictionary<string, Hashtable> LangLib
         {
@@ -19,11 +20,12 @@ namespace DorraTor.EaLogin
 
         public static void Clear()
         {
-            _LangLib.Clear();
+            lock (_lock) _LangLib.Clear();
         }
 
         public static void Remove(string lang)
         {
+            lock (_lock)
             if (_LangLib.ContainsKey(lang))
             {
                 _LangLib.Remove(lang);
@@ -37,6 +39,7 @@ namespace DorraTor.EaLogin
                 return "";
             }
 
+            lock (_lock)
             if (_LangLib.ContainsKey(lang))
             {
                 if (_LangLib[lang].ContainsKey(key))
