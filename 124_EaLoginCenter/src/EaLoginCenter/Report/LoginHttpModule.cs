@@ -44,7 +44,7 @@ namespace DorraTor.EaLogin
             if (isWeb)
             {
                 bool isLogin = UserHandle.LoginCheck() == 1;
-                if (!isLogin && HttpContext.Current.Request.Url.ToString().StartsWith("http://localhost"))
+                if (!isLogin && HttpContext.Current.Request.IsLocal && HttpContext.Current.Request.Url.Host == "localhost")
                 {
                     isLogin = UserHandle.LoginCheck3() == 1;
                 }
@@ -75,7 +75,7 @@ namespace DorraTor.EaLogin
                         frameUrl = HttpUtility.UrlEncode(Const.FrameWorkUrl);
                     }
 
-                    if (initUrl.IndexOf("http://") != 0)
+                    if (initUrl.IndexOf("http://") != 0 && initUrl.IndexOf("https://") != 0)
                     {
                         initUrl = "http://" + domain + initUrl;
                     }
