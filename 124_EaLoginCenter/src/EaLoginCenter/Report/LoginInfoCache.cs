@@ -11,6 +11,7 @@ namespace DorraTor.EaLogin
         static Dictionary<string, EaUser> _cache = new Dictionary<string, EaUser>();
         static Dictionary<long, EaUser> _cache2 = new Dictionary<long, EaUser>();
         static DateTime _LastUpdateDate = DateTime.Now;
+        static readonly object _lock = new object();
 
         public static DateTime LastUpdateDate { get { return _LastUpdateDate; } set { _LastUpdateDate = value; } }
 
@@ -21,11 +22,14 @@ namespace DorraTor.EaLogin
 
         public static EaUser Get(long userID)
         {
-            if (_cache2.ContainsKey(userID))
+            lock (_lock)
             {
-                return _cache2[userID];
+                if (_cache2.ContainsKey(userID))
+                {
+                    return _cache2[userID];
+                }
+                return null;
             }
-            return null;
         }
 
         public static EaUser Get(long userID, long agentUserID)
@@ -35,11 +39,14 @@ namespace DorraTor.EaLogin
 
         public static EaUser Get(string key)
         {
-            if (_cache.ContainsKey(key))
+            lock (_lock)
             {
-                return _cache[key];
+                if (_cache.ContainsKey(key))
+                {
+                    return _cache[key];
+                }
+                return null;
             }
-            return null;
         }
 
         public static Dictionary<string, EaUser> Get()
@@ -50,9 +57,12 @@ namespace DorraTor.EaLogin
         public static void Add(EaUser info)
         {
             string key = string.Format("user_{0}_{1}", info.UserID, info.AgentUserID);
-            _cache[key] = info;
-            _cache2[info.UserID] = info;
-            LastUpdateDate = DateTime.Now;
+            lock (_lock)
+            {
+                _cache[key] = info;
+                _cache2[info.UserID] = info;
+                LastUpdateDate = DateTime.Now;
+            }
         }
 
         public static void Remove(long userID, long agentUserID)
@@ -63,25 +73,34 @@ namespace DorraTor.EaLogin
 
         static void Remove(string key)
         {
-            if (_cache.ContainsKey(key))
+            lock (_lock)
             {
-                _cache.Remove(key);
-                LastUpdateDate = DateTime.Now;
+                if (_cache.ContainsKey(key))
+                {
+                    _cache.Remove(key);
+                    LastUpdateDate = DateTime.Now;
+                }
             }
         }
 
         public static void Remove2(long key)
         {
-            if (_cache2.ContainsKey(key))
+            lock (_lock)
             {
-                _cache2.Remove(key);
+                if (_cache2.ContainsKey(key))
+                {
+                    _cache2.Remove(key);
+                }
             }
         }
 
         public static void Clear()
         {
-            _cache.Clear();
-            _cache2.Clear();
+            lock (_lock)
+            {
+                _cache.Clear();
+                _cache2.Clear();
+            }
         }
     }
 }
