@@ -48,7 +48,12 @@ namespace DorraTor.EaLogin
         /// <returns>成功(1)，密码错误(2)，用户不存在(3)，用户未开通(4)、客户端IP不固定(5)、客户端一用户多金蝶账套(6)、客户端版本不匹配(7)</returns>
         public int LoginCheck2(long userID, string pwd, string ip, ref string validate)
         {
-            pwd = SqlHelper.ExecuteScalar(Common.FrameWorkSqlConnStr, CommandType.Text, string.Format("SELECT Password FROM EA_User WHERE UserID={0}", userID)).ToString();
+            object storedPwd = SqlHelper.ExecuteScalar(Common.FrameWorkSqlConnStr, CommandType.Text, string.Format("SELECT Password FROM EA_User WHERE UserID={0}", userID));
+            if (storedPwd == null)
+            {
+                return 3;
+            }
+            pwd = storedPwd.ToString();
             return LoginCheck(userID, pwd, ip, 1, ref validate);
         }
         /// <summary>
@@ -691,7 +696,10 @@ namespace DorraTor.EaLogin
                             info.Purview.Remove(purviewCode);
                         }
 
-                        Cache.Add(info);
+                        if (info != null)
+                        {
+                            Cache.Add(info);
+                        }
                     }
                 }
             }
