@@ -11,8 +11,11 @@ namespace DorraTor.FrameWork.Utility
         private static Dictionary<int, Corp> _cache0 = new Dictionary<int, Corp>();
         public static Corp Get0(int corpid)
         {
-            if (_cache0.ContainsKey(corpid))
-                return _cache0[corpid];
+            lock (_cache0)
+            {
+                if (_cache0.ContainsKey(corpid))
+                    return _cache0[corpid];
+            }
             DataSet _ds = SqlHelper.ExecuteDataset(Common.EACommonConnStr, CommandType.Text,
                 string.Format("SELECT T1.dn FROM EAE_CorpConfig T INNER JOIN EAE_DNServer T1 ON  T.corpid={0} AND T.dnserver =T1.id", corpid));
             if (_ds == null || _ds.Tables.Count == 0)
@@ -23,14 +26,16 @@ namespace DorraTor.FrameWork.Utility
             DataRow _row = _dt.Rows[0];
             Corp _m= new Corp();
             _m.domainname = _row["dn"].ToString();
-            _cache0.Add(corpid, _m);
+            lock (_cache0)
+                _cache0[corpid] = _m;
             return _m;
         }
         private static Dictionary<int, Corp> _cache = new Dictionary<int, Corp>();
 
         public static void ClearCache(int corpid)
         {
-            _cache.Remove(corpid);
+            lock (_cache)
+                _cache.Remove(corpid);
         }
         public static Corp Get(string corpid)
         {
@@ -39,8 +44,11 @@ namespace DorraTor.FrameWork.Utility
         public static Corp Get(int corpid)
         {
             Corp _corp = null;
-            if (_cache.ContainsKey(corpid))
-                _corp = _cache[corpid];
+            lock (_cache)
+            {
+                if (_cache.ContainsKey(corpid))
+                    _corp = _cache[corpid];
+            }
             if (_corp != null && !string.IsNullOrEmpty(_corp.Name))
             {
                 return _corp;
@@ -56,10 +64,13 @@ namespace DorraTor.FrameWork.Utility
             if (_corp == null)
             {
                 _corp = DataHelper.FillEntity<Corp>(_row, false);
-                if (_cache.ContainsKey(corpid))
-                    _cache[corpid] = _corp;
-                else
-                    _cache.Add(corpid, _corp);
+                lock (_cache)
+                {
+                    if (_cache.ContainsKey(corpid))
+                        _cache[corpid] = _corp;
+                    else
+                        _cache.Add(corpid, _corp);
+                }
             }
             else
             {
