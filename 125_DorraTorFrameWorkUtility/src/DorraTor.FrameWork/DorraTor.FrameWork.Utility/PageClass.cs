@@ -82,7 +82,7 @@ namespace DorraTor.FrameWork.Utility
             string _innerSelect = "select top " + (pageIndex-1) * pageSize + " " + dataKeyCode + " from " + dataTableCode + " " + _strWhere;
             if (pageIndex > 0)
             {
-                _innerSelect +=sortString;
+                _innerSelect += " " + sortString;
                 _select += (_strWhere.Length > 0 ? "  and " : "  where ") + dataKeyCode + " not in(" + _innerSelect + ") ";
 
             }
