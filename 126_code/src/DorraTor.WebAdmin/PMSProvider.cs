@@ -216,7 +216,7 @@ namespace DorraTor.WebAdmin
                         }
                     }
                     catch {
-
+                        throw;
                     }
                     //内存信息并添加xml及时间依赖
                     HttpContext.Current.Cache.Insert(_ProjectDefaultAuthCache,
@@ -306,6 +306,10 @@ namespace DorraTor.WebAdmin
                     //添加角色权限
                     if (result == 1) {
                         IList<EnPMSProjectDefaultAuthItem> auth = getRoleDefaultAuth();
+                        if (auth == null) {
+                            result = -1;
+                            auth = new List<EnPMSProjectDefaultAuthItem>();
+                        }
                         foreach (EnPMSProjectDefaultAuthItem auth_c in auth) {
                             switch (auth_c.Type) {
                                 case EnPMSProjectDefaultAuthItem.AuthType.LastMenu:
