@@ -34,7 +34,7 @@ namespace DorraTor.WebAdmin
             {
                 row = dt.Rows[i];
                 sb.Append("this.nodes['" + (string.IsNullOrEmpty(row["pid"].ToString()) ? "1" : row["pid"].ToString()) + "_" + row["id"] + "']=\\\"");
-                sb.Append("text:" + row["name"] + ";");
+                sb.Append("text:" + HttpUtility.JavaScriptStringEncode(row["name"].ToString()) + ";");
                 sb.Append("nt:" + (row["islast"].ToString() == "1" ? "0" : "1") + ";");
                 sb.Append("showno:" + row["sort"] + ";");
                 sb.Append("\\\";");
@@ -69,31 +69,34 @@ namespace DorraTor.WebAdmin
                     newTreeID = sResult;
                     break;
                 case "rename":
-                    strResult = "UPDATE " + TABLENAME + " SET name=@Name,FullName=@FullName WHERE id=@ID";
+                    strResult = "UPDATE " + TABLENAME + " SET name=@Name,FullName=@FullName WHERE id=@ID AND CorpID=@CorpID";
                     parameters.Add(CreateParameter("@Name", req.QueryString["Name"] ?? string.Empty));
                     parameters.Add(CreateParameter("@FullName", req.QueryString["FullName"] ?? string.Empty));
                     parameters.Add(CreateParameter("@ID", req.QueryString["ID"]));
+                    parameters.Add(CreateParameter("@CorpID", EaUser.Instance.CorpID));
                     break;
                 case "delete":
                     long deleteID;
                     if (!long.TryParse(req.QueryString["ID"], out deleteID)) return "0";
-                    strResult = "DELETE FROM " + TABLENAME + " WHERE id=" + deleteID;
-                    strResult = strResult + ";DELETE FROM ZZ_Dept where id IN(" + GetAllDeptSubClassIDs(deleteID.ToString()) + ")";
+                    strResult = "DELETE FROM " + TABLENAME + " WHERE id=" + deleteID + " AND CorpID=" + EaUser.Instance.CorpID;
+                    strResult = strResult + ";DELETE FROM ZZ_Dept where id IN(" + GetAllDeptSubClassIDs(deleteID.ToString()) + ") AND CorpID=" + EaUser.Instance.CorpID;
                     break;
                 case "moveto":
                     int newShowNo = Convert.ToInt32(SqlHelper.ExecuteScalar(Common.FrameWorkSqlConnStr, CommandType.Text, "SELECT ISNULL(MAX(sort),0) FROM " + TABLENAME + " WHERE pid=@DesID", new SqlParameter[] { CreateParameter("@DesID", req.QueryString["DesID"]) }));
-                    strResult = "UPDATE " + TABLENAME + " SET pid=@DesID,sort=" + (newShowNo + 1) + " WHERE id=@SrcID";
+                    strResult = "UPDATE " + TABLENAME + " SET pid=@DesID,sort=" + (newShowNo + 1) + " WHERE id=@SrcID AND CorpID=@CorpID";
                     parameters.Add(CreateParameter("@DesID", req.QueryString["DesID"]));
                     parameters.Add(CreateParameter("@SrcID", req.QueryString["SrcID"]));
+                    parameters.Add(CreateParameter("@CorpID", EaUser.Instance.CorpID));
                     break;
                 case "moveup":
                 case "movedown":
-                    strResult = "UPDATE " + TABLENAME + " SET sort=@SrcShowNO WHERE id=@DesID";
-                    strResult += ";UPDATE " + TABLENAME + " SET sort=@DesShowNO WHERE id=@SrcID";
+                    strResult = "UPDATE " + TABLENAME + " SET sort=@SrcShowNO WHERE id=@DesID AND CorpID=@CorpID";
+                    strResult += ";UPDATE " + TABLENAME + " SET sort=@DesShowNO WHERE id=@SrcID AND CorpID=@CorpID";
                     parameters.Add(CreateParameter("@SrcShowNO", req.QueryString["SrcShowNO"]));
                     parameters.Add(CreateParameter("@DesID", req.QueryString["DesID"]));
                     parameters.Add(CreateParameter("@DesShowNO", req.QueryString["DesShowNO"]));
                     parameters.Add(CreateParameter("@SrcID", req.QueryString["SrcID"]));
+                    parameters.Add(CreateParameter("@CorpID", EaUser.Instance.CorpID));
                     break;
             }
             bool bl = (SqlHelper.ExecuteNonQuery(Common.FrameWorkSqlConnStr, CommandType.Text, strResult, parameters.ToArray()) > 0);
@@ -220,21 +223,21 @@ namespace DorraTor.WebAdmin
 
             string SQLString = "UPDATE ZZ_Dept SET Name=@name,FullName=@fullname,layer=@layer,islast=@islast,IsAlone=@IsAlone,电话=@电话,传真=@传真,部门地址=@部门地址,部门主管IDs=@部门主管IDs,上级主管领导IDs=@上级主管领导IDs,上级分管领导IDs=@上级分管领导IDs,部门主管=@部门主管,上级主管领导=@上级主管领导,上级分管领导=@上级分管领导,部门职能=@部门职能 WHERE id=@id";
             SqlParameter[] parameters ={
-					new SqlParameter("@name", name),
-					new SqlParameter("@fullname", fullname),
-					new SqlParameter("@layer", layer),
-					new SqlParameter("@islast", islast),
-                    new SqlParameter("@IsAlone", IsAlone),
-                    new SqlParameter("@电话",phone),
-                    new SqlParameter("@传真",fax),
-                    new SqlParameter("@部门地址",addr),
-                    new SqlParameter("@部门主管IDs",bmzg_ids),
-                    new SqlParameter("@上级主管领导IDs",sjzgld_ids),
-                    new SqlParameter("@上级分管领导IDs",sjfgld_ids),
-                    new SqlParameter("@部门主管",bmzg),
-                    new SqlParameter("@上级主管领导",sjzgld),
-                    new SqlParameter("@上级分管领导",sjfgld),
-                    new SqlParameter("@部门职能",bmzn),
+					CreateParameter("@name", name),
+					CreateParameter("@fullname", fullname),
+					CreateParameter("@layer", layer),
+					CreateParameter("@islast", islast),
+                    CreateParameter("@IsAlone", IsAlone),
+                    CreateParameter("@电话",phone),
+                    CreateParameter("@传真",fax),
+                    CreateParameter("@部门地址",addr),
+                    CreateParameter("@部门主管IDs",bmzg_ids),
+                    CreateParameter("@上级主管领导IDs",sjzgld_ids),
+                    CreateParameter("@上级分管领导IDs",sjfgld_ids),
+                    CreateParameter("@部门主管",bmzg),
+                    CreateParameter("@上级主管领导",sjzgld),
+                    CreateParameter("@上级分管领导",sjfgld),
+                    CreateParameter("@部门职能",bmzn),
                     CreateParameter("@id", sortID)
             };
             bool success = (SqlHelper.ExecuteNonQuery(Common.FrameWorkSqlConnStr, CommandType.Text, SQLString, parameters) > 0);
@@ -730,6 +733,7 @@ namespace DorraTor.WebAdmin
             HttpContext.Current.Cache.Remove(DorraTor.FrameWork.Utility.Const.CACHE_ORIGINAL_DEPARMENTS + "_" + corpID);
             HttpContext.Current.Cache.Remove(DorraTor.FrameWork.Utility.Const.CACHE_ALL_DEPARMENTS + "_" + corpID);
             HttpContext.Current.Cache.Remove(Const.CACHE_DEPT_TREE + "_" + corpID);
+            HttpContext.Current.Cache.Remove(Const.CACHE_DEPT_TREE + "2_" + corpID);
             HttpContext.Current.Cache.Remove(Const.CACHE_DEPT_TABLE + "_" + corpID);
         }
 
