@@ -276,9 +276,9 @@ namespace DorraTor.WebAdmin
                             dic.Add(dr["Validate"].ToString(), dr["MenuCode"].ToString());
                         }
                     }
+                    System.Web.HttpContext.Current.Cache.Insert(cacheKey, dic, null, DateTime.Now.AddDays(6), TimeSpan.Zero);
                 }
                 catch { }
-                System.Web.HttpContext.Current.Cache.Insert(cacheKey, dic, null, DateTime.Now.AddDays(6), TimeSpan.Zero);
             }
             else
             {
@@ -306,7 +306,7 @@ namespace DorraTor.WebAdmin
                 catch { }
                 return result;
             }
-            return 0;
+            return 1;
         }
 
         #region 私有方法
