@@ -139,7 +139,7 @@ namespace DorraTor.WebAdmin
 
                 if (m2 != null)
                 {
-                    return url.Replace("<" + key + ">", m2.Url);
+                    return url.Replace(m1.Value, m2.Url);
                 }
             }
             return url;
