@@ -59,7 +59,7 @@ namespace CALDATO.BIZ.Lib
 		{
 			return StaticSqlDbOperator.ExecSqlCommand(
 				string.Format("UPDATE SGD_工单信息 SET 工单状态=1,接收时间='{1}',接收人编号={2},接收人='{3}' WHERE 工单号='{0}'",
-					id, DateTime.Now.ToString(), EaUser.Instance.UserID, EaUser.Instance.UserName)
+					id.Replace("'", "''"), DateTime.Now.ToString(), EaUser.Instance.UserID, EaUser.Instance.UserName)
 			);
 		}
 		/// <summary>批量工单接收操作</summary>
@@ -67,7 +67,7 @@ namespace CALDATO.BIZ.Lib
 		{
 			return StaticSqlDbOperator.ExecSqlCommand(
 				string.Format("UPDATE SGD_工单信息 SET 工单状态=1,接收时间='{1}',接收人编号={2},接收人='{3}' WHERE 工单号 IN('{0}')",
-					ids.Replace(";", "','"), DateTime.Now.ToString(), EaUser.Instance.UserID, EaUser.Instance.UserName)
+					ids.Replace("'", "''").Replace(";", "','"), DateTime.Now.ToString(), EaUser.Instance.UserID, EaUser.Instance.UserName)
 			);
 		}
 		#endregion
@@ -491,6 +491,7 @@ namespace CALDATO.BIZ.Lib
 		/// <summary>工单配件-需求 </summary>
 		public static string WOPartsApply(string wid)
 		{
+			wid = (wid ?? "").Replace("'", "''");
 			string s = "";
 			bool b = true;
 			EaUser ea = EaUser.Instance;
@@ -633,7 +634,7 @@ namespace CALDATO.BIZ.Lib
 			#region 变量
 			string 工单号 = "工单号";
 			string 申请数量 = "申请数量";
-			string 指定备件ID = nv["指定备件ID"];
+			string 指定备件ID = Convert.ToInt64(nv["指定备件ID"]).ToString();
 			nv.Remove("指定备件ID");
 			#endregion
 			DataRow odrApply = objDB.ExecSqlForDataRow(string.Format("SELECT ID,工单号,申请数量,申请人编号,申请人,申请时间,CorpID FROM SGD_备件模糊申请 WHERE {0}", keyWhere));
@@ -882,7 +883,7 @@ namespace CALDATO.BIZ.Lib
 			string cmdSql = "";
 			EaUser ea = EaUser.Instance;
 			DbOperator objDB = DbBridge.GetDbOperator();
-			DataRow odrRALVORIA = objDB.ExecSqlForDataRow(string.Format("SELECT PersonName FROM LS_EAF.shfw_eaf.dbo.ZZ_Person WHERE UserID={0}", userID));
+			DataRow odrRALVORIA = objDB.ExecSqlForDataRow(string.Format("SELECT PersonName FROM LS_EAF.shfw_eaf.dbo.ZZ_Person WHERE UserID={0}", Convert.ToInt64(userID)));
 			objDB.BeginTrans();
 			while (true)
 			{
@@ -891,7 +892,7 @@ namespace CALDATO.BIZ.Lib
 				{
 					if (string.IsNullOrEmpty(gid.Trim())) continue;
 					cmdSql = string.Format(
-						"UPDATE SGD_工单信息 SET 工单状态=5,工程师编号=@工程师编号,工程师=@工程师,派单人编号=@派单人编号,派单人=@派单人,派单时间=@派单时间 WHERE 工单号='{0}'", gid);
+						"UPDATE SGD_工单信息 SET 工单状态=5,工程师编号=@工程师编号,工程师=@工程师,派单人编号=@派单人编号,派单人=@派单人,派单时间=@派单时间 WHERE 工单号='{0}'", gid.Replace("'", "''"));
 					SqlParameter[] odp = new SqlParameter[]
 					{
 						new SqlParameter("@工程师编号",userID),
@@ -904,7 +905,7 @@ namespace CALDATO.BIZ.Lib
 					if (!b) { break; }
 
 					string voucher = objDB.GetNewVoucher("PG", "SGD_工单派工", "单号", 4, Util.GetVoucherSuf(ea), null/*取数时不指定公司*/);
-					string gdType = objDB.ExecuteScalarForNotNull(string.Format("SELECT 工单类别 FROM SGD_工单信息 WHERE 工单号='{0}'", gid));
+					string gdType = objDB.ExecuteScalarForNotNull(string.Format("SELECT 工单类别 FROM SGD_工单信息 WHERE 工单号='{0}'", gid.Replace("'", "''")));
 					cmdSql = "INSERT INTO SGD_工单派工(单号,工单类别,工单号,工程师编号,工程师,是否改派,是否自动派单,派单人编号,派单人,派单时间,CorpID)VALUES(@单号,@工单类别,@工单号,@工程师编号,@工程师,0,0,@派单人编号,@派单人,@派单时间,@CorpID)";
 					odp = new SqlParameter[]
 					{
@@ -936,12 +937,12 @@ namespace CALDATO.BIZ.Lib
 			DbOperator objDB = DbBridge.GetDbOperator();
 			try
 			{
-				DataRow odrRALVORIA = objDB.ExecSqlForDataRow(string.Format("SELECT PersonName FROM LS_EAF.shfw_eaf.dbo.ZZ_Person WHERE UserID={0}", userID));
+				DataRow odrRALVORIA = objDB.ExecSqlForDataRow(string.Format("SELECT PersonName FROM LS_EAF.shfw_eaf.dbo.ZZ_Person WHERE UserID={0}", Convert.ToInt64(userID)));
 				objDB.BeginTrans();
 				while (true)
 				{
 					cmdSql = string.Format(
-						"UPDATE SGD_工单信息 SET 工程师编号=@工程师编号,工程师=@工程师,派单人编号=@派单人编号,派单人=@派单人,派单时间=@派单时间 WHERE 工单号='{0}'", gid);
+						"UPDATE SGD_工单信息 SET 工程师编号=@工程师编号,工程师=@工程师,派单人编号=@派单人编号,派单人=@派单人,派单时间=@派单时间 WHERE 工单号='{0}'", gid.Replace("'", "''"));
 					SqlParameter[] odp = new SqlParameter[]
 					{
 						new SqlParameter("@工程师编号",userID),
@@ -954,7 +955,7 @@ namespace CALDATO.BIZ.Lib
 					if (!b) { break; }
 
 					string voucher = objDB.GetNewVoucher("PG", "SGD_工单派工", "单号", 4, Util.GetVoucherSuf(ea), null/*取数时不指定公司*/);
-					string gdType = objDB.ExecuteScalarForNotNull(string.Format("SELECT 工单类别 FROM SGD_工单信息 WHERE 工单号='{0}'", gid));
+					string gdType = objDB.ExecuteScalarForNotNull(string.Format("SELECT 工单类别 FROM SGD_工单信息 WHERE 工单号='{0}'", gid.Replace("'", "''")));
 					cmdSql = "INSERT INTO SGD_工单派工(单号,工单类别,工单号,工程师编号,工程师,是否改派,改派原因,是否自动派单,派单人编号,派单人,派单时间,CorpID)VALUES(@单号,@工单类别,@工单号,@工程师编号,@工程师,1,@改派原因,0,@派单人编号,@派单人,@派单时间,@CorpID)";
 					odp = new SqlParameter[]
 					{
@@ -972,15 +973,15 @@ namespace CALDATO.BIZ.Lib
 					b = objDB.ExecSqlCommandForAffectRow(cmdSql, odp) > 0;
 					if (!b) break;
 
-					if (objDB.CheckExistRecord("SGD_工单配件申请", string.Format("工单号='{0}' AND 配件状态=1", gid)))
+					if (objDB.CheckExistRecord("SGD_工单配件申请", string.Format("工单号='{0}' AND 配件状态=1", gid.Replace("'", "''"))))
 					{
-						cmdSql = string.Format("DELETE FROM SGD_工单配件申请 WHERE 工单号='{0}' AND 配件状态=1", gid);
+						cmdSql = string.Format("DELETE FROM SGD_工单配件申请 WHERE 工单号='{0}' AND 配件状态=1", gid.Replace("'", "''"));
 						b = objDB.ExecSqlCommandForAffectRow(cmdSql) > 0;
 						if (!b) break;
 					}
-					else if (objDB.CheckExistRecord("SGD_工单配件申请", string.Format("工单号='{0}' AND 配件状态>0", gid)))
+					else if (objDB.CheckExistRecord("SGD_工单配件申请", string.Format("工单号='{0}' AND 配件状态>0", gid.Replace("'", "''"))))
 					{
-						cmdSql = string.Format("UPDATE SGD_工单配件申请 SET 申请人编号={0},申请人='{1}' WHERE 工单号='{2}' AND 配件状态>0", userID, odrRALVORIA["PersonName"], gid);
+						cmdSql = string.Format("UPDATE SGD_工单配件申请 SET 申请人编号={0},申请人='{1}' WHERE 工单号='{2}' AND 配件状态>0", Convert.ToInt64(userID), odrRALVORIA["PersonName"], gid.Replace("'", "''"));
 						b = objDB.ExecSqlCommandForAffectRow(cmdSql) > 0;
 						if (!b) break;
 					}
@@ -1150,7 +1151,7 @@ namespace CALDATO.BIZ.Lib
 					{
 						break;
 					}
-					cmdSql = string.Format("UPDATE SGD_工单收单明细 SET 交单号='{1}' WHERE 工单号 IN({0})", string.Format("'{0}'", gids.Replace(";", "','")), vno);
+					cmdSql = string.Format("UPDATE SGD_工单收单明细 SET 交单号='{1}' WHERE 工单号 IN({0})", string.Format("'{0}'", gids.Replace("'", "''").Replace(";", "','")), vno);
 					b = objDB.ExecSqlCommandForAffectRow(cmdSql) > 0;
 					if (!b)
 					{
@@ -1332,6 +1333,7 @@ namespace CALDATO.BIZ.Lib
 		/// <summary>保外结算审核</summary>
 		public static bool WOBaoWaiSettle_Audit(string gdh, long yesno)
 		{
+			gdh = (gdh ?? "").Replace("'", "''");
 			bool b = true;
 			EaUser ea = EaUser.Instance;
 			DbOperator objDB = DbBridge.GetDbOperator();
@@ -1357,7 +1359,7 @@ namespace CALDATO.BIZ.Lib
 			DbOperator objDB = DbBridge.GetDbOperator();
 			int totalRecord = 0;
 			EaUser ea = EaUser.Instance;
-			string gcsid = sqlWhere.ToString();
+			string gcsid = sqlWhere.ToString().Replace("'", "''");
 			DataTable odt1 = new DataTable();
 			odt1.Columns.Add("服务单", typeof(int));
 			odt1.Columns.Add("单号", typeof(string));
