@@ -7,12 +7,12 @@ namespace CALDATO.BIZ.Lib
     {
         public static string GetVoucherSuf(EaUser u)
         {
-            return u.CorpID.ToString() + u.UserID.ToString().Substring(u.UserID.ToString().Length - 3);
+            return u.CorpID.ToString() + u.UserID.ToString().Substring(System.Math.Max(0, u.UserID.ToString().Length - 3));
         }
 
         public static string GetVoucherSuf2(EaUser u)
         {
-            return u.CorpID.ToString() + u.UserID.ToString().Substring(u.UserID.ToString().Length - 2);
+            return u.CorpID.ToString() + u.UserID.ToString().Substring(System.Math.Max(0, u.UserID.ToString().Length - 2));
         }
     }
 }
