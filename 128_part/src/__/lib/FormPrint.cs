@@ -73,21 +73,21 @@ namespace CALDATO.BIZ.Lib
                                             {
                                                 if (str.StartsWith("@CU")) val = Util.MoneyToUpper(dr[str.Substring(3)].ToString());
                                             }else{
-                                                val = dr[str].ToString();
-                                                if (str == "税率") val = (Math.Round(Convert.ToDecimal(val) * 100, 3)).ToString() + "%";
+                                                val = HttpUtility.HtmlEncode(dr[str].ToString());
+                                                if (str == "税率") { if (!string.IsNullOrEmpty(val)) val = (Math.Round(Convert.ToDecimal(val) * 100, 3)).ToString() + "%"; }
                                                 else if (!string.IsNullOrEmpty(dateFormat) && !string.IsNullOrEmpty(val) && dr.Table.Columns[str].DataType.ToString() == "System.DateTime")
                                                 {
                                                     if (str.IndexOf("日期") != -1)
                                                         val = Util.FormatDate(dr[str], dateFormat.Substring(0, dateFormat.IndexOf(" ") == -1 ? dateFormat.Length : dateFormat.IndexOf(" ")));
                                                     else val = Util.FormatDate(dr[str], dateFormat);
-                                                    val = val.Replace(":00", "");
+                                                    val = Regex.Replace(val, "(:00)+$", "");
                                                 }
                                                 else if (!string.IsNullOrEmpty(val) && dr.Table.Columns[str].DataType.ToString() == "System.DateTime")
                                                 {
                                                     if (str.IndexOf("日期") != -1)
                                                         val = Util.FormatDate(dr[str], "yyyy-MM-dd");
                                                     else val = Util.FormatDate(dr[str], "yyyy-MM-dd HH:mm:ss");
-                                                    val = val.Replace(":00", "");
+                                                    val = Regex.Replace(val, "(:00)+$", "");
                                                 }
                                             }
                                             if (string.IsNullOrEmpty(val))
@@ -179,7 +179,7 @@ namespace CALDATO.BIZ.Lib
                     sb.Append(ReplaceItem(arrListHtml[0], dr, i + 1));
                     if (i == iTotal - 1)
                     {
-                        if (iTotal + 1 < pageSize)
+                        if (pageSize != 9999 && iTotal + 1 < pageSize)
                         {
                             sb.Append(ReplaceItem(arrListHtml[1], null, 0));
                             for (int j = 0; j < (pageSize - iTotal - 1) / 2; j++)
@@ -201,7 +201,7 @@ namespace CALDATO.BIZ.Lib
                 {
                     if (i == iTotal - 1)
                     {
-                        if (iTotal < pageSize)
+                        if (pageSize != 9999 && iTotal < pageSize)
                         {
                             sb.Append(ReplaceItem(arrListHtml[1], dr, i + 1));
                             for (int j = 0; j < (pageSize - iTotal) / 2; j++)
