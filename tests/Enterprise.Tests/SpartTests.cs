@@ -32,6 +32,14 @@ namespace Enterprise.Tests
         /// <summary>在明细表格 fc 里新增一行明细</summary>
         void AddItem(Browser browser, string fc, object values) => Assert.Equal("1", Open(browser, fc).Add(values));
 
+        /// <summary>出库明细加上一行（数量 2）再在表格上删去：保存出库单时它不再出库</summary>
+        void DeletedItem(Browser browser, string no, object values)
+        {
+            AddItem(browser, "BJ_OutDetail", values);
+            GridPage detail = Open(browser, "BJ_OutDetail");
+            Assert.True(detail.Delete(detail.Key(Int("SELECT AI FROM SBJ_出库单明细 WHERE 数量=2 AND 单号='" + no + "'"))));
+        }
+
         int Int(string sql) => Convert.ToInt32(site.Scalar(sql));
         decimal Dec(string sql) => Convert.ToDecimal(site.Scalar(sql));
         static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -90,6 +98,7 @@ namespace Enterprise.Tests
             using Browser admin = LogIn("100001");
             int store = Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'");
             AddItem(admin, "BJ_OutDetail", new { 单号 = no, 仓库 = "1", 备件 = "1701", 备件批次 = "B17001", 数量 = "3", 单价 = "30", 金额 = "90" });
+            DeletedItem(admin, no, new { 单号 = no, 仓库 = "1", 备件 = "1701", 备件批次 = "B17001", 数量 = "2", 单价 = "30", 金额 = "60" });
             Assert.Equal("1", Open(admin, "BJ_PaperApplyOut").Add(new { 单号 = no, 申请人编号 = eng.ToString(), 申请人 = "王工", 出库金额 = "90", 出库人 = "系统管理员", 出库时间 = Now }));
             Assert.Equal(store - 3, Int("SELECT 库存数量 FROM SCK_备件库存状况 WHERE 备件=1701 AND 备件批次='B17001'"));
             Assert.Equal(3, Int("SELECT 库存数量 FROM SCK_工程师新件库存 WHERE 工程师编号=" + eng + " AND 备件=1701 AND 备件批次='B17001'"));
@@ -457,6 +466,7 @@ namespace Enterprise.Tests
             Assert.Equal(0, Int("SELECT 结算状态 FROM SGD_工单信息 WHERE 工单号='" + gd + "'"));
 
             AddItem(admin, "BJ_OutDetail", new { 单号 = ck, 仓库 = "1", 备件 = "1701", 备件批次 = gd, 数量 = "1" });
+            DeletedItem(admin, ck, new { 单号 = ck, 仓库 = "1", 备件 = "1701", 备件批次 = gd, 数量 = "2" });
             Assert.Equal("1", Open(admin, "BJ_OldPartReturnOut").Add(new { 单号 = ck, 仓库 = "1", 出库人 = "系统管理员", 出库时间 = "2026-12-10 11:00:00" }));
             Assert.Equal(0, Int("SELECT 库存数量 FROM SCK_旧件库存状况 WHERE 工单号='" + gd + "'"));
             Assert.Equal(5, Int("SELECT 旧件去向 FROM SGD_维修旧件登记 WHERE 工单号='" + gd + "'"));

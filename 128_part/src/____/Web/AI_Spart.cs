@@ -806,6 +806,7 @@ ELSE UPDATE SCK_服务单工程师库存 SET 库存数量=库存数量+{3} WHERE
                 SQL = string.Format("UPDATE SBJ_出库单明细 SET mt=1,出库状态=1,出库人编号={1},出库人='{2}',出库时间='{3}' WHERE 单号='{0}';DELETE FROM SBJ_出库单明细 WHERE 单号='{0}' AND isdel=1", nv["单号"], nv["出库人编号"], nv["出库人"], nv["出库时间"]);
                 result = objDB.ExecSqlCommand(SQL);
                 if (!result) return false;
+                dt = objDB.ExecSqlForTable(string.Format("SELECT * FROM SBJ_出库单明细 WHERE 单号='{0}'", nv["单号"]));
 
                 List<string> listSQL=new List<string>();
                 foreach (DataRow dr in dt.Rows)
@@ -1284,9 +1285,10 @@ ELSE UPDATE SCK_服务单工程师库存 SET 库存数量=库存数量+{3} WHERE
             DataTable dt = objDB.ExecSqlForTable(string.Format("SELECT 仓库,备件批次,备件,数量 FROM SBJ_出库单明细 WHERE 单号='{0}'", nv["单号"]));
             if (dt.Rows.Count > 0)
             {
-                SQL = string.Format("UPDATE SBJ_出库单明细 SET mt=1,出库状态=1,出库人编号={1},出库人='{2}',出库时间='{3}' WHERE 单号='{0}';DELETE FROM SBJ_备件订购单明细 WHERE 单号='{0}' AND isdel=1", nv["单号"], nv["出库人编号"], nv["出库人"], nv["出库时间"]);
+                SQL = string.Format("UPDATE SBJ_出库单明细 SET mt=1,出库状态=1,出库人编号={1},出库人='{2}',出库时间='{3}' WHERE 单号='{0}';DELETE FROM SBJ_出库单明细 WHERE 单号='{0}' AND isdel=1", nv["单号"], nv["出库人编号"], nv["出库人"], nv["出库时间"]);
                 result = objDB.ExecSqlCommand(SQL);
                 if (!result) return false;
+                dt = objDB.ExecSqlForTable(string.Format("SELECT 仓库,备件批次,备件,数量 FROM SBJ_出库单明细 WHERE 单号='{0}'", nv["单号"]));
 
                 
                 List<string> listSQL = new List<string>();
@@ -1359,6 +1361,7 @@ ELSE UPDATE SCK_服务单工程师库存 SET 库存数量=库存数量+{3} WHERE
             bool result = true;
             EaUser user = EaUser.Instance;
             DbOperator objDB = DbBridge.GetDbOperator();
+            objDB.BeginTrans();
             DataTable dt = objDB.ExecSqlForTable(string.Format("SELECT AI,备件,备件批次,数量,申请人编号 FROM SBJ_新件退料申请 WHERE 配件状态=0 AND 申请人编号={0}", user.UserID));
             string ID = objDB.GetNewVoucher("XJTL", "SBJ_新件退料申请", "单号", 3, Util.GetVoucherSuf(user), null);
             foreach (DataRow dr in dt.Rows)
@@ -1376,6 +1379,8 @@ ELSE UPDATE SCK_服务单工程师库存 SET 库存数量=库存数量+{3} WHERE
                     break;
                 }
             }
+            if (result) objDB.CommitTrans();
+            else objDB.RollTrans();
             objDB.Dispose();
             if (!result && string.IsNullOrEmpty(r)) r = "提交失败";
             return r;
