@@ -12,7 +12,10 @@ namespace SELNORIO.DataService
 
         public bool AddRemindTime(string type, DateTime dt)
         {
-            SELNORIO.DataService.Cache.DateTimeCheck.Add(dt, type);
+            lock (SELNORIO.DataService.Cache.DateTimeCheck)
+            {
+                SELNORIO.DataService.Cache.DateTimeCheck.Add(dt, type);
+            }
             return true;
         }
     }
