@@ -53,7 +53,8 @@ namespace QUALARA.Components.ClassLib
                 throw new ArgumentException(string.Format("上传的文件大小（{0} 字节）超过了限制（{1} 字节）！", posted.ContentLength, maxSize - 1), "inputFile");
 
             string directory = uploadDirectory;
-            bool physical = Path.IsPathRooted(directory) && !directory.StartsWith("~") && Directory.Exists(directory);
+            bool physical = Path.IsPathRooted(directory) && !directory.StartsWith("~")
+                && (!directory.StartsWith("/") || Directory.Exists(directory) || directory.StartsWith(HttpRuntime.AppDomainAppPath ?? "~"));
             if (!physical && HttpContext.Current != null)
                 directory = HttpContext.Current.Server.MapPath(directory);
             if (!Directory.Exists(directory)) Directory.CreateDirectory(directory);
