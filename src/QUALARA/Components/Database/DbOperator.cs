@@ -524,6 +524,16 @@ namespace QUALARA.Components.Database
                     SetLastErrorMsg("字段 " + dc.ColumnName + " 的值格式不正确！【异常代码】" + ex.ToString());
                     return false;
                 }
+                catch (OverflowException ex)
+                {
+                    SetLastErrorMsg("字段 " + dc.ColumnName + " 的值格式不正确！【异常代码】" + ex.ToString());
+                    return false;
+                }
+                catch (InvalidCastException ex)
+                {
+                    SetLastErrorMsg("字段 " + dc.ColumnName + " 的值格式不正确！【异常代码】" + ex.ToString());
+                    return false;
+                }
                 field.FieldName = dc.ColumnName;
                 fields.Add(field);
                 literals.Add(ToSqlLiteral(value));
