@@ -289,7 +289,7 @@ INNER JOIN JXCI_商品信息 TT1 ON TT.商品编号=TT1.ID GROUP BY TT1.品牌",
             {
                 intMaxValueSplit = Convert.ToInt32(maxValue) / rowcount;
             }
-            chart1.Y_Axis.SetRange(0, Convert.ToDouble(maxValue) + intMaxValueSplit, Convert.ToInt32(maxValue) / rowcount);
+            chart1.Y_Axis.SetRange(0, Convert.ToDouble(maxValue) + intMaxValueSplit, intMaxValueSplit);
         }
         chart1.Y_Axis.Offset = false; 
         chart1.Y_Axis.TickLength = 4;
