@@ -58,7 +58,10 @@ namespace QUALARA.AjaxInvoke
             if (pUserID == "0") pUserID = curUser.UserID.ToString();
 
             if (cache)
+            {
                 ds = GridDesign.GetCacheConfigDataSet(fc);
+                if (ds != null) ds = ds.Copy();
+            }
             else
                 ds = GridDesign.GetConfigDataSetFromXML(fc);
 
