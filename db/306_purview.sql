@@ -1,5 +1,5 @@
 /*
-  权限（issue 6）：组与个人的可授权菜单、周边分类（权限范围）的配置
+  权限：组与个人的可授权菜单、周边分类（权限范围）的配置
   组与个人的可使用权限表（EA_GroupMenuPurview、EA_GroupFunctionPurview、EA_UserPurview）与授权配置 EA_GrantConfig 在 100_framework.sql。
 */
 

@@ -1,5 +1,5 @@
 /*
-  OA 邮件与短信（issue 13）
+  OA 邮件与短信
   OA_EmailTemplate   我的邮件模板（写信页“存为模板”，模板页列出、取内容、删除）
   OA_EmailSMTPSet    发送邮箱：类型 0 = 个人（mysmtp），1 = 单位（unitsmtp，每单位一行）
   COS_EmailSet       系统发送邮箱（按代码取，如 smtp_jqea；InformTool.Common.SSendEmail）

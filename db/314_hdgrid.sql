@@ -1,5 +1,5 @@
 /*
-  HDGrid 表格（issue 14）：下拉字典与分类树
+  HDGrid 表格：下拉字典与分类树
   CO_TypeName   代码→文字（t 表名，f 字段名，s 代码，v 文字，o 顺序；HDGrid_dll.Util.GetFieldTypeName）
   CO_TypeName2  单位的下拉选项（i 编号，t 表名，f 字段，v 文字，s 排序，d 单位；表格 CO_TypeName2、AjaxInvoke_EA.GetTypeName2DT）
                 isdel 为 HDGrid 的软删除标记（RealDelete=0 时删除只置 isdel=1）

@@ -1,5 +1,5 @@
 /*
-  HDGrid 业务钩子（issue 15）：OA 办公（DRASANEX.OA.Lib.AjaxInvoke）与 POS 会员（DRASANEX.JXC.Lib.AI_SY）写的表
+  HDGrid 业务钩子：OA 办公（DRASANEX.OA.Lib.AjaxInvoke）与 POS 会员（DRASANEX.JXC.Lib.AI_SY）写的表
   OA_考勤设置 / OA_考勤记录          考勤规则（上班日 0 每天、1–7 星期几、8 周末；登记类型 0 上班、1 下班；时间 'HH:mm'）与登记
   OA_深圳中控考勤机数据              考勤机导入的每日数据，月报表按它统计
   OA_工作计划 / OA_工作总结          Type 1 周、2 月、3 年；交给上级主管（TipID 为给主管的提示）

@@ -1,5 +1,5 @@
 /*
-  备件仓库与工程师库存（issue 17）：CALDATO.BIZ.Lib.AI_Spart / AI_RALVORIA 这两个 HDGrid 业务钩子写的表
+  备件仓库与工程师库存：CALDATO.BIZ.Lib.AI_Spart / AI_RALVORIA 这两个 HDGrid 业务钩子写的表
   入库单/出库单/订购单及明细、补库/退料/返库申请、临时额度申请、盘点单及明细、旧件库存、工单进程反馈与结算表、
   工程师出库配件对账、工程师配件押金、自购件报销。明细表的 mt/isdel 是表格编辑明细时的“已确认/待删除”标记。
   SGD_进程反馈（316_gd_hooks.sql）、SCW_工单结算表（312_cw.sql）也由这些钩子写

@@ -1,5 +1,5 @@
 /*
-  进销存统计、打印模板（issue 18）
+  进销存统计、打印模板
   JXCI_商品分类      商品分类树（CommonTree：id、pid、name、islast、sort、layer；根节点为 1）
   JXCI_商品信息      商品（ID 九位数字；品牌 = CO_TypeName2 中 t='JXCI_商品信息' AND f='品牌' 的 i）
   JXCI_仓库信息      仓库/门店；小票模板、退货小票模板为 CO_表单模板 的编号
@@ -30,7 +30,7 @@ CREATE TABLE JXCI_商品信息 (
     类别编号          int            NULL,
     专属商店          int            NULL,
     团队结算          decimal(18,2)  NULL DEFAULT 0,
-    进货价            decimal(18,2)  NULL,                 -- 进货价～最低售价、提成比例、兼职提成：业务员提成（问题 12）
+    进货价            decimal(18,2)  NULL,                 -- 进货价～最低售价、提成比例、兼职提成：业务员提成
     市场价            decimal(18,2)  NULL,
     零售价            decimal(18,2)  NULL,
     最低售价          decimal(18,2)  NULL,
@@ -69,7 +69,7 @@ CREATE TABLE JXCX_销售订单明细 (
     数量              decimal(18,2)  NULL DEFAULT 0,
     已出库数量        decimal(18,2)  NULL DEFAULT 0,
     单价              decimal(18,2)  NULL DEFAULT 0,
-    金额              decimal(18,2)  NULL DEFAULT 0,       -- 业务员提成按金额（问题 12）
+    金额              decimal(18,2)  NULL DEFAULT 0,       -- 业务员提成按金额
     入库状态          int            NULL DEFAULT 0,
     结算单号          int            NULL,
     结算状态          int            NULL DEFAULT 0,

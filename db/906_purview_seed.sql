@@ -1,5 +1,5 @@
 /*
-  权限（issue 6）的菜单、功能与配置。超级管理员组 ADM 拥有全部编码；
+  权限的菜单、功能与配置。超级管理员组 ADM 拥有全部编码；
   PurviewConst 中的编码：EAFSYSPURGRAGGM 组可授权管理，EAFSYSPURGRAUGM 人员可授权管理，EAFSYSPURUSGGUM 组可使用权限，
   EAFSYSPURUSGUUM 人员自定义权限，EAFSYSPURGTPTGP / EAFSYSPURGTPTSP 拥有某权限的组 / 人员；各自的 ...ADM 功能为管理（可修改）。
 */

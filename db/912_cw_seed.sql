@@ -1,5 +1,5 @@
 /*
-  收入统计与结算（问题 12）的种子：菜单“收入统计与结算”（EAF → EAFCWM → 末级菜单），
+  收入统计与结算的种子：菜单“收入统计与结算”（EAF → EAFCWM → 末级菜单），
   单位 2 的业务员提成设置、导师奖金分配规则、信息费标准（CW_XXYFee，元/单），以及业务员团队与其上月的销售
 */
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)

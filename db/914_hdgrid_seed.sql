@@ -1,5 +1,5 @@
 /*
-  HDGrid 表格（issue 14）的菜单与示例数据
+  HDGrid 表格的菜单与示例数据
   EAFXTP 系统平台：表格设计（EAFXTPHDG，也是 HDGrid 的设计权限）、下拉选项、下拉类型、分类、网络硬盘
 */
 

@@ -1,5 +1,5 @@
 /*
-  HDGrid 业务钩子（issue 15）的菜单、权限与基础行
+  HDGrid 业务钩子的菜单、权限与基础行
   EAFOFF 日常办公、EAFOAB 办公用品、EAFPOS POS会员：每个菜单打开一个 HDGrid 表格（web/hdgrid/Data/<fc>.xml）；
   普通用户组 ADMWDA 可用个人办公的菜单（登记考勤、计划总结、内部短信、待办、任务、问题、看公告）
   单位 2：每天的上班/下班登记（排班类型取下拉选项里的第一个“正常班”），月报表按自然月（OA_KQ_StartDay=1），10 积分换 1 元，一个会员

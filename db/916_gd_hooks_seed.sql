@@ -1,5 +1,5 @@
 /*
-  HDGrid 业务钩子（issue 16）：工单流程的菜单、审核人配置与基础行
+  HDGrid 业务钩子：工单流程的菜单、审核人配置与基础行
   EAFGDM 工单管理下每个菜单打开一个 HDGrid 表格（web/hdgrid/Data/<fc>.xml），表格的事件按名称调用 CALDATO.BIZ.Lib.AjaxInvoke；
   单位 2 的审核人（Corp.GetBizPerson：enabled 启用该级、tip 发提示、persons 人员、roles 角色）都是管理员 100001；
   普通用户组 ADMWDA 可用处理反馈与负激励申诉

@@ -1,5 +1,5 @@
 /*
-  进销存统计与打印模板（issue 18）的菜单与示例数据
+  进销存统计与打印模板的菜单与示例数据
   EAFJXC 进销存：销售构成、销售趋势、库存分布、打印模板（销售订单）、收款小票模板（超级管理员组 ADM 拥有全部权限）
 */
 INSERT INTO EA_SystemMenu (MenuCode, ParentCode, MenuName, MenuTip, LinkUrl, OrderNum, Type, IsOpen, Deving, CanAgent, CanDel, IsLoading, IsLastMenu)

@@ -95,7 +95,7 @@ namespace Enterprise.Tests
                 Assert.Contains("您没有查看拥有某权限的组/人员的权限", refused.Get("/Purview/PurviewToGroupOrPerson.aspx").Body);
             using (var before = LoginAs(100061))
                 Assert.DoesNotContain("menuEAFSYSPURGTPTGP", Createmenu(before));
-            // 组可使用权限的保存在用户组的处理程序（issue 5）；这里直接写入组的菜单与功能
+            // 组可使用权限的保存在用户组的处理程序；这里直接写入组的菜单与功能
             site.Execute(@"DELETE FROM EA_GroupMenuPurview WHERE GroupCode='ADMP06' DELETE FROM EA_GroupFunctionPurview WHERE GroupCode='ADMP06'
                 INSERT INTO EA_GroupMenuPurview(GroupCode,MenuCode) VALUES('ADMP06','EAFSYSPURGTPTGP')
                 INSERT INTO EA_GroupMenuPurview(GroupCode,MenuCode) VALUES('ADMP06','EAFSYSPURGTPTSP')
