@@ -192,8 +192,8 @@ namespace Enterprise.Tests
         [Fact]
         public void MaintenanceAccountClearsTheBusinessDataOfEveryUnit()
         {
-            // bj_cleardata（011）按单位清除或改值的表；其中三张只改值或只删一部分
-            string bj = File.ReadAllText(Path.Combine(site.Root, "011_WebAdmin/src/WebAdmin/WebAdmin/bj_cleardata.aspx.cs"));
+            // bj_cleardata 按单位清除或改值的表；其中三张只改值或只删一部分
+            string bj = File.ReadAllText(Path.Combine(site.Root, "src/DorraTor/WebAdmin/bj_cleardata.aspx.cs"));
             var named = Regex.Matches(bj, @"(?:DELETE FROM|UPDATE) (?:LS_EAF\.shfw_eaf\.dbo\.)?([^{\s]\S*)").Select(m => m.Groups[1].Value).Distinct().ToList();
             var emptied = named.Except(new[] { "SBE_工程师", "CW_银行账户", "SBI_电器型号" }).ToList();
             string[] framework = { "EA_User", "EA_SystemMenu", "ZZ_Unit", "EA_UserGroupUser" };
