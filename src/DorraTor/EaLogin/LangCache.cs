@@ -26,9 +26,11 @@ namespace DorraTor.EaLogin
         public static void Remove(string lang)
         {
             lock (_lock)
-            if (_LangLib.ContainsKey(lang))
             {
-                _LangLib.Remove(lang);
+                if (_LangLib.ContainsKey(lang))
+                {
+                    _LangLib.Remove(lang);
+                }
             }
         }
 
@@ -40,26 +42,28 @@ namespace DorraTor.EaLogin
             }
 
             lock (_lock)
-            if (_LangLib.ContainsKey(lang))
             {
-                if (_LangLib[lang].ContainsKey(key))
+                if (_LangLib.ContainsKey(lang))
                 {
-                    return _LangLib[lang][key].ToString();
+                    if (_LangLib[lang].ContainsKey(key))
+                    {
+                        return _LangLib[lang][key].ToString();
+                    }
+                    else
+                    {
+                        AddOneToDB(lang, key, pageUrl, subs);
+                        _LangLib[lang].Add(key, key.Substring(key.IndexOf("_") + 1));
+                        return key.Substring(key.IndexOf("_") + 1);
+                    }
                 }
                 else
                 {
-                    AddOneToDB(lang, key, pageUrl, subs);
-                    _LangLib[lang].Add(key, key.Substring(key.IndexOf("_") + 1));
-                    return key.Substring(key.IndexOf("_") + 1);
+                    Hashtable one = GetOneLangLib(lang, key, pageUrl, subs);
+                    if (one != null)
+                        return one[key].ToString();
+                    else
+                        return key.Substring(key.IndexOf("_") + 1);
                 }
-            }
-            else
-            {
-                Hashtable one = GetOneLangLib(lang, key, pageUrl, subs);
-                if (one != null)
-                    return one[key].ToString();
-                else
-                    return key.Substring(key.IndexOf("_") + 1);
             }
         }
 
