@@ -93,7 +93,7 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
         if ((ds == null) 
                     || (ds.Tables.Count == 0))
         {
-            return EscapeJs(QUALARA.Components.ClassLib.ExcelOperator.GetLastErrorMsg());
+            return System.Web.HttpUtility.JavaScriptStringEncode(QUALARA.Components.ClassLib.ExcelOperator.GetLastErrorMsg());
         }
         System.Data.DataTable dt = ds.Tables[0];
         int colCount = dt.Columns.Count;
@@ -303,9 +303,9 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
                     executeResult = false;
                     failMessages.Add(string.Format("第{0}条记录【{1}为{2}】导入失败（原因：{3}）", new object[] {
                                         (iPropValue + 1),
-                                        EscapeJs(dt.Columns[invalidIndex].ColumnName),
-                                        EscapeJs(currentDataRow[invalidIndex].ToString()),
-                                        EscapeJs(GetDbOp.GetLastErrorMsg())}));
+                                        System.Web.HttpUtility.JavaScriptStringEncode(dt.Columns[invalidIndex].ColumnName),
+                                        System.Web.HttpUtility.JavaScriptStringEncode(currentDataRow[invalidIndex].ToString()),
+                                        System.Web.HttpUtility.JavaScriptStringEncode(GetDbOp.GetLastErrorMsg())}));
                     if ((failMessages.Count > 5))
                     {
                         break;
@@ -357,16 +357,6 @@ public class Baseinfo_leadinmeasuretype_fromexcel : DorraTor.WebAdmin.BasePage, 
             }
         }
     }
-
-    private static string EscapeJs(string text)
-    {
-        if (text == null)
-        {
-            return "";
-        }
-        return text.Replace("\\", "\\\\").Replace("\'", "\\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("<", "\\x3c");
-    }
-
     public static string GetStringDBValue(string str)
     {
         if (((str == null) 

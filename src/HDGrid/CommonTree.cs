@@ -74,7 +74,7 @@ namespace HDGrid
             {
                 dr = dt.Rows[i];
                 builder.Append("this.nodes['" + (string.IsNullOrEmpty(dr["pid"].ToString())?"1":dr["pid"].ToString()) + "_" + dr["id"] + "']='");
-                builder.Append( "text:" + EncodeJsString(dr["name"].ToString()) + ";");
+                builder.Append( "text:" + System.Web.HttpUtility.JavaScriptStringEncode(dr["name"].ToString()) + ";");
                 builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                 builder.Append("showno:" + dr["sort"] + ";");
                 builder.Append("';");
@@ -149,19 +149,6 @@ namespace HDGrid
         private static SqlParameter CreateParameter(string name, string value)
         {
             return new SqlParameter(name, (object)value ?? DBNull.Value);
-        }
-
-        private static string EncodeJsString(string value)
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (char c in value)
-            {
-                if (c == '\\' || c == '\'' || c == '"' || c == '<' || c == '>' || c == '&' || c < ' ' || c == '\u2028' || c == '\u2029')
-                    sb.Append("\\u" + ((int)c).ToString("x4"));
-                else
-                    sb.Append(c);
-            }
-            return sb.ToString();
         }
 
         /// <summary>
@@ -283,7 +270,7 @@ namespace HDGrid
 
             foreach (DataColumn dc in drTreeNode.Table.Columns)
             {
-                builder.Add("\"" + dc.ColumnName + "\":\"" + EncodeJsString(drTreeNode[dc.ColumnName].ToString()) + "\"");
+                builder.Add("\"" + dc.ColumnName + "\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(drTreeNode[dc.ColumnName].ToString()) + "\"");
             }
 
             return "({" + string.Join(",", builder.ToArray()) + "})";
@@ -360,7 +347,7 @@ namespace HDGrid
                 {
                     dr = dt.Rows[i];
                     builder.Append("this.nodes['" + dr["pid"] + "_" + dr["id"] + "']='");
-                    builder.Append("text:" + EncodeJsString(dr["name"].ToString()) + ";");
+                    builder.Append("text:" + System.Web.HttpUtility.JavaScriptStringEncode(dr["name"].ToString()) + ";");
                     builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                     builder.Append("showno:" + dr["sort"] + ";");
                     builder.Append("islast:" + dr["islast"] + ";");
@@ -417,7 +404,7 @@ namespace HDGrid
                 {
                     dr = dt.Rows[i];
                     builder.Append("this.nodes['" + dr["pid"] + "_" + dr["id"] + "']='");
-                    builder.Append("text:" + EncodeJsString(dr["name"].ToString()) + ";");
+                    builder.Append("text:" + System.Web.HttpUtility.JavaScriptStringEncode(dr["name"].ToString()) + ";");
                     builder.Append("nt:" + (dr["islast"].ToString() == "1" ? "0" : "1") + ";");
                     builder.Append("showno:" + dr["sort"] + ";");
                     builder.Append("';");

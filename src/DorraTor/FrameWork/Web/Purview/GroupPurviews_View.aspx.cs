@@ -113,12 +113,12 @@ namespace DorraTor.FrameWork.Web.Purview
 
                     if (code.Length == 3)
                     {
-                        sb.AppendFormat("var tree{1} = new WebFXTreeItem(\"{0}\",null,null,'{4}',null,'{1}-{3}-{5}');tree.add(tree{1});{2}", JsEncode(name), code,Environment.NewLine,item.Value.Standby,ico,item.Value.TypeSelectionZone );
+                        sb.AppendFormat("var tree{1} = new WebFXTreeItem(\"{0}\",null,null,'{4}',null,'{1}-{3}-{5}');tree.add(tree{1});{2}", System.Web.HttpUtility.JavaScriptStringEncode(name), code,Environment.NewLine,item.Value.Standby,ico,item.Value.TypeSelectionZone );
 
                     }
                     else
                     {
-                        sb.AppendFormat("var tree{1} = new WebFXTreeItem(\"{0}\",null,null,'{5}',null,'{1}-{4}-{6}');{3}.add(tree{1});{2}", JsEncode(name), code, Environment.NewLine, "tree"+(code.Substring(0, code.Length - 3)), item.Value.Standby, ico, item.Value.TypeSelectionZone);
+                        sb.AppendFormat("var tree{1} = new WebFXTreeItem(\"{0}\",null,null,'{5}',null,'{1}-{4}-{6}');{3}.add(tree{1});{2}", System.Web.HttpUtility.JavaScriptStringEncode(name), code, Environment.NewLine, "tree"+(code.Substring(0, code.Length - 3)), item.Value.Standby, ico, item.Value.TypeSelectionZone);
                     }
                 }
             }
@@ -173,20 +173,6 @@ namespace DorraTor.FrameWork.Web.Purview
                 return "/Lib/Skin/ComImages/tupperware_green.png";
             }
             return "";
-        }
-
-        private static string JsEncode(string s)
-        {
-            if (s == null) return "";
-            StringBuilder b = new StringBuilder(s.Length);
-            foreach (char c in s)
-            {
-                if (c == '\\' || c == '"' || c == '\'' || c == '<' || c == '>' || c == '&' || c < ' ' || c == '\u2028' || c == '\u2029')
-                    b.AppendFormat("\\u{0:x4}", (int)c);
-                else
-                    b.Append(c);
-            }
-            return b.ToString();
         }
 
         #endregion

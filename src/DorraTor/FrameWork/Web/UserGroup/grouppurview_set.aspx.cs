@@ -61,20 +61,6 @@ namespace DorraTor.FrameWork.Web.UserGroup
             get { return this.Context.ApplicationInstance; }
         }
 
-        private static string JsEscape(string s)
-        {
-            if (s == null) return string.Empty;
-            StringBuilder b = new StringBuilder(s.Length);
-            foreach (char c in s)
-            {
-                if (c == '\\' || c == '\'' || c == '"' || c == '<' || c == '>' || c == '&' || c < ' ')
-                    b.AppendFormat("\\u{0:x4}", (int)c);
-                else
-                    b.Append(c);
-            }
-            return b.ToString();
-        }
-
         //访问是否有组可使用权限管理权限标志，0为没有，1为有
         public int IsHaveAdminPurview;
 
@@ -160,13 +146,13 @@ namespace DorraTor.FrameWork.Web.UserGroup
                 Tools.GetMenuIco(item.Type, ref imgRow);
                 if (item.MenuCode.Length == 3)//第一级菜单
                 {
-                    sb.AppendFormat("var tree{1} = new _t('{0}',null,null,'','{5}','','{4}-{3}');tree.add(tree{1});{2}", JsEscape(item.MenuName), item.MenuCode, Environment.NewLine, item.Type, Tools.Encode(item.MenuCode, "gume", _userID), imgRow);//编写树
+                    sb.AppendFormat("var tree{1} = new _t('{0}',null,null,'','{5}','','{4}-{3}');tree.add(tree{1});{2}", System.Web.HttpUtility.JavaScriptStringEncode(item.MenuName), item.MenuCode, Environment.NewLine, item.Type, Tools.Encode(item.MenuCode, "gume", _userID), imgRow);//编写树
                 }
                 else//不是第一级菜单
                 {
                     sb.AppendFormat(
                         "var tree{1} = new _t('{0}',null,null,'','{6}','','{5}-{4}');{3}.add(tree{1});{2}",
-                        JsEscape(item.MenuName), item.MenuCode, Environment.NewLine, "tree" + item.MenuCode.Substring(0, item.MenuCode.Length - 3), item.Type, Tools.Encode(item.MenuCode, "gume", _userID), imgRow);
+                        System.Web.HttpUtility.JavaScriptStringEncode(item.MenuName), item.MenuCode, Environment.NewLine, "tree" + item.MenuCode.Substring(0, item.MenuCode.Length - 3), item.Type, Tools.Encode(item.MenuCode, "gume", _userID), imgRow);
                 }
                 
              }
