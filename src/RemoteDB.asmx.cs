@@ -11,10 +11,20 @@ public class RemoteDB : System.Web.Services.WebService {
 
     public RemoteDB () {
     }
+
+    /// <summary>
+    /// 调用须带的标志：appSettings 的 RemoteDBFlag，未设时拒绝一切调用
+    /// </summary>
+    private static bool IsAccessFlag(string flag)
+    {
+        string accessFlag = System.Configuration.ConfigurationManager.AppSettings["RemoteDBFlag"];
+        return !string.IsNullOrEmpty(accessFlag) && flag == accessFlag;
+    }
+
     [WebMethod]
     public bool ExecSql(string sql, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return false;
         }
@@ -25,7 +35,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public bool ExecSqlCommand(string sql, SqlParameter[] parameters, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return false;
         }
@@ -36,7 +46,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public int ExecSqlCommandForAffectRow(string sql, SqlParameter[] parameters, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return -1;
         }
@@ -47,7 +57,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public int ExecSqlCommandForAffectRow2(string sql, string[] keys, string[] values, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return -1;
         }
@@ -65,7 +75,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public object ExecuteScalar(string sql, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return null;
         }
@@ -76,7 +86,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public string ExecuteScalarForNotNull(string sql, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return null;
         }
@@ -87,7 +97,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public DataTable ExecSqlForTable(string sql, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return null;
         }
@@ -100,7 +110,7 @@ public class RemoteDB : System.Web.Services.WebService {
     [WebMethod]
     public DataSet ExecSqlForDataSet(string sql, string flag)
     {
-        if (flag != "YOUR_ACCESS_FLAG")
+        if (!IsAccessFlag(flag))
         {
             return null;
         }
