@@ -68,7 +68,7 @@ public class Email_read : BasePage, System.Web.SessionState.IRequiresSessionStat
 
         //根据参数找到对应的邮件实体
         DbOperator db = DbBridge.GetDbOperator();
-        DataRow dr = db.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0}", id));
+        DataRow dr = db.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0} AND (UserID={1} OR CHARINDEX(',{1},',','+内部收件人账号+',')>0)", id, UserID));//只有发件人与内部收件人可读
         EmailSubject = dr["邮件主题"] + " - 读邮件 - " + Const.SystemName;
 
         ltSubject.Text = HttpUtility.HtmlEncode(dr["邮件主题"].ToString());
@@ -113,7 +113,7 @@ public class Email_read : BasePage, System.Web.SessionState.IRequiresSessionStat
         int.TryParse(Request.QueryString["id"], out id);
 
         if (
-            StaticSqlDbOperator.ExecSqlCommandForAffectRow("DELETE FROM OA_Email WHERE 编号=" + id)>0
+            StaticSqlDbOperator.ExecSqlCommandForAffectRow(string.Format("DELETE FROM OA_Email WHERE 编号={0} AND (UserID={1} OR CHARINDEX(',{1},',','+内部收件人账号+',')>0)", id, UserID))>0
            )
         {
             return "ok";

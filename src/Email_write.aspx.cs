@@ -129,7 +129,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
             if (Request.QueryString["reply"] == "1")
             {
 
-                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0}", QueryId()));
+                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0} AND (UserID={1} OR CHARINDEX(',{1},',','+内部收件人账号+',')>0)", QueryId(), UserID));//发件人与内部收件人可回复
                 内部收件人姓名.Value = dr["发件人"].ToString();
                 内部收件人账号.Value = dr["UserID"].ToString();
                 邮件主题.Value = "回复：" + dr["邮件主题"].ToString();
@@ -181,7 +181,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
             else if (Request.QueryString["transfer"] == "1")
             {
 
-                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0}", QueryId()));
+                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0} AND (UserID={1} OR CHARINDEX(',{1},',','+内部收件人账号+',')>0)", QueryId(), UserID));//发件人与内部收件人可转发
                 内部收件人姓名.Value = dr["发件人"].ToString();
                 内部收件人账号.Value = dr["UserID"].ToString();
                 邮件主题.Value = "转发：" + dr["邮件主题"].ToString();
@@ -190,7 +190,7 @@ public class Email_write : DorraTor.WebAdmin.BasePage, System.Web.SessionState.I
             }
             else if (Request.QueryString["draft"] == "1")
             {
-                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0}", QueryId()));
+                DataRow dr = dbo.ExecSqlForDataRow(string.Format("SELECT * FROM OA_Email WHERE 编号={0} AND UserID={1}", QueryId(), UserID));//草稿只有发件人可改
                 编号.Value = dr["编号"].ToString();
                 内部收件人姓名.Value = dr["内部收件人姓名"].ToString();
                 内部收件人账号.Value = dr["内部收件人账号"].ToString();
