@@ -315,11 +315,12 @@ public partial class gd_modi: BasePage
         try
         {
             string uid = Request.Form["用户ID"];
+            string ownGid = (Request.Form["gid"] ?? "").Replace("'", "''");//只改本单位这张工单的用户与电器
             if (!string.IsNullOrEmpty(uid))
             {     //如果老用户，只能改电话2，电话3 电话4
                 if (Request.Form["IsOldUser"] == "1")
                  {
-                     sql = string.Format("UPDATE SBI_用户信息 SET 电话2=@电话2,电话3=@电话3,电话4=@电话4 WHERE ID={0}", ParseId(uid));
+                     sql = string.Format("UPDATE SBI_用户信息 SET 电话2=@电话2,电话3=@电话3,电话4=@电话4 WHERE ID={0} AND ID IN(SELECT 用户 FROM SGD_工单信息 WHERE 工单号='{1}' AND CorpID={2})", ParseId(uid), ownGid, CorpID);
                      SqlParameter[] parameters1 = { 
                         new SqlParameter("@电话2",Request.Form["电话2"]),
                         new SqlParameter("@电话3",Request.Form["电话3"]), 
@@ -328,7 +329,7 @@ public partial class gd_modi: BasePage
                  }
                  else
                  {
-                     sql = string.Format("UPDATE SBI_用户信息 SET 姓名=@姓名,电话1=@电话1,电话2=@电话2,电话3=@电话3,电话4=@电话4,区县=@区县,乡镇=@乡镇,村=@村,住址=@住址,交通距离=@交通距离 WHERE ID={0}", ParseId(uid));
+                     sql = string.Format("UPDATE SBI_用户信息 SET 姓名=@姓名,电话1=@电话1,电话2=@电话2,电话3=@电话3,电话4=@电话4,区县=@区县,乡镇=@乡镇,村=@村,住址=@住址,交通距离=@交通距离 WHERE ID={0} AND ID IN(SELECT 用户 FROM SGD_工单信息 WHERE 工单号='{1}' AND CorpID={2})", ParseId(uid), ownGid, CorpID);
                      SqlParameter[] parameters = { new SqlParameter("@姓名",Request.Form["姓名"]),
                         new SqlParameter("@电话1",Request.Form["电话1"]),
                         new SqlParameter("@电话2",Request.Form["电话2"]),
@@ -374,7 +375,7 @@ public partial class gd_modi: BasePage
                 }
                 if (isok)
                 {
-                 sql = string.Format("UPDATE SBI_用户电器信息 SET 电器类别=@电器类别,电器名称=@电器名称,电器品牌=@电器品牌,电器型号=@电器型号,购买日期=@购买日期,购买商场=@购买商场,是否工程机=@是否工程机,台数=@台数,工程审批号=@工程审批号 WHERE ID={0}", ParseId(dqid));
+                 sql = string.Format("UPDATE SBI_用户电器信息 SET 电器类别=@电器类别,电器名称=@电器名称,电器品牌=@电器品牌,电器型号=@电器型号,购买日期=@购买日期,购买商场=@购买商场,是否工程机=@是否工程机,台数=@台数,工程审批号=@工程审批号 WHERE ID={0} AND ID IN(SELECT 用户机器 FROM SGD_工单信息 WHERE 工单号='{1}' AND CorpID={2})", ParseId(dqid), ownGid, CorpID);
                  SqlParameter[] parameters1 = { new SqlParameter("@电器类别",Request.Form["电器类别"]),
                                               new SqlParameter("@电器名称",Request.Form["电器名称"]),
                                               new SqlParameter("@电器品牌",Request.Form["电器品牌"]),
@@ -392,7 +393,7 @@ public partial class gd_modi: BasePage
             string gid = Request.Form["gid"];
             string newgid = Request.Form["工单号"];
             //更新工单信息
-            sql = "UPDATE SGD_工单信息 SET 工单号=@工单号,工单类别=@工单类别,保修类型0=@保修类型0,服务类别0=@服务类别0,服务方式0=@服务方式0,保修类型=@保修类型0,服务类别=@服务类别0,服务方式=@服务方式0,信息来源=@信息来源,系统单号=@系统单号,商场报单号=@商场报单号,反映情况=@反映情况,要求服务时间=@要求服务时间 WHERE 工单号=@原工单号";
+            sql = "UPDATE SGD_工单信息 SET 工单号=@工单号,工单类别=@工单类别,保修类型0=@保修类型0,服务类别0=@服务类别0,服务方式0=@服务方式0,保修类型=@保修类型0,服务类别=@服务类别0,服务方式=@服务方式0,信息来源=@信息来源,系统单号=@系统单号,商场报单号=@商场报单号,反映情况=@反映情况,要求服务时间=@要求服务时间 WHERE 工单号=@原工单号 AND CorpID=" + CorpID;
             SqlParameter[] parameters = { new SqlParameter("@工单号",newgid),
                                         new SqlParameter("@工单类别",Request.Form["工单类别"]),
                                         new SqlParameter("@保修类型0",Request.Form["保修类型"]),
