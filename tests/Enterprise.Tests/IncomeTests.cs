@@ -219,9 +219,9 @@ INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 单价, 金�
         {
             using Browser browser = Admin();
             // 种子的团队：管理员 100001 领导业务员赵 100121（上月销售 8000）与钱 100122（6000），自己销售 3000；
-            // 此外 120202 在赵之下，另一团队 120211 领导 120212（下级销售差一元不到一万）
+            // 此外 120202 在赵之下，另一团队 120211（名字带撇号）领导 120212（下级销售差一元不到一万）
             site.Execute(@"INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120202, 2, N'业务员乙', 1, 100121)
-INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120211, 2, N'业务员丙', 1, NULL)
+INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120211, 2, N'O''Brien', 1, NULL)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120212, 2, N'业务员丁', 1, 120211)");
             Sale("ZXT12-3", 120202, 40000);
             Sale("ZXT12-4", 120211, 1000);
@@ -235,6 +235,7 @@ INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (
 
             Assert.Contains("CalAll", Text(browser.Get("/employee/xtsz/incomestats.aspx")));
             Assert.Equal("", Text(browser.Get($"/employee/xtsz/incomestats.aspx?action=CalAll&year={last.Year}&month={last.Month}&flag=0")));
+            Assert.Equal("O'Brien", site.Scalar($"SELECT 业务员 FROM ZXT_业务员收入统计 WHERE 业务员编号=120211 AND 年度={last.Year} AND 月份={last.Month}"));
             DataTable income = site.Query($"SELECT 业务员编号,下级团队结算金额,提成收入,奖金收入,总收入 FROM ZXT_业务员收入统计 WHERE 年度={last.Year} AND 月份={last.Month} AND 业务员编号 IN(100001,100121,100122,120202,120211,120212) ORDER BY 业务员编号");
             decimal Col(long id, string col) => (decimal)income.Select("业务员编号=" + id)[0][col];
             // 钱：没有下级，提成 6000×10%

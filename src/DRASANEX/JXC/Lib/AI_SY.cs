@@ -33,12 +33,12 @@ namespace DRASANEX.JXC.Lib
             string fieldList = objDB.GetTableFieldList("JXCI_商品信息").Replace("Enabled", "[Enabled]");
 
             //批量拷贝的商品的ID赋值规则，以文本ID为例：把WHERE条件中专属商店为“上海三林”的商品都拷贝到“上海高桥”的SQL语句中，在SELECT过程中，把商品信息数据库表的每条数据的字段“ID”的值替换为“ID+数据库表中GoodsID的最大值”的新值，复制到指定数据库表中
-            string newFieldList = ("," + fieldList).Replace(",ID,", string.Format(",ID+{0},", string.IsNullOrEmpty(maxID) ? 0 : Convert.ToInt64(maxID.Length == 9 ? maxID.Substring(5) : maxID))).Substring(1).Replace("专属商店", desStoreID).Replace("sync", "1");
+            string newFieldList = ("," + fieldList).Replace(",ID,", string.Format(",ID+{0},", string.IsNullOrEmpty(maxID) ? 0 : Convert.ToInt64(maxID.Length == 9 ? maxID.Substring(5) : maxID))).Substring(1).Replace("专属商店", "@desStoreID").Replace("sync", "1");
 
-            string sql = @"INSERT INTO JXCI_商品信息({0})SELECT {1} FROM JXCI_商品信息 WHERE 专属商店={2} AND CorpID={4} AND 编号 NOT IN(SELECT 编号 FROM JXCI_商品信息 WHERE 专属商店={3} AND CorpID={4})";
-            string exeSql = string.Format(sql, fieldList, newFieldList, srcStoreID, desStoreID,eu.CorpID);
+            string sql = @"INSERT INTO JXCI_商品信息({0})SELECT {1} FROM JXCI_商品信息 WHERE 专属商店=@srcStoreID AND CorpID={2} AND 编号 NOT IN(SELECT 编号 FROM JXCI_商品信息 WHERE 专属商店=@desStoreID AND CorpID={2})";
+            string exeSql = string.Format(sql, fieldList, newFieldList, eu.CorpID);
 
-            isSuccess = objDB.ExecSqlCommand(exeSql);
+            isSuccess = objDB.ExecSqlCommand(exeSql, new SqlParameter[] { new SqlParameter("@srcStoreID", srcStoreID), new SqlParameter("@desStoreID", desStoreID) });
 
 
             objDB.Dispose();

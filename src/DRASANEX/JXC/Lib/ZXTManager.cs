@@ -535,12 +535,12 @@ namespace DRASANEX.JXC.Lib {
   			} else {
  				string incomeId = objDB.GetNewID(eauser.CorpID.ToString(), "ZXT_业务员收入统计", "ID",9,"CorpID="+eauser.CorpID);
    				strSql = string.Format("INSERT INTO ZXT_业务员收入统计(ID,年度,月份,业务员编号,业务员,结算金额,团队结算金额,下级团队结算金额,提成收入,统计人编号,统计人,CorpID)" +
-   							"VALUES({11},{0},{1},{2},'{3}',{4},{5},{6},{7},{8},'{9}',{10})",
+   							"VALUES({11},{0},{1},{2},@业务员,{4},{5},{6},{7},{8},@统计人,{10})",
   							year,month,userID,drPerson["PersonName"],totalTurnover,teamTurnover,subTeamTurnover,incomeSelf,
   							eauser.UserID,eauser.UserName,corpID,incomeId);
   			}
 
-  			return objDB.ExecSqlCommand(strSql);
+  			return objDB.ExecSqlCommand(strSql, new SqlParameter[] { new SqlParameter("@业务员", drPerson["PersonName"].ToString()), new SqlParameter("@统计人", eauser.UserName) });
   		}
   
   		private static String GetMoneyField(String tichenType) {
