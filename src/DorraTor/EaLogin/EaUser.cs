@@ -366,6 +366,8 @@ namespace DorraTor.EaLogin
     {
         /// <summary> 错误信息 </summary>
         private static readonly string errorMsg = string.Format("Remoting远程服务器（{0}）连接异常！！！", Const.TcpChannel);
+        /// <summary> BD1 模式与按域名登录共用的身份验证码（每次启动随机生成） </summary>
+        private static readonly string sharedValidate = Guid.NewGuid().ToString("N").ToUpper();
 
         #region 属性与变量===========================
 
@@ -475,7 +477,7 @@ namespace DorraTor.EaLogin
             int result;
             if (Const.Run == Const.RunType.BD1)
             {
-                validate = "1Q2W3E4RTYUIOPASDFGHJKLZX6C0V6B0N6M6";
+                validate = sharedValidate;
             }
 
             result = 0;
@@ -518,7 +520,7 @@ namespace DorraTor.EaLogin
             int result;
             if (Const.Run == Const.RunType.BD1)
             {
-                validate = "1Q2W3E4RTYUIOPASDFGHJKLZX6C0V6B0N6M6";
+                validate = sharedValidate;
             }
 
             result = 0;
@@ -562,7 +564,7 @@ namespace DorraTor.EaLogin
             string validate;
 
             userID = objRemote.GetCurrentUserByHttp(HttpContext.Current.Request.Url.Authority);
-            validate = "1Q2W3E4RTYUIOPASDFGHJKLZX6C0V6B0N6M6";
+            validate = sharedValidate;
 
             //用户验证
             int result = 0;

@@ -53,7 +53,6 @@ namespace DorraTor.EaLogin
             {
                 return 3;
             }
-            pwd = storedPwd.ToString();
             return LoginCheck(userID, pwd, ip, 1, ref validate);
         }
         /// <summary>
