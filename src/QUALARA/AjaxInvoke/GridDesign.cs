@@ -359,7 +359,7 @@ namespace QUALARA.AjaxInvoke
             {
                 //读取权限,保证测试选型结构不变.
                 if (Const.Run.Equals(Const.RunType.Local) && !EaUser.Instance.UserID.ToString().Equals("999999")
-                    && !System.Web.HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost"))
+                    && !(System.Web.HttpContext.Current.Request.IsLocal && System.Web.HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost")))
                 {
                     return true;
                 }
@@ -396,7 +396,7 @@ namespace QUALARA.AjaxInvoke
             //这里是很重要的，根据 config 重写配置
             //读取权限,保证测试选型结构不变.
             if (Const.Run.Equals(Const.RunType.Local) && !EaUser.Instance.UserID.ToString().Equals("999999")
-                && !System.Web.HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost"))
+                && !(System.Web.HttpContext.Current.Request.IsLocal && System.Web.HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost")))
             {
                 return "ok";
             }

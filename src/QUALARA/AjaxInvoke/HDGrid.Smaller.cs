@@ -340,7 +340,10 @@ namespace QUALARA.AjaxInvoke {
 		/// <param name="sql"></param>
 		/// <returns></returns>
 		private string ValidateSql(string sql) {
-			return new Regex(@"\b(delete|update|insert|truncate)\b|\bsp_", RegexOptions.IgnoreCase).Replace(sql, "");
+			Regex myReg = new Regex(@"\b((delete)|(update)|(insert)|(truncate)|(drop)|(alter)|(create)|(exec)|(execute)|(merge)|(grant))\b|\bsp_|\bxp_", RegexOptions.IgnoreCase);
+			string prev;
+			do { prev = sql; sql = myReg.Replace(sql, ""); } while (sql != prev);
+			return sql;
 		}
 		#endregion
 
@@ -413,7 +416,7 @@ namespace QUALARA.AjaxInvoke {
 			try {
 				classTrunk = Type.GetType(aqn, true);
 			} catch { }
-			if (classTrunk != null) {
+			if (classTrunk != null && classTrunk.Assembly == GetType().Assembly) {//只调用本程序集里的类
 				AjaxInvokeProcessor p = new AjaxInvokeProcessor(HttpContext.Current, classTrunk);
 				p.MethodName = className;
 				p.Parameters = param;

@@ -127,7 +127,7 @@ namespace QUALARA.AjaxInvoke
         [AjaxMethod]
         public static bool SaveColumnConfigToDataSet(string fc, string config)
         {
-            bool bL = (Const.Run == Const.RunType.NormalWeb && !EaUser.Instance.UserID.ToString().Equals("999999"))?HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost"):true;
+            bool bL = (Const.Run == Const.RunType.NormalWeb && !EaUser.Instance.UserID.ToString().Equals("999999"))?(HttpContext.Current.Request.IsLocal && HttpContext.Current.Request.Url.Authority.ToLower().StartsWith("localhost")):true;
             if (!bL) return true;
             bool bIP = (Const.Run == Const.RunType.DebugWeb && !EaUser.Instance.UserID.ToString().Equals("999999")) ? (Const.ClientIP == "192.168.1.112") : true;
             if (!bIP)
@@ -168,6 +168,7 @@ namespace QUALARA.AjaxInvoke
         [AjaxMethod]
         public static bool ExecCmd(string connStr, string sql)
         {
+            sql = ValidateSql(sql);
             if (!string.IsNullOrEmpty(connStr))
             {
                 if (ConfigurationManager.ConnectionStrings[connStr] == null)
@@ -1475,7 +1476,7 @@ namespace QUALARA.AjaxInvoke
         /// 故调用的方法，需要跟传递的参数的顺序一致，不一致返回参数不匹配的异常，也可以使用InvokeMethodNV方法，直接通过
         /// 控件的ID传递参数，不需要方法里的参数顺序保持一致。
         /// </summary>
-        /// <param name="method">格式:方法名,程序集.命名空间.类名,程序集名称为"Web"时可省略，如"JsFunctioning.Compute,Web"</param>
+        /// <param name="method">格式:方法名,程序集.命名空间.类名,程序集名称为"Web"时可省略，如"JsFunctioning.Compute,Web"；只调用本程序集里的类</param>
         /// <param name="param">多个参数</param>
         /// <returns></returns>
         [AjaxMethod]
@@ -1493,6 +1494,8 @@ namespace QUALARA.AjaxInvoke
             {
                 return null;
             }
+            if (type.Assembly != typeof(HDGrid).Assembly)
+                return null;
 
             IMethodProcessor processor = new AjaxInvokeProcessor(HttpContext.Current, type);
             processor.MethodName = methodName;
