@@ -25,6 +25,8 @@ public partial class admin_functionset : DorraTor.WebAdmin.BasePage, System.Web.
     protected HtmlInputCheckBox CW_XXYQuantitativeAssessment;
     protected HtmlInputText GD_BaoWaiSmallProfitVal;
 
+    private static readonly string[] AllowedNames = new string[] { "SYS_ServiceDistrictID", "SYS_ServiceTownID", "GD_ReVisitOpeningWords", "CW_DirectlyReceive", "BJ_OutPriceFomula", "BJ_OutPriceFomula2", "BJ_OutPriceFomula3", "BJ_SubOutPriceFomula", "CW_XXYQuantitativeAssessment", "GD_BaoWaiSmallProfitVal" };
+
     #endregion
 
     protected void Page_Load(object sender, EventArgs e)
@@ -142,6 +144,10 @@ public partial class admin_functionset : DorraTor.WebAdmin.BasePage, System.Web.
         {
             foreach (string key in Request.Form.AllKeys)
             {
+                if (Array.IndexOf(AllowedNames, key) < 0)
+                {
+                    continue;
+                }
                 string safeKey = SqlEscape(key);
                 string safeValue = SqlEscape(Request.Form[key]);
                 if (dbOperator.CheckExistRecord("CO_Config", string.Format("Type=2 AND Name='{0}' AND CorpID={1}", safeKey, this.CorpID)))
