@@ -210,7 +210,7 @@ INSERT INTO SGD_工单费用 (ID, 工单号, 费用金额, 费用说明, 状态,
             string name = seller == 100001 ? "系统管理员" : "业务员" + seller;   // 结算按经手人编号与经手人分组：管理员用种子销售单上的名字
             site.Execute($@"IF NOT EXISTS(SELECT 1 FROM JXCI_商品信息 WHERE ID=120299)
 INSERT INTO JXCI_商品信息 (ID, 编号, 名称, 团队结算, 提成比例, 兼职提成, CorpID) VALUES (120299, 'ZXT12', N'提成商品', 1, 0.1, 0.05, 2)
-INSERT INTO JXCX_销售订单 (单号, 单据日期, 销售日期, 经手人编号, 经手人, 业务员编号, CorpID) VALUES ('{no}', '{day}', '{day}', {seller}, N'{name}', {seller}, 2)
+INSERT INTO JXCX_销售订单 (单号, 单据日期, 经手人编号, 经手人, CorpID) VALUES ('{no}', '{day}', {seller}, N'{name}', 2)
 INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 单价, 金额, CorpID) VALUES ('{no}', 120299, 1, {amount}, {amount}, 2)");
         }
 
@@ -219,10 +219,11 @@ INSERT INTO JXCX_销售订单明细 (单号, 商品编号, 数量, 单价, 金�
         {
             using Browser browser = Admin();
             // 种子的团队：管理员 100001 领导业务员赵 100121（上月销售 8000）与钱 100122（6000），自己销售 3000；
-            // 此外 120202 在赵之下，另一团队 120211（名字带撇号）领导 120212（下级销售差一元不到一万）
+            // 此外 120202 在赵之下，另一团队 120211（名字带撇号）领导 120212（下级销售差一元不到一万）与上月没有销售的 120213
             site.Execute(@"INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120202, 2, N'业务员乙', 1, 100121)
 INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120211, 2, N'O''Brien', 1, NULL)
-INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120212, 2, N'业务员丁', 1, 120211)");
+INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120212, 2, N'业务员丁', 1, 120211)
+INSERT INTO ZZ_Person (UserID, CorpID, PersonName, IsSalesman, PUserID) VALUES (120213, 2, N'业务员戊', 1, 120211)");
             Sale("ZXT12-3", 120202, 40000);
             Sale("ZXT12-4", 120211, 1000);
             Sale("ZXT12-5", 120212, 9999);

@@ -88,7 +88,7 @@ namespace DRASANEX.JXC.Lib {
 							"ON T.CorpID={1} AND T.结算状态=0 AND T.单号=T1.单号 AND T1.业务员编号='{2}' AND T1.销售日期<'{3}')",
    							settleCode,eauser.CorpID,dr["业务员编号"],dtSelected.ToString("yyyy-MM")+"-"+CommonAPI.GetLastDayOfMonth(dtSelected)+" 23:59:59"));
 						else listSql.Add(string.Format("UPDATE JXCX_销售订单明细 SET 结算单号={0},结算状态=2 WHERE AI IN(SELECT AI FROM JXCX_销售订单明细 T INNER JOIN JXCX_销售订单 T1 " +
-							"ON T.CorpID={1} AND T.结算状态=0 AND T.单号=T1.单号 AND T1.业务员编号='{2}' AND T1.销售日期<'{3}')",
+							"ON T.CorpID={1} AND T.结算状态=0 AND T.单号=T1.单号 AND T1.经手人编号='{2}' AND T1.单据日期<'{3}')",
    							settleCode,eauser.CorpID,dr["业务员编号"],dtSelected.ToString("yyyy-MM")+"-"+CommonAPI.GetLastDayOfMonth(dtSelected)+" 23:59:59"));
    					}
    					if(!bln) break;
@@ -459,8 +459,8 @@ namespace DRASANEX.JXC.Lib {
   		private static bool CalculateGroupSalesmenTurnover(DbOperator objDB, DataTable dtSettleVoucher, DataTable dtPerson, int year, int month, string userID, int corpID) {
    			bool bln = true;
   			if(dtSettleVoucher.Select(string.Format("业务员编号={0}",userID)).Length == 0) {
-  				// 没有营业额记录
-  				return false;
+  				// 没有营业额记录：如计算全部时，没有销售的人也算
+  				return CalculateOneSalesmanTurnover(objDB, null, dtPerson, year, month, userID, corpID);
   			} else {
   				bln = CalculateOneSalesmanTurnover(objDB,dtSettleVoucher.Select(string.Format("业务员编号={0}",userID))[0], dtPerson, year, month, userID, corpID);
   				if(!bln) return bln;
