@@ -402,8 +402,8 @@ public class gd_resultfeedback : DorraTor.WebAdmin.BasePage, System.Web.SessionS
         if (drdqname != null)
         {
             电器名称.Items.Insert(0, new ListItem(drdqname["Name"].ToString(), drdqname["ID"].ToString()));
+            分机数.Value = drdqname["分机数"].ToString();
         }
-        分机数.Value = drdqname["分机数"].ToString();
 
         //绑定家电品牌
         DataRow drdqbrand = db.ExecSqlForDataRow(

@@ -330,6 +330,9 @@ namespace Enterprise.Tests
                 Assert.Equal(5, site.Scalar("SELECT 工单状态 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
                 Assert.Equal("待换件", site.Scalar("SELECT 措施描述 FROM SGD_工单信息 WHERE 工单号='" + wo + "'"));
                 Assert.Equal(4, Stock("RF-2"));
+                // 电器名称已不在基础资料中的工单照样打开
+                site.Execute("UPDATE SBI_用户电器信息 SET 电器名称=99 WHERE ID=(SELECT 用户机器 FROM SGD_工单信息 WHERE 工单号='" + wo + "')");
+                Assert.Equal(HttpStatusCode.OK, browser.Get("/gd/resultfeedback.aspx?gid=" + wo).Status);
             }
         }
 
