@@ -175,34 +175,37 @@ namespace DorraTor.WebAdmin
         }
 
         /// <summary>
-        /// 给组加一个菜单权限，返回 1
+        /// 在事务中给组加一个菜单权限，返回 1
         /// </summary>
-        public static int InsertGroupMenuPurview(string groupCode, string menuCode)
+        public static int InsertGroupMenuPurview(SqlTransaction trans, string groupCode, string menuCode)
         {
-            BizGroupMenuPurview.AddList(groupCode, menuCode);
+            Exec(trans, "IF NOT EXISTS (SELECT 1 FROM EA_GroupMenuPurview WHERE GroupCode=@GroupCode AND MenuCode=@MenuCode) " +
+                "INSERT INTO EA_GroupMenuPurview (GroupCode, MenuCode) VALUES (@GroupCode, @MenuCode)",
+                new SqlParameter("@GroupCode", groupCode), new SqlParameter("@MenuCode", menuCode));
             return 1;
         }
 
         /// <summary>
-        /// 给组加一个功能权限（带分类权限 classXml），返回 1
+        /// 在事务中给组加一个功能权限（带分类权限 classXml），返回 1
         /// </summary>
-        public static int InsertGroupFunctionPurview(string groupCode, string functionCode, string classXml)
+        public static int InsertGroupFunctionPurview(SqlTransaction trans, string groupCode, string functionCode, string classXml)
         {
-            BizGroupFunctionPurview.AddList(groupCode, functionCode, classXml);
+            Exec(trans, "IF NOT EXISTS (SELECT 1 FROM EA_GroupFunctionPurview WHERE GroupCode=@GroupCode AND FunctionCode=@FunctionCode) " +
+                "INSERT INTO EA_GroupFunctionPurview (GroupCode, FunctionCode, ClassXml) VALUES (@GroupCode, @FunctionCode, @ClassXml)",
+                new SqlParameter("@GroupCode", groupCode), new SqlParameter("@FunctionCode", functionCode), new SqlParameter("@ClassXml", classXml ?? ""));
             return 1;
         }
 
         /// <summary>
-        /// 设置 groupCode 组可管理 beAdminGroupCode 组，返回 1
+        /// 在事务中设置 groupCode 组可管理 beAdminGroupCode 组，返回 1
         /// </summary>
-        public static int SetGroupGroupAdmin(string groupCode, string beAdminGroupCode, bool isContainsBranch, AdminType adminType)
+        public static int SetGroupGroupAdmin(SqlTransaction trans, string groupCode, string beAdminGroupCode, bool isContainsBranch, AdminType adminType)
         {
-            EnGroupGroupAdmin en = new EnGroupGroupAdmin();
-            en.GroupCode = groupCode;
-            en.BeAdminGroupCode = beAdminGroupCode;
-            en.IsContainsBranch = isContainsBranch ? 1 : 0;
-            en.AdminType = (int)adminType;
-            BizGroupGroupAdmin.Add(en);
+            Exec(trans, "IF EXISTS (SELECT 1 FROM EA_GroupGroupAdmin WHERE GroupCode=@GroupCode AND BeAdminGroupCode=@BeAdminGroupCode AND AdminType=@AdminType) " +
+                "UPDATE EA_GroupGroupAdmin SET IsContainsBranch=@IsContainsBranch WHERE GroupCode=@GroupCode AND BeAdminGroupCode=@BeAdminGroupCode AND AdminType=@AdminType " +
+                "ELSE INSERT INTO EA_GroupGroupAdmin (GroupCode, BeAdminGroupCode, AdminType, IsContainsBranch) VALUES (@GroupCode, @BeAdminGroupCode, @AdminType, @IsContainsBranch)",
+                new SqlParameter("@GroupCode", groupCode), new SqlParameter("@BeAdminGroupCode", beAdminGroupCode),
+                new SqlParameter("@AdminType", (int)adminType), new SqlParameter("@IsContainsBranch", isContainsBranch ? 1 : 0));
             return 1;
         }
     }

@@ -139,10 +139,10 @@ namespace DorraTor.WebAdmin
                                 foreach (EnPMSProjectDefaultAuthItem auth_c in item.Auth) {
                                     switch (auth_c.Type) {
                                         case EnPMSProjectDefaultAuthItem.AuthType.LastMenu:
-                                            result = GroupProvider.InsertGroupMenuPurview(currentGroup, auth_c.Code);
+                                            result = GroupProvider.InsertGroupMenuPurview(trans, currentGroup, auth_c.Code);
                                             break;
                                         case EnPMSProjectDefaultAuthItem.AuthType.Function:
-                                            result = GroupProvider.InsertGroupFunctionPurview(currentGroup, auth_c.Code,
+                                            result = GroupProvider.InsertGroupFunctionPurview(trans, currentGroup, auth_c.Code,
                                                 string.Format("<Classes><Class Type=\"PMSGroup\"><Item>{0}</Item></Class></Classes>", projectRoleCode));
                                             break;
                                     }
@@ -155,7 +155,7 @@ namespace DorraTor.WebAdmin
                                 }
                                 //设置为角色管理员
                                 if (item.Manage == 1) {
-                                    result = GroupProvider.SetGroupGroupAdmin(currentGroup, projectRoleCode,
+                                    result = GroupProvider.SetGroupGroupAdmin(trans, currentGroup, projectRoleCode,
                                         true, GroupProvider.AdminType.All);
                                     if (result != 1) {
                                         break;
@@ -313,10 +313,10 @@ namespace DorraTor.WebAdmin
                         foreach (EnPMSProjectDefaultAuthItem auth_c in auth) {
                             switch (auth_c.Type) {
                                 case EnPMSProjectDefaultAuthItem.AuthType.LastMenu:
-                                    result = GroupProvider.InsertGroupMenuPurview(projectRoleCode, auth_c.Code);
+                                    result = GroupProvider.InsertGroupMenuPurview(trans, projectRoleCode, auth_c.Code);
                                     break;
                                 case EnPMSProjectDefaultAuthItem.AuthType.Function:
-                                    result = GroupProvider.InsertGroupFunctionPurview(projectRoleCode, auth_c.Code,
+                                    result = GroupProvider.InsertGroupFunctionPurview(trans, projectRoleCode, auth_c.Code,
                                         string.Format("<Classes><Class Type=\"PMSGroup\"><Item>{0}</Item></Class></Classes>", projectCode));
                                     break;
                             }
