@@ -258,7 +258,7 @@ namespace DorraTor.WebAdmin
         /// <param name="purviewCode">授权权限码</param>
         /// <param name="type">权限类型 1<<菜单>>, 2<<功能>></param>
         /// <returns>int</returns> <value>0，1，2，3，4，5，6</value>
-        /// <example>0:成功,1:参数错误,2:受派者未开通,3:不可以给上级授权,4:功能菜单都未授权</example>
+        /// <example>0:成功,1:参数错误或授权未能执行,2:受派者未开通,3:不可以给上级授权,4:功能菜单都未授权</example>
         public int UserGrant(string validate, long userID, string purviewCode, int type)
         {
             string cacheKey = DorraTor.FrameWork.Utility.Const.CACHE_USER_GRANT_CONFIG + "_" + EaUser.Instance.CorpID;
@@ -295,7 +295,7 @@ namespace DorraTor.WebAdmin
                                        new SqlParameter("@type",type),
                                        new SqlParameter("@result",SqlDbType.Int)};
                 prams[5].Direction = System.Data.ParameterDirection.Output;
-                int result = 0;
+                int result = 1;
                 try
                 {
                     SqlHelper.ExecuteNonQuery(FrameWork.Utility.Common.FrameWorkSqlConnStr, CommandType.StoredProcedure,
