@@ -175,7 +175,7 @@ namespace DorraTor.FrameWork.Web
             DataRow[] drs = GetUserListByUserIdList(userIDList);
 
             StringBuilder sb = new StringBuilder();
-            foreach (DataRow dr in drs)
+            foreach (DataRow dr in drs ?? new DataRow[0])
             {
                 if (String.IsNullOrEmpty(dr["UserName"].ToString()))
                 {
