@@ -380,10 +380,10 @@ namespace QUALARA.AjaxInvoke {
 			return HttpContext.Current.Application[variable].ToString();
 		}
 
-		//获取Session的指定变量。variable:变量名称
+		//获取Session的指定变量。variable:变量名称（客户端的变量存于 "HDGrid." 之下，不覆盖程序自己的 Session 变量）
 		[AjaxMethod]
 		public string GetSession(string variable) {
-			return HttpContext.Current.Session[variable].ToString();
+			return HttpContext.Current.Session["HDGrid." + variable].ToString();
 		}
 
 		//设置Application 的变量
@@ -395,7 +395,7 @@ namespace QUALARA.AjaxInvoke {
 		//设置Session 的变量
 		[AjaxMethod]
 		public void SetSession(string variable, object val) {
-			HttpContext.Current.Session[variable] = val;
+			HttpContext.Current.Session["HDGrid." + variable] = val;
 		}
 
 		[AjaxMethod]

@@ -1275,10 +1275,11 @@ namespace QUALARA.AjaxInvoke
             return HttpContext.Current.Application[variable].ToString();
         }
 
+        //客户端的 Session 变量存于 "HDGrid." 之下，不覆盖程序自己的 Session 变量
         [AjaxMethod]
         public static string GetSession(string variable)
         {
-            return HttpContext.Current.Session[variable].ToString();
+            return HttpContext.Current.Session["HDGrid." + variable].ToString();
         }
 
         [AjaxMethod]
@@ -1290,7 +1291,7 @@ namespace QUALARA.AjaxInvoke
         [AjaxMethod]
         public static void SetSession(string variable, object val)
         {
-            HttpContext.Current.Session[variable] = val;
+            HttpContext.Current.Session["HDGrid." + variable] = val;
         }
 
         [AjaxMethod]
